@@ -1,0 +1,7 @@
+namespace Brimerel.Chromeleon.Sii
+{
+    /// <summary>
+    /// Internal form keyed by the raw callback arguments, before they are mapped to ISiiInjection.
+    /// </summary>
+    internal delegate void InjectionStateCallbackHandler(CallbackArguments injection, SiiInjectionStatus status);
+}

@@ -1,0 +1,9 @@
+namespace Brimerel.Chromeleon.Sii
+{
+    using Interfaces;
+
+    /// <summary>
+    /// Public form raised with the mapped injection.
+    /// </summary>
+    public delegate void InjectionStatusChangedHandler(ISiiInjection injection, SiiInjectionStatus status);
+}

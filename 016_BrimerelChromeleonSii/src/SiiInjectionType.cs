@@ -1,0 +1,11 @@
+namespace Brimerel.Chromeleon.Sii
+{
+    /// <summary>
+    /// Blank marks an injection run without sample.
+    /// </summary>
+    public enum SiiInjectionType
+    {
+        Unknown,
+        Blank
+    }
+}
