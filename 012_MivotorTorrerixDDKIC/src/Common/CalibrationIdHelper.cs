@@ -7,7 +7,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// </summary>
         /// <param name="mainId"> CalibrationId</param>
         /// <returns> CalibrationId for given id </returns>
-        public static CalibrationId GetCommandId(CalibrationId mainId)
+        public static CalibrationId GetCommandId(this CalibrationId mainId)
         {
             // Each main id owns a block of 10 ids starting at 10000, so main id 3 gives command id
             // 10030.
@@ -20,38 +20,38 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="mainId">  CalibrationId </param>
         /// <param name="history">  index of history </param>
         /// <returns> Calibration Id for given command id and history </returns>
-        public static CalibrationId GetHistoryId(CalibrationId mainId, CalibrationHistory history)
+        public static CalibrationId GetHistoryId(this CalibrationId mainId, CalibrationHistory history)
         {
             // History entries follow the command id in the same block; history 0 of main id 3 is
             // 10031.
             return (CalibrationId)(s_HistoryBase + (int)mainId * s_HistoryGap + (int)history + 1);
         }
 
-        public static CalibrationId GetOffsetCommandId(CalibrationId mainId)
+        public static CalibrationId GetOffsetCommandId(this CalibrationId mainId)
         {
             return GetCommandId(mainId);
         }
 
-        public static CalibrationId GetOffsetHistoryId(CalibrationId mainId, CalibrationHistory history)
+        public static CalibrationId GetOffsetHistoryId(this CalibrationId mainId, CalibrationHistory history)
         {
             return GetHistoryId(mainId, history);
         }
 
-        public static CalibrationId GetSlopeCommandId(CalibrationId mainId)
+        public static CalibrationId GetSlopeCommandId(this CalibrationId mainId)
         {
             // Slope ids sit 4 above the matching offset ids in the same block, so main id 3 gives
             // slope command 10034.
             return (CalibrationId)((int)GetCommandId(mainId) + s_SlopeStartId);
         }
 
-        public static CalibrationId GetSlopeHistoryId(CalibrationId mainId, CalibrationHistory history)
+        public static CalibrationId GetSlopeHistoryId(this CalibrationId mainId, CalibrationHistory history)
         {
             // History indexes must stay small enough that offset plus 4 does not reach the next
             // block of 10.
             return (CalibrationId)((int)GetHistoryId(mainId, history) + s_SlopeStartId);
         }
 
-        public static CalibrationId GetResultId(CalibrationId mainId)
+        public static CalibrationId GetResultId(this CalibrationId mainId)
         {
             // The result id is 7 above the command id, for example 10037 for main id 3.
             return (CalibrationId)((int)GetCommandId(mainId) + s_ResultId);

@@ -249,7 +249,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <summary>
         /// Gets the string representation of NumberSpecificCapillaryExpirationDate
         /// </summary>
-        public static string GetCapillaryEGCExpirationDateString(uint activationDate, double remainingPercentage)
+        public static string GetCapillaryEGCExpirationDateString(this uint activationDate, double remainingPercentage)
         {
             activationDate = CheckToConvertActivationDate(activationDate);
             // A percentage above 100 is treated as 100, so it never produces a negative divisor in
@@ -311,7 +311,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// </summary>
         /// <param name="egcNumber">egc number</param>
         /// <returns>a string representation of analytical EGC expiration date.</returns>
-        public static string GetAnalyticalEgcExpirationDateString(string egcNumber)
+        public static string GetAnalyticalEgcExpirationDateString(this string egcNumber)
         {
             var cfr = GetAnalyticalEgcExpirationDate(egcNumber);
             if (cfr == null)
@@ -321,7 +321,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
             return cfr.Value.ToString(DateTimeDateFormat, DateTimeFormatInfo.CurrentInfo);
         }
 
-        public static int GetAnalyticalEGCRemainingDays(string egcNumber)
+        public static int GetAnalyticalEGCRemainingDays(this string egcNumber)
         {
             var expirationDate = GetAnalyticalEgcExpirationDate(egcNumber);
 
@@ -340,7 +340,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <summary>
         /// Gets the string representation of <see cref="uint"/> date
         /// </summary>
-        public static string GetOneWiredDateString(uint date)
+        public static string GetOneWiredDateString(this uint date)
         {
             return GetOneWiredDateString(date, DateTimeDateFormat);
         }
@@ -348,7 +348,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <summary>
         /// Gets the string representation of <see cref="uint"/> date with the given format.
         /// </summary>
-        public static string GetOneWiredDateString(uint date, string format)
+        public static string GetOneWiredDateString(this uint date, string format)
         {
             string dateToDisplay = Resources.NotApplicable;
 
@@ -415,7 +415,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// This method will check a scenario regarding clock reset. When customer resets his clock for any reason, daysUsed
         /// could be negative value. This could result in how remainingDays is calcuated.
         /// </summary>
-        public static int GetCapillaryEGCRemainingDays(uint activationDate, double remainingPercentage)
+        public static int GetCapillaryEGCRemainingDays(this uint activationDate, double remainingPercentage)
         {
             activationDate = CheckToConvertActivationDate(activationDate);
 

@@ -226,13 +226,13 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="helpMessage">help message</param>
         /// <param name="list">list instance</param>
         /// <returns>Int Property instance</returns>>
-        public static IIntProperty CreateNamedValueIntProperty(IDDK ddk, IDevice device, string propertyName, string helpMessage, IEnumerable<string> list)
+        public static IIntProperty CreateNamedValueIntProperty(this IDDK ddk, IDevice device, string propertyName, string helpMessage, IEnumerable<string> list)
         {
             // get an int type with named values and a range that covers them
             return DriverHelper.CreateNamedValueIntPropertyFromList(ddk, device, propertyName, helpMessage, list, string.Empty);
         }
 
-        public static IIntProperty CreateNamedValueIntProperty(IDDK ddk, IDevice device, string propertyName, string helpMessage, IEnumerable<string> list, string unit)
+        public static IIntProperty CreateNamedValueIntProperty(this IDDK ddk, IDevice device, string propertyName, string helpMessage, IEnumerable<string> list, string unit)
         {
             // get an int type with named values and a range that covers them
             return DriverHelper.CreateNamedValueIntPropertyFromList(ddk, device, propertyName, helpMessage, list, unit);
@@ -247,7 +247,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="helpMessage">The help message</param>
         /// <param name="enumerateType">the enumerate Type </param>
         /// <returns>the Int property</returns>
-        public static IIntProperty CreateNamedValueIntProperty(IDDK ddk, IStruct structure, string propertyName, string helpMessage, Type enumerateType)
+        public static IIntProperty CreateNamedValueIntProperty(this IDDK ddk, IStruct structure, string propertyName, string helpMessage, Type enumerateType)
         {
             if (ddk == null)
             {
@@ -288,7 +288,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="helpMessage">help message</param>
         /// <param name="enumerateType">enumeration type</param>
         /// <returns>return int property</returns>
-        public static IIntProperty CreateNamedValueIntProperty(IDDK ddk, IDevice device, string propertyName, string helpMessage, Type enumerateType)
+        public static IIntProperty CreateNamedValueIntProperty(this IDDK ddk, IDevice device, string propertyName, string helpMessage, Type enumerateType)
         {
             if (ddk == null)
             {
@@ -548,7 +548,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="format">The format string.</param>
         /// <param name="args">The format arguments.</param>
         [Conditional("DEBUG")]
-        public static void DebugLog(IDevice device, string format, params object[] args)
+        public static void DebugLog(this IDevice device, string format, params object[] args)
         {
             if (device == null)
             {
@@ -565,7 +565,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="device">The device.</param>
         /// <param name="message">The message.</param>
         [Conditional("DEBUG")]
-        public static void DebugLog(IDevice device, string message)
+        public static void DebugLog(this IDevice device, string message)
         {
             if (device == null)
             {
@@ -623,7 +623,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         #endregion
 
         #region Preflight related methods
-        public static void SetPreflightCellControl(IRunContext runContext, ConfigNode detectorNode, int? cellControl)
+        public static void SetPreflightCellControl(this IRunContext runContext, ConfigNode detectorNode, int? cellControl)
         {
             // The first call on a run context creates and attaches the shared parameters. Later
             // callers on the same context see the same instance.
@@ -636,7 +636,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
             }
         }
 
-        public static int? GetPreflightCellControl(IRunContext runContext, ConfigNode detectorNode)
+        public static int? GetPreflightCellControl(this IRunContext runContext, ConfigNode detectorNode)
         {
             PreflightSharedParameters preflightSharedParameters = DriverHelper.GetPreflightSharedParameters(runContext);
             int? result = null;
@@ -708,7 +708,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// <param name="length">property value length</param>
         /// <param name="level">property audit level</param>
         /// <returns>the string property</returns>
-        public static IStringProperty AddReadOnlyStringSymbol(IDDK ddk, IDevice device, string name, string helpMessage, string data, int length, AuditLevel level)
+        public static IStringProperty AddReadOnlyStringSymbol(this IDDK ddk, IDevice device, string name, string helpMessage, string data, int length, AuditLevel level)
         {
             // ddk and device are not checked. data is written at once, so it should fit within
             // length.

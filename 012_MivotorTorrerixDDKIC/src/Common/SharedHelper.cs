@@ -24,6 +24,13 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         public static readonly string NoLinkFormat = "<{0}>";
 
         /// <summary>
+        /// The instrument's queue symbol and its start time property, asked of the host to learn
+        /// whether a queue is running.
+        /// </summary>
+        public static readonly string QueueString = "Queue";
+        public static readonly string QueueStartTimeString = "StartTime";
+
+        /// <summary>
         /// The family code must start at character index 2; IndexOf finds only the first
         /// occurrence, so "003003" is rejected because its first match is at 0.
         /// </summary>
@@ -179,7 +186,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// 0: fromValue equals toValue
         /// 1: fromValue greater than toValue
         /// </returns>
-        public static int Compare(double fromValue, double toValue, int digits)
+        public static int Compare(this double fromValue, double toValue, int digits)
         {
             var e = GetEpsilonFromDigits(digits);
             // Differences strictly below epsilon count as equal; for 2 digits, 1.004 and 1.000
@@ -324,7 +331,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// </summary>
         /// <param name="unit"></param>
         /// <returns></returns>
-        public static string GetFlowUnitName(FlowrateUnitType unit)
+        public static string GetFlowUnitName(this FlowrateUnitType unit)
         {
             if ((int)unit >= FlowPhysicalUnitTable.Length) throw new System.InvalidOperationException("invalid unit.");
             return CmHelpers.UnitConversionEx.PhysUnitName(FlowPhysicalUnitTable[(int) unit]);

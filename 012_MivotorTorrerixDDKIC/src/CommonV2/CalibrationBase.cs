@@ -464,7 +464,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         public static List<byte[]> GetSimulationData(List<byte[]> list,
                                                      IDictionary<CalibrationId, FirmwareByteCommandData<FirmwareCalibrationData>> commandsData,
                                                      CalibrationId calibrationId,
-                                                     float newCurrent, FirmwareCalibrationData[] histories)
+                                                     float newCurrent, params FirmwareCalibrationData[] histories)
         {
             CalibrationId historyId = calibrationId.GetHistoryId(CalibrationHistory.Current);
             return GetSimulatedData(list, commandsData, historyId, new List<float>() { newCurrent }, histories);
@@ -473,7 +473,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         public static List<byte[]> GetOffsetSimulationData(List<byte[]> list,
                                                      IDictionary<CalibrationId, FirmwareByteCommandData<FirmwareCalibrationData>> commandsData,
                                                      CalibrationId calibrationId,
-                                                     float newCurrent, FirmwareCalibrationData[] histories)
+                                                     float newCurrent, params FirmwareCalibrationData[] histories)
         {
             CalibrationId offsetHistoryId = calibrationId.GetOffsetHistoryId(CalibrationHistory.Current);
             return GetSimulatedData(list, commandsData, offsetHistoryId, new List<float>() { newCurrent }, histories);
@@ -482,7 +482,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         public static List<byte[]> GetSlopeSimulationData(List<byte[]> list,
                                                      IDictionary<CalibrationId, FirmwareByteCommandData<FirmwareCalibrationData>> commandsData,
                                                      CalibrationId calibrationId,
-                                                     float newCurrent, FirmwareCalibrationData[] histories)
+                                                     float newCurrent, params FirmwareCalibrationData[] histories)
         {
             return GetSlopeSimulationData(list, commandsData, calibrationId, new List<float> { newCurrent }, histories);
         }

@@ -11,7 +11,6 @@ using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.Symbols;
 using CmHelpers;
 using System.Diagnostics;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Communication.Messages;
 using System.ServiceModel;
 
 namespace Mivotor.Torrerix.DDK.IC.CommonV2
@@ -852,8 +851,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 {
                     channel.DetectorFilter.SetFilterData(
                         channel.Channel.AverageProperty.Value == CommonConstants.On
-                        ? FilterType.Advanced
-                        : FilterType.Basic, FilterStep);
+                        ? FilterType.AverageFilter
+                        : FilterType.DownsamplingFilter, FilterStep);
                 }
             }
 		}
@@ -866,7 +865,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			bool acquisitionRunning = AcquisitionRunning;
 			if (acquisitionRunning != m_PreviousAcquisitionRunning)
 			{
-				SetTrendDateTime(acquisitionRunning ? TrendFunction.AcquisitionOn : TrendFunction.AcquisitionOff);
+				SetTrendDateTime(acquisitionRunning ? TrendFunction.AcqOn : TrendFunction.AcqOff);
 			}
 			m_PreviousAcquisitionRunning = acquisitionRunning;
 
@@ -1174,11 +1173,11 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		
 		private void OnPumpModeChanged(PumpMode newMode)
 		{
-			// Properties are switched off only on a change into FlowZero or Prime, so a repeated
+			// Properties are switched off only on a change into Off (flow zero) or Prime, so a repeated
 			// mode does not audit again.
 			if (PumpMode != newMode)
 			{
-				if (newMode == PumpMode.FlowZero)
+				if (newMode == PumpMode.Off)
 				{
 					TurnOffProperties(Resources.ReasonFlow0);
 				}

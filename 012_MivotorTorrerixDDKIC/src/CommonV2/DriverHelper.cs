@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Devices;
 using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using CmHelpers;
 using Mivotor.Torrerix.Symbols;
@@ -583,7 +582,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         /// <returns></returns>
         [CLSCompliant(false)]
         // Resharper can't see that TFirmwareType is used below
-        public static TResult ConvertValue<TFirmwareType,TResult>(byte[] bytes)
+        public static TResult ConvertValue<TFirmwareType,TResult>(this byte[] bytes)
         {
             if (ByteConverterHelper.TryConvertToValue(bytes, out TFirmwareType value))
             {
@@ -1034,7 +1033,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         /// <param name="defaultLevel">Default Audit Level</param>
         /// <returns>Converted Audit Level</returns>
         [CLSCompliant(false)]
-        public static AuditLevel GetAuditLevel(SymbolsLevel symbolsLevel, AuditLevel defaultLevel)
+        public static AuditLevel GetAuditLevel(SymbolsLevel symbolsLevel, AuditLevel defaultLevel = AuditLevel.Normal)
         {
             AuditLevel auditLevel = defaultLevel;
             switch (symbolsLevel)

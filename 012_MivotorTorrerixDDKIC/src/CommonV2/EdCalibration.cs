@@ -1,7 +1,6 @@
 namespace Mivotor.Torrerix.DDK.IC.CommonV2
 {
   using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
-  using Mivotor.Torrerix.DDK.IC.Common.GuiHelper;
 
   using Symbols;
 
@@ -12,11 +11,10 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
   using CmHelpers;
 
   using Mivotor.Torrerix.DDK.IC.Common;
-  using Mivotor.Torrerix.DDK.IC.Common.Helper;
   using Mivotor.Torrerix.DDK.IC.Common.Communication;
   using Mivotor.Torrerix.DDK.IC.Common.Properties;
 
-  using Resources = Chromeleon.DDK.IC.Common.Properties.Resources;
+  using Resources = Mivotor.Torrerix.DDK.IC.Common.Properties.Resources;
 
   public class EdCalibration : CalibrationBase
   {

@@ -799,13 +799,13 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             switch (DetectorNode)
             {
                 case ConfigNode.ED:
-                    signalChannelNode = DcMode ? ConfigNode.ED_DC : ConfigNode.ED_Pulsed;
-                    totalSignalChannelNode = DcMode ? ConfigNode.ED_TotalDC : ConfigNode.ED_TotalPulsed;
+                    signalChannelNode = DcMode ? ConfigNode.ED1DCAmpMain : ConfigNode.ED1IntAmpMain;
+                    totalSignalChannelNode = DcMode ? ConfigNode.ED1DCAmpTotal : ConfigNode.ED1IntAmpTotal;
                     break;
 
                 case ConfigNode.ED2:
-                    signalChannelNode = DcMode ? ConfigNode.ED2_DC : ConfigNode.ED2_Pulsed;
-                    totalSignalChannelNode = DcMode ? ConfigNode.ED2_TotalDC : ConfigNode.ED2_TotalPulsed;
+                    signalChannelNode = DcMode ? ConfigNode.ED2DCAmpMain : ConfigNode.ED2IntAmpMain;
+                    totalSignalChannelNode = DcMode ? ConfigNode.ED2DCAmpTotal : ConfigNode.ED2IntAmpTotal;
                     break;
             }
 
@@ -1319,7 +1319,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			                         		                    			// public property only knows Off, On and
 			                         		                    			// Dummy_Cell_On, so the value is capped. Example:
 			                         		                    			// FixedGainRange0 (3) shows as Dummy_Cell_On (2).
-			                         		                    			CellControlProperty.Update(Math.Min(currentCellCommand, (int)CellControlOption.Dummy_Cell_On));
+			                         		                    			CellControlProperty.Update(Math.Min((int)currentCellCommand, (int)CellControlOption.Dummy_Cell_On));
 			                         		                    			// With the cell off the signal symbols are reset to
 			                         		                    			// zero, because no new readings are turned into
 			                         		                    			// values in that state.
@@ -1439,8 +1439,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         protected override void TurnOffProperties(string reason)
         {
             // The cell and PdH electrode power are turned off through their commands.
-            SetPropertyOff(CellControlServiceProperty, Chromeleon.DDK.IC.Common.Properties.Resources.TurnOffCellControl + " " + reason);
-            SetPropertyOff(m_PdHElectrodePowerProperty, Chromeleon.DDK.IC.Common.Properties.Resources.TurnOffElectrodePower + " " + reason);
+            SetPropertyOff(CellControlServiceProperty, Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.TurnOffCellControl + " " + reason);
+            SetPropertyOff(m_PdHElectrodePowerProperty, Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.TurnOffElectrodePower + " " + reason);
         }
 
         /// <summary>

@@ -22,6 +22,9 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         NaOH_500 = 0x22,
         LiOH_500 = 0x23,
         pHModifier_500 = 0x24,
+        pHModifier_EPM = 0x17,
+        CR_TC = 0x40,
+        TC_200 = 0x41,
         Invalid = 0xff,
     }
 
@@ -110,5 +113,13 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         ACERS_4mm = 22003,
         ACERS_2mm = 21003
 
+    }
+
+    /// <summary>
+    /// Curve number of a gradient; 5 is the linear curve.
+    /// </summary>
+    public enum GradientCurveType
+    {
+        Linear = 5
     }
 }

@@ -429,8 +429,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         {
             // Signal arrays are rebuilt for each buffer so their length always matches the number
             // of points just read. A node set to Unknown gets no array and is skipped below.
-            if (SignalNode != ConfigNode.Unknown) DataPoints[SignalNode] = new long[m_DataBuffer.Length];
-            if (TotalSignalNode != ConfigNode.Unknown) DataPoints[TotalSignalNode] = new long[m_DataBuffer.Length];
+            if (SignalNode != ConfigNode.None) DataPoints[SignalNode] = new long[m_DataBuffer.Length];
+            if (TotalSignalNode != ConfigNode.None) DataPoints[TotalSignalNode] = new long[m_DataBuffer.Length];
 
             // Cell state is read once per buffer, so every point in the buffer is scaled under the
             // same on/off decision.
@@ -447,8 +447,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 // value can be inverted
                 CheckToInvertValue(DataPolarityProperty, ref mainValue);
 
-                if (SignalNode != ConfigNode.Unknown) DataPoints[SignalNode][i] = mainValue;
-                if (TotalSignalNode != ConfigNode.Unknown) DataPoints[TotalSignalNode][i] = totalValue;
+                if (SignalNode != ConfigNode.None) DataPoints[SignalNode][i] = mainValue;
+                if (TotalSignalNode != ConfigNode.None) DataPoints[TotalSignalNode][i] = totalValue;
 
                 var totalCurrent = totalValue * TotalSignalFactor;
                 // Every point goes to the trend, but the Current and TotalCurrent symbols are

@@ -551,7 +551,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                     // temperature.
                     if (mode == CommonConstants.Off || (Math.Abs(actual - setPoint) < s_TemperatureMargin))
                     {
-                        TemperatureStatusProperty.Update((int)TemperatureStatus.IsAtTemperature);
+                        TemperatureStatusProperty.Update((int)TemperatureStatus.At_setpoint);
                     }
                     else
                     {
@@ -577,7 +577,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                         {
                             // With no ready delta symbol, readiness follows the status symbol
                             // computed just above, so the status block has to run first.
-                            TemperatureStateProperty.Update(TemperatureStatusProperty.Value.GetValueOrDefault() == (int)TemperatureStatus.IsAtTemperature ? (int)ReadyState.Ready : (int)ReadyState.NotReady);
+                            TemperatureStateProperty.Update(TemperatureStatusProperty.Value.GetValueOrDefault() == (int)TemperatureStatus.At_setpoint ? (int)ReadyState.Ready : (int)ReadyState.NotReady);
                         }
                     }
                 }
@@ -786,10 +786,10 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 if (compareTemperatures != 0 && m_Mode != CommonConstants.Off)
                 {
                     // Actual above the set point means cooling down, below means heating up.
-                    return compareTemperatures > 0 ? (short)TemperatureStatus.IsCoolingDown : (short)TemperatureStatus.IsHeatingUp;
+                    return compareTemperatures > 0 ? (short)TemperatureStatus.Over_temperature : (short)TemperatureStatus.Under_temperature;
                 }
 
-                return (short)TemperatureStatus.IsAtTemperature;
+                return (short)TemperatureStatus.At_setpoint;
             }
 
             /// <summary>

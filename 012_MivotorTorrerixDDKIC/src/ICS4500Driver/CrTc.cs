@@ -359,7 +359,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       {
         // Each read refills the block with defaults and clears the running time, so every emulated
         // read returns the same block.
-        CrtcBlockData.GetDefaultData(m_BlockData, clearRunningTime: true);
+        CrtcBlockData.GetDefaultData(m_BlockData, analytical: true);
         return CommunicationHelper.DefaultGetResponse(data, m_BlockData);
       }
 

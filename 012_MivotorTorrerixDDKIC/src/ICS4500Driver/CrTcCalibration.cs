@@ -74,7 +74,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             CalibrationId cmdId = CalibrationIdHelper.GetCommandId(CalibrationId.Slope);
             if (CommandsData.ContainsKey(cmdId))
                 CommandsDictionary[cmdId] = CreateCommand(
-                    SlopeSuffix, ICS4500Driver.Properties.HelpId.ADCDACSlopeCalibration, cmdId,
+                    SlopeSuffix, Properties.HelpId.ADCDACSlopeCalibration, cmdId,
                     AuditLevel.Level7, m_Emulator.RunSlopeCalibration);
         }
 
@@ -94,16 +94,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, OffsetDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentDacVoltageOffset, m_Emulator.SetCurrentDacVoltageOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastDACOffsetCalibration),
+                        Properties.HelpId.ResultOfLastDACOffsetCalibration,
+                        Properties.HelpId.DateOfLastDACOffsetCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousDacVoltageOffset, m_Emulator.SetPreviousDacVoltageOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousDACOffsetCalibration),
+                        Properties.HelpId.ResultOfPreviousDACOffsetCalibration,
+                        Properties.HelpId.DateOfPreviousDACOffsetCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryDacVoltageOffset, m_Emulator.SetFactoryDacVoltageOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryDACOffsetCalibration));
+                        Properties.HelpId.ResultOfFactoryDACOffsetCalibration,
+                        Properties.HelpId.DateOfFactoryDACOffsetCalibration));
             }
         }
 
@@ -120,16 +120,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, SlopeDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentDacVoltageSlope, m_Emulator.SetCurrentDacVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastDACSlopeCalibration),
+                        Properties.HelpId.ResultOfLastDACSlopeCalibration,
+                        Properties.HelpId.DateOfLastDACSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousDacVoltageSlope, m_Emulator.SetPreviousDacVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousDACSlopeCalibration),
+                        Properties.HelpId.ResultOfPreviousDACSlopeCalibration,
+                        Properties.HelpId.DateOfPreviousDACSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryDacVoltageSlope, m_Emulator.SetFactoryDacVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryDACSlopeCalibration));
+                        Properties.HelpId.ResultOfFactoryDACSlopeCalibration,
+                        Properties.HelpId.DateOfFactoryDACSlopeCalibration));
             }
         }
 
@@ -148,16 +148,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, OffsetDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentDacCurrentOffset, m_Emulator.SetCurrentDacCurrentOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastDACOffsetCalibration),
+                        Properties.HelpId.ResultOfLastDACOffsetCalibration,
+                        Properties.HelpId.DateOfLastDACOffsetCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousDacCurrentOffset, m_Emulator.SetPreviousDacCurrentOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousDACOffsetCalibration),
+                        Properties.HelpId.ResultOfPreviousDACOffsetCalibration,
+                        Properties.HelpId.DateOfPreviousDACOffsetCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryDacCurrentOffset, m_Emulator.SetFactoryDacCurrentOffset,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryDACOffsetCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryDACOffsetCalibration));
+                        Properties.HelpId.ResultOfFactoryDACOffsetCalibration,
+                        Properties.HelpId.DateOfFactoryDACOffsetCalibration));
             }
         }
 
@@ -175,16 +175,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, SlopeDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentDacCurrentSlope, m_Emulator.SetCurrentDacCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastDACSlopeCalibration),
+                        Properties.HelpId.ResultOfLastDACSlopeCalibration,
+                        Properties.HelpId.DateOfLastDACSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousDacCurrentSlope, m_Emulator.SetPreviousDacCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousDACSlopeCalibration),
+                        Properties.HelpId.ResultOfPreviousDACSlopeCalibration,
+                        Properties.HelpId.DateOfPreviousDACSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryDacCurrentSlope, m_Emulator.SetFactoryDacCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryDACSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryDACSlopeCalibration));
+                        Properties.HelpId.ResultOfFactoryDACSlopeCalibration,
+                        Properties.HelpId.DateOfFactoryDACSlopeCalibration));
             }
         }
 
@@ -204,16 +204,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, SlopeDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentAdcVoltageSlope, m_Emulator.SetCurrentAdcVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastADCSlopeCalibration),
+                        Properties.HelpId.ResultOfLastADCSlopeCalibration,
+                        Properties.HelpId.DateOfLastADCSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousAdcVoltageSlope, m_Emulator.SetPreviousAdcVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousADCSlopeCalibration),
+                        Properties.HelpId.ResultOfPreviousADCSlopeCalibration,
+                        Properties.HelpId.DateOfPreviousADCSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryAdcVoltageSlope, m_Emulator.SetFactoryAdcVoltageSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryADCSlopeCalibration));
+                        Properties.HelpId.ResultOfFactoryADCSlopeCalibration,
+                        Properties.HelpId.DateOfFactoryADCSlopeCalibration));
             }
         }
 
@@ -233,16 +233,16 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     AuditLevel.Level7, false, SlopeDefault,
                     new CalibrationPropertiesParams(
                         m_Emulator.GetCurrentAdcCurrentSlope, m_Emulator.SetCurrentAdcCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfLastADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfLastADCSlopeCalibration),
+                        Properties.HelpId.ResultOfLastADCSlopeCalibration,
+                        Properties.HelpId.DateOfLastADCSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetPreviousAdcCurrentSlope, m_Emulator.SetPreviousAdcCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfPreviousADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfPreviousADCSlopeCalibration),
+                        Properties.HelpId.ResultOfPreviousADCSlopeCalibration,
+                        Properties.HelpId.DateOfPreviousADCSlopeCalibration),
                     new CalibrationPropertiesParams(
                         m_Emulator.GetFactoryAdcCurrentSlope, m_Emulator.SetFactoryAdcCurrentSlope,
-                        ICS4500Driver.Properties.HelpId.ResultOfFactoryADCSlopeCalibration,
-                        ICS4500Driver.Properties.HelpId.DateOfFactoryADCSlopeCalibration));
+                        Properties.HelpId.ResultOfFactoryADCSlopeCalibration,
+                        Properties.HelpId.DateOfFactoryADCSlopeCalibration));
             }
         }
 

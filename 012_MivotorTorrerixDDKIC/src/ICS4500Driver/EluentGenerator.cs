@@ -9,9 +9,6 @@ using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.TypeSystem;
 using Mivotor.Torrerix.DDK.IC.ICS4500Config;
 using Mivotor.Torrerix.DDK.IC.Common;
-using Mivotor.Torrerix.DDK.IC.ICS4000Driver;
-using Mivotor.Torrerix.DDK.IC.CommonResources;
-using Mivotor.Torrerix.CmHelpers.UnitConversion;
 using System.Globalization;
 using CmSymbols.Requests;
 using CmHelpers;
@@ -146,7 +143,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         internal void CreateDevice(int egCount)
         {
-            m_Device = m_Ddk.CreateDevice(m_Name, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EluentGeneratorDevice);
+            m_Device = m_Ddk.CreateDevice(m_Name, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EluentGeneratorDevice);
             if (m_Owner != null)
             {
                 m_Device.SetOwner(m_Owner);
@@ -164,15 +161,15 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         private void CreateProperties(int egCount)
         {
             ITypeString typeString = m_Ddk.CreateString(m_PumpNameSize);
-            m_PumpNameProperty = m_Device.CreateProperty(Definitions.PumpDeviceName, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.PumpDeviceName, typeString);
+            m_PumpNameProperty = m_Device.CreateProperty(Definitions.PumpDeviceName, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.PumpDeviceName, typeString);
             m_PumpNameProperty.Update(m_PumpName);
             m_PumpNameProperty.AuditLevel = AuditLevel.ServiceInfo | AuditLevel.Off;
             ITypeInt typeInt = m_Ddk.CreateInt(0, int.MaxValue);
-            m_IonCountProperty = m_Device.CreateProperty(Definitions.IonCount, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EGCIonCountValue, typeInt);
+            m_IonCountProperty = m_Device.CreateProperty(Definitions.IonCount, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EGCIonCountValue, typeInt);
             m_IonCountProperty.Update(0);
             m_IonCountProperty.AuditLevel = AuditLevel.ServiceInfo | AuditLevel.Off;
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcIonCount].Getter(), m_EluentGeneratorEmulator.GetIonCount);
-            m_ModeProperty = m_Device.CreateBooleanProperty(CommonStringId.Mode.ToString(), Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EGCMode, CommonStringId.Off.ToString(), CommonStringId.On.ToString());
+            m_ModeProperty = m_Device.CreateBooleanProperty(CommonStringId.Mode.ToString(), Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EGCMode, CommonStringId.Off.ToString(), CommonStringId.On.ToString());
             m_ModeProperty.Update(0);
             m_ModeProperty.AuditLevel = AuditLevel.SystemInfo | AuditLevel.Off;
             m_ModeProperty.Writeable = true;
@@ -180,36 +177,36 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             m_ModeProperty.OnPreflightSetProperty += OnPreflightModeSetProperty;
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcMode].CommandInfos, m_EluentGeneratorEmulator.GetMode, m_EluentGeneratorEmulator.SetMode);
             ITypeDouble typeDouble = m_Ddk.CreateDouble(0, m_VoltageMaximum, m_VoltagePrecision);
-            typeDouble.Unit = PhysUnitEnum.Volts.PhysUnitName();
-            m_VoltageProperty = m_Device.CreateProperty(Definitions.EGCVoltage, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EGCVoltage, typeDouble);
+            typeDouble.Unit = UnitConversion.PhysUnitEnum.Volts.PhysUnitName();
+            m_VoltageProperty = m_Device.CreateProperty(Definitions.EGCVoltage, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EGCVoltage, typeDouble);
             m_VoltageProperty.Update(0);
             m_VoltageProperty.AuditLevel = AuditLevel.SystemError | AuditLevel.SystemInfo | AuditLevel.Off;
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcVoltage].Getter(), m_EluentGeneratorEmulator.GetVoltage);
             typeDouble = m_Ddk.CreateDouble(0, m_CurrentMaximum, m_CurrentPrecision);
-            typeDouble.Unit = PhysUnitEnum.Microamperes.PhysUnitName();
-            m_CurrentProperty = m_Device.CreateProperty(Definitions.EGCCurrent, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EGCCurrent, typeDouble);
+            typeDouble.Unit = UnitConversion.PhysUnitEnum.Microamperes.PhysUnitName();
+            m_CurrentProperty = m_Device.CreateProperty(Definitions.EGCCurrent, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EGCCurrent, typeDouble);
             m_CurrentProperty.Update(0);
             m_CurrentProperty.AuditLevel = AuditLevel.SystemError | AuditLevel.SystemInfo | AuditLevel.Off;
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcCurrent].Getter(), m_EluentGeneratorEmulator.GetCurrent);
             typeString = m_Ddk.CreateString(m_CartridgeTypeSize);
-            m_CartridgeTypeProperty = m_Device.CreateProperty(Definitions.CartridgeType, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeType, typeString);
+            m_CartridgeTypeProperty = m_Device.CreateProperty(Definitions.CartridgeType, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeType, typeString);
             m_CartridgeType = DefaultCartridgeType;
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcType].Getter(), m_EluentGeneratorEmulator.GetCartridgeType);
             typeDouble = m_Ddk.CreateDouble(0, m_RemainingThresholdMaximum, 1);
-            typeDouble.Unit = PhysUnitEnum.Percent.PhysUnitName();
-            m_RemainingThresholdProperty = m_Device.CreateProperty(Definitions.RemainingPercentageThreshold, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.RemainingThreshold, typeDouble);
+            typeDouble.Unit = UnitConversion.PhysUnitEnum.Percent.PhysUnitName();
+            m_RemainingThresholdProperty = m_Device.CreateProperty(Definitions.RemainingPercentageThreshold, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.RemainingThreshold, typeDouble);
             m_RemainingThresholdProperty.Update(m_RemainingThresholdDefault);
             m_RemainingThresholdProperty.Writeable = true;
             m_RemainingThresholdProperty.OnSetProperty += OnSetSimpleProperty;
-            m_RemainingPercentageProperty = m_Device.CreateProperty(Definitions.CartridgeRemainingPercentage, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeRemainingThreshold, typeDouble);
+            m_RemainingPercentageProperty = m_Device.CreateProperty(Definitions.CartridgeRemainingPercentage, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeRemainingThreshold, typeDouble);
             m_RemainingPercentageProperty.Update(m_RemainingPercentageDefault);
             m_RemainingPercentageProperty.AuditLevel = AuditLevel.SystemError | AuditLevel.Off;
             typeString = m_Ddk.CreateString(m_ExpirationDateSize);
-            ExpirationDateProperty = m_Device.CreateProperty(Definitions.CartridgeExpirationDate, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeExpirationDate, typeString);
+            ExpirationDateProperty = m_Device.CreateProperty(Definitions.CartridgeExpirationDate, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeExpirationDate, typeString);
             ExpirationDateProperty.Update(s_DefaultEgcNumber.GetAnalyticalEgcExpirationDateString());
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcExpirationDate].CommandInfos, m_EluentGeneratorEmulator.GetExpirationDate, m_EluentGeneratorEmulator.SetExpirationDate);
             typeInt = m_Ddk.CreateInt(1, m_CurveMaximum);
-            m_CurveProperty = m_Device.CreateProperty(Definitions.Curve, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.Curve, typeInt);
+            m_CurveProperty = m_Device.CreateProperty(Definitions.Curve, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.Curve, typeInt);
             m_CurveProperty.Writeable = true;
             m_CurveProperty.Update(m_CurveDefault);
             m_CurveProperty.RampSyntax = true;
@@ -218,24 +215,24 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             m_CurveProperty.OnPreflightSetProperty += OnPreflightSetCurveProperty;
             m_CurveProperty.OnPreflightSetRamp += OnPreflightSetCurveRamp;
             typeString = m_Ddk.CreateString(m_CartridgeNumberSize);
-            m_CartridgeNumberProperty = m_Device.CreateProperty(Definitions.CartridgeNumber, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeNumber, typeString);
+            m_CartridgeNumberProperty = m_Device.CreateProperty(Definitions.CartridgeNumber, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.CartridgeNumber, typeString);
             m_CartridgeNumberProperty.Update(string.Empty);
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcNumber].Getter(), m_EluentGeneratorEmulator.GetCartridgeNumber);
             // The concentration range depends on whether AnalyticalEg is already set when the
             // properties are created: 100 mM for analytical and 200 mM otherwise.
             typeDouble = m_Ddk.CreateDouble(0, AnalyticalEg ? s_MaxAnalyticalConcentration : s_MaxCapillaryConcentration, s_ConcentrationPrecision);
-            typeDouble.Unit = PhysUnitEnum.Millimoles.PhysUnitName();
-            m_InstantaneousConcentrationProperty = m_Device.CreateProperty(Definitions.InstConcentration, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.InstantaneousEluentConcentration, typeDouble);
+            typeDouble.Unit = UnitConversion.PhysUnitEnum.Millimoles.PhysUnitName();
+            m_InstantaneousConcentrationProperty = m_Device.CreateProperty(Definitions.InstConcentration, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.InstantaneousEluentConcentration, typeDouble);
             m_InstantaneousConcentrationProperty.Update(0);
             EmulatorHelper.Add(m_CommandDictionary[CommandKey.EgcInstantaneousConc].Getter(), m_EluentGeneratorEmulator.GetInstantaneousConcentration);
             // A total concentration symbol is created only when more than one generator is
             // present.
             if (egCount > 1)
             {
-                m_TotalConcentrationProperty = m_Device.CreateProperty(s_TotalConcentration, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.TotalConcentration, typeDouble);
+                m_TotalConcentrationProperty = m_Device.CreateProperty(s_TotalConcentration, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.TotalConcentration, typeDouble);
                 m_TotalConcentrationProperty.Update(0);
             }
-            ConcentrationProperty = m_Device.CreateProperty(Definitions.Concentration, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.EluentConcentration, typeDouble);
+            ConcentrationProperty = m_Device.CreateProperty(Definitions.Concentration, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.EluentConcentration, typeDouble);
             ConcentrationProperty.Writeable = true;
             ConcentrationProperty.RampSyntax = true;
             ConcentrationProperty.Update(0);
@@ -248,7 +245,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             m_ModelNoProperty.AuditLevel = AuditLevel.ServiceInfo | AuditLevel.Off;
             m_ModelNoProperty.Update(s_ModelNo);
 
-            Common.DriverHelper.AddReadOnlyStringSymbol(m_Ddk, m_Device, CommonConstantsV2.Connector, Chromeleon.DDK.IC.ICS4500Driver.Properties.HelpId.Connector, Connector.ToString(), CommonConstants.DeviceTypeSize, AuditLevel.SystemError | AuditLevel.Off);
+            Common.DriverHelper.AddReadOnlyStringSymbol(m_Ddk, m_Device, CommonConstantsV2.Connector, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.HelpId.Connector, Connector.ToString(), CommonConstants.DeviceTypeSize, AuditLevel.SystemError | AuditLevel.Off);
 
             // An activation date symbol exists only when the command set defines the command for
             // it.
@@ -458,29 +455,29 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 // already flagged the cartridge.
                 if (remainingDays <= 30 && remainingDays >= 0)
                 {
-                    string expiredDays = string.Format(CultureInfo.CurrentCulture, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeDaysLeftWarningFormat, remainingDays);
+                    string expiredDays = string.Format(CultureInfo.CurrentCulture, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeDaysLeftWarningFormat, remainingDays);
                     m_Device.AuditMessage(AuditLevel.Message, expiredDays);
                 }
                 else if (remainingDays < 0 && !eluentGenerateLifetimeExpired)
                 {
-                    m_Device.AuditMessage(AuditLevel.Message, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeExpirationWarning);
+                    m_Device.AuditMessage(AuditLevel.Message, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeExpirationWarning);
                 }
 
                 // The percentage warning covers 10 % down to 0.1 %. Below 0.1 % the expired
                 // branches below take over.
                 if (remainingPercentage <= 10 && remainingPercentage >= 0.1)
                 {
-                    string eluentGenerateLifetime = string.Format(CultureInfo.CurrentCulture, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGRemainingEluGenLifeTimeWarningFormat, remainingPercentage);
+                    string eluentGenerateLifetime = string.Format(CultureInfo.CurrentCulture, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGRemainingEluGenLifeTimeWarningFormat, remainingPercentage);
                     m_Device.AuditMessage(AuditLevel.Message, eluentGenerateLifetime);
                 }
                 else if (eluentGenerateLifetimeExpired && !m_WarnExpiredCartridge)
                 {
-                    m_Device.AuditMessage(AuditLevel.Message, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGRemainingEluGenLifeTimeExpiredWarning);
+                    m_Device.AuditMessage(AuditLevel.Message, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGRemainingEluGenLifeTimeExpiredWarning);
                     m_WarnExpiredCartridge = true;
                 }
                 else if (eluentGenerateLifetimeExpired && m_WarnExpiredCartridge)
                 {
-                    m_Device.AuditMessage(AuditLevel.Error, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeExpirationBatchAbort);
+                    m_Device.AuditMessage(AuditLevel.Error, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCartridgeExpirationBatchAbort);
                 }
             }
         }
@@ -515,7 +512,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 && PreflightData.FlowHandler.bTimestampWithoutCurveSetting)
             {
                 m_Device.AuditMessage(AuditLevel.Warning,
-                    Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.CurveAllOrNever);
+                    Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.CurveAllOrNever);
             }
 
             var message = CheckValidEgc();
@@ -539,7 +536,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 PreflightData.Mode = mode;
                 if (!CommonV2.DriverHelper.PreflightPumpOn(args.RunContext) && PreflightData.Mode == 1)
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
                 }
             }
         }
@@ -589,7 +586,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 // flow limit.
                 if (m_DoFlowRequiredMessage && !args.RunContext.IsManual && !concentrationIsZero && !CommonV2.DriverHelper.PreflightPumpOn(args.RunContext))
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGFlowRequired);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGFlowRequired);
                     m_DoFlowRequiredMessage = false;
                 }
                 else if (flow.HasValue && !concentrationIsZero)
@@ -601,7 +598,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     if (CartridgeType != 0 && PreflightData.Concentration.HasValue
                         && (float)PreflightData.Concentration.Value > maximumConcentration + SharedHelper.GetEpsilonFromDigits(s_ConcentrationPrecision))
                     {
-                        m_Device.AuditMessage(AuditLevel.Error, string.Format(CultureInfo.CurrentCulture, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGConcentrationRange, flow.Value, m_PumpFlowUnit, PreflightData.Concentration, maximumConcentration, ConcentrationProperty.DataType.Unit));
+                        m_Device.AuditMessage(AuditLevel.Error, string.Format(CultureInfo.CurrentCulture, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGConcentrationRange, flow.Value, m_PumpFlowUnit, PreflightData.Concentration, maximumConcentration, ConcentrationProperty.DataType.Unit));
                     }
                 }
             }
@@ -629,7 +626,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 float maximumConcentration = GetMaximumConcentration((float)flow.Value);
                 if (PreflightData.Concentration.Value + epmConcentration.Value > maximumConcentration)
                 {
-                    m_Device.AuditMessage(AuditLevel.Message, string.Format(CultureInfo.CurrentCulture, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.TotalConcentrationOutOfRange, PreflightData.ConcentrationRetention.Minutes, PreflightData.Concentration.Value, epmConcentration.Value, maximumConcentration, flow.Value));
+                    m_Device.AuditMessage(AuditLevel.Message, string.Format(CultureInfo.CurrentCulture, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.TotalConcentrationOutOfRange, PreflightData.ConcentrationRetention.Minutes, PreflightData.Concentration.Value, epmConcentration.Value, maximumConcentration, flow.Value));
                     PreflightData.LastLoggedTime = PreflightData.ConcentrationRetention;
                 }
             }
@@ -646,7 +643,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 var rampArgs = (SetDoubleRampEventArgs)args;
                 if (rampArgs.StartValue.GetValueOrDefault() != 5)
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.BadCurveAtInitTime);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.BadCurveAtInitTime);
                 }
             }
         }
@@ -661,7 +658,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 var intArgs = (SetIntPropertyEventArgs)args;
                 if (intArgs.NewValue != 5)
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.BadCurveAtInitTime);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.BadCurveAtInitTime);
                 }
             }
         }
@@ -780,10 +777,10 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     // Type 0 means no cartridge, so both the type and the serial number are
                     // cleared. Any other unknown code is shown as invalid.
                     var clear = value == 0;
-                    m_CartridgeTypeProperty.Update(clear ? string.Empty : Chromeleon.DDK.IC.ICS4500Driver.Properties.Resources.Invalid);
+                    m_CartridgeTypeProperty.Update(clear ? string.Empty : Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Resources.Invalid);
                     if (clear)
                     {
-                        m_CartridgeNumberProperty.Update(Chromeleon.DDK.IC.Common.Properties.Resources.NotApplicable);
+                        m_CartridgeNumberProperty.Update(Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.NotApplicable);
                     }
                 }
 
@@ -948,7 +945,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             {
                 if (newMode == 1)
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
                 }
                 else
                 {
@@ -1019,7 +1016,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 }
                 else
                 {
-                    m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
+                    m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGCannotBeTurnedOnIfZeroFlowRateOrPumpOffOrPriming);
                 }
             }
         }
@@ -1175,7 +1172,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             var upperLimit = EgsManager.GetPressureUpperLimit(Connector, m_CartridgeType, out isLowPressure);
             if (isLowPressure)
             {
-                AdjustPressure(upperLimit, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.LowPressureEGCInstalled);
+                AdjustPressure(upperLimit, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.LowPressureEGCInstalled);
             }
         }
 
@@ -1228,7 +1225,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         {
             if (OptionInstalled == 0)
             {
-                return Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EgDisconnected;
+                return Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EgDisconnected;
             }
 
             if (IsValidEgc(this))
@@ -1237,8 +1234,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
 
             string cartridgeNumber = m_CartridgeNumberProperty.Value.Trim();
-            cartridgeNumber = string.IsNullOrEmpty(cartridgeNumber) ? Chromeleon.DDK.IC.Common.Properties.Resources.NotApplicable : cartridgeNumber;
-            string messageFormat = AnalyticalEg ? Chromeleon.DDK.IC.Common.Properties.Resources.InvalidAnalyticalEgc : Chromeleon.DDK.IC.Common.Properties.Resources.InvalidCapillaryEgc;
+            cartridgeNumber = string.IsNullOrEmpty(cartridgeNumber) ? Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.NotApplicable : cartridgeNumber;
+            string messageFormat = AnalyticalEg ? Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.InvalidAnalyticalEgc : Mivotor.Torrerix.DDK.IC.Common.Properties.Resources.InvalidCapillaryEgc;
             return string.Format(CultureInfo.CurrentCulture, messageFormat, cartridgeNumber);
         }
 
@@ -1251,7 +1248,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         private void TurnOffEgcMode()
         {
-            m_Device.AuditMessage(AuditLevel.Warning, Chromeleon.DDK.IC.ICS4500Driver.Properties.Message.EGOffInvalidFlowRate);
+            m_Device.AuditMessage(AuditLevel.Warning, Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties.Message.EGOffInvalidFlowRate);
             Communication.AddCommand(m_CommandDictionary[CommandKey.EgcMode], (short)0);
         }
 

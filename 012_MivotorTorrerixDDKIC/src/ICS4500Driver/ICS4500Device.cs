@@ -390,13 +390,13 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             this.m_ReadyProperty = DriverV2Helper.CreateReadySymbol(this.m_Ddk, this.Device, true);
             this.MemoryAccessProperty = DriverHelper.CreateNamedValueIntProperty(this.m_Ddk, this.Device, ICS4500Device.s_MemoryAccess, HelpId.MemoryAccess, typeof(EnableState));
             this.MemoryAccessProperty.AuditLevel = AuditLevel.Service;
-            this.MemoryAccessProperty.Update((int)EnableState.Disable);
+            this.MemoryAccessProperty.Update((int)EnableState.Disabled);
 
             this.m_UserDataStatusProperty = DriverHelper.CreateNamedValueIntProperty(this.m_Ddk, this.Device, ICS4500Device.s_UserDataStatus, HelpId.UserDataStatus, typeof(UserDataState));
             this.m_UserDataStatusProperty.AuditLevel = AuditLevel.Normal;
             // User data starts as Saved, so the save-user-data preflight does not abort on that
             // check before the first status update.
-            this.m_UserDataStatusProperty.Update((int)UserDataState.Saved);
+            this.m_UserDataStatusProperty.Update((int)UserDataState.Ready);
 
             this.EmulatorHelper.Add(Commands.s_Dictionary[CommandId.Connect].Handshaker(), this.m_Emulator.SetConnect);
             this.EmulatorHelper.Add(Commands.s_Dictionary[CommandId.AutoResponseMode].Handshaker(), this.m_Emulator.AutoResponseMode);
@@ -494,7 +494,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             {
                 if (!args.RunContext.IsManual || !this.m_PreviousAcquisitionRunning)
                 {
-                    if (this.m_UserDataStatusProperty.Value == (int)UserDataState.Saved)
+                    if (this.m_UserDataStatusProperty.Value == (int)UserDataState.Ready)
                     {
                         return;
                     }
@@ -826,11 +826,11 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 if (this.m_OutputStateGroup != null && this.m_OutputStateGroup.m_Relays[relayNumber] != null)
                 {
                     bool flowZeroControl = ((relayNumber == 0) ? (this.m_Driver.Config.GetRelay1FlowZeroControl() == CommonConstants.True) : (this.m_Driver.Config.GetRelay2FlowZeroControl() == CommonConstants.True));
-                    CommandId controlCommandId = ((relayNumber == 0) ? (CommandId.RemotePump1Control) : (CommandId.RemotePump2Control));
+                    CommandId controlCommandId = ((relayNumber == 0) ? (CommandId.RlayOutput1Function) : (CommandId.RlayOutput2Function));
                     DriverV2Helper.AddCommand<int>(this.Communication, Commands.s_Dictionary[controlCommandId].Setter(), flowZeroControl ? 1 : 0);
                 }
             }
-            this.SendMemoryAccessCommand((short)EnableState.Disable);
+            this.SendMemoryAccessCommand((short)EnableState.Disabled);
 
             if (this.Rfid != null)
             {
@@ -1067,13 +1067,13 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // electrolytics reports Saved. Ready is 1 only when the combined status is Saved. This
             // throws if ElectrolyticsDevice has not been assigned.
             UserDataState userDataStatus = this.ElectrolyticsDevice.GetUserDataStatus();
-            if (userDataStatus == UserDataState.Saved && this.Rfid != null)
+            if (userDataStatus == UserDataState.Ready && this.Rfid != null)
             {
                 userDataStatus = this.Rfid.GetUserDataStatus();
             }
 
             this.m_UserDataStatusProperty.Update((int)userDataStatus);
-            this.m_ReadyProperty.Update((userDataStatus != UserDataState.Saved) ? 0 : 1);
+            this.m_ReadyProperty.Update((userDataStatus != UserDataState.Ready) ? 0 : 1);
         }
 
         /// <summary>

@@ -14,7 +14,6 @@ using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Config;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
-using Mivotor.Torrerix.DDK.IC.Utils;
 using DriverHelper = Mivotor.Torrerix.DDK.IC.CommonV2.DriverHelper;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
@@ -725,9 +724,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       foreach (var option in m_HardwareOptions.Keys)
       {
         // Keys are visited in the order the initializer lists them. The loop stops at the first
-        // key whose enum value is above Srs8250, so that key and every entry listed after it are
+        // key whose enum value is above MaxCheckConfiugration, so that key and every entry listed after it are
         // left out of the check.
-        if (option > InstalledHardware.Srs8250)
+        if (option > InstalledHardware.MaxCheckConfiugration)
         {
           break;
         }
@@ -798,7 +797,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         bool installedOption = m_HardwareOptions[option] != null && m_HardwareOptions[option].Installed;
         // The installed type comes from the reported 1-wire product type. Srs1 uses suppressor 1's
         // value and every other suppressor option uses suppressor 2's.
-        var installedConstantType = SharedHelper.IsAndromedaSuppressor(option == InstalledHardware.Srs1 ? Suppressor1ProductType : Suppressor2ProductType) ? ConstantType.Suppressed : ConstantType.NonSuppressed;
+        var installedConstantType = SharedHelper.IsAndromedaSuppressor(option == InstalledHardware.Srs1 ? Suppressor1ProductType : Suppressor2ProductType) ? ConstantType.ConstantVoltage : ConstantType.ConstantCurrent;
 
         if (checkedNode)
         {
@@ -849,9 +848,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       if (optionToCheck != ConfigNode.None)
       {
         // An installed option is reported only when another checked node on the same connector
-        // maps to hardware above Srs8250. An unchecked option whose connector has no other checked
+        // maps to hardware above MaxCheckConfiugration. An unchecked option whose connector has no other checked
         // node never counts as a mismatch.
-        if (ICS4500Configuration.GetInstalledHardware(optionToCheck) > InstalledHardware.Srs8250)
+        if (ICS4500Configuration.GetInstalledHardware(optionToCheck) > InstalledHardware.MaxCheckConfiugration)
         {
           if (installedOption)
           {

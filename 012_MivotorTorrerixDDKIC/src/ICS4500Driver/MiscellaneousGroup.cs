@@ -31,34 +31,34 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     /// The attributes bind each property to its firmware command id and wire type. Status
     /// properties are 16-bit shorts; the bottle level is a float.
     /// </summary>
-    [GetStatus(CommandId.LeakStatus, "SYS leak", typeof(short))]
+    [GetStatus(Commands.s_LeakStatusId, "SYS leak", typeof(short))]
     public IIntProperty LeakStatusProperty { get; private set; }
 
-    [SetStatus(CommandId.LeakAbort, "SYS leak abort", typeof(short))]
-    [GetStatus(CommandId.LeakAbort, "SYS leak abort", typeof(short))]
+    [SetStatus(Commands.s_LeakAbortId, "SYS leak abort", typeof(short))]
+    [GetStatus(Commands.s_LeakAbortId, "SYS leak abort", typeof(short))]
     public IIntProperty LeakAbortProperty { get; private set; }
 
-    [GetStatus(CommandId.CrdOption, "SYS CRD option", typeof(short))]
+    [GetStatus(Commands.s_CrdOptionId, "SYS CRD option", typeof(short))]
     public IIntProperty CrdOptionProperty { get; private set; }
 
-    [GetStatus(CommandId.RfOption, "Rfid option", typeof(short))]
+    [GetStatus(Commands.s_RfOptionId, "Rfid option", typeof(short))]
     public IIntProperty RfidOptionProperty { get; private set; }
 
     /// <summary>
     /// This is both a get and a set status, so a user write goes to the firmware through
     /// OnSetProperty.
     /// </summary>
-    [GetStatus(CommandId.EluentBottleLevel, "SYS eluent bottle level", typeof(float))]
-    [SetStatus(CommandId.EluentBottleLevel, "SYS eluent bottle level", typeof(float))]
+    [GetStatus(Commands.s_EluentBottleLevelId, "SYS eluent bottle level", typeof(float))]
+    [SetStatus(Commands.s_EluentBottleLevelId, "SYS eluent bottle level", typeof(float))]
     private IDoubleProperty EluentBottleLevelProperty { get; set; }
 
-    [GetStatus(CommandId.EgDegasOption, "SYS EG degas option", typeof(short))]
+    [GetStatus(Commands.s_EgDegasOptionId, "SYS EG degas option", typeof(short))]
     private IIntProperty EluentDegasOptionProperty { get; set; }
 
-    [GetStatus(CommandId.ColumnTcDoorSwitchSensor, "CH door switch sensor", typeof(short))]
+    [GetStatus(Commands.s_ColumnCompartmentDoorId, "CH door switch sensor", typeof(short))]
     private IIntProperty ColumnCompartmentDoorProperty { get; set; }
 
-    [GetStatus(CommandId.CompartmentTcDoorSwitchSensor, "Detector compartment door switch sensor", typeof(short))]
+    [GetStatus(Commands.s_DetectorCompartmentDoorId, "Detector compartment door switch sensor", typeof(short))]
     private IIntProperty DetectorCompartmentDoorProperty { get; set; }
 
     /// <summary>

@@ -289,11 +289,11 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             DriverHelper.AddCommand<float>(Communication, Commands.s_Dictionary[CommandId.PressureUpperLimit].Setter(), GetPressureFromArgument(args));
         }
 
-        [SetStatus(VICommand.PumpCheck, "pump check enable", typeof(short))]
-        [GetStatus(VICommand.PumpCheck, "pump check enable", typeof(short))]
+        [SetStatus(Commands.s_PumpCheckId, "pump check enable", typeof(short))]
+        [GetStatus(Commands.s_PumpCheckId, "pump check enable", typeof(short))]
 		public IIntProperty PumpCheckEnableProperty { get; set; }
 
-        [GetStatus(VICommand.PressureInstantaneous, "pump instantaneous", typeof(float))]
+        [GetStatus(Commands.s_PressureInstantaneousId, "pump instantaneous", typeof(float))]
         public float InstantaneousPressure
         {
             // PumpCheckEnable is FALSE - pump check failed.
@@ -323,8 +323,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [SetStatus(VICommand.PressureLowerLimit, "pressure limit low", typeof(float))]
-        [GetStatus(VICommand.PressureLowerLimit, "pressure limit low", typeof(float))]
+        [SetStatus(Commands.s_PressureLowerLimitId, "pressure limit low", typeof(float))]
+        [GetStatus(Commands.s_PressureLowerLimitId, "pressure limit low", typeof(float))]
         public float LowPressureLimit
         {
             get
@@ -340,8 +340,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [SetStatus(VICommand.PressureUpperLimit, "pressure limit high", typeof(float))]
-        [GetStatus(VICommand.PressureUpperLimit, "pressure limit high", typeof(float))]
+        [SetStatus(Commands.s_PressureUpperLimitId, "pressure limit high", typeof(float))]
+        [GetStatus(Commands.s_PressureUpperLimitId, "pressure limit high", typeof(float))]
         public float HighPressureLimit
         {
             get

@@ -7,7 +7,6 @@ using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
 using Mivotor.Torrerix.DDK.IC.Common;
 using System.Globalization;
-using Mivotor.Torrerix.DDK.IC.CommonSystemViewManager;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 {
@@ -163,7 +162,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             m_FlowHandler.FlowNominalProperty.RampSyntax = false;
             // Configure the FlowValueProperty
             m_FlowHandler.FlowValueProperty.RampSyntax = false;
-            const float flowDefaultNoLimitCheck = Definitions.FlowDefault;
+            float flowDefaultNoLimitCheck = Definitions.FlowDefault;
             // Configure the properties for the only solvent component
             foreach (var solventProperty in m_FlowHandler.ComponentProperties)
             { 
@@ -402,7 +401,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 if (SharedHelper.Compare(preflightSharedParameters.Flow.Value,
                     0d,
                     PumpFlowPortUserHelper.FlowPrecision) > 0)
-                    preflightSharedParameters.Mode = (int)PumpModeValues.On;
+                    preflightSharedParameters.Mode = (int)PumpMode.On;
             }
         }
 
@@ -431,7 +430,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 int mode;
                 if (args.TryConvertToValue(out mode))
                 {
-                    if (mode == (int)PumpModeValues.Prime)
+                    if (mode == (int)PumpMode.Prime)
                     {
                         CheckPumpPrimePrompt();
                     }
@@ -499,8 +498,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// <summary>
         /// Pump prime rate
         /// </summary>
-        [GetStatus((UInt16)RootId.PumpPrimeFlowRate, "pump prime rate", typeof(float))]
-        [SetStatus((UInt16)RootId.PumpPrimeFlowRate, "pump prime rate", typeof(float))]
+        [GetStatus(Commands.s_PumpPrimeFlowRateId, "pump prime rate", typeof(float))]
+        [SetStatus(Commands.s_PumpPrimeFlowRateId, "pump prime rate", typeof(float))]
         public float PumpPrimeFlowRate
         {
             // Returns 0 when the prime property has no value yet.
@@ -521,8 +520,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// <summary>
         /// Pump prime duration
         /// </summary>
-        [GetStatus((UInt16)RootId.PumpPrimeDuration, "pump prime duration", typeof(int))]
-        [SetStatus((UInt16)RootId.PumpPrimeDuration, "pump prime duration", typeof(int))]
+        [GetStatus(Commands.s_PumpPrimeDurationId, "pump prime duration", typeof(int))]
+        [SetStatus(Commands.s_PumpPrimeDurationId, "pump prime duration", typeof(int))]
         public IIntProperty PumpPrimeDurationProperty { get; set; }
 
         #endregion // NON-CONFIGURED

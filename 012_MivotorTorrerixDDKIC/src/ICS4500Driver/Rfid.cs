@@ -1265,8 +1265,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                         var concentrator = new ConcentratorBlockData();
                         ConcentratorBlockData.GetDefaultData(concentrator);
                         return FirmwareCommand.CreateCommand(CommandsData[s_STARTINDEX + commandIndex].CommandInfos.Getter(), concentrator);
-                    case (int)RfidConsumable.ConsumableType.CrdCrs:                        
-                    case (int)RfidConsumable.ConsumableType.CrdCrsV2:
+                    case (int)RfidConsumable.ConsumableType.CRS:                        
+                    case (int)RfidConsumable.ConsumableType.CRD:
                     {
                             var crdCrs = new CrdCrsBlockData();
                             CrdCrsBlockData.GetDefaultData(crdCrs);
@@ -1378,8 +1378,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                         var concentrator = new ConcentratorBlockData();
                         ConcentratorBlockData.GetDefaultData(concentrator);
                         return CommunicationHelper.DefaultGetResponse(data, concentrator);
-                    case (int)RfidConsumable.ConsumableType.CrdCrs:
-                    case (int)RfidConsumable.ConsumableType.CrdCrsV2:
+                    case (int)RfidConsumable.ConsumableType.CRS:
+                    case (int)RfidConsumable.ConsumableType.CRD:
                         {
                             var crdCrs = new CrdCrsBlockData();
                             CrdCrsBlockData.GetDefaultData(crdCrs);

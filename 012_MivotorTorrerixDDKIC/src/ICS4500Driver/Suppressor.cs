@@ -1322,7 +1322,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     {
       get
       {
-        return (Connector == ICS4500Config.Connector.Left)
+        return (Connector == ICS4500Config.Connector.A)
                ? OneWireDataReadyFlag.Suppressor1Ready
                : OneWireDataReadyFlag.Suppressor2Ready;
       }
@@ -1399,10 +1399,10 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         return EluentType.Bicarbonate;
       }
 
-      // Hydroxide plus tetraborate maps to Hot. Hydroxide alone maps to Hydroxide.
+      // Hydroxide plus tetraborate maps to HydroxideTetraborate. Hydroxide alone maps to Hydroxide.
       if (isHydroxide && !isCarbonate && !isBicarbonate && !isOtherEluent)
       {
-        return isTetraborate ? EluentType.Hot : EluentType.Hydroxide;
+        return isTetraborate ? EluentType.HydroxideTetraborate : EluentType.Hydroxide;
       }
 
       if (isTetraborate && !isCarbonate && !isBicarbonate && !isHydroxide && !isOtherEluent)
@@ -1433,7 +1433,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       {
         if (isH2SO4)
         {
-          return isMSA ? EluentType.H2SO4MSAMix : EluentType.H2SO4;
+          return isMSA ? EluentType.H2SO4MSA : EluentType.H2SO4;
         }
 
         if (isMSA)

@@ -43,7 +43,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             return false;
         }
 
-        public static bool TryConvertToValue<TValue>(byte[] bytes, out TValue value)
+        public static bool TryConvertToValue<TValue>(this byte[] bytes, out TValue value)
         {
             IByteConverter<TValue> converter;
             if (TryGetConverter<TValue>(out converter))

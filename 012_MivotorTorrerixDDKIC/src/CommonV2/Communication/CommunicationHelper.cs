@@ -293,7 +293,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             return destinationArray;
         }
 
-        public static byte[] DefaultGetResponse<T>(byte[] data, T value)
+        public static byte[] DefaultGetResponse<T>(this byte[] data, T value)
         {
             byte[] bytes;
             if (ByteConverterHelper.TryConvertToBytes(value, out bytes))
@@ -305,7 +305,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             throw new System.InvalidOperationException("data type not supported");
         }
 
-        public static byte[] DefaultSetResponse<T>(byte[] data, ref T value)
+        public static byte[] DefaultSetResponse<T>(this byte[] data, ref T value)
         {
             T result;
             var success = ByteConverterHelper.TryConvertToValue(GetCommandData(data), out result);
@@ -319,7 +319,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             throw new System.InvalidOperationException("data type not supported");
         }
 
-        public static byte[] DefaultCommandResponse(byte[] data)
+        public static byte[] DefaultCommandResponse(this byte[] data)
         {
             return CreateDeviceToHostPacket(data);
         }
@@ -362,7 +362,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             return response != null && response.Length > s_CommandIdByteIndex && response[s_CommandIdByteIndex] == s_CommandRelatedErrorByte;
         }
 
-        public static byte[] PacketListToBytesArray(List<byte[]> list)
+        public static byte[] PacketListToBytesArray(this List<byte[]> list)
         {
             var length = 0;
             foreach (var bytes in list.Where(bytes => bytes != null))
@@ -396,7 +396,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             return objList;
         }
 
-        public static byte[] CreateSimulateResponse<T>(Func<T> function, IFirmwareCommandInfo commandInfo,
+        public static byte[] CreateSimulateResponse<T>(this Func<T> function, IFirmwareCommandInfo commandInfo,
                                               ref T changedField)
         {
             if (function != null)

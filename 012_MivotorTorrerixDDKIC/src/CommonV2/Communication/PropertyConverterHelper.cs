@@ -90,7 +90,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
         /// when no converter of type IPropertyConverter&lt;TValue&gt; exists or every matching
         /// converter throws.
         /// </summary>
-        public static bool TryConvertToValue<TValue>(SetPropertyEventArgs args, out TValue value)
+        public static bool TryConvertToValue<TValue>(this SetPropertyEventArgs args, out TValue value)
         {
             foreach (var converters in Converters)
             {

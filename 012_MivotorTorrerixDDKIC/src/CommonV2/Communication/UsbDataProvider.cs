@@ -1,16 +1,10 @@
 using System;
 using Mivotor.Torrerix.DDK.Helpers;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Cmds;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Fsm;
-using Mivotor.Torrerix.DDK.IC.CommonV2.PropsSys.ICSNxx00;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Stm;
-using Mivotor.Torrerix.DDK.IC.CommonV2.SysCmd;
 using Mivotor.Torrerix.Symbols;
 using System.Diagnostics;
 
 namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
 {
-    using IDriverHelper = Mivotor.Torrerix.DDK.IC.CommonV2.Helper.IDriverHelper;
     public class UsbDataProvider : IDataProvider, IDisposable
     {
         #region Public Constructors

@@ -11,7 +11,6 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver.SubDevices
     using System.Xml.XPath;
     using Mivotor.Torrerix.DDK.IC.Common;
     using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
-    using Mivotor.Torrerix.DDK.IC.ICS4500Driver.SubDevices.SubDeviceUpdater;
     using Mivotor.Torrerix.DDK.IC.CommonV2;
     using Mivotor.Torrerix.Symbols;
     using CmHelpers;
