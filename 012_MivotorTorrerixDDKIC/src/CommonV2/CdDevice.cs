@@ -106,7 +106,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             // this property without a null check.
             if (CommandsData.ContainsKey(CdCommandType.CellControl))
             {
-                CellControlProperty = DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl,
+                CellControlProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl,
                                                                                Properties.HelpId.CellControl, CellControlOptions);
                 CellControlProperty.Writeable = true;
                 CellControlProperty.AuditLevel = AuditLevel.Off;

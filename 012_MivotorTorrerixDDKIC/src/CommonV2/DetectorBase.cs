@@ -210,7 +210,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			{
 				if (fixedDataCollectionRates)
 				{
-					DataCollectionRateProperty = DriverHelper.CreateLegalValuesDoubleProperty(Ddk,
+					DataCollectionRateProperty = Common.DriverHelper.CreateLegalValuesDoubleProperty(Ddk,
 						                                                                     Device,
 						                                                                     DetectorConstants.DataCollectionRate,
 						                                                                     Properties.HelpId.DataCollectionRate,
@@ -275,7 +275,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			#region DataPolarity Symbols and Emulators
 			if (commandsData.ContainsKey(DetectorCommandType.DataPolarity))
 			{
-				DataPolarityProperty = DriverHelper.CreateNamedValueIntProperty(Ddk,
+				DataPolarityProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk,
 																				Device,
 																				DetectorConstants.DataPolarity,
 																				Properties.HelpId.DataPolarity,
@@ -325,7 +325,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
 				if (commandsData[DetectorCommandType.SerialNo].Setter() != null)
 				{
-					SetSerialNoProperty = DriverHelper.CreateSetSerialNumberProperty(Ddk, Device);
+					SetSerialNoProperty = Common.DriverHelper.CreateSetSerialNumberProperty(Ddk, Device);
 					SetSerialNoProperty.OnSetProperty += OnSetProperty;
 					SetSerialNoProperty.OnPreflightSetProperty += OnPreflightSetProperty;
 					SymbolsData[SetSerialNoProperty] = commandsData[DetectorCommandType.SerialNo];
@@ -541,7 +541,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			if (args.RunContext.IsManual)
 			{
 				PreflightData.DataCollectionRate = DataCollectionRateProperty.Value;
-				DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, args.RunContext);
+				Common.DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, args.RunContext);
 			}
 		}
 		
@@ -549,7 +549,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		{
 			if (args.Property == SetSerialNoProperty)
 			{
-				DriverHelper.PreflightSetSerialNo(Device, args);
+				Common.DriverHelper.PreflightSetSerialNo(Device, args);
 			}
 			else if (args.Property == DataCollectionRateProperty)
 			{
@@ -644,7 +644,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                             }
                         }
 
-                        var preflightCellControl = DriverHelper.GetPreflightCellControl(item.RunContext, DetectorNode);
+                        var preflightCellControl = Common.DriverHelper.GetPreflightCellControl(item.RunContext, DetectorNode);
                         // For an external pump, the cell may be on only when the planned flow is
                         // known and not zero.
                         if (preflightSharedParametersV2 != null && ExternalPump && preflightCellControl != null && preflightCellControl > 0)
@@ -1124,7 +1124,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		/// </summary>
 		protected virtual bool CanCreateChannel(ConfigNode parentNode, ConfigNode node)
 		{
-			return DriverHelper.IsTrue(ConfigManager.GetNodeValue(ConfigNode.Detectors, parentNode, node, ConfigNode.Checked, CommonStringId.True.ToString()));
+			return Common.DriverHelper.IsTrue(ConfigManager.GetNodeValue(ConfigNode.Detectors, parentNode, node, ConfigNode.Checked, CommonStringId.True.ToString()));
 		}
 
 		/// <summary>
@@ -1338,7 +1338,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		/// </pre>
 		protected virtual void PreflightOnSetFlowRate(IPort port, IRunContext runContext, float flowRate)
 		{
-			DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, runContext, flowRate);
+			Common.DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, runContext, flowRate);
 		}
 	    #endregion PumpInterface
 

@@ -561,7 +561,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
       phCalibrationResultId = CalibrationIdHelper.GetResultId(CalibrationId.pH);
       if (CommandsData.ContainsKey(phCalibrationResultId))
       {
-        pHCalibrationResultProperty = DriverHelper.CreateNamedValueIntProperty(Ddk,
+        pHCalibrationResultProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk,
                                                                                Device,
                                                                                s_pHCalibrationResult,
                                                                                HelpId.pHCalibrationResult,

@@ -167,7 +167,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.Status))
             {
-                TemperatureStatusProperty = DriverHelper.CreateNamedValueIntProperty(ddk, Device, CommonStringId.Status.ToString(), HelpId.TemperatureStatus, typeof(TemperatureStatus));
+                TemperatureStatusProperty = Common.DriverHelper.CreateNamedValueIntProperty(ddk, Device, CommonStringId.Status.ToString(), HelpId.TemperatureStatus, typeof(TemperatureStatus));
                 TemperatureStatusProperty.AuditLevel = DriverHelper.GetAuditLevel(SymbolsLevel, AuditLevel.Device_Set | AuditLevel.Device_Set_Run);
 
                 commandData = Parameters.CommandsData[TemperatureOption.Status];
@@ -202,7 +202,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.SetSerialNumber))
             {
-                SetSerialNoProperty = DriverHelper.CreateSetSerialNumberProperty(ddk, Device);
+                SetSerialNoProperty = Common.DriverHelper.CreateSetSerialNumberProperty(ddk, Device);
                 SetSerialNoProperty.OnSetProperty += OnSetProperty;
                 SetSerialNoProperty.OnPreflightSetProperty += OnPreflightSetProperty;
 
@@ -225,7 +225,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.ManualOverride))
             {
-                property = DriverHelper.CreateNamedValueIntProperty(ddk, Device, TemperatureSymbolData.ManualOverride, HelpId.ManualOverride, typeof(CommonConstants.DisableEnableState));
+                property = Common.DriverHelper.CreateNamedValueIntProperty(ddk, Device, TemperatureSymbolData.ManualOverride, HelpId.ManualOverride, typeof(CommonConstants.DisableEnableState));
                 property.AuditLevel = DriverHelper.GetAuditLevel(SymbolsLevel, AuditLevel.Control_Set_on | AuditLevel.Device_Set | AuditLevel.Device_Set_Run);
                 property.Update(0);
                 property.OnSetProperty += OnSetProperty;
@@ -268,7 +268,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.State))
             {
-                TemperatureStateProperty = DriverHelper.CreateNamedValueIntProperty(ddk, Device, TemperatureSymbolData.TemperatureState, HelpId.TemperatureState, typeof(ReadyState));
+                TemperatureStateProperty = Common.DriverHelper.CreateNamedValueIntProperty(ddk, Device, TemperatureSymbolData.TemperatureState, HelpId.TemperatureState, typeof(ReadyState));
                 TemperatureStateProperty.AuditLevel = DriverHelper.GetAuditLevel(SymbolsLevel, AuditLevel.Device_Set | AuditLevel.Device_Set_Run);
                 // Readiness starts as Ready and is then recomputed from the polled values.
                 TemperatureStateProperty.Update((int)ReadyState.Ready); // default value
@@ -320,7 +320,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.BlowerControlMode))
             {
-                BlowerControlModeProperty = DriverHelper.CreateNamedValueIntProperty(ddk, Device, s_BlowerControlMode, HelpId.TemperatureBlowerControlMode, typeof (BlowerControlMode));
+                BlowerControlModeProperty = Common.DriverHelper.CreateNamedValueIntProperty(ddk, Device, s_BlowerControlMode, HelpId.TemperatureBlowerControlMode, typeof (BlowerControlMode));
 
                 BlowerControlModeProperty.Writeable = true;
                 BlowerControlModeProperty.AuditLevel = AuditLevel.Device_Set | AuditLevel.Device_Set_Run | AuditLevel.SystemClear | AuditLevel.SystemWarmup;
@@ -349,7 +349,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 EmulatorHelper.Add(commandData.CommandInfos.Getter(), m_Emulator.GetBlowerControlValue);
             }
 
-            DriverHelper.AddReadOnlyStringSymbol(ddk, Device, CommonStringId.DeviceType.ToString(), HelpId.InternalUsed, Parameters.DeviceType, CommonConstants.DeviceTypeSize, AuditLevel.Device_Set | AuditLevel.Device_Set_Run | AuditLevel.SystemClear | AuditLevel.SystemWarmup);
+            Common.DriverHelper.AddReadOnlyStringSymbol(ddk, Device, CommonStringId.DeviceType.ToString(), HelpId.InternalUsed, Parameters.DeviceType, CommonConstants.DeviceTypeSize, AuditLevel.Device_Set | AuditLevel.Device_Set_Run | AuditLevel.SystemClear | AuditLevel.SystemWarmup);
 
             // The preflight handlers share set points between devices through the run context.
             Device.OnPreflightBegin += new PreflightEventHandler(OnPreflightBegin);
@@ -404,7 +404,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         {
             if (args.Property == SetSerialNoProperty)
             {
-                DriverHelper.PreflightSetSerialNo(Device, args);
+                Common.DriverHelper.PreflightSetSerialNo(Device, args);
             }
             else if (args.Property == ModeProperty)
             {

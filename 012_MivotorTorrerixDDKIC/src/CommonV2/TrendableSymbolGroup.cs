@@ -235,7 +235,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			{
 				// Averages at most the last 12 readings. An empty queue writes nothing but still
 				// clears the due time below.
-				result = DriverHelper.OlympicAverage(m_TrendQueue.ToList());
+				result = Common.DriverHelper.OlympicAverage(m_TrendQueue.ToList());
 
 				string decimalPlaces = TrendPrecision.ToString(CultureInfo.InvariantCulture);
 				// Builds the format in two steps so the precision becomes the F specifier. With a

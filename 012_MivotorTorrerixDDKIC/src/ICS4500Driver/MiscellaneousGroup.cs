@@ -6,6 +6,7 @@ using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.ICS4500Config;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
 using Mivotor.Torrerix.Symbols;
+using DriverHelper = Mivotor.Torrerix.DDK.IC.Common.DriverHelper;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 {

@@ -5,6 +5,7 @@ using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
 using Mivotor.Torrerix.Symbols;
+using DriverHelper = Mivotor.Torrerix.DDK.IC.CommonV2.DriverHelper;
 using System;
 using System.Globalization;
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
@@ -130,7 +131,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // The property range uses configured-unit values, so limits entered by the user are
             // checked in that unit.
             ITypeDouble typePressure = m_DDK.CreateDouble(pressureMinimumPsi, pressureMaximumPsi, Definitions.PressureLimitDigits);
-            typePressure.Unit = DriverHelper.GetConfigPressureUnitType(configPressureUnit);
+            typePressure.Unit = Common.DriverHelper.GetConfigPressureUnitType(configPressureUnit);
 
             m_PressureStruct = m_OwnerDevice.CreateStruct(
                 CommonStringId.Pressure.ToString(),

@@ -1181,7 +1181,7 @@ public class Communication : ICommunication, IDisposable
 						// removed to get the ResponseError value, so code 9993 maps to
 						// ResponseError 3. Nonzero codes up to 9990 go to the GetError status
 						// handlers below with the raw packet.
-						var errorMessage = DriverHelper.GetErrorMessage((ResponseError)(firmwareError.Code - s_CommandErrorCodeStart));
+						var errorMessage = Common.DriverHelper.GetErrorMessage((ResponseError)(firmwareError.Code - s_CommandErrorCodeStart));
 						if (m_TotalFailedCmds < MaxFailedCmds)
 						{
 							m_TotalFailedCmds++;

@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using Brimerel.Chromeleon.Communication;
-using Brimerel.Chromeleon.Communication.IcsCommProtocol;
-using Brimerel.Chromeleon.Communication.TcpCommLib;
-using Brimerel.Chromeleon.Communication.UsbCommLib;
-using Brimerel.Chromeleon.DataProvidersToolkit.CmSymbols;
-using Brimerel.Chromeleon.DeviceDevelopmentKit;
 
 namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
 {
