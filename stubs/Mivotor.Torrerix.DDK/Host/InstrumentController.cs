@@ -1,0 +1,255 @@
+// Stand-in for the platform's instrument controller: a plain in-memory host that loads one driver
+// through the DDK, keeps the devices, symbols and values it creates, raises the host's events when
+// told to, records audit messages and handles the driver's Disconnect request asynchronously.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mivotor.Torrerix.Symbols;
+
+namespace Mivotor.Torrerix.DDK.Host
+{
+    public class InstrumentController : IDDK
+    {
+        private readonly List<Device> m_Devices = new List<Device>();
+        private readonly List<string> m_Audits = new List<string>();
+        private readonly object m_Lock = new object();
+
+        public InstrumentController(IDriver driver, TextWriter output = null)
+        {
+            Driver = driver;
+            Output = output ?? TextWriter.Null;
+        }
+
+        public IDriver Driver { get; }
+
+        /// <summary>Where property updates, audit messages and host messages are printed as they come.</summary>
+        public TextWriter Output { get; }
+
+        public IList<Device> Devices { get { return m_Devices; } }
+
+        public bool Connected { get; private set; }
+
+        /// <summary>Set once the driver asked to be disconnected and the controller has done so.</summary>
+        public ManualResetEvent DisconnectedByDriver { get; } = new ManualResetEvent(false);
+
+        /// <summary>Audit messages as "Level: text", in the order they came.</summary>
+        public IList<string> Audits
+        {
+            get { lock (m_Lock) return m_Audits.ToList(); }
+        }
+
+        public void Init()
+        {
+            Driver.Init(this);
+        }
+
+        public void Connect()
+        {
+            Driver.Connect();
+            Connected = true;
+            Print("connected");
+        }
+
+        public void Disconnect()
+        {
+            // Called by the driver, possibly on its own worker thread, which the driver's
+            // Disconnect joins: so the host takes the driver offline from another thread.
+            Print("driver asked to disconnect");
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                DisconnectDriver();
+                DisconnectedByDriver.Set();
+            });
+        }
+
+        public void DisconnectDriver()
+        {
+            lock (m_Lock)
+            {
+                if (!Connected)
+                    return;
+                Connected = false;
+            }
+            Driver.Disconnect();
+            Print("disconnected");
+        }
+
+        public IDevice CreateDevice(string name, string helpText)
+        {
+            return Add(new Device(this, name, helpText, string.Empty));
+        }
+
+        public IFractionCollection CreateFractionCollection(string name, string prefix, bool integratedEngine, int maximumNumberOfDetectionChannels)
+        {
+            return (IFractionCollection)Add(new FractionCollection(this, name, prefix, maximumNumberOfDetectionChannels));
+        }
+
+        public ITypeInt CreateInt(int minimum, int maximum)
+        {
+            return new IntType(minimum, maximum);
+        }
+
+        public ITypeDouble CreateDouble(double minimum, double maximum, int digits)
+        {
+            return new DoubleType(minimum, maximum, digits);
+        }
+
+        public ITypeString CreateString(int length)
+        {
+            return new StringType(length);
+        }
+
+        private Device Add(Device device)
+        {
+            m_Devices.Add(device);
+            return device;
+        }
+
+        internal void Audit(AuditLevel level, string source, string text)
+        {
+            string line = LevelName(level) + ": " + text;
+            lock (m_Lock)
+                m_Audits.Add(line);
+            Print("audit " + source + " " + line);
+        }
+
+        internal static string LevelName(AuditLevel level)
+        {
+            return Enum.IsDefined(typeof(AuditLevel), level) ? level.ToString() : ((int)level).ToString(CultureInfo.InvariantCulture);
+        }
+
+        internal void Print(string line)
+        {
+            lock (Output)
+            {
+                Output.WriteLine(line);
+                Output.Flush();
+            }
+        }
+
+        /// <summary>All symbols of all devices, by full name ("Device.Symbol").</summary>
+        public IEnumerable<Symbol> Symbols
+        {
+            get { return m_Devices.SelectMany(d => d.Symbols); }
+        }
+
+        /// <summary>Finds a symbol by its full name, or by its own name when that is unique.</summary>
+        public Symbol FindSymbol(string name)
+        {
+            var exact = Symbols.FirstOrDefault(s => s.FullName == name);
+            if (exact != null)
+                return exact;
+            var byName = Symbols.Where(s => s.Name == name).ToList();
+            return byName.Count == 1 ? byName[0] : null;
+        }
+
+        /// <summary>Sets a property as a user would, outside a run.</summary>
+        public void SetProperty(string name, string value)
+        {
+            var property = FindSymbol(name) as IntProperty ?? throw new ArgumentException("no writable int property " + name);
+            property.Set(property.Type.Parse(value), new RunContext(RunKind.Manual, null));
+        }
+
+        /// <summary>Runs a command as a user would; arguments as "name=value".</summary>
+        public void RunCommand(string name, IEnumerable<string> arguments)
+        {
+            var command = FindSymbol(name) as Command ?? throw new ArgumentException("no command " + name);
+            command.Run(command.ParseArguments(arguments), new RunContext(RunKind.Manual, null), false);
+        }
+
+        public void Broadcast(Broadcast broadcast)
+        {
+            foreach (var device in m_Devices.ToList())
+                device.RaiseBroadcast(new BroadcastEventArgs(broadcast));
+        }
+
+        public void SequenceEnd()
+        {
+            foreach (var device in m_Devices.ToList())
+                device.RaiseSequenceEnd(new SequencePreflightEventArgs());
+        }
+
+        /// <summary>start, switch or end collecting in a tube, on every fraction collection device.</summary>
+        public void Collect(string what, int tube)
+        {
+            foreach (var fraction in m_Devices.OfType<FractionCollection>().ToList())
+                fraction.RaiseCollect(what, new FractionCollectionEventArgs(tube));
+        }
+
+        /// <summary>
+        /// Preflights a program: steps "[minutes:]Symbol=value" (property) or
+        /// "[minutes:]Command(name=value,...)"; steps without a time are in the initial section.
+        /// Raises Begin, then per time Latch, the steps and Sync, then End, and TransferPreflightToRun
+        /// unless it is only a semantic check.
+        /// </summary>
+        public void Preflight(RunKind kind, IEnumerable<string> steps)
+        {
+            var context = new RunContext(kind, null);
+            var parsed = steps.Select(ProgramStep.Parse).ToList();
+            var devices = m_Devices.ToList();
+            foreach (var d in devices) d.RaisePreflight("Begin", new PreflightEventArgs(context));
+            foreach (var group in parsed.GroupBy(s => s.Time).OrderBy(g => g.Key ?? double.MinValue))
+            {
+                context.ProgramTime = new RetentionTime(group.Key ?? 0.0, group.Key == null);
+                foreach (var d in devices) d.RaisePreflight("Latch", new PreflightEventArgs(context));
+                foreach (var step in group)
+                    step.Preflight(this, context);
+                foreach (var d in devices) d.RaisePreflight("Sync", new PreflightEventArgs(context));
+            }
+            foreach (var d in devices) d.RaisePreflight("End", new PreflightEventArgs(context));
+            if (kind != RunKind.SemanticCheck)
+                foreach (var d in devices) d.RaisePreflight("TransferPreflightToRun", new PreflightEventArgs(context));
+        }
+
+        private class ProgramStep
+        {
+            public double? Time;
+            public string Symbol;
+            public string Value;
+            public List<string> Arguments;
+
+            public static ProgramStep Parse(string text)
+            {
+                var step = new ProgramStep();
+                int colon = text.IndexOf(':');
+                if (colon > 0 && double.TryParse(text.Substring(0, colon), NumberStyles.Float, CultureInfo.InvariantCulture, out double minutes))
+                {
+                    step.Time = minutes;
+                    text = text.Substring(colon + 1);
+                }
+                int paren = text.IndexOf('(');
+                int equals = text.IndexOf('=');
+                if (paren > 0 && (equals < 0 || paren < equals))
+                {
+                    step.Symbol = text.Substring(0, paren);
+                    step.Arguments = text.Substring(paren + 1).TrimEnd(')').Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                }
+                else if (equals > 0)
+                {
+                    step.Symbol = text.Substring(0, equals);
+                    step.Value = text.Substring(equals + 1);
+                }
+                else
+                {
+                    step.Symbol = text;
+                    step.Arguments = new List<string>();
+                }
+                return step;
+            }
+
+            public void Preflight(InstrumentController controller, RunContext context)
+            {
+                var symbol = controller.FindSymbol(Symbol) ?? throw new ArgumentException("no symbol " + Symbol);
+                if (symbol is Command command)
+                    command.Run(command.ParseArguments(Arguments), context, true);
+                else if (symbol is IntProperty property)
+                    property.Preflight(property.Type.Parse(Value), context);
+                else
+                    throw new ArgumentException(Symbol + " can't be set in a program");
+            }
+        }
+    }
+}
