@@ -6,7 +6,7 @@ namespace Mivotor.Common.Serialization
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, Inherited = false)]
     public sealed class CmDataContractAttribute : Attribute
     {
-        /// <summary>The element name written for the contract; the type's name when not set.</summary>
+        /// <summary>The name written in the type attribute of a member holding the contract; the type's name when not set.</summary>
         public string ContractName { get; set; }
 
         /// <summary>Name of a static method of the type that returns the types its members may hold.</summary>

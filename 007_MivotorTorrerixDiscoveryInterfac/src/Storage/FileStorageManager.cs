@@ -340,9 +340,8 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Storage
         /// </summary>            
         protected static String RootStorageDirectory
         {
-            // Resolves to <CommonApplicationData>\<AssemblyHelper.Company>\Chromeleon. The company
-            // and product parts are joined with a literal backslash rather than Path.Combine.
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), String.Format(CultureInfo.InvariantCulture, "{0}\\{1}", AssemblyHelper.Company, s_ProductName)); }
+            // Resolves to <CommonApplicationData>\<AssemblyHelper.Company>\Chromeleon.
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AssemblyHelper.Company, s_ProductName); }
         }
 
         /// <summary>

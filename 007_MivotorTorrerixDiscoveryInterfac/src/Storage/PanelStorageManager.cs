@@ -12,7 +12,6 @@ using Mivotor.Torrerix.Common.UserManagement.Logon;
 using Mivotor.Common.Utilities;
 using DXAssemblyHelper = Mivotor.Common.Utilities.AssemblyHelper;
 using log4net;
-using Brimerel.Chromeleon.ProductInfo;
 
 namespace Mivotor.Torrerix.Discovery.Interfaces.Storage
 {

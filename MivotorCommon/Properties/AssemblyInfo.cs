@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("Mivotor.Common")]
+[assembly: AssemblyCompany("Mivotor")]

@@ -1,0 +1,58 @@
+using System;
+using System.Xml;
+
+namespace Mivotor.Common.Serialization
+{
+    /// <summary>Writes objects into a new CmData document (root element <c>CmData</c>).</summary>
+    public class CmDataWriter
+    {
+        public CmDataWriter()
+        {
+            XmlDocument = new XmlDocument();
+            XmlDocument.AppendChild(XmlDocument.CreateElement(CmDataFormat.RootName));
+            Target = new CmDataTarget(XmlDocument.DocumentElement, new CmSerializationContext());
+        }
+
+        public XmlDocument XmlDocument { get; }
+
+        public ICmSerializationTarget Target { get; }
+    }
+
+    internal sealed class CmDataTarget : ICmSerializationTarget
+    {
+        private readonly XmlElement m_Element;
+        private readonly CmSerializationContext m_Context;
+
+        public CmDataTarget(XmlElement element, CmSerializationContext context)
+        {
+            m_Element = element;
+            m_Context = context;
+        }
+
+        public CmSerializationConditions Conditions
+        {
+            get { return m_Context.Conditions; }
+        }
+
+        public void WriteString(string name, string value)
+        {
+            CmDataFormat.Write(m_Element, name, value, typeof(string), m_Context);
+        }
+
+        public void WriteXmlData(string name, XmlReader reader)
+        {
+            if (reader == null)
+                throw new ArgumentNullException(nameof(reader));
+
+            XmlElement element = m_Element.OwnerDocument.CreateElement(name);
+            m_Element.AppendChild(element);
+            reader.MoveToContent();
+            element.AppendChild(m_Element.OwnerDocument.ReadNode(reader));
+        }
+
+        public void WriteObject(string name, object value)
+        {
+            CmDataFormat.Write(m_Element, name, value, typeof(object), m_Context);
+        }
+    }
+}

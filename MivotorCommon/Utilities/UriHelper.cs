@@ -1,0 +1,69 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Mivotor.Common.Utilities
+{
+    public static class UriHelper
+    {
+        public static string LocalHostName
+        {
+            get { return Dns.GetHostName(); }
+        }
+
+        /// <summary>The address with this machine's short name replaced by its fully qualified name.</summary>
+        public static string GetNetworkAppropriateLocalAddress(string address)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
+                return address;
+            try
+            {
+                var builder = new UriBuilder(uri) { Host = Dns.GetHostEntry(LocalHostName).HostName };
+                return builder.Uri.ToString();
+            }
+            catch (SocketException)
+            {
+                return address;
+            }
+        }
+
+        /// <summary>Same scheme, port and path (ignoring case); relative URIs compare as text.</summary>
+        public static bool IsPathMatch(Uri uri, Uri otherUri)
+        {
+            if (!uri.IsAbsoluteUri || !otherUri.IsAbsoluteUri)
+                return String.Equals(uri.OriginalString, otherUri.OriginalString, StringComparison.OrdinalIgnoreCase);
+            return String.Equals(uri.Scheme, otherUri.Scheme, StringComparison.OrdinalIgnoreCase) &&
+                   uri.Port == otherUri.Port &&
+                   String.Equals(uri.AbsolutePath, otherUri.AbsolutePath, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Same host ignoring case; a short name matches the first label of a qualified name; all
+        /// names of this machine (localhost, 127.x.x.x, ::1, its short and qualified name) match.
+        /// </summary>
+        public static bool IsHostMatch(Uri uri, Uri otherUri)
+        {
+            if (!uri.IsAbsoluteUri || !otherUri.IsAbsoluteUri)
+                return false;
+            string host = uri.Host, otherHost = otherUri.Host;
+            if (String.Equals(host, otherHost, StringComparison.OrdinalIgnoreCase))
+                return true;
+            if (IsLocal(host) && IsLocal(otherHost))
+                return true;
+            return !uri.HostNameType.Equals(UriHostNameType.IPv4) && !otherUri.HostNameType.Equals(UriHostNameType.IPv4) &&
+                   String.Equals(host.Split('.')[0], otherHost.Split('.')[0], StringComparison.OrdinalIgnoreCase) &&
+                   (host.IndexOf('.') < 0 || otherHost.IndexOf('.') < 0);
+        }
+
+        private static bool IsLocal(string host)
+        {
+            IPAddress address;
+            if (IPAddress.TryParse(host.Trim('[', ']'), out address))
+                return IPAddress.IsLoopback(address);
+            string shortName = host.Split('.')[0];
+            return String.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase) ||
+                   String.Equals(shortName, LocalHostName.Split('.')[0], StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
