@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Mivotor.Torrerix.CommonControls;
 using Mivotor.Torrerix.CommonControls.Printing;
 using Mivotor.Torrerix.Data;
-using Mivotor.Torrerix.LogicUtil;
 using Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting;
 using Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Previewing;
 using Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.ReportLog;

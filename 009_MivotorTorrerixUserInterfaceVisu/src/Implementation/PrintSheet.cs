@@ -219,7 +219,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.Implementatio
                 string combinedUnitAndValue;
                 if (!string.IsNullOrEmpty(unit))
                 {
-                    combinedUnitAndValue = Chromeleon.CommonControls.Printing.Utilities.StringFormatHelper.Combine(value, unit);
+                    combinedUnitAndValue = Torrerix.CommonControls.Printing.Utilities.StringFormatHelper.Combine(value, unit);
                 }
                 else
                 {

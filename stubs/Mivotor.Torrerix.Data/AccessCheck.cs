@@ -1,0 +1,35 @@
+// Stand-in for the platform's privilege check: the logged-on user holds the privileges the host
+// grants; asking for any other throws MissingPrivilegeException.
+using System;
+using System.Collections.Generic;
+using Mivotor.Torrerix.Common.UserManagement.Core;
+
+namespace Mivotor.Torrerix.Data
+{
+    public static class AccessCheck
+    {
+        /// <summary>The privileges of the logged-on user; the host fills it at logon.</summary>
+        public static ISet<string> GrantedPrivileges { get; } = new HashSet<string>(StringComparer.Ordinal);
+
+        public static void CheckPrivilege(IDataItem item, string privilege)
+        {
+            if (!GrantedPrivileges.Contains(privilege))
+                throw new MissingPrivilegeException(privilege, item);
+        }
+    }
+}
+
+namespace Mivotor.Torrerix.Common.UserManagement.Core
+{
+    public class MissingPrivilegeException : Exception
+    {
+        public MissingPrivilegeException(string privilege, object item)
+            : base(string.Format("The privilege '{0}' is needed for '{1}'.", privilege,
+                (item as Mivotor.Torrerix.Data.IDataItem)?.Name ?? Convert.ToString(item)))
+        {
+            Privilege = privilege;
+        }
+
+        public string Privilege { get; }
+    }
+}

@@ -1,0 +1,177 @@
+// Stand-in for the platform's data layer: the data item, parent item and injection contracts, as
+// the parts call and implement them (009's DummyInjection implements IInjection in full).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Transactions;
+using Mivotor.Torrerix.Common.DataTypes;
+
+namespace Mivotor.Torrerix.Data
+{
+    public interface IDataItem : INotifyPropertyChanged
+    {
+        IEnumerable<ICm6HistoryEntry> Cm6History { get; }
+        event EventHandler<DataItemCommittedEventArgs> Committed;
+        event EventHandler<DataItemCommittingEventArgs> Committing;
+        IItemList ContainingList { get; }
+        bool Copied { get; }
+        Guid CopiedId { get; }
+        IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback);
+        IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options);
+        IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild);
+        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback);
+        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options);
+        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild);
+        IDataItem CopyTo(IParentItem parent, string name, CopyOptions options, CopyProgressCallback progressCallback);
+        IDataItem CopyTo(IParentItem parent, string name, CopyOptions options);
+        IDataItem CopyTo(IParentItem parent, string name);
+        IDataItem CopyTo(IParentItem parent, CopyOptions options, CopyProgressCallback progressCallback);
+        IDataItem CopyTo(IParentItem parent, CopyOptions options);
+        IDataItem CopyTo(IParentItem parent);
+        ITransactionLogEntry CreationLogEntry { get; }
+        Version CurrentTypeVersion { get; }
+        event EventHandler<DisposeEventArgs> DataDisposed;
+        event EventHandler<DisposeEventArgs> DataDisposing;
+        IDataSource DataSource { get; }
+        void Delete();
+        bool Deleted { get; }
+        string Extension { get; }
+        void ForceChanged();
+        IEnumerable<ParentChildRelationType> GetChildRelations(Type childType);
+        IDataItem GetCurrentVersion();
+        IRawDataStatistic GetRawDataStatistic();
+        IDataItem GetVersion(int versionNumber);
+        bool HasChangedExternally();
+        bool HasVersioningAncestor { get; }
+        IDataSourceHost Host { get; }
+        Guid Id { get; }
+        bool Inserted { get; }
+        bool IsCurrentVersion { get; }
+        bool IsTypeVersioned { get; }
+        System.Collections.ObjectModel.ReadOnlyCollection<IItemAuditTrailEntry> ItemAuditTrail { get; }
+        ITransactionLogEntry LastUpdateLogEntry { get; }
+        void LoadData(bool bulkLoad);
+        ILockStatus LockStatus { get; }
+        bool Locked { get; }
+        IDataItem MakeCurrentVersion(PairPredicate<IDataItem> revertChild);
+        IDataItem MakeCurrentVersion();
+        Version MinimumTypeVersion { get; }
+        string Name { get; set; }
+        IParentItem Parent { get; set; }
+        ParentChildRelationType ParentRelation { get; }
+        IEnumerable<Type> ParentTypes { get; }
+        IRedirectInfo RedirectInfo { get; }
+        bool Reload(ItemReloadOptions options);
+        bool Reload();
+        void Revert(int versionNumber, PairPredicate<IDataItem> revertChild);
+        void Revert(int versionNumber);
+        event EventHandler<DataItemRolledBackEventArgs> RolledBack;
+        ILockableItem TopLockingItem { get; }
+        Transaction Transaction { get; }
+        ITransactionLockStatus TransactionLockStatus { get; }
+        bool TypeHasUrlLimit { get; }
+        void UpdateFrom(IDataItem item);
+        Uri Url { get; }
+        ITransactionLogEntry VersionCreationLogEntry { get; }
+        System.Collections.ObjectModel.ReadOnlyCollection<IDataItemVersionInfo> VersionInfoList { get; }
+        ITransactionLogEntry VersionInvalidationLogEntry { get; }
+        int VersionNumber { get; }
+        long VersionTransactionNumber { get; }
+        void AddAuditTrailEntry(ItemOperation operation, string description);
+    }
+
+    public interface IParentItem : IDataItem
+    {
+        bool ChildrenLoaded { get; }
+        IEnumerable<Type> ChildTypes { get; }
+        IChildCollection Children { get; }
+        event EventHandler<DisposeEventArgs> ChildrenDisposed;
+        event EventHandler<DisposeEventArgs> ChildrenDisposing;
+        IDataItem ResurrectChildItem(IDataItem oldChildVersion, PairPredicate<IDataItem> revertChild);
+        IDataItem ResurrectChildItem(IDataItem oldChildVersion);
+    }
+
+    public interface IOrderedItem : IDataItem
+    {
+        int RelativeId { get; }
+        void MoveTo(int index, IParentItem parent, bool skipTypeChecks = false);
+    }
+
+    public interface IInjection : IParentItem, IOrderedItem
+    {
+        IAuditTrail AuditTrail { get; }
+        NumericValue AutoDilutionRatio { get; set; }
+        StringValue Category { get; set; }
+        StringValue Comment { get; set; }
+        StringValue ConcentrationLevel { get; set; }
+        ICustomFieldValueCollection CustomFieldValues { get; }
+        NumericValue DilutionFactor { get; set; }
+        StringValue Guid { get; set; }
+        bool HasRawData();
+        StringValue Identification { get; set; }
+        DateTimeOffsetValue InjectTime { get; set; }
+        NumericValue InjectVolume { get; set; }
+        IInstrumentMethod InstrumentMethod { get; set; }
+        StringValue InstrumentMethodName { get; set; }
+        bool IsRetentionTimeStandard { get; set; }
+        NumericValue IstdAmount { get; set; }
+        IMSRawItemList MSRawItems { get; }
+        NumericValue NumberOfReinjections { get; set; }
+        StringValue Position { get; set; }
+        IProcessingMethod ProcessingMethod { get; set; }
+        StringValue ProcessingMethodName { get; set; }
+        StringValue ReplicateId { get; set; }
+        void ResetAcquisitionState(bool implicitUpdate = false);
+        ISignalList Signals { get; }
+        ITransactionLogEntry SingleInjectionLockLogEntry { get; }
+        bool SingleInjectionLocked { get; set; }
+        ISpectralFieldList SpectralFields { get; }
+        StringValue SpikeGroup { get; set; }
+        NumericValue Status { get; set; }
+        NumericValue Type { get; set; }
+        NumericValue Weight { get; set; }
+        ISequence Sequence { get; }
+    }
+
+    public interface ISequence : IParentItem { }
+    public interface IPeak : IDataItem { }
+    public interface IInstrumentMethod : IDataItem { }
+    public interface IProcessingMethod : IDataItem { }
+    public interface ISpectraLibrary : IDataItem { }
+    public interface IDataPresentationLayout : IDataItem { }
+
+    /// <summary>The children of a parent item.</summary>
+    public interface IChildCollection : IEnumerable<IDataItem>
+    {
+        int Count { get; }
+    }
+
+    // Types the contracts above only name; the parts pass them through without reading them.
+    public interface IAuditTrail { }
+    public interface ICustomFieldValueCollection { }
+    public interface IMSRawItemList { }
+    public interface ISignalList { }
+    public interface ISpectralFieldList { }
+    public interface ITransactionLogEntry { }
+    public interface ICm6HistoryEntry { }
+    public interface IItemList { }
+    public interface IDataSource { }
+    public interface IRawDataStatistic { }
+    public interface IDataSourceHost { }
+    public interface IItemAuditTrailEntry { }
+    public interface ILockStatus { }
+    public interface IRedirectInfo { }
+    public interface ILockableItem { }
+    public interface ITransactionLockStatus { }
+    public interface IDataItemVersionInfo { }
+    public enum ItemOperation { Create, Modify, Delete }
+    public enum ParentChildRelationType { None, Child }
+    public enum ItemReloadOptions { None }
+    [Flags] public enum CopyOptions { None = 0 }
+    public delegate bool CopyProgressCallback(IDataItem item);
+    public delegate bool PairPredicate<T>(T first, T second);
+    public class DataItemCommittedEventArgs : EventArgs { }
+    public class DataItemCommittingEventArgs : EventArgs { }
+    public class DataItemRolledBackEventArgs : EventArgs { }
+    public class DisposeEventArgs : EventArgs { }
+}

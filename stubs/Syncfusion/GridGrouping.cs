@@ -1,0 +1,698 @@
+// Stand-in for the Syncfusion grouping grid (Syncfusion.Windows.Forms.Grid.Grouping): the table
+// descriptor names the columns, grouped columns and summary rows; the table builds its rows from
+// the data source; the control shows them in a plain DataGridView.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Syncfusion.Collections.BinaryTree;
+using Syncfusion.Grouping;
+
+namespace Syncfusion.Windows.Forms.Grid.Grouping
+{
+    public enum GridTableCellType { AnyCell, RecordFieldCell, ColumnHeaderCell, GroupCaptionCell, SummaryFieldCell, SummaryRowHeaderCell, EmptyCell }
+
+    /// <summary>A collection that tells its owner when it changes.</summary>
+    public class DescriptorCollection<T> : Collection<T>
+    {
+        internal event EventHandler Changed;
+        private void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
+        protected override void InsertItem(int index, T item) { base.InsertItem(index, item); OnChanged(); }
+        protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
+        protected override void SetItem(int index, T item) { base.SetItem(index, item); OnChanged(); }
+        protected override void ClearItems() { base.ClearItems(); OnChanged(); }
+        public void AddRange(IEnumerable<T> items) { foreach (T item in items) Add(item); }
+    }
+
+    public class GridTableCellStyleInfoIdentity
+    {
+        internal GridTableCellStyleInfoIdentity(int rowIndex, int colIndex, Element displayElement, GridTableCellType cellType)
+        {
+            RowIndex = rowIndex; ColIndex = colIndex; DisplayElement = displayElement; TableCellType = cellType;
+        }
+
+        public int RowIndex { get; }
+        public int ColIndex { get; }
+        public Element DisplayElement { get; }
+        public GridTableCellType TableCellType { get; }
+    }
+
+    public class GridTableCellStyleInfo : GridStyleInfo
+    {
+        public GridTableCellStyleInfoIdentity CellIdentity { get; internal set; }
+        public GridTableCellStyleInfoIdentity TableCellIdentity { get { return CellIdentity; } }
+    }
+
+    public class GridTableCellStyleInfoEventArgs : EventArgs
+    {
+        public GridTableCellStyleInfoEventArgs(GridTableCellStyleInfo style) { Style = style; }
+        public GridTableCellStyleInfo Style { get; }
+        public GridTableCellStyleInfoIdentity TableCellIdentity { get { return Style.CellIdentity; } }
+    }
+
+    public delegate void GridTableCellStyleInfoEventHandler(object sender, GridTableCellStyleInfoEventArgs e);
+
+    /// <summary>The cell styles of one kind of grid row.</summary>
+    public class GridAppearance
+    {
+        public GridTableCellStyleInfo AnyCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo AnyRecordFieldCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo ColumnHeaderCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo GroupCaptionCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo EmptyCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo AnySummaryCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo SummaryRowHeaderCell { get; } = new GridTableCellStyleInfo();
+        public GridTableCellStyleInfo RowHeaderCell { get; } = new GridTableCellStyleInfo();
+    }
+
+    public class GridTableOptionsStyleInfo
+    {
+        public int RecordRowHeight { get; set; } = 20;
+        public int SummaryRowHeight { get; set; } = 20;
+        public int ColumnHeaderRowHeight { get; set; } = 22;
+        public int CaptionRowHeight { get; set; } = 22;
+    }
+
+    public class GridGroupOptionsStyleInfo
+    {
+        public string CaptionText { get; set; } = "{CategoryCaption}: {Category} - {RecordCount} Items";
+        public bool ShowCaption { get; set; } = true;
+        public bool ShowSummaries { get; set; } = true;
+    }
+
+    public interface IGridGroupOptionsSource
+    {
+        GridGroupOptionsStyleInfo GroupOptions { get; }
+    }
+
+    public class GridGroup : Group, IGridGroupOptionsSource
+    {
+        internal GridGroupingControl Grid { get; set; }
+
+        /// <summary>The top-level group follows the control's top-level options, others its child group options.</summary>
+        public GridGroupOptionsStyleInfo GroupOptions
+        {
+            get { return GroupLevel == 0 ? Grid.TopLevelGroupOptions : Grid.ChildGroupOptions; }
+        }
+    }
+
+    public class GridColumnDescriptor
+    {
+        public GridColumnDescriptor() : this(string.Empty) { }
+        public GridColumnDescriptor(string name) : this(name, name) { }
+        public GridColumnDescriptor(string name, string mappingName) : this(name, mappingName, name) { }
+        public GridColumnDescriptor(string name, string mappingName, string headerText)
+        {
+            Name = name; MappingName = mappingName; HeaderText = headerText;
+        }
+
+        public string Name { get; set; }
+        public string MappingName { get; set; }
+        public string HeaderText { get; set; }
+        public int Width { get; set; } = 80;
+        public bool ReadOnly { get; set; }
+        public bool AllowFilter { get; set; }
+        public GridAppearance Appearance { get; } = new GridAppearance();
+    }
+
+    public class GridColumnDescriptorCollection : DescriptorCollection<GridColumnDescriptor>
+    {
+        public GridColumnDescriptor this[string name]
+        {
+            get { return this.FirstOrDefault(column => string.Equals(column.Name, name, StringComparison.Ordinal)); }
+        }
+
+        public GridColumnDescriptor FindByMappingName(string mappingName)
+        {
+            return this.FirstOrDefault(column => string.Equals(column.MappingName, mappingName, StringComparison.Ordinal));
+        }
+
+        public GridColumnDescriptor Add(string name)
+        {
+            var column = new GridColumnDescriptor(name);
+            Add(column);
+            return column;
+        }
+
+        public bool Contains(string name) { return this[name] != null; }
+        public void Remove(string name) { GridColumnDescriptor column = this[name]; if (column != null) Remove(column); }
+    }
+
+    public class GridVisibleColumnDescriptor
+    {
+        public GridVisibleColumnDescriptor(string name) { Name = name; }
+        public string Name { get; set; }
+    }
+
+    public class GridVisibleColumnDescriptorCollection : DescriptorCollection<GridVisibleColumnDescriptor>
+    {
+        public GridVisibleColumnDescriptor Add(string name)
+        {
+            var column = new GridVisibleColumnDescriptor(name);
+            Add(column);
+            return column;
+        }
+
+        public void Insert(int index, string name) { Insert(index, new GridVisibleColumnDescriptor(name)); }
+        public int IndexOf(string name) { return this.ToList().FindIndex(column => column.Name == name); }
+        public bool Contains(string name) { return IndexOf(name) >= 0; }
+        public void Remove(string name) { int index = IndexOf(name); if (index >= 0) RemoveAt(index); }
+    }
+
+    public class SortColumnDescriptor
+    {
+        public SortColumnDescriptor(string name) { Name = name; }
+        public string Name { get; set; }
+    }
+
+    public class SortColumnDescriptorCollection : DescriptorCollection<SortColumnDescriptor>
+    {
+        public void Add(string name) { Add(new SortColumnDescriptor(name)); }
+    }
+
+    /// <summary>One summary of a summary row: its Format names the summary values, e.g. "{Sum:0.00}".</summary>
+    public class GridSummaryColumnDescriptor : SummaryDescriptor
+    {
+        public GridSummaryColumnDescriptor() { }
+        public GridSummaryColumnDescriptor(string name) { Name = name; }
+        public GridSummaryColumnDescriptor(string name, SummaryType summaryType, string dataMember, string format)
+        {
+            Name = name; SummaryType = summaryType; DataMember = dataMember; Format = format;
+        }
+
+        public string DisplayColumn { get; set; } = string.Empty;
+        public string Format { get; set; } = string.Empty;
+        public GridAppearance Appearance { get; } = new GridAppearance();
+        internal int SummaryIndex { get; set; } = -1;
+
+        public int GetSummaryIndex() { return SummaryIndex; }
+
+        public string GetDisplayText(ITreeTableSummary summary)
+        {
+            string format = Format.Length > 0 ? Format : (SummaryType == SummaryType.Count ? "{Count}" : "{Sum}");
+            return FormatSummary(summary, format);
+        }
+
+        /// <summary>The summary's text for the group the summary row belongs to.</summary>
+        public string GetDisplayText(Table table, GridSummaryRow summaryRow)
+        {
+            ITreeTableSummary[] summaries = summaryRow.ParentGroup.GetSummaries(table);
+            return GetDisplayText(summaries[GetSummaryIndex()]);
+        }
+    }
+
+    public class GridSummaryColumnDescriptorCollection : DescriptorCollection<GridSummaryColumnDescriptor>
+    {
+        public GridSummaryColumnDescriptor this[string name]
+        {
+            get { return this.FirstOrDefault(column => string.Equals(column.Name, name, StringComparison.Ordinal)); }
+        }
+    }
+
+    public class GridSummaryRowDescriptor : IDisposable
+    {
+        public GridSummaryRowDescriptor() : this(string.Empty) { }
+        public GridSummaryRowDescriptor(string name) : this(name, string.Empty) { }
+        public GridSummaryRowDescriptor(string name, string title) { Name = name; Title = title; }
+
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public GridSummaryColumnDescriptorCollection SummaryColumns { get; } = new GridSummaryColumnDescriptorCollection();
+        public GridAppearance Appearance { get; } = new GridAppearance();
+        public void Dispose() { }
+    }
+
+    public class GridSummaryRowDescriptorCollection : DescriptorCollection<GridSummaryRowDescriptor>
+    {
+        public int IndexOf(string name) { return this.ToList().FindIndex(row => string.Equals(row.Name, name, StringComparison.Ordinal)); }
+    }
+
+    public class GridRelationDescriptor
+    {
+        public string ChildTableName { get; set; } = string.Empty;
+        public RelationKind RelationKind { get; set; }
+    }
+
+    public class GridRelationDescriptorCollection : DescriptorCollection<GridRelationDescriptor> { }
+
+    public class GridTableDescriptor : TableDescriptor
+    {
+        public GridTableDescriptor()
+        {
+            Columns.Changed += (sender, e) => OnChanged();
+            VisibleColumns.Changed += (sender, e) => OnChanged();
+            GroupedColumns.Changed += (sender, e) => OnChanged();
+            SummaryRows.Changed += (sender, e) => OnChanged();
+        }
+
+        public GridColumnDescriptorCollection Columns { get; } = new GridColumnDescriptorCollection();
+        public GridVisibleColumnDescriptorCollection VisibleColumns { get; } = new GridVisibleColumnDescriptorCollection();
+        public SortColumnDescriptorCollection GroupedColumns { get; } = new SortColumnDescriptorCollection();
+        public GridSummaryRowDescriptorCollection SummaryRows { get; } = new GridSummaryRowDescriptorCollection();
+        public GridRelationDescriptorCollection Relations { get; } = new GridRelationDescriptorCollection();
+        public GridTableOptionsStyleInfo TableOptions { get; } = new GridTableOptionsStyleInfo();
+        public GridAppearance Appearance { get; } = new GridAppearance();
+
+        /// <summary>The grid columns before the first visible column: the row header and one per grouping level.</summary>
+        public int GetColumnIndentCount() { return 1 + GroupedColumns.Count; }
+
+        protected internal override IList<SummaryDescriptor> GetSummaryDescriptors()
+        {
+            var descriptors = new List<SummaryDescriptor>();
+            foreach (GridSummaryRowDescriptor row in SummaryRows)
+                foreach (GridSummaryColumnDescriptor column in row.SummaryColumns)
+                {
+                    column.SummaryIndex = descriptors.Count;
+                    descriptors.Add(column);
+                }
+            return descriptors;
+        }
+    }
+
+    public class GridColumnHeaderSection : Element
+    {
+        public override DisplayElementKind Kind { get { return DisplayElementKind.ColumnHeader; } }
+    }
+
+    public class GridColumnHeaderRow : Element
+    {
+        public GridColumnHeaderRow(GridColumnHeaderSection section)
+        {
+            ParentTable = section?.ParentTable;
+            ParentGroup = section?.ParentGroup;
+        }
+
+        public override DisplayElementKind Kind { get { return DisplayElementKind.ColumnHeader; } }
+        public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
+        public GridAppearance Appearance { get { return ParentTableDescriptor.Appearance; } }
+    }
+
+    public class GridCaptionSection : Element
+    {
+        public override DisplayElementKind Kind { get { return DisplayElementKind.Caption; } }
+    }
+
+    public class GridCaptionRow : Element
+    {
+        public GridCaptionRow(GridCaptionSection section)
+        {
+            ParentTable = section?.ParentTable;
+            ParentGroup = section?.ParentGroup;
+        }
+
+        public override DisplayElementKind Kind { get { return DisplayElementKind.Caption; } }
+        public Group ParentChildTable { get { return ParentGroup; } }
+        public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
+        public GridAppearance Appearance { get { return ParentTableDescriptor.Appearance; } }
+    }
+
+    public class GridSummaryRow : Element
+    {
+        internal GridSummaryRow(Table table, Group group, GridSummaryRowDescriptor descriptor)
+        {
+            ParentTable = table; ParentGroup = group; SummaryRowDescriptor = descriptor;
+        }
+
+        public override DisplayElementKind Kind { get { return DisplayElementKind.Summary; } }
+        public GridSummaryRowDescriptor SummaryRowDescriptor { get; }
+        public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
+    }
+
+    public class GridEmptySection : Element
+    {
+        public override DisplayElementKind Kind { get { return DisplayElementKind.EmptySection; } }
+        public GridAppearance Appearance { get { return ((GridTableDescriptor)ParentTableDescriptor).Appearance; } }
+    }
+
+    public class GridRecordRow : RecordRow
+    {
+        public GridRecordRow(RecordRowsPart part) : base(part) { }
+        public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
+    }
+
+    public class GridNestedTable : NestedTable { }
+
+    /// <summary>The cell styles of the shown rows: row 1 is the first shown element, column 0 the row header.</summary>
+    public class GridTableModel : GridModel
+    {
+        private readonly GridTable m_Table;
+
+        internal GridTableModel(GridTable table) { m_Table = table; }
+
+        public GridTableCellStyleInfo this[int rowIndex, int colIndex]
+        {
+            get { return m_Table.GetCellStyle(m_Table.GetDisplayElementAt(rowIndex), rowIndex, colIndex); }
+        }
+    }
+
+    public class GridTable : Table
+    {
+        private readonly GridGroupingControl m_Grid;
+        private bool m_Dirty = true;
+
+        internal GridTable(GridGroupingControl grid)
+        {
+            m_Grid = grid;
+            ParentTable = this;
+            TableModel = new GridTableModel(this);
+            grid.TableDescriptor.Changed += (sender, e) => Invalidate();
+        }
+
+        protected override TableDescriptor GetTableDescriptor() { return m_Grid.TableDescriptor; }
+        public new GridTableDescriptor TableDescriptor { get { return m_Grid.TableDescriptor; } }
+        private GridTableDescriptor GridTableDescriptor { get { return m_Grid.TableDescriptor; } }
+        public GridTableModel TableModel { get; }
+        public List<GridTable> RelatedTables { get; } = new List<GridTable>();
+
+        internal bool Building { get; private set; }
+
+        internal void Invalidate()
+        {
+            if (Building) return;
+            m_Dirty = true;
+            ResetDisplay();
+        }
+
+        public GridTableCellStyleInfo GetTableCellStyle(Record record, GridColumnDescriptor column)
+        {
+            Element element = record.GetRecordDisplayElement();
+            int colIndex = GridTableDescriptor.GetColumnIndentCount() + GridTableDescriptor.VisibleColumns.IndexOf(column.Name);
+            return GetCellStyle(element, element.GetRowIndex(), colIndex);
+        }
+
+        public GridTableCellStyleInfo GetTableCellStyle(Element element, string fieldName)
+        {
+            GridColumnDescriptor column = GridTableDescriptor.Columns.FindByMappingName(fieldName) ?? GridTableDescriptor.Columns[fieldName];
+            int visibleIndex = column == null ? -1 : GridTableDescriptor.VisibleColumns.IndexOf(column.Name);
+            return GetCellStyle(element, element.GetRowIndex(), GridTableDescriptor.GetColumnIndentCount() + visibleIndex);
+        }
+
+        public GridTableCellStyleInfo GetTableCellStyle(int rowIndex, int colIndex)
+        {
+            return TableModel[rowIndex, colIndex];
+        }
+
+        /// <summary>The style of one cell: the appearance of its row kind and column, with the cell's value.</summary>
+        internal GridTableCellStyleInfo GetCellStyle(Element element, int rowIndex, int colIndex)
+        {
+            GridTableDescriptor descriptor = GridTableDescriptor;
+            var style = new GridTableCellStyleInfo();
+            int visibleIndex = colIndex - descriptor.GetColumnIndentCount();
+            GridColumnDescriptor column = visibleIndex >= 0 && visibleIndex < descriptor.VisibleColumns.Count
+                ? descriptor.Columns[descriptor.VisibleColumns[visibleIndex].Name] : null;
+            GridTableCellType cellType = GridTableCellType.EmptyCell;
+            style.CopyFrom(descriptor.Appearance.AnyCell);
+
+            if (element is RecordRow && column != null)
+            {
+                cellType = GridTableCellType.RecordFieldCell;
+                style.CopyFrom(descriptor.Appearance.AnyRecordFieldCell);
+                style.CopyFrom(column.Appearance.AnyRecordFieldCell);
+                FieldDescriptor field = descriptor.Fields[column.MappingName];
+                if (field != null)
+                    style.CellValue = element.GetRecord().GetValue(field);
+            }
+            else if (element is GridSummaryRow summaryRow && column != null)
+            {
+                cellType = GridTableCellType.SummaryFieldCell;
+                style.CopyFrom(descriptor.Appearance.AnySummaryCell);
+                style.CopyFrom(column.Appearance.AnySummaryCell);
+                GridSummaryColumnDescriptor summaryColumn = summaryRow.SummaryRowDescriptor.SummaryColumns
+                    .FirstOrDefault(item => item.Name.EndsWith(column.Name, StringComparison.Ordinal));
+                style.Text = summaryColumn == null ? string.Empty : summaryColumn.GetDisplayText(this, summaryRow);
+            }
+            else if (element is GridColumnHeaderRow && column != null)
+            {
+                cellType = GridTableCellType.ColumnHeaderCell;
+                style.CopyFrom(descriptor.Appearance.ColumnHeaderCell);
+                style.CopyFrom(column.Appearance.ColumnHeaderCell);
+                style.Text = column.HeaderText;
+            }
+            else if (element is GridCaptionRow)
+            {
+                cellType = GridTableCellType.GroupCaptionCell;
+                style.CopyFrom(descriptor.Appearance.GroupCaptionCell);
+            }
+
+            GridCellModelBase cellModel;
+            TableModel.CellModels.TryGetValue(style.CellType, out cellModel);
+            style.CellModel = cellModel;
+            style.CellIdentity = new GridTableCellStyleInfoIdentity(rowIndex, colIndex, element, cellType);
+            m_Grid.RaiseQueryCellStyleInfo(style);
+            return style;
+        }
+
+        protected override void EnsureBuilt()
+        {
+            if (!m_Dirty) return;
+            m_Dirty = false;
+            Building = true;
+            try { Build(); }
+            finally { Building = false; }
+        }
+
+        /// <summary>Reads the records from the data source and lays out the rows: top caption, column header, groups, summaries.</summary>
+        private void Build()
+        {
+            GridTableDescriptor descriptor = GridTableDescriptor;
+            IList list = m_Grid.GetDataList();
+            ResetDisplay();
+
+            // Fields, columns and visible columns default to the data objects' properties.
+            if (descriptor.Fields.Count == 0 && list.Count > 0)
+                foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(list[0]))
+                    descriptor.Fields.Add(property.Name);
+            if (descriptor.Columns.Count == 0)
+                foreach (FieldDescriptor field in descriptor.Fields)
+                    descriptor.Columns.Add(new GridColumnDescriptor(field.Name, field.MappingName, field.Name));
+            if (descriptor.VisibleColumns.Count == 0)
+                foreach (GridColumnDescriptor column in descriptor.Columns)
+                    descriptor.VisibleColumns.Add(column.Name);
+
+            Dictionary<string, bool> expandedStates = CollectExpandedStates(BuiltTopLevelGroup);
+            BuiltRecords = new List<Record>();
+            var top = new GridGroup { Grid = m_Grid, Name = string.Empty, GroupLevel = 0, ParentTable = this };
+            foreach (object data in list)
+                BuiltRecords.Add(new Record(this, data));
+            FillGroup(top, BuiltRecords, 0, expandedStates);
+            BuiltTopLevelGroup = top;
+
+            var elements = new List<Element>();
+            if (m_Grid.TopLevelGroupOptions.ShowCaption)
+                elements.Add(new GridCaptionRow(new GridCaptionSection { ParentTable = this, ParentGroup = top }));
+            elements.Add(new GridColumnHeaderRow(new GridColumnHeaderSection { ParentTable = this, ParentGroup = top }));
+            AddGroupElements(top, elements);
+            BuiltElements = elements;
+            descriptor.GetSummaryDescriptors();
+        }
+
+        private void FillGroup(Group group, List<Record> records, int level, Dictionary<string, bool> expandedStates)
+        {
+            GridTableDescriptor descriptor = GridTableDescriptor;
+            if (level >= descriptor.GroupedColumns.Count)
+            {
+                foreach (Record record in records)
+                {
+                    record.ParentGroup = group;
+                    record.DisplayElement = new GridRecordRow(new RecordRowsPart(record));
+                    group.Records.Add(record);
+                }
+                return;
+            }
+
+            string groupedColumn = descriptor.GroupedColumns[level].Name;
+            GridColumnDescriptor column = descriptor.Columns[groupedColumn] ?? descriptor.Columns.FindByMappingName(groupedColumn);
+            string mappingName = column != null ? column.MappingName : groupedColumn;
+            foreach (IGrouping<string, Record> categoryRecords in records
+                         .GroupBy(record => Convert.ToString(record.GetValue(mappingName)))
+                         .OrderBy(item => item.Key, StringComparer.CurrentCulture))
+            {
+                var child = new GridGroup
+                {
+                    Grid = m_Grid, Name = mappingName, GroupLevel = level + 1, ParentGroup = group, ParentTable = this,
+                    Category = categoryRecords.First().GetValue(mappingName)
+                };
+                bool expanded;
+                if (expandedStates.TryGetValue(GroupKey(child), out expanded))
+                    child.IsExpanded = expanded;
+                group.Groups.Add(child);
+                FillGroup(child, categoryRecords.ToList(), level + 1, expandedStates);
+            }
+        }
+
+        private void AddGroupElements(Group group, List<Element> elements)
+        {
+            int start = elements.Count;
+            foreach (Group child in group.Groups)
+            {
+                if (m_Grid.ChildGroupOptions.ShowCaption)
+                    elements.Add(new GridCaptionRow(new GridCaptionSection { ParentTable = this, ParentGroup = child }));
+                AddGroupElements(child, elements);
+            }
+            foreach (Record record in group.Records)
+                elements.Add(record.DisplayElement);
+            GridGroupOptionsStyleInfo options = group.GroupLevel == 0 ? m_Grid.TopLevelGroupOptions : m_Grid.ChildGroupOptions;
+            if (options.ShowSummaries)
+                foreach (GridSummaryRowDescriptor summaryRow in GridTableDescriptor.SummaryRows)
+                    elements.Add(new GridSummaryRow(this, group, summaryRow));
+            group.Elements.AddRange(elements.Skip(start));
+        }
+
+        private static string GroupKey(Group group)
+        {
+            return group.ParentGroup == null ? string.Empty : GroupKey(group.ParentGroup) + "/" + group.Name + "=" + Convert.ToString(group.Category);
+        }
+
+        private static Dictionary<string, bool> CollectExpandedStates(Group group)
+        {
+            var states = new Dictionary<string, bool>();
+            if (group == null) return states;
+            var pending = new Stack<Group>(group.Groups);
+            while (pending.Count > 0)
+            {
+                Group current = pending.Pop();
+                states[GroupKey(current)] = current.IsExpanded;
+                foreach (Group child in current.Groups) pending.Push(child);
+            }
+            return states;
+        }
+    }
+
+    public class GridTableControl
+    {
+        private readonly GridGroupingControl m_Grid;
+        internal GridTableControl(GridGroupingControl grid) { m_Grid = grid; }
+
+        public GridModelSelections Selections { get { return m_Grid.Table.TableModel.Selections; } }
+        public GridTableModel Model { get { return m_Grid.Table.TableModel; } }
+
+        /// <summary>The renderer of the cell's type (e.g. one that draws an image).</summary>
+        public GridCellRendererBase GetCellRenderer(int rowIndex, int colIndex)
+        {
+            GridCellModelBase model = m_Grid.Table.TableModel[rowIndex, colIndex].CellModel;
+            return model == null ? null : model.CreateRenderer(m_Grid);
+        }
+    }
+
+    /// <summary>
+    /// A grouping grid: shows the records of its data source in the columns its table descriptor
+    /// names, grouped, with summaries, in a read-only DataGridView (one grid row per shown element).
+    /// </summary>
+    public class GridGroupingControl : UserControl
+    {
+        private object m_DataSource;
+        private GridTable m_Table;
+        private int m_UpdateDepth;
+        private readonly DataGridView m_View;
+
+        public GridGroupingControl()
+        {
+            TableDescriptor = new GridTableDescriptor();
+            TableControl = new GridTableControl(this);
+            m_View = new DataGridView
+            {
+                Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
+                RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect
+            };
+            Controls.Add(m_View);
+            TableDescriptor.Changed += (sender, e) => RefreshView();
+        }
+
+        public GridTableDescriptor TableDescriptor { get; }
+        public GridTableControl TableControl { get; }
+        public GridGroupOptionsStyleInfo TopLevelGroupOptions { get; } = new GridGroupOptionsStyleInfo { CaptionText = "{RecordCount} Items" };
+        public GridGroupOptionsStyleInfo ChildGroupOptions { get; } = new GridGroupOptionsStyleInfo();
+        public GridTableOptionsStyleInfo TableOptions { get { return TableDescriptor.TableOptions; } }
+        public GridTableModel TableModel { get { return Table.TableModel; } }
+        public event GridTableCellStyleInfoEventHandler QueryCellStyleInfo;
+
+        public GridTable Table
+        {
+            get { return m_Table ?? (m_Table = new GridTable(this)); }
+        }
+
+        public object DataSource
+        {
+            get { return m_DataSource; }
+            set
+            {
+                m_DataSource = value;
+                Table.Invalidate();
+                RefreshView();
+            }
+        }
+
+        internal IList GetDataList()
+        {
+            IListSource source = m_DataSource as IListSource;
+            if (source != null) return source.GetList();
+            IList list = m_DataSource as IList;
+            if (list != null) return list;
+            IEnumerable enumerable = m_DataSource as IEnumerable;
+            return enumerable != null ? enumerable.Cast<object>().ToList() : new List<object>();
+        }
+
+        internal void RaiseQueryCellStyleInfo(GridTableCellStyleInfo style)
+        {
+            QueryCellStyleInfo?.Invoke(this, new GridTableCellStyleInfoEventArgs(style));
+        }
+
+        public void BeginUpdate() { m_UpdateDepth++; }
+
+        public void EndUpdate(bool refresh)
+        {
+            if (m_UpdateDepth > 0) m_UpdateDepth--;
+            if (refresh) RefreshView();
+        }
+
+        /// <summary>Fills the view from the shown elements: captions, header, records and summaries.</summary>
+        private void RefreshView()
+        {
+            if (m_UpdateDepth > 0 || m_Table == null || m_Table.Building) return;
+            GridTableDescriptor descriptor = TableDescriptor;
+            List<Element> shown = Table.DisplayElements;
+            m_View.Rows.Clear();
+            m_View.Columns.Clear();
+            m_View.ColumnHeadersVisible = false;
+            int indent = descriptor.GetColumnIndentCount();
+            for (int i = 0; i < descriptor.VisibleColumns.Count; i++)
+            {
+                GridColumnDescriptor column = descriptor.Columns[descriptor.VisibleColumns[i].Name];
+                m_View.Columns.Add(descriptor.VisibleColumns[i].Name, column == null ? string.Empty : column.HeaderText);
+                if (column != null) m_View.Columns[i].Width = column.Width;
+            }
+            if (m_View.Columns.Count == 0) return;
+            foreach (Element element in shown)
+            {
+                var values = new object[m_View.Columns.Count];
+                int rowIndex = element.GetRowIndex();
+                if (element is GridCaptionRow)
+                    values[0] = new string(' ', 2 * element.ChildTableGroupLevel) + (element.ParentGroup.IsExpanded ? "- " : "+ ") +
+                                CaptionText(element.ParentGroup);
+                else
+                    for (int i = 0; i < values.Length; i++)
+                        values[i] = Table.TableModel[rowIndex, indent + i].FormattedText;
+                int added = m_View.Rows.Add(values);
+                if (Table.SelectedRecords.Contains(element.GetRecord()) ||
+                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
+                    m_View.Rows[added].Selected = true;
+            }
+        }
+
+        private static string CaptionText(Group group)
+        {
+            return group.GroupLevel == 0 ? group.GetFilteredRecordCount() + " Items"
+                : Convert.ToString(group.Category) + " - " + group.GetFilteredRecordCount() + " Items";
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            RefreshView();
+        }
+    }
+}
