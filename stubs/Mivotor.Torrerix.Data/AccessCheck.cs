@@ -14,22 +14,7 @@ namespace Mivotor.Torrerix.Data
         public static void CheckPrivilege(IDataItem item, string privilege)
         {
             if (!GrantedPrivileges.Contains(privilege))
-                throw new MissingPrivilegeException(privilege, item);
+                throw new MissingPrivilegeException(privilege);
         }
-    }
-}
-
-namespace Mivotor.Torrerix.Common.UserManagement.Core
-{
-    public class MissingPrivilegeException : Exception
-    {
-        public MissingPrivilegeException(string privilege, object item)
-            : base(string.Format("The privilege '{0}' is needed for '{1}'.", privilege,
-                (item as Mivotor.Torrerix.Data.IDataItem)?.Name ?? Convert.ToString(item)))
-        {
-            Privilege = privilege;
-        }
-
-        public string Privilege { get; }
     }
 }
