@@ -42,6 +42,16 @@ namespace Mivotor.Torrerix.DDK
         ITypeString CreateString(int length);
         /// <summary>The driver asks the host to take it offline.</summary>
         void Disconnect();
+        IChannel CreateChannel(string name, string helpText, ITypeDouble signalType);
+        IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name);
+        /// <summary>Connects the driver to a port another driver provides (by link name); null when there is none.</summary>
+        IPort AllocatePort(IPortUsingDriver driver, PortTypes type, string link);
+        string GetInstrumentName(InstrumentID instrument);
+        /// <summary>Asks for a property of another device; the callback gets the value (or Found false).</summary>
+        void RequestPropertyValue(string instrument, string symbol, string property, RequestPropertyValueCallback callback);
+        void AuditMessage(AuditLevel level, string text);
+        int? InstrumentMap { get; }
+        ServerVersionInfo ServerVersion { get; }
     }
 
     public interface IFractionCollection : IDevice

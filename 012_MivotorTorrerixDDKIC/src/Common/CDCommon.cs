@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Torrerix.DDK.Device;
 
 namespace Mivotor.Torrerix.DDK.IC.Common
 {

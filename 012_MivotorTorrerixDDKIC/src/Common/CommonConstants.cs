@@ -69,7 +69,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         public const string TtlOn = "On";
         public const string TtlOff = "Off";
         public const string Intransit = "Intransit";
-        public const string NotAvailable = "n.a.";
+        public const ushort NotAvailable = ushort.MaxValue;
 
         /// <summary>
         /// Results of the firmware download steps.

@@ -13,6 +13,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
     using Mivotor.Torrerix.DDK.IC.Common.Communication;
     using Mivotor.Torrerix.DDK.IC.Common.Properties;
     using Mivotor.Torrerix.Symbols;
+    using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 
     /// <summary>
     /// Static helpers shared by the instrument modules: error text, property creation, struct

@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Torrerix.DDK.Device;
 namespace Mivotor.Torrerix.DDK.IC.Common
 {
     /// <summary>

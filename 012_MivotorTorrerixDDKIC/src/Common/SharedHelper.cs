@@ -186,6 +186,11 @@ namespace Mivotor.Torrerix.DDK.IC.Common
         /// 0: fromValue equals toValue
         /// 1: fromValue greater than toValue
         /// </returns>
+        public static int Compare(this float fromValue, double toValue, int digits)
+        {
+            return Compare((double)fromValue, toValue, digits);
+        }
+
         public static int Compare(this double fromValue, double toValue, int digits)
         {
             var e = GetEpsilonFromDigits(digits);

@@ -490,7 +490,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         public static List<byte[]> GetSlopeSimulationData(List<byte[]> list,
                                              IDictionary<CalibrationId, FirmwareByteCommandData<FirmwareCalibrationData>> commandsData,
                                              CalibrationId calibrationId,
-                                             IList<float> newCurrents, FirmwareCalibrationData[] histories)
+                                             IList<float> newCurrents, params FirmwareCalibrationData[] histories)
         {
             CalibrationId slopeHistoryId = calibrationId.GetSlopeHistoryId(CalibrationHistory.Current);
             return GetSimulatedData(list, commandsData, slopeHistoryId, newCurrents, histories);

@@ -8,6 +8,7 @@ using System.ServiceModel;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using CmHelpers;
 using CCommonConstants = Mivotor.Torrerix.DDK.IC.Common.CommonConstants;
 

@@ -1,13 +1,10 @@
-using CmSymbols;
 using CmHelpers;
 
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
-using Mivotor.Torrerix.Shared;
 using Mivotor.Torrerix.Symbols;
 using Mivotor.Torrerix.DDK.IC.Common.Properties;
 
-using CmSymbolsExtensions;
 
 namespace Mivotor.Torrerix.DDK.IC.CommonV2 {
 	/// <summary>

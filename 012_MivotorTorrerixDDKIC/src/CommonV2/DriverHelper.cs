@@ -10,6 +10,7 @@ using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using CmHelpers;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using Mivotor.Torrerix.DDK.IC.Common.Properties;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections;

@@ -1497,7 +1497,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             // With a pump flow port user, the flow property reports these messages instead.
             if (PumpFlowPortUser == null) // Let flow property handle messages if valid
             {
-                RunContext rcState = args.RunContext;
+                IRunContext rcState = args.RunContext;
                 object tmp = rcState.CustomData;
                 int? attemptedCellOnState = Mivotor.Torrerix.DDK.IC.Common.DriverHelper.GetPreflightCellControl(rcState, DetectorNode);
 

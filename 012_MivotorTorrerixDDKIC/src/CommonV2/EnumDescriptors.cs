@@ -122,4 +122,13 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
     {
         Linear = 5
     }
+
+    /// <summary>
+    /// Audit levels for user data: symbols at the daily level, messages at the session level.
+    /// </summary>
+    public enum AuditLevelDDK
+    {
+        Daily = (int)Mivotor.Torrerix.Symbols.AuditLevel.History,
+        Session = (int)Mivotor.Torrerix.Symbols.AuditLevel.Normal
+    }
 }

@@ -9,6 +9,7 @@ using CmHelpers;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using Enumerable = System.Linq.Enumerable;
 using Res = Mivotor.Torrerix.DDK.IC.Common.CommonResources;
 

@@ -10,7 +10,6 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Config
     using System.Security.AccessControl;
     using System.Security.Principal;
     using Common;
-    using CmSymbolsHelpers;
     using static ICS4500Driver.Definitions;
 
     internal class ICS4500Configuration

@@ -205,7 +205,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             /// </summary>
             public byte[] SetCurrent(byte[] data)
             {
-                CommunicationHelper.DefaultSetResponse(data, out m_TempData);
+                CommunicationHelper.DefaultSetResponse(data, ref m_TempData);
                 var packets = new List<byte[]>();
                 GetSimulationData(packets, CommandsData, this.CalibrationId, m_TempData.Value,
                     new[] { m_Current, m_Previous, m_Factory });
@@ -223,7 +223,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             /// </summary>
             public byte[] SetPrevious(byte[] data)
             {
-                return CommunicationHelper.DefaultSetResponse(data, out m_Previous);
+                return CommunicationHelper.DefaultSetResponse(data, ref m_Previous);
             }
 
             public byte[] GetFactory(byte[] data)
@@ -233,7 +233,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
             public byte[] SetFactory(byte[] data)
             {
-                return CommunicationHelper.DefaultSetResponse(data, out m_Factory);
+                return CommunicationHelper.DefaultSetResponse(data, ref m_Factory);
             }
         }
         private readonly AtomCalibrationEmulator m_Emulator = new AtomCalibrationEmulator();

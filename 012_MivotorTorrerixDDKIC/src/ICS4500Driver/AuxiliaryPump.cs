@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Torrerix;
-using Mivotor.Torrerix.DDK.Base.ResourceStrings;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;

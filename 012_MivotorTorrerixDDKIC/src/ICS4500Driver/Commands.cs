@@ -1,7 +1,6 @@
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using System;
 using System.Collections.Generic;
-using Mivotor.Torrerix.DDK.CM.Symbols.Help;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 {

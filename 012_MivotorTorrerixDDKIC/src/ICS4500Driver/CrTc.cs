@@ -4,7 +4,6 @@ using System.Linq;
 using CmHelpers;
 using System.Xml.XPath;
 using Mivotor.Torrerix.Symbols;
-using Mivotor.Torrerix.Interop;
 using Mivotor.Torrerix.DDK.IC.Common;
 
 using Mivotor.Torrerix.DDK.IC.ICS4500Config;

@@ -1,13 +1,5 @@
 using System;
 
-using SymUsb = Mivotor.Symbols;
-using Cfc = Mivotor.Torrerix.CommandInterpreter;
-using CfcComm = Mivotor.Torrerix.Interfaces.Comm;
-using CiCmdParser = Mivotor.Torrerix.CommandInterpreter.CommandParser;
-using CiComm = Mivotor.Torrerix.CommandInterpreter.Comm;
-using CKernel = Mivotor.Torrerix.Kernel;
-using CKernelAccess = Mivotor.Torrerix.DDK.AccessLevelManagement.AccessManagement;
-using CiCommon = Mivotor.Torrerix.Common;
 using Common = Mivotor.Torrerix.DDK.IC.Common;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver

@@ -6,11 +6,9 @@ using System.Linq;
 using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.Symbols;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
-using Mivotor.Torrerix.TypeSystem;
 using Mivotor.Torrerix.DDK.IC.ICS4500Config;
 using Mivotor.Torrerix.DDK.IC.Common;
 using System.Globalization;
-using CmSymbols.Requests;
 using CmHelpers;
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver

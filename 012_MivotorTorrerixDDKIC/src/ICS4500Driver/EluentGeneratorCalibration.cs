@@ -8,6 +8,7 @@ using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
 using Mivotor.Torrerix.Symbols;
+using DriverHelper = Mivotor.Torrerix.DDK.IC.CommonV2.DriverHelper;
 
 
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver

@@ -8,7 +8,6 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     using Mivotor.Torrerix.DDK.IC.ICS4500Config;
     using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
     using Mivotor.Torrerix.Symbols;
-    using Mivotor.Torrerix.Symbols.Extensions;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

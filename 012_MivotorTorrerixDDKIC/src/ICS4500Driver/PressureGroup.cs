@@ -1,5 +1,4 @@
 using CmHelpers;
-using Mivotor.Torrerix.DDK.Device.USBTCPComm;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;

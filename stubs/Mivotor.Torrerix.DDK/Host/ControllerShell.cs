@@ -23,6 +23,8 @@ namespace Mivotor.Torrerix.DDK.Host
             "  broadcast <name>                       e.g. GetFractionTrayDescription\n" +
             "  seqend                                 sequence end\n" +
             "  wait <seconds>                         let time pass (worker threads keep running)\n" +
+            "  ramp <symbol> <start> <end> <minutes>  ramp a double property (flow, concentration)\n" +
+            "  data                                   data points each channel received since its AcquisitionOn\n" +
             "  quit";
 
         private readonly InstrumentController m_Controller;
@@ -31,6 +33,10 @@ namespace Mivotor.Torrerix.DDK.Host
         {
             m_Controller = controller;
         }
+
+        /// <summary>Commands a start program adds (words of the line; true when handled), and their help lines.</summary>
+        public Func<string[], bool> ExtraCommands { get; set; }
+        public string ExtraHelp { get; set; }
 
         public void Run(TextReader input)
         {
@@ -89,8 +95,21 @@ namespace Mivotor.Torrerix.DDK.Host
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(Word(words, 1), CultureInfo.InvariantCulture)));
                     break;
+                case "ramp":
+                    m_Controller.Ramp(Word(words, 1), Word(words, 2), Word(words, 3), double.Parse(Word(words, 4), CultureInfo.InvariantCulture));
+                    break;
+                case "data":
+                    foreach (var channel in m_Controller.Devices.OfType<Channel>())
+                    {
+                        var points = channel.Points;
+                        m_Controller.Print(channel.Name + ": " + points.Count.ToString(CultureInfo.InvariantCulture) + " point(s)" +
+                            (points.Count > 0 ? string.Format(CultureInfo.InvariantCulture, ", last at {0:F0} ms = {1:G6}", points[points.Count - 1].Retention, points[points.Count - 1].Data) : ""));
+                    }
+                    break;
                 default:
-                    m_Controller.Print(Help);
+                    if (ExtraCommands != null && ExtraCommands(words))
+                        break;
+                    m_Controller.Print(Help + (ExtraHelp ?? ""));
                     break;
             }
         }

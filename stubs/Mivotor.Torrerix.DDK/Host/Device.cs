@@ -34,6 +34,74 @@ namespace Mivotor.Torrerix.DDK.Host
         public event PreflightEventHandler OnTransferPreflightToRun;
         public event BroadcastEventHandler OnBroadcast;
         public event SequencePreflightEventHandler OnSequenceEnd;
+        public event BatchPreflightEventHandler OnBatchPreflightBegin;
+        public event BatchPreflightEventHandler OnBatchPreflightEnd;
+        public event RuntimeEventHandler OnSync;
+        public event BroadcastEventHandler OnPreflightBroadcast;
+
+        /// <summary>The device this one is shown under, if any.</summary>
+        public IDevice Owner { get; private set; }
+        public int InstrumentMap { get { return 1; } }
+        public bool ImmediateNotReady { get; set; }
+
+        public void SetOwner(IDevice owner)
+        {
+            Owner = owner;
+        }
+
+        public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type)
+        {
+            return Add(new IntProperty(this, id.ToString(), string.Empty, (IntType)type));
+        }
+
+        public IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble type)
+        {
+            return Add(new DoubleProperty(this, id.ToString(), string.Empty, (DoubleType)type));
+        }
+
+        public IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble type)
+        {
+            return Add(new DoubleProperty(this, name, helpText, (DoubleType)type));
+        }
+
+        public IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName)
+        {
+            var type = new IntType(0, 1);
+            type.AddNamedValue(falseName, 0);
+            type.AddNamedValue(trueName, 1);
+            return CreateProperty(name, helpText, type);
+        }
+
+        public IStruct CreateStruct(string name, string helpText)
+        {
+            return new Struct(this, name, helpText);
+        }
+
+        public IFlowHandler CreateFlowHandler(ITypeDouble flowType, int components, int flags)
+        {
+            return new FlowHandler(this, (DoubleType)flowType, components);
+        }
+
+        /// <summary>Adds a symbol the host made for the device (struct members, flow handler).</summary>
+        internal T AddSymbol<T>(T symbol) where T : Symbol
+        {
+            return Add(symbol);
+        }
+
+        internal void RaiseBatchPreflight(bool begin, BatchPreflightEventArgs args)
+        {
+            (begin ? OnBatchPreflightBegin : OnBatchPreflightEnd)?.Invoke(args);
+        }
+
+        internal void RaiseSync(RuntimeEventArgs args)
+        {
+            OnSync?.Invoke(args);
+        }
+
+        internal void RaisePreflightBroadcast(BroadcastEventArgs args)
+        {
+            OnPreflightBroadcast?.Invoke(args);
+        }
 
         public IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type)
         {

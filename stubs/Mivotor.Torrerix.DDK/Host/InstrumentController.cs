@@ -43,6 +43,8 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public void Init()
         {
+            // The host creates the drivers' ports first; a driver binds its devices to them in Init.
+            (Driver as IPortProvidingDriver)?.InitPorts(this);
             Driver.Init(this);
         }
 
@@ -102,6 +104,47 @@ namespace Mivotor.Torrerix.DDK.Host
             return new StringType(length);
         }
 
+        public IChannel CreateChannel(string name, string helpText, ITypeDouble signalType)
+        {
+            return (IChannel)Add(new Channel(this, name, helpText, (DoubleType)signalType));
+        }
+
+        public IList<InputPort> InputPorts { get; } = new List<InputPort>();
+
+        public IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name)
+        {
+            var port = new InputPort(this, name);
+            InputPorts.Add(port);
+            return port;
+        }
+
+        /// <summary>No other driver runs in this controller, so no port is there to connect to.</summary>
+        public IPort AllocatePort(IPortUsingDriver driver, PortTypes type, string link)
+        {
+            return null;
+        }
+
+        public string GetInstrumentName(InstrumentID instrument)
+        {
+            return instrument.ToString();
+        }
+
+        /// <summary>Answers from this controller's symbols ("symbol.property"); Found is false for others.</summary>
+        public void RequestPropertyValue(string instrument, string symbol, string property, RequestPropertyValueCallback callback)
+        {
+            var found = FindSymbol(symbol + "." + property) as Property;
+            callback(new RequestPropertyValueArgs(found != null, found?.ValueText));
+        }
+
+        public void AuditMessage(AuditLevel level, string text)
+        {
+            Audit(level, "DDK", text);
+        }
+
+        public int? InstrumentMap { get { return 1; } }
+
+        public ServerVersionInfo ServerVersion { get; } = new ServerVersionInfo(7);
+
         private Device Add(Device device)
         {
             m_Devices.Add(device);
@@ -149,8 +192,32 @@ namespace Mivotor.Torrerix.DDK.Host
         /// <summary>Sets a property as a user would, outside a run.</summary>
         public void SetProperty(string name, string value)
         {
+            var context = new RunContext(RunKind.Manual, null);
+            switch (FindSymbol(name))
+            {
+                case DoubleProperty doubleProperty:
+                    doubleProperty.Set(doubleProperty.Type.Parse(value), context);
+                    return;
+                case StringProperty stringProperty:
+                    stringProperty.Set(value, context);
+                    return;
+            }
             var property = FindSymbol(name) as IntProperty ?? throw new ArgumentException("no writable int property " + name);
-            property.Set(property.Type.Parse(value), new RunContext(RunKind.Manual, null));
+            property.Set(property.Type.Parse(value), context);
+        }
+
+        /// <summary>Ramps a double property from start to end over minutes, as a user's ramp outside a run.</summary>
+        public void Ramp(string name, string start, string end, double minutes)
+        {
+            var property = FindSymbol(name) as DoubleProperty ?? throw new ArgumentException("no double property " + name);
+            property.Ramp(property.Type.Parse(start), property.Type.Parse(end), minutes, new RunContext(RunKind.Manual, null), false);
+        }
+
+        /// <summary>Raises the devices' sync event (the run reached a program time).</summary>
+        public void Sync(double minutes)
+        {
+            foreach (var device in m_Devices.ToList())
+                device.RaiseSync(new RuntimeEventArgs(new RetentionTime(minutes, false)));
         }
 
         /// <summary>Runs a command as a user would; arguments as "name=value".</summary>

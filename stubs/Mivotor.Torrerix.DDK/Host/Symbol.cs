@@ -20,8 +20,10 @@ namespace Mivotor.Torrerix.DDK.Host
         public Device Device { get; }
         public string Name { get; }
         public string FullName { get { return Device.Name + "." + Name; } }
-        public string HelpText { get; }
+        public string HelpText { get; set; }
         public AuditLevel AuditLevel { get; set; }
+        /// <summary>Hidden symbols are kept out of the symbol list.</summary>
+        public bool ExcludeFromSymbolTable { get; set; }
 
         /// <summary>One line for the controller's symbol list.</summary>
         public abstract string Describe();
@@ -42,6 +44,22 @@ namespace Mivotor.Torrerix.DDK.Host
         public void LogValue()
         {
             Device.AuditMessage(AuditLevel, Name + " = " + ValueText);
+        }
+
+        public void LogError(string text)
+        {
+            Device.AuditMessage(AuditLevel.Error, Name + ": " + text);
+        }
+
+        public bool RampSyntax { get; set; }
+        public event SetRampEventHandler OnSetRamp;
+        public event SetRampEventHandler OnPreflightSetRamp;
+
+        /// <summary>Raises the ramp handlers (a ramp step of a program, or a user's ramp).</summary>
+        public void RaiseRamp(SetRampEventArgs args, bool preflight)
+        {
+            args.Property = this;
+            (preflight ? OnPreflightSetRamp : OnSetRamp)?.Invoke(args);
         }
 
         protected void Updated()
@@ -66,6 +84,7 @@ namespace Mivotor.Torrerix.DDK.Host
         }
 
         public IntType Type { get; }
+        public ITypeInt DataType { get { return Type; } }
         public int? Value { get; private set; }
         public override string ValueText { get { return Type.Format(Value); } }
 
@@ -108,6 +127,16 @@ namespace Mivotor.Torrerix.DDK.Host
             Updated();
         }
 
+        public void Set(string value, IRunContext context)
+        {
+            RaiseSet(new SetStringPropertyEventArgs { NewValue = value, RunContext = context }, false);
+        }
+
+        public void Preflight(string value, IRunContext context)
+        {
+            RaiseSet(new SetStringPropertyEventArgs { NewValue = value, RunContext = context }, true);
+        }
+
         public override string Describe()
         {
             return FullName + " = " + ValueText + "  text";
@@ -123,6 +152,8 @@ namespace Mivotor.Torrerix.DDK.Host
         }
 
         public IList<Parameter> Parameters { get { return m_Parameters; } }
+        public object CustomData { get; set; }
+        IDevice ICommand.Device { get { return Device; } }
         public event CommandEventHandler OnCommand;
         public event CommandEventHandler OnPreflightCommand;
 
@@ -188,6 +219,8 @@ namespace Mivotor.Torrerix.DDK.Host
         }
 
         public string Name { get; }
+        public bool Required { get; set; }
+        public AuditLevel AuditLevel { get; set; }
 
         internal IParameterValue Parse(string text)
         {
@@ -223,9 +256,11 @@ namespace Mivotor.Torrerix.DDK.Host
             Maximum = maximum;
         }
 
-        public int Minimum { get; }
-        public int Maximum { get; }
+        public int Minimum { get; set; }
+        public int Maximum { get; set; }
         public bool NamedValuesOnly { get; set; }
+        public string Unit { get; set; }
+        public int[] LegalValues { get; set; }
 
         public void AddNamedValue(string name, int value)
         {
@@ -241,7 +276,8 @@ namespace Mivotor.Torrerix.DDK.Host
                 value = named[0].Value;
             else if (!int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
                 throw new ArgumentException("not a number or named value: " + text);
-            if (value < Minimum || value > Maximum || (NamedValuesOnly && m_NamedValues.All(n => n.Value != value)))
+            if (value < Minimum || value > Maximum || (NamedValuesOnly && m_NamedValues.All(n => n.Value != value))
+                || (LegalValues != null && !LegalValues.Contains(value)))
                 throw new ArgumentException("value " + text + " not allowed (" + Describe() + ")");
             return value;
         }
@@ -270,16 +306,37 @@ namespace Mivotor.Torrerix.DDK.Host
             Digits = digits;
         }
 
+        private readonly List<KeyValuePair<string, double>> m_NamedValues = new List<KeyValuePair<string, double>>();
+
         public double Minimum { get; }
-        public double Maximum { get; }
-        public int Digits { get; }
+        public double Maximum { get; set; }
+        public int Digits { get; set; }
         public string Unit { get; set; }
+        public double[] LegalValues { get; set; }
+
+        public void AddNamedValue(string name, double value)
+        {
+            m_NamedValues.Add(new KeyValuePair<string, double>(name, value));
+        }
+
+        public string Format(double? value)
+        {
+            if (value == null)
+                return "(none)";
+            var named = m_NamedValues.Where(n => n.Value == value).Select(n => n.Key).FirstOrDefault();
+            return value.Value.ToString("F" + Math.Max(0, Digits).ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture) +
+                (string.IsNullOrEmpty(Unit) ? "" : " " + Unit) + (named != null ? " (" + named + ")" : "");
+        }
 
         public double Parse(string text)
         {
-            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
+            var named = m_NamedValues.Where(n => string.Equals(n.Key, text, StringComparison.OrdinalIgnoreCase)).ToList();
+            double value;
+            if (named.Count > 0)
+                value = named[0].Value;
+            else if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 throw new ArgumentException("not a number: " + text);
-            if (value < Minimum || value > Maximum)
+            if (value < Minimum || value > Maximum || (LegalValues != null && !LegalValues.Contains(value)))
                 throw new ArgumentException("value " + text + " not allowed (" + Describe() + ")");
             return Math.Round(value, Digits);
         }
@@ -318,6 +375,10 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public RunKind Kind { get; }
         public object CustomData { get; set; }
+        public bool IsManual { get { return Kind == RunKind.Manual; } }
+        public bool IsSample { get; set; }
+        public bool IsReadyCheck { get; set; }
+        public IEnumerable<IProgramStep> ProgramSteps { get; set; } = new List<IProgramStep>();
         public bool IsSemanticCheck { get { return Kind == RunKind.SemanticCheck; } }
         public bool IsPreExecCheck { get { return Kind == RunKind.PreExecCheck; } }
         public bool IsEmergency { get { return Kind == RunKind.Emergency; } }

@@ -1,5 +1,4 @@
 namespace Mivotor.Torrerix.DDK.IC.Common.Properties {
-    using Mivotor.Torrerix.DDK.Base.Resources;
     
     
     /// <summary>

@@ -9,6 +9,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using Mivotor.Torrerix.DDK.IC.Common.Properties;

@@ -183,7 +183,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             // Both helpers read the same buffer, so the packet must be a complete host-to-device
             // layout.
             return new FirmwareCommand(
-                Communication.FirmwareCommandInfo.FromBytes(packet),
+                CommonV2.Communication.FirmwareCommandInfo.FromBytes(packet),
                 CommunicationHelper.GetCommandData(packet));
         }
 

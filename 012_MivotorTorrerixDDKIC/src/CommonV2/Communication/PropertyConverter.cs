@@ -9,7 +9,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
     /// Converts from and into properties.
     /// </summary>
     /// <typeparam name="T">Property type.</typeparam>
-    public class PropertyConverter<T> : IPropertyConverter<T>
+    public class PropertyConverter<T> : IPropertyConverter<T>, IPropertyConverter
     {
         private readonly Func<SetPropertyEventArgs, T> m_FromPropertyConversion;
         private readonly Action<IProperty, T> m_UpdatePropertyAction;
