@@ -1,5 +1,7 @@
 namespace Brimerel.Chromeleon.Sii
 {
+    using Interfaces;
+
     /// <summary>
     /// Internal form keyed by the raw callback arguments, before they are mapped to ISiiInjection.
     /// </summary>

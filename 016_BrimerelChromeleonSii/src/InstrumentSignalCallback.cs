@@ -1,5 +1,7 @@
 namespace Brimerel.Chromeleon.Sii
 {
+    using Interfaces;
+
     /// <summary>
     /// Raised with the signal name when recording starts.
     /// </summary>

@@ -1812,7 +1812,7 @@ namespace Brimerel.Chromeleon.Sii.Implementation
                                         if (!dataPackageDic.ContainsKey(singleSpectraReq.ChannelName))
                                             dataPackageDic[singleSpectraReq.ChannelName] = new List<ISiiSignal3DDataPackage>();
 
-                                        var state = singleSpectralFieldData.State;
+                                        var state = (SiiSignalState)singleSpectralFieldData.State;
                                         // A Finished block that does not reach TotalSpectraCount
                                         // is reported as InAcquisition, so the receiver does not
                                         // treat the channel as complete while spectra are still

@@ -59,7 +59,7 @@ namespace Brimerel.Chromeleon.Sii.Implementation
         {
             SignalUnit = signalData.SignalUnit;
             TimeUnit = signalData.TimeUnit;
-            State = signalData.State;
+            State = (SiiSignalState)signalData.State;
             ErrorMessage = signalData.ErrorMessage;
 
             if (signalData.SignalValues != null && signalData.Times != null)
