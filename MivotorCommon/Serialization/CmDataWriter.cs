@@ -16,6 +16,26 @@ namespace Mivotor.Common.Serialization
         public XmlDocument XmlDocument { get; }
 
         public ICmSerializationTarget Target { get; }
+
+        /// <summary>The object written as a CmData document (its member named after its contract), gzip-compressed UTF-8.</summary>
+        public static byte[] SerializeObjectToCompressedData(object value)
+        {
+            if (value == null)
+                throw new ArgumentNullException(nameof(value));
+
+            var writer = new CmDataWriter();
+            writer.Target.WriteObject(CmDataFormat.ContractName(value.GetType()), value);
+            var bytes = System.Text.Encoding.UTF8.GetBytes(writer.XmlDocument.OuterXml);
+            using (var output = new System.IO.MemoryStream())
+            {
+                using (var gzip = new System.IO.Compression.GZipStream(output, System.IO.Compression.CompressionMode.Compress))
+                {
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+
+                return output.ToArray();
+            }
+        }
     }
 
     internal sealed class CmDataTarget : ICmSerializationTarget

@@ -56,6 +56,21 @@ namespace Mivotor.Common.Utilities
                    (host.IndexOf('.') < 0 || otherHost.IndexOf('.') < 0);
         }
 
+        /// <summary>IsHostMatch for two host names.</summary>
+        public static bool IsHostMatch(string host, string otherHost)
+        {
+            Uri uri, otherUri;
+            return Uri.TryCreate("http://" + host, UriKind.Absolute, out uri) &&
+                   Uri.TryCreate("http://" + otherHost, UriKind.Absolute, out otherUri) &&
+                   IsHostMatch(uri, otherUri);
+        }
+
+        /// <summary>Same host (IsHostMatch) and same scheme, port and path (IsPathMatch).</summary>
+        public static bool IsUriMatch(Uri uri, Uri otherUri)
+        {
+            return uri != null && otherUri != null && IsHostMatch(uri, otherUri) && IsPathMatch(uri, otherUri);
+        }
+
         private static bool IsLocal(string host)
         {
             IPAddress address;
