@@ -137,7 +137,18 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Preview
             UpdateScrollSize();
         }
 
-        private double Scale { get { return m_Previewer.QueryStatusDouble("ZoomFactor") * DeviceDpi / 100.0; } }
+        private float m_Dpi;
+
+        /// <summary>Screen pixels per 1/100 inch of paper at the previewer's zoom factor.</summary>
+        private double Scale
+        {
+            get
+            {
+                if (m_Dpi == 0)
+                    using (Graphics graphics = CreateGraphics()) m_Dpi = graphics.DpiX;
+                return m_Previewer.QueryStatusDouble("ZoomFactor") * m_Dpi / 100.0;
+            }
+        }
 
         private void UpdateScrollSize()
         {

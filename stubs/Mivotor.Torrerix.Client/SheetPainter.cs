@@ -53,7 +53,14 @@ namespace Mivotor.Common.Controls
                     if (cell == null) continue;
                     if (cell.Background.A > 0 && cell.Background.ToArgb() != Color.White.ToArgb())
                         using (var brush = new SolidBrush(cell.Background)) graphics.FillRectangle(brush, rect);
-                    DrawText(graphics, sheet, cell, row, col, rect, x, columns.Item2);
+                }
+            // Text after all backgrounds, so text running on into empty neighbours stays visible.
+            for (int row = rows.Item1; row <= rows.Item2; row++)
+                for (int col = columns.Item1; col <= columns.Item2; col++)
+                {
+                    Cell cell = sheet.GetCell(row, col);
+                    if (cell != null)
+                        DrawText(graphics, sheet, cell, row, col, RectangleF.FromLTRB(x[col], y[row], x[col + 1], y[row + 1]), x, columns.Item2);
                 }
             for (int row = rows.Item1; row <= rows.Item2; row++)
                 for (int col = columns.Item1; col <= columns.Item2; col++)

@@ -324,16 +324,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                             rowsWritten += ExportCaption(
                                 captionRow, sheet, row + rowsWritten, col, iGroupLevel, captionCellList);
 
-                            // the content of a collapsed group is not exported when only the visible part is printed
-                            bool expand = ((options & ConverterOptions.Visible) ==
-                                           ConverterOptions.Visible);
-                            // In visible mode, a collapsed group ends the export of this element
-                            // list at its caption. The rows counted so far are returned.
-                            if (expand && !captionRow.ParentChildTable.IsExpanded)
-                            {
-                                int relativeRowsWritten = rowsWritten - startRow;
-                                return relativeRowsWritten;
-                            }
+                            // the content of a collapsed group is not exported when only the visible part is printed:
+                            // its rows are not among the display elements, and the groups after it still are.
                         }
                         break;
                 }
