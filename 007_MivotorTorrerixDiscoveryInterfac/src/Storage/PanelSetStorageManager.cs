@@ -51,8 +51,7 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Storage
                 throw new ArgumentNullException("match");
             }
 
-            // The cache is never cleared here, so later file changes are not seen by a repeated
-            // match.
+            // The cache is cleared by HandleDirectoryChanged when a panel set file changes.
             lock (m_QueryCache)
             {
                 if (!m_QueryCache.ContainsKey(match))
@@ -72,6 +71,23 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Storage
         protected override XElement GetObjectData(string match)
         {
             return GetPanelSetData(match).ToXElement();
+        }
+
+        /// <summary>
+        /// A change of a panel set file clears the query cache and hands the new listing to the
+        /// subscribers.
+        /// </summary>
+        protected override void HandleDirectoryChanged(DataEventArgs<FileSystemEventArgs[]> e)
+        {
+            if (e.Data.Any(arg => 0 == string.Compare(Path.GetExtension(arg.FullPath),
+                s_Extension, StringComparison.OrdinalIgnoreCase)))
+            {
+                lock (m_QueryCache)
+                {
+                    m_QueryCache.Clear();
+                    ObjectsChangedEventManager.RaiseEvent(new ObjectsChangedEventArgs(QueryObjects("*")), this);
+                }
+            }
         }
 
         protected override void HandleFirstSubscription()
