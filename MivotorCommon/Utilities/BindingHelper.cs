@@ -50,7 +50,7 @@ namespace Mivotor.Common.Utilities
                 {
                     SetCompressionFormat(encoding, format);
                 }
-                catch (MissingMemberException)
+                catch (Exception e) when (e is MissingMemberException || e is NotImplementedException)
                 {
                     // The runtime's binary encoder has no compression (Mono): messages go uncompressed.
                 }
