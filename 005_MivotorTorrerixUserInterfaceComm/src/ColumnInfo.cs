@@ -10,7 +10,6 @@ using Mivotor.Torrerix;
 using Mivotor.Torrerix.UserInterface.IconManagement;
 using System.Resources;
 using System.Diagnostics.CodeAnalysis;
-using Resources = Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager.Resources;
 
 namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 {

@@ -386,8 +386,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
                 foreach (IColumnVisibilityManagement currentColumnInfo in ColumnVisibilityManagement)
                 {
                     // The moved entry goes in before the first entry whose start position reaches
-                    // newIndex. If no position reaches it, it is never inserted and drops out of
-                    // the new list.
+                    // newIndex; if no position reaches it, it is appended after the loop.
                     if (pos >= newIndex && added)
                     {
                         newOrder.Add(columnInfo);
@@ -400,6 +399,10 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
                         int ncol = GetNumberOfVisibleColumns(currentColumnInfo);                        
                         pos += ncol;
                     }
+                }
+                if (added)
+                {
+                    newOrder.Add(columnInfo);
                 }
                 // A new collection replaces the old one, so references to the previous
                 // ColumnVisibilityManagement collection keep the old order.

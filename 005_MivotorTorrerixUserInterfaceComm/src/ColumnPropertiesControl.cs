@@ -479,97 +479,97 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
             // Limits are gathered across all components for one field. An empty component list or
             // an unmatched name gives an empty FieldLimits rather than null.
             FieldLimits limits = new FieldLimits();
-            foreach (IComponent component in components)
+            foreach (Mivotor.Torrerix.Data.IComponent component in components)
             {
                 switch (name)
                 {
-                    case nameof(IComponent.Name):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Name):
                         limits.UpdateLimits(component.Name);
                         break;
 
-                    case nameof(IComponent.Channel):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Channel):
                         limits.UpdateLimits(component.Channel);
                         break;
 
-                    case nameof(IComponent.Group):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Group):
                         limits.UpdateLimits(component.Group);
                         break;
 
-                    case nameof(IComponent.Comment):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Comment):
                         limits.UpdateLimits(component.Comment);
                         break;
 
-                    case nameof(IComponent.StandardMethod):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.StandardMethod):
                         // For some entries the matched name is the component property but the
                         // value is one of its members: StandardMethod uses its Channel, Retention
                         // its Time, Window its Width, and PreviousRetention its injection count.
                         limits.UpdateLimits(component.StandardMethod.Channel);
                         break;
 
-                    case nameof(IComponent.ConcentrationUnit):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.ConcentrationUnit):
                         limits.UpdateLimits(component.ConcentrationUnit);
                         break;
 
-                    case nameof(IComponent.CasId):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.CasId):
                         limits.UpdateLimits(component.CasId);
                         break;
 
-                    case nameof(IComponent.ChemicalFormula):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.ChemicalFormula):
                         limits.UpdateLimits(component.ChemicalFormula);
                         break;
 
-                    case nameof(IComponent.Retention):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Retention):
                         limits.UpdateLimits(component.Retention.Time);
                         break;
 
-                    case nameof(IComponent.Window):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Window):
                         limits.UpdateLimits(component.Window.Width);
                         break;
 
-                    case nameof(IComponent.PreviousRetention):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.PreviousRetention):
                         limits.UpdateLimits(component.PreviousRetention.NumberOfInjectionsForAverageValue);
                         break;
 
                     // Calibration coefficients are keyed by two names joined with an underscore.
                     // For example, "CalibrationType_ManualC2" selects
                     // component.CalibrationType.ManualC2.
-                    case nameof(IComponent.CalibrationType) + "_" +
+                    case nameof(Mivotor.Torrerix.Data.IComponent.CalibrationType) + "_" +
                          nameof(IComponentCalibration.ManualC0):
                         limits.UpdateLimits(component.CalibrationType.ManualC0);
                         break;
 
-                    case nameof(IComponent.CalibrationType) + "_" +
+                    case nameof(Mivotor.Torrerix.Data.IComponent.CalibrationType) + "_" +
                          nameof(IComponentCalibration.ManualC1):
                         limits.UpdateLimits(component.CalibrationType.ManualC1);
                         break;
 
-                    case nameof(IComponent.CalibrationType) + "_" +
+                    case nameof(Mivotor.Torrerix.Data.IComponent.CalibrationType) + "_" +
                          nameof(IComponentCalibration.ManualC2):
                         limits.UpdateLimits(component.CalibrationType.ManualC2);
                         break;
 
-                    case nameof(IComponent.CalibrationType) + "_" +
+                    case nameof(Mivotor.Torrerix.Data.IComponent.CalibrationType) + "_" +
                          nameof(IComponentCalibration.ManualC3):
                         limits.UpdateLimits(component.CalibrationType.ManualC3);
                         break;
 
-                    case nameof(IComponent.Factor):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.Factor):
                         limits.UpdateLimits(component.Factor);
                         break;
 
-                    case nameof(IComponent.LeftLimit):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.LeftLimit):
                         limits.UpdateLimits(component.LeftLimit);
                         break;
 
-                    case nameof(IComponent.RightLimit):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.RightLimit):
                         limits.UpdateLimits(component.RightLimit);
                         break;
 
-                    case nameof(IComponent.RetentionIndex):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.RetentionIndex):
                         limits.UpdateLimits(component.RetentionIndex);
                         break;
 
-                    case nameof(IComponent.MolecularWeight):
+                    case nameof(Mivotor.Torrerix.Data.IComponent.MolecularWeight):
                         limits.UpdateLimits(component.MolecularWeight);
                         break;
 

@@ -22,7 +22,6 @@ using Mivotor.Torrerix.Evaluation.ReportCategories.UnidentifiedPeakGroup;
 using Mivotor.Torrerix.Functionality.DataItemUtilities;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Common.ReportFormula.Categories;
-using Mivotor.Common.ReportFormula.Parser;
 
 namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 {

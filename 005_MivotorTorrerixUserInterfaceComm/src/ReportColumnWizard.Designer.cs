@@ -247,7 +247,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager {
       this.m_SimpleHelpManagerProvider.SetAssociatedHelpTopic(this.m_StatisticsControl, (Mivotor.Torrerix.Help.HelpTopicId)(0));
       resources.ApplyResources(this.m_StatisticsControl, "m_StatisticsControl");
       this.m_StatisticsControl.Name = "m_StatisticsControl";
-      this.m_StatisticsControl.Summary = Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager.Summary.Summaries.All;
+      this.m_StatisticsControl.Summary = Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager.Summaries.All;
       // 
       // ReportColumnWizard
       // 

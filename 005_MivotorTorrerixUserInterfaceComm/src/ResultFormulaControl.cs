@@ -741,27 +741,27 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
         #endregion
 
         private System.ComponentModel.IContainer components;
-        private Common.Controls.SeparatorLine m_FormatSeparatorLine;
+        private Mivotor.Common.Controls.SeparatorLine m_FormatSeparatorLine;
         private FlowLayoutPanel m_FlowLayoutPanel;
         private Panel m_ExpressionPanel;
-        private Common.Controls.SeparatorLine m_FormulaSeparatorLine;
+        private Mivotor.Common.Controls.SeparatorLine m_FormulaSeparatorLine;
         private FormulaTextBox m_FormulaTextBox;
         private Button m_ParameterButton;
         private Button m_HelpButton;
         private Panel m_HeaderPanel;
-        private Common.Controls.SeparatorLine m_HeaderSeparatorLine;
+        private Mivotor.Common.Controls.SeparatorLine m_HeaderSeparatorLine;
         private FormulaTextBox m_HeaderTextBox;
         private System.Windows.Forms.Panel m_UnitPanel;
-        private Common.Controls.SeparatorLine m_UnitSeparatorLine;
+        private Mivotor.Common.Controls.SeparatorLine m_UnitSeparatorLine;
         private FormulaTextBox m_UnitTextBox;
         private System.Windows.Forms.Panel m_FormatPanel;
         private Syncfusion.Windows.Forms.Tools.ComboBoxAdv m_FormatComboBox;
         private System.Windows.Forms.Panel m_ChannelPanel;
-        private Common.Controls.SeparatorLine m_ChannelSeparatorLine;
-        private Common.Controls.SpecialCaseComboBox m_ChannelComboBox;
+        private Mivotor.Common.Controls.SeparatorLine m_ChannelSeparatorLine;
+        private Mivotor.Common.Controls.SpecialCaseComboBox m_ChannelComboBox;
         private System.Windows.Forms.Panel m_ComponentPanel;
-        private Common.Controls.SeparatorLine m_ComponentSeparatorLine;
-        private Common.Controls.SpecialCaseComboBox m_ComponentComboBox;
+        private Mivotor.Common.Controls.SeparatorLine m_ComponentSeparatorLine;
+        private Mivotor.Common.Controls.SpecialCaseComboBox m_ComponentComboBox;
         private ToolTip resultFormulaToolTip;
     }
 }

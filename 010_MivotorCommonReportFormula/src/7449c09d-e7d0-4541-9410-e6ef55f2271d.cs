@@ -61,5 +61,6 @@ namespace Mivotor.Common.ReportFormula
         OperatorDoesNotEndWith, // Does not end with
         OperatorNeg,            // -()
         OperatorNot,            // not
+        Trigger,
     }
 }

@@ -22,7 +22,8 @@ namespace Mivotor.Common.ReportFormula
             Time,
             Boolean,
             Error,
-            Unknown
+            Unknown,
+            Void
         };
 
         private static ReportValue s_True;

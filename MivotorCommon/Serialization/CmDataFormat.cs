@@ -45,10 +45,18 @@ namespace Mivotor.Common.Serialization
         {
             XmlElement element = parent.OwnerDocument.CreateElement(name);
             parent.AppendChild(element);
+            WriteInto(element, value, declaredType, context);
+            return element;
+        }
+
+        /// <summary>Writes a value into an element already made. A contract that is also <see cref="ICmSerializable"/> gets its members and then what its WriteTo writes.</summary>
+        public static void WriteInto(XmlElement element, object value, Type declaredType, CmSerializationContext context)
+        {
+            string name = element.Name;
             if (value == null)
             {
                 element.SetAttribute(NullAttribute, "true");
-                return element;
+                return;
             }
 
             Type type = value.GetType();
@@ -56,24 +64,24 @@ namespace Mivotor.Common.Serialization
             {
                 element.SetAttribute(ValueAttribute, FormatValue(value));
             }
-            else if (value is ICmSerializable serializable)
+            else if (IsContract(type) || value is ICmSerializable)
             {
                 WriteTypeName(element, type, declaredType);
-                serializable.WriteTo(new CmDataTarget(element, context));
-            }
-            else if (IsContract(type))
-            {
-                WriteTypeName(element, type, declaredType);
-                foreach (var member in Members(type))
+                if (IsContract(type))
                 {
-                    Write(element, member.Name, member.GetValue(value), member.Type, context);
+                    foreach (var member in Members(type))
+                    {
+                        Write(element, member.Name, member.GetValue(value), member.Type, context);
+                    }
                 }
+                (value as ICmSerializable)?.WriteTo(new CmDataTarget(element, context));
                 var extension = (value as ICmExtensibleDataObject)?.ExtensionData;
                 if (extension != null)
                 {
                     foreach (XmlElement unknown in extension.Members)
                     {
-                        element.AppendChild(element.OwnerDocument.ImportNode(unknown, true));
+                        if (Child(element, unknown.Name) == null)
+                            element.AppendChild(element.OwnerDocument.ImportNode(unknown, true));
                     }
                 }
             }
@@ -90,7 +98,6 @@ namespace Mivotor.Common.Serialization
                 throw new SerializationException(String.Format(CultureInfo.InvariantCulture,
                     "Member '{0}': type {1} is not serializable as CmData", name, type.FullName));
             }
-            return element;
         }
 
         private static void WriteTypeName(XmlElement element, Type type, Type declaredType)
@@ -119,18 +126,17 @@ namespace Mivotor.Common.Serialization
                 return ParseValue(element.GetAttribute(ValueAttribute), plain, element.Name);
             }
 
+            AddContractKnownTypes(type, context);
             Type actual = ResolveType(element, type, context);
             if (typeof(ICmSerializable).IsAssignableFrom(actual) || IsContract(actual))
             {
+                AddContractKnownTypes(actual, context);
                 object instance = existing != null && existing.GetType() == actual ? existing : Create(actual);
-                if (instance is ICmSerializable serializable)
-                {
-                    serializable.ReadFrom(new CmDataSource(element, context));
-                }
-                else
+                if (IsContract(actual))
                 {
                     ReadMembers(element, instance, context);
                 }
+                (instance as ICmSerializable)?.ReadFrom(new CmDataSource(element, context));
                 return instance;
             }
             if (typeof(IEnumerable).IsAssignableFrom(actual))
@@ -139,6 +145,23 @@ namespace Mivotor.Common.Serialization
             }
             throw new SerializationException(String.Format(CultureInfo.InvariantCulture,
                 "Member '{0}': type {1} is not serializable as CmData", element.Name, actual.FullName));
+        }
+
+        /// <summary>Registers the types named by the <see cref="CmDataContractAttribute.KnownTypes"/> method of the type or its base classes.</summary>
+        private static void AddContractKnownTypes(Type type, CmSerializationContext context)
+        {
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                var contract = t.GetCustomAttribute<CmDataContractAttribute>(false);
+                if (contract == null || String.IsNullOrEmpty(contract.KnownTypes))
+                    continue;
+                MethodInfo method = t.GetMethod(contract.KnownTypes, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (method != null && method.Invoke(null, null) is IEnumerable<Type> known)
+                {
+                    foreach (Type knownType in known)
+                        context.AddKnownType(knownType);
+                }
+            }
         }
 
         private static Type ResolveType(XmlElement element, Type declaredType, CmSerializationContext context)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 
@@ -54,7 +56,7 @@ namespace Mivotor.Common.Serialization
 
         private XmlElement Find(string name, bool required)
         {
-            XmlElement element = CmDataFormat.Child(m_Element, name);
+            XmlElement element = String.IsNullOrEmpty(name) ? m_Element : CmDataFormat.Child(m_Element, name);
             if (element == null && required)
                 throw CmDataFormat.MissingMember(name);
             return element;
@@ -107,6 +109,61 @@ namespace Mivotor.Common.Serialization
             XmlElement element = Find(name, true);
             object read = CmDataFormat.Read(element, typeof(T), null, m_Context);
             return read == null ? default(T) : (T)read;
+        }
+    
+        public string Name
+        {
+            get { return m_Element.Name; }
+        }
+
+        public IEnumerable<ICmSerializationSource> SubSources
+        {
+            get { return m_Element.ChildNodes.OfType<XmlElement>().Select(e => (ICmSerializationSource)new CmDataSource(e, m_Context)).ToList(); }
+        }
+
+        public bool ReadString(string name, out string value)
+        {
+            return ReadString(name, out value, true);
+        }
+
+        private bool ReadValue<T>(string name, out T value, bool required)
+        {
+            value = default(T);
+            XmlElement element = Find(name, required);
+            if (element == null)
+                return false;
+            object read = CmDataFormat.Read(element, typeof(T), null, m_Context);
+            if (read != null)
+                value = (T)read;
+            return true;
+        }
+
+        public bool ReadDouble(string name, out double value, bool required)
+        {
+            return ReadValue(name, out value, required);
+        }
+
+        public bool ReadBoolean(string name, out bool value, bool required)
+        {
+            return ReadValue(name, out value, required);
+        }
+
+        public bool ReadInteger(string name, out int value, bool required)
+        {
+            return ReadValue(name, out value, required);
+        }
+
+        public T ReadKnownObject<T>(string name, bool required)
+        {
+            T value;
+            ReadValue(name, out value, required);
+            return value;
+        }
+
+        public T TryReadKnownObject<T>(string name, T defaultValue)
+        {
+            T value;
+            return ReadValue(name, out value, false) ? value : defaultValue;
         }
     }
 }

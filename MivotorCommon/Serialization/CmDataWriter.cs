@@ -52,7 +52,32 @@ namespace Mivotor.Common.Serialization
 
         public void WriteObject(string name, object value)
         {
-            CmDataFormat.Write(m_Element, name, value, typeof(object), m_Context);
+            if (String.IsNullOrEmpty(name))
+                CmDataFormat.WriteInto(m_Element, value, typeof(object), m_Context);
+            else
+                CmDataFormat.Write(m_Element, name, value, typeof(object), m_Context);
+        }
+
+        public void WriteDouble(string name, double value)
+        {
+            CmDataFormat.Write(m_Element, name, value, typeof(double), m_Context);
+        }
+
+        public void WriteBoolean(string name, bool value)
+        {
+            CmDataFormat.Write(m_Element, name, value, typeof(bool), m_Context);
+        }
+
+        public void WriteInteger(string name, int value)
+        {
+            CmDataFormat.Write(m_Element, name, value, typeof(int), m_Context);
+        }
+
+        public ICmSerializationTarget AddSubTarget(string name)
+        {
+            XmlElement element = m_Element.OwnerDocument.CreateElement(name);
+            m_Element.AppendChild(element);
+            return new CmDataTarget(element, m_Context);
         }
     }
 }

@@ -41,6 +41,27 @@ namespace Mivotor.Common.Serialization
 
         /// <summary>Reads a required object member whose <c>type</c> attribute names <typeparamref name="T"/> or a known type.</summary>
         T ReadKnownObject<T>(string name);
+
+        /// <summary>The element's name (the member or sub-target name it was written under).</summary>
+        string Name { get; }
+
+        /// <summary>The element's child elements, each as a source (the sub-targets written with <see cref="ICmSerializationTarget.AddSubTarget"/>).</summary>
+        IEnumerable<ICmSerializationSource> SubSources { get; }
+
+        /// <summary>Reads a required string member.</summary>
+        bool ReadString(string name, out string value);
+
+        bool ReadDouble(string name, out double value, bool required);
+
+        bool ReadBoolean(string name, out bool value, bool required);
+
+        bool ReadInteger(string name, out int value, bool required);
+
+        /// <summary>Reads a member as <typeparamref name="T"/> or a known type; an empty name reads this element itself. A missing optional member gives default(T).</summary>
+        T ReadKnownObject<T>(string name, bool required);
+
+        /// <summary>Reads a member as <typeparamref name="T"/> or a known type; <paramref name="defaultValue"/> when it is missing.</summary>
+        T TryReadKnownObject<T>(string name, T defaultValue);
     }
 
     /// <summary>Writes the members of one CmData element.</summary>
@@ -53,8 +74,17 @@ namespace Mivotor.Common.Serialization
         /// <summary>Writes the XML element the reader stands on as the member's content.</summary>
         void WriteXmlData(string name, XmlReader reader);
 
-        /// <summary>Writes a value, list, <see cref="ICmSerializable"/> or <see cref="CmDataContractAttribute"/> object.</summary>
+        /// <summary>Writes a value, list, <see cref="ICmSerializable"/> or <see cref="CmDataContractAttribute"/> object; an empty name writes into this element itself.</summary>
         void WriteObject(string name, object value);
+
+        void WriteDouble(string name, double value);
+
+        void WriteBoolean(string name, bool value);
+
+        void WriteInteger(string name, int value);
+
+        /// <summary>Adds a child element named <paramref name="name"/> (several may share a name) and returns a target writing into it.</summary>
+        ICmSerializationTarget AddSubTarget(string name);
     }
 
     /// <summary>A <see cref="CmDataContractAttribute"/> type that keeps the members it does not know on a round trip.</summary>
