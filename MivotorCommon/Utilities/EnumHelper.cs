@@ -15,7 +15,7 @@ namespace Mivotor.Common.Utilities
         }
 
         /// <summary>The text of the value's DescriptionAttribute, else the value's name.</summary>
-        public static string GetEnumDescription(Enum value)
+        public static string GetEnumDescription(this Enum value)
         {
             var description = GetEnumAttribute(value, typeof(DescriptionAttribute)) as DescriptionAttribute;
             return description != null ? description.Description : value.ToString();

@@ -53,6 +53,14 @@ namespace Mivotor.Torrerix.Common.UserManagement.Logon
     {
         /// <summary>Whether users sign on by user name (true) or are known by their full names.</summary>
         public static bool IsUserModeEnabled { get; set; } = true;
+
+        /// <summary>The user signed on; the host sets it at logon. Nobody signed on holds no privilege.</summary>
+        public static LogonUserData CurrentUser { get; set; }
+
+        public static bool HasPrivilege(string privilegeId)
+        {
+            return CurrentUser != null && CurrentUser.LogonRole != null && CurrentUser.LogonRole.HasPrivilege(privilegeId);
+        }
     }
 }
 

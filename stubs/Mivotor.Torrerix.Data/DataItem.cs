@@ -173,7 +173,7 @@ namespace Mivotor.Torrerix.Data
         public StringValue ProcessingMethodName { get; set; } = new StringValue();
         public StringValue ReplicateId { get; set; } = new StringValue();
         public void ResetAcquisitionState(bool implicitUpdate = false) { }
-        public ISignalList Signals { get { return null; } }
+        public ISignalList Signals { get; set; }
         public ITransactionLogEntry SingleInjectionLockLogEntry { get { return null; } }
         public bool SingleInjectionLocked { get; set; }
         public ISpectralFieldList SpectralFields { get { return null; } }

@@ -133,10 +133,20 @@ namespace Mivotor.Torrerix.Data
         ISequence Sequence { get; }
     }
 
-    public interface ISequence : IParentItem { }
-    public interface IPeak : IDataItem { }
+    public interface ISequence : IParentItem
+    {
+        IEnumerable<IInjection> Injections { get; }
+    }
+    public interface IPeak : IDataItem
+    {
+        IComponent AssignedComponent { get; }
+        IChromatogram Chromatogram { get; }
+    }
     public interface IInstrumentMethod : IDataItem { }
-    public interface IProcessingMethod : IDataItem { }
+    public interface IProcessingMethod : IDataItem
+    {
+        IComponentList Components { get; }
+    }
     public interface ISpectraLibrary : IDataItem { }
     public interface IDataPresentationLayout : IDataItem { }
 
@@ -150,12 +160,18 @@ namespace Mivotor.Torrerix.Data
     public interface IAuditTrail { }
     public interface ICustomFieldValueCollection { }
     public interface IMSRawItemList { }
-    public interface ISignalList { }
+    public interface ISignalList : IEnumerable<ISignal>
+    {
+        bool TryGetValue(string name, out ISignal signal);
+    }
     public interface ISpectralFieldList { }
     public interface ITransactionLogEntry { }
     public interface ICm6HistoryEntry { }
     public interface IItemList { }
-    public interface IDataSource { }
+    public interface IDataSource
+    {
+        Configuration.DataSourceType Type { get; }
+    }
     public interface IRawDataStatistic { }
     public interface IDataSourceHost { }
     public interface IItemAuditTrailEntry { }

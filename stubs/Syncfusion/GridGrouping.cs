@@ -11,10 +11,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Syncfusion.Collections.BinaryTree;
 using Syncfusion.Grouping;
+using Syncfusion.Windows.Forms.Grid;
 
 namespace Syncfusion.Windows.Forms.Grid.Grouping
 {
-    public enum GridTableCellType { AnyCell, RecordFieldCell, ColumnHeaderCell, GroupCaptionCell, SummaryFieldCell, SummaryRowHeaderCell, EmptyCell }
+    public enum GridTableCellType { AnyCell, RecordFieldCell, ColumnHeaderCell, GroupCaptionCell, SummaryFieldCell, SummaryRowHeaderCell, EmptyCell, AlternateRecordFieldCell }
 
     /// <summary>A collection that tells its owner when it changes.</summary>
     public class DescriptorCollection<T> : Collection<T>
@@ -56,6 +57,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public delegate void GridTableCellStyleInfoEventHandler(object sender, GridTableCellStyleInfoEventArgs e);
 
+    public class GridQueryCustomSummaryEventArgs : EventArgs
+    {
+        public GridQueryCustomSummaryEventArgs(SummaryDescriptor summaryDescriptor) { SummaryDescriptor = summaryDescriptor; }
+        public SummaryDescriptor SummaryDescriptor { get; }
+    }
+
+    public delegate void GridQueryCustomSummaryEventHandler(object sender, GridQueryCustomSummaryEventArgs e);
+
     /// <summary>The cell styles of one kind of grid row.</summary>
     public class GridAppearance
     {
@@ -75,6 +84,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int SummaryRowHeight { get; set; } = 20;
         public int ColumnHeaderRowHeight { get; set; } = 22;
         public int CaptionRowHeight { get; set; } = 22;
+        public int RowHeaderWidth { get; set; } = 20;
+        public int DefaultColumnWidth { get; set; } = 100;
+        public GridSelectionFlags AllowSelection { get; set; } = GridSelectionFlags.Any;
+        public SelectionMode ListBoxSelectionMode { get; set; } = SelectionMode.None;
+        public GridListBoxSelectionCurrentCellOptions ListBoxSelectionCurrentCellOptions { get; set; }
     }
 
     public class GridGroupOptionsStyleInfo
@@ -82,6 +96,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public string CaptionText { get; set; } = "{CategoryCaption}: {Category} - {RecordCount} Items";
         public bool ShowCaption { get; set; } = true;
         public bool ShowSummaries { get; set; } = true;
+        public bool ShowAddNewRecordBeforeDetails { get; set; }
     }
 
     public interface IGridGroupOptionsSource
@@ -211,6 +226,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         {
             get { return this.FirstOrDefault(column => string.Equals(column.Name, name, StringComparison.Ordinal)); }
         }
+
+        public bool Contains(string name) { return this[name] != null; }
     }
 
     public class GridSummaryRowDescriptor : IDisposable
@@ -256,6 +273,20 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridRelationDescriptorCollection Relations { get; } = new GridRelationDescriptorCollection();
         public GridTableOptionsStyleInfo TableOptions { get; } = new GridTableOptionsStyleInfo();
         public GridAppearance Appearance { get; } = new GridAppearance();
+        public FieldDescriptorCollection UnboundFields { get; } = new FieldDescriptorCollection();
+        /// <summary>The name of the last column that stays in place when the grid scrolls sideways; empty for none.</summary>
+        public string FrozenColumn { get; set; } = string.Empty;
+        public bool AllowEdit { get; set; } = true;
+        public bool AllowNew { get; set; } = true;
+        public bool AllowRemove { get; set; } = true;
+        public bool ForceEmptyColumns { get; set; }
+
+        /// <summary>The index among the visible columns of grid column <paramref name="colIndex"/> (counted with the indent columns); -1 outside them.</summary>
+        public int ColIndexToField(int colIndex)
+        {
+            int index = colIndex - GetColumnIndentCount();
+            return index >= 0 && index < VisibleColumns.Count ? index : -1;
+        }
 
         /// <summary>The grid columns before the first visible column: the row header and one per grouping level.</summary>
         public int GetColumnIndentCount() { return 1 + GroupedColumns.Count; }
@@ -337,11 +368,32 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     public class GridNestedTable : NestedTable { }
 
     /// <summary>The cell styles of the shown rows: row 1 is the first shown element, column 0 the row header.</summary>
+    public class GridCurrentCell
+    {
+        internal GridCurrentCell(int rowIndex, int colIndex) { RowIndex = rowIndex; ColIndex = colIndex; }
+        public int RowIndex { get; }
+        public int ColIndex { get; }
+    }
+
+    /// <summary>The column widths of a grid; ResizeToFit sizes the shown columns to their content.</summary>
+    public class GridColWidths
+    {
+        private readonly GridTable m_Table;
+        internal GridColWidths(GridTable table) { m_Table = table; }
+
+        public void ResizeToFit(GridRangeInfo range, GridResizeToFitOptions options)
+        {
+            m_Table.ResizeColumnsToFit();
+        }
+    }
+
     public class GridTableModel : GridModel
     {
         private readonly GridTable m_Table;
 
-        internal GridTableModel(GridTable table) { m_Table = table; }
+        internal GridTableModel(GridTable table) { m_Table = table; ColWidths = new GridColWidths(table); }
+
+        public GridColWidths ColWidths { get; }
 
         public GridTableCellStyleInfo this[int rowIndex, int colIndex]
         {
@@ -363,6 +415,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         protected override TableDescriptor GetTableDescriptor() { return m_Grid.TableDescriptor; }
+        internal void ResizeColumnsToFit() { m_Grid.ResizeColumnsToFit(); }
         public new GridTableDescriptor TableDescriptor { get { return m_Grid.TableDescriptor; } }
         private GridTableDescriptor GridTableDescriptor { get { return m_Grid.TableDescriptor; } }
         public GridTableModel TableModel { get; }
@@ -487,7 +540,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             elements.Add(new GridColumnHeaderRow(new GridColumnHeaderSection { ParentTable = this, ParentGroup = top }));
             AddGroupElements(top, elements);
             BuiltElements = elements;
-            descriptor.GetSummaryDescriptors();
+            foreach (SummaryDescriptor summary in descriptor.GetSummaryDescriptors())
+                if (summary.SummaryType == SummaryType.UserDefinedSummary)
+                    m_Grid.RaiseQueryCustomSummary(summary);
         }
 
         private void FillGroup(Group group, List<Record> records, int level, Dictionary<string, bool> expandedStates)
@@ -568,6 +623,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         internal GridTableControl(GridGroupingControl grid) { m_Grid = grid; }
 
         public GridModelSelections Selections { get { return m_Grid.Table.TableModel.Selections; } }
+        public bool WantEnterKey { get; set; } = true;
+        public bool WantEscapeKey { get; set; } = true;
+
+        /// <summary>The cell the user stands on (grid column index counted with the indent columns).</summary>
+        public GridCurrentCell CurrentCell { get { return new GridCurrentCell(m_Grid.CurrentRowIndex, m_Grid.CurrentColIndex); } }
         public GridTableModel Model { get { return m_Grid.Table.TableModel; } }
 
         /// <summary>The renderer of the cell's type (e.g. one that draws an image).</summary>
@@ -587,6 +647,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private object m_DataSource;
         private GridTable m_Table;
         private int m_UpdateDepth;
+        private bool m_Refreshing;
         private readonly DataGridView m_View;
 
         public GridGroupingControl()
@@ -600,6 +661,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             };
             Controls.Add(m_View);
             TableDescriptor.Changed += (sender, e) => RefreshView();
+            m_View.SelectionChanged += OnViewSelectionChanged;
         }
 
         public GridTableDescriptor TableDescriptor { get; }
@@ -607,6 +669,39 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridGroupOptionsStyleInfo TopLevelGroupOptions { get; } = new GridGroupOptionsStyleInfo { CaptionText = "{RecordCount} Items" };
         public GridGroupOptionsStyleInfo ChildGroupOptions { get; } = new GridGroupOptionsStyleInfo();
         public GridTableOptionsStyleInfo TableOptions { get { return TableDescriptor.TableOptions; } }
+        public GridGroupOptionsStyleInfo NestedTableGroupOptions { get; } = new GridGroupOptionsStyleInfo();
+        public bool WantTabKey { get; set; } = true;
+        public bool AutoPopulateRelations { get; set; } = true;
+        public bool ShowNestedPropertiesFields { get; set; } = true;
+        public bool IsDynamicData { get; set; }
+        public string VersionInfo { get; set; }
+        public OfficeScrollBars GridOfficeScrollBars { get; set; }
+        public GridVisualStyles GridVisualStyles { get; set; }
+        public bool Office2007ScrollBars { get; set; }
+        public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
+
+        internal int CurrentRowIndex { get { return m_View.CurrentCell == null ? -1 : m_View.CurrentCell.RowIndex; } }
+        internal int CurrentColIndex
+        {
+            get { return m_View.CurrentCell == null ? -1 : TableDescriptor.GetColumnIndentCount() + m_View.CurrentCell.ColumnIndex; }
+        }
+
+        internal void ResizeColumnsToFit()
+        {
+            m_View.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+        }
+
+        /// <summary>With list-box selection on, the rows the user selects are the table's selected records.</summary>
+        private void OnViewSelectionChanged(object sender, EventArgs e)
+        {
+            if (m_Refreshing || TableOptions.ListBoxSelectionMode == SelectionMode.None || m_Table == null) return;
+            Table.SelectedRecords.Clear();
+            foreach (DataGridViewRow row in m_View.SelectedRows)
+            {
+                Record record = row.Tag as Record;
+                if (record != null) Table.SelectedRecords.Add(record);
+            }
+        }
         public GridTableModel TableModel { get { return Table.TableModel; } }
         public event GridTableCellStyleInfoEventHandler QueryCellStyleInfo;
 
@@ -636,6 +731,14 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             return enumerable != null ? enumerable.Cast<object>().ToList() : new List<object>();
         }
 
+        /// <summary>Asked for each user-defined summary when the table is built, so the handler can set its CreateSummaryMethod.</summary>
+        public event GridQueryCustomSummaryEventHandler QueryCustomSummary;
+
+        internal void RaiseQueryCustomSummary(SummaryDescriptor summary)
+        {
+            QueryCustomSummary?.Invoke(this, new GridQueryCustomSummaryEventArgs(summary));
+        }
+
         internal void RaiseQueryCellStyleInfo(GridTableCellStyleInfo style)
         {
             QueryCellStyleInfo?.Invoke(this, new GridTableCellStyleInfoEventArgs(style));
@@ -653,6 +756,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private void RefreshView()
         {
             if (m_UpdateDepth > 0 || m_Table == null || m_Table.Building) return;
+            m_Refreshing = true;
+            try { FillView(); }
+            finally { m_Refreshing = false; }
+        }
+
+        private void FillView()
+        {
             GridTableDescriptor descriptor = TableDescriptor;
             List<Element> shown = Table.DisplayElements;
             m_View.Rows.Clear();
@@ -677,6 +787,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     for (int i = 0; i < values.Length; i++)
                         values[i] = Table.TableModel[rowIndex, indent + i].FormattedText;
                 int added = m_View.Rows.Add(values);
+                m_View.Rows[added].Tag = element.GetRecord();
                 if (Table.SelectedRecords.Contains(element.GetRecord()) ||
                     Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
                     m_View.Rows[added].Selected = true;

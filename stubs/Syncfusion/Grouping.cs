@@ -158,6 +158,8 @@ namespace Syncfusion.Grouping
 
         public string Name { get; set; }
         public string MappingName { get; set; }
+        /// <summary>For an unbound field: the fields its value is computed from.</summary>
+        public string ReferencedFields { get; set; }
 
         internal object GetValue(object data)
         {

@@ -50,8 +50,22 @@ namespace Syncfusion.Windows.Forms.Grid
     public enum GridBorderStyle { None, Standard, Solid, Dotted, Dashed, DashDot, DashDotDot }
     public enum GridBorderWeight { ExtraThin, Thin, Medium, Thick, ExtraThick, ExtraExtraThick }
     public enum GridBorderSide { Left, Right, Top, Bottom }
-    public enum GridHorizontalAlignment { Left, Center, Right }
+    public enum GridHorizontalAlignment { Left, Center, Right, General }
     public enum GridVerticalAlignment { Top, Middle, Bottom }
+
+    public enum GridSelectionFlags { None = 0, Row = 1, Column = 2, Table = 4, Cell = 8, Multiple = 16, Any = 31 }
+    public enum GridListBoxSelectionCurrentCellOptions { None = 0, HideCurrentCell = 1, WhiteCurrentCell = 2, MoveCurrentCellWithMouse = 4 }
+    public enum GridResizeToFitOptions { None = 0, IncludeHeaders = 1, NoShrinkSize = 2 }
+
+    /// <summary>Margins inside a cell's border.</summary>
+    public class GridMarginsInfo
+    {
+        public GridMarginsInfo(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public int Left { get; }
+        public int Top { get; }
+        public int Right { get; }
+        public int Bottom { get; }
+    }
 
     public static class GridCellTypeName
     {
@@ -134,9 +148,18 @@ namespace Syncfusion.Windows.Forms.Grid
                 return (Bold ? FontStyle.Bold : 0) | (Italic ? FontStyle.Italic : 0) |
                        (Underline ? FontStyle.Underline : 0) | (Strikeout ? FontStyle.Strikeout : 0);
             }
+            set
+            {
+                Bold = (value & FontStyle.Bold) != 0;
+                Italic = (value & FontStyle.Italic) != 0;
+                Underline = (value & FontStyle.Underline) != 0;
+                Strikeout = (value & FontStyle.Strikeout) != 0;
+            }
         }
 
-        public Font GdipFont { get { return new Font(Facename, Size, FontStyle); } }
+        public Font GdipFont { get { return new Font(Facename, Size, FontStyle, Unit); } }
+        public GraphicsUnit Unit { get; set; } = GraphicsUnit.Point;
+        public int Orientation { get; set; }
 
         public object Clone() { return MemberwiseClone(); }
     }
@@ -169,6 +192,10 @@ namespace Syncfusion.Windows.Forms.Grid
         public ImageList ImageList { get { return Get<ImageList>("ImageList", null); } set { Set("ImageList", value); } }
         public int ImageIndex { get { return Get("ImageIndex", -1); } set { Set("ImageIndex", value); } }
         public object CellValue { get { return Get<object>("CellValue", null); } set { Set("CellValue", value); } }
+        public bool ReadOnly { get { return Get("ReadOnly", false); } set { Set("ReadOnly", value); } }
+        public bool Enabled { get { return Get("Enabled", true); } set { Set("Enabled", value); } }
+        public Image BackgroundImage { get { return Get<Image>("BackgroundImage", null); } set { Set("BackgroundImage", value); } }
+        public GridMarginsInfo BorderMargins { get { return Get<GridMarginsInfo>("BorderMargins", null); } set { Set("BorderMargins", value); } }
         public GridCellModelBase CellModel { get { return Get<GridCellModelBase>("CellModel", null); } set { Set("CellModel", value); } }
 
         /// <summary>The cell's text: set directly, or else its value formatted.</summary>

@@ -32,14 +32,32 @@ namespace Mivotor.Torrerix.Common.DataTypes
         }
     }
 
+    /// <summary>A type whose settings can be taken over from another type of its kind.</summary>
+    public interface IUpdatableType
+    {
+        void Update(IType other);
+    }
+
     public interface ITypeNumeric : IType
     {
         string DefaultUnit { get; }
         DiscreteValueCollection<double> DiscreteValues { get; }
     }
 
-    public class TypeNumeric : ITypeNumeric
+    public class TypeNumeric : ITypeNumeric, IUpdatableType
     {
+        /// <summary>The smallest and largest value allowed; null for no limit.</summary>
+        public double? Minimum { get; set; }
+        public double? Maximum { get; set; }
+
+        public void Update(IType other)
+        {
+            var numeric = other as TypeNumeric;
+            if (numeric == null) return;
+            Minimum = numeric.Minimum;
+            Maximum = numeric.Maximum;
+        }
+
         public TypeNumeric() : this("Numeric", string.Empty) { }
         public TypeNumeric(string name, string defaultUnit) { Name = name; DefaultUnit = defaultUnit ?? string.Empty; }
         public string Name { get; set; }
@@ -47,17 +65,25 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public DiscreteValueCollection<double> DiscreteValues { get; } = new DiscreteValueCollection<double>();
         public object Clone()
         {
-            var clone = new TypeNumeric(Name, DefaultUnit);
+            var clone = new TypeNumeric(Name, DefaultUnit) { Minimum = Minimum, Maximum = Maximum };
             clone.DiscreteValues.AddRange(DiscreteValues);
             return clone;
         }
     }
 
-    public class TypeString : IType
+    public class TypeString : IType, IUpdatableType
     {
         public TypeString() { Name = "String"; }
         public string Name { get; set; }
-        public object Clone() { return new TypeString { Name = Name }; }
+        /// <summary>The longest text allowed; null for no limit.</summary>
+        public int? MaxLength { get; set; }
+        public object Clone() { return new TypeString { Name = Name, MaxLength = MaxLength }; }
+
+        public void Update(IType other)
+        {
+            var text = other as TypeString;
+            if (text != null) MaxLength = text.MaxLength;
+        }
     }
 
     public interface IValue
@@ -72,6 +98,8 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public string Value { get; set; }
         public IType ChromeleonType { get; } = new TypeString();
         public override string ToString() { return Value ?? string.Empty; }
+
+        public static explicit operator string(StringValue value) { return value?.Value; }
     }
 
     /// <summary>A number of a numeric type; a value that names a discrete value shows its name.</summary>
@@ -94,6 +122,17 @@ namespace Mivotor.Torrerix.Common.DataTypes
         }
 
         public override string ToString() { return ToString(null, CultureInfo.CurrentCulture); }
+
+        /// <summary>A status value compared with a data status (the injection's Status holds the status number).</summary>
+        public static bool operator ==(NumericValue value, Mivotor.Torrerix.Data.DataStatus status)
+        {
+            return value != null && value.Value.HasValue && value.Value.Value == (double)status;
+        }
+
+        public static bool operator !=(NumericValue value, Mivotor.Torrerix.Data.DataStatus status)
+        {
+            return !(value == status);
+        }
     }
 
     public class DateTimeOffsetValue : IValue
