@@ -175,6 +175,8 @@ namespace Start
                     var subscriptions = ChannelFactory<ISubscriptionManager3>.CreateChannel(binding,
                         new EndpointAddress(server.EndpointFor(Addressing.SubscriptionManager3ServiceUri(host, V2, B3))));
                     subscriptions.UpdateSubscriptions(new ServiceInfo("Start", notifyAddress.ToString(), true, "subscriber"));
+                    // The subscription is one-way: publish only once the server has taken it.
+                    server.Service.WaitForSubscribers(1, TimeSpan.FromSeconds(5));
 
                     var publisher = ChannelFactory<IConfirmingPublisher>.CreateChannel(binding,
                         new EndpointAddress(server.EndpointFor(Addressing.ConfirmingPublisherServiceUri(host, V2, B3))));

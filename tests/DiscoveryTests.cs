@@ -272,6 +272,7 @@ namespace Embedded.Tests
                     var subscriptions = ChannelFactory<ISubscriptionManager2>.CreateChannel(binding,
                         new EndpointAddress(server.EndpointFor(Addressing.SubscriptionManagerServiceUri("labpc", v2, v3))));
                     subscriptions.UpdateSubscriptions(new ServiceInfo("Tests", notifyAddress.ToString(), true, "subscriber"));
+                    Assert.True(server.Service.WaitForSubscribers(1, TimeSpan.FromSeconds(10)));
                     var publisher = ChannelFactory<IConfirmingPublisher>.CreateChannel(binding,
                         new EndpointAddress(server.EndpointFor(Addressing.ConfirmingPublisherServiceUri("labpc", v2, v3))));
 
@@ -389,6 +390,15 @@ namespace Embedded.Tests
             service.Description = "vault";
             Assert.Equal(new[] { ServiceInfoPropertyNames.Registered, ServiceInfoPropertyNames.Description }, changed);
             Assert.True(service.Registered);
+        }
+
+        [Fact]
+        public void PanelSetPropertiesShowLocalizedNamesInTheirOrder()
+        {
+            var set = new SinglePanelSetData { Name = "Set1" };
+            var properties = System.ComponentModel.TypeDescriptor.GetConverter(set).GetProperties(set).Cast<System.ComponentModel.PropertyDescriptor>().ToList();
+            Assert.Equal(new[] { "Name", "ePanels", "Compatible With", "Preferred on" }, properties.Take(4).Select(p => p.DisplayName));
+            Assert.Equal("Set1", properties[0].GetValue(set));
         }
     }
 }

@@ -126,17 +126,29 @@ namespace Mivotor.Torrerix.Discovery.Server
                 factory.CreateChannel().ProcessServiceChanges(Mivotor.Common.Utilities.UriHelper.LocalHostName, change);
                 factory.Close();
             }
-            catch (CommunicationException)
+            catch (Exception e) when (e is CommunicationException || e is TimeoutException)
             {
-                factory.Abort();
-            }
-            catch (TimeoutException)
-            {
+                Console.Error.WriteLine("discovery server: notifying {0} failed: {1}", subscriber.Address, e.Message);
                 factory.Abort();
             }
         }
 
         // --- subscription ---
+
+        /// <summary>The subscribers registered so far (UpdateSubscriptions is one-way: callers wait on this).</summary>
+        public int SubscriberCount
+        {
+            get { lock (m_Lock) return m_Subscribers.Count; }
+        }
+
+        /// <summary>Waits until at least <paramref name="count"/> subscribers are registered.</summary>
+        public bool WaitForSubscribers(int count, TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+            while (SubscriberCount < count && DateTime.UtcNow < end)
+                System.Threading.Thread.Sleep(20);
+            return SubscriberCount >= count;
+        }
 
         public void UpdateSubscriptions(ServiceInfo subscriberInfo)
         {
