@@ -13,7 +13,8 @@ namespace Start
             var driver = new ICS4500Driver();
             if (args.Length > 0)
                 driver.Configuration = File.ReadAllText(args[0]);
-            var controller = new InstrumentController(driver, Console.Out);
+            // The driver polls its status: print a property only when its value changes.
+            var controller = new InstrumentController(driver, Console.Out) { PrintRepeatedValues = false };
             try
             {
                 controller.Init();

@@ -1,4 +1,7 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Mivotor.Torrerix.DDK.Host;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
@@ -8,6 +11,38 @@ namespace Embedded.Tests
 {
     public class ICS4500Tests
     {
+        private static InstrumentController Connected(out ICS4500Driver driver)
+        {
+            driver = new ICS4500Driver();
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            return controller;
+        }
+
+        private static void Close(InstrumentController controller, ICS4500Driver driver)
+        {
+            controller.DisconnectDriver();
+            driver.Exit();
+            driver.Dispose();
+        }
+
+        /// <summary>Waits until the emulated device has answered (its status is polled twice a second).</summary>
+        private static void WaitFor(Func<bool> condition, string what)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out waiting for " + what);
+                Thread.Sleep(50);
+            }
+        }
+
+        private static void WaitForValue(InstrumentController controller, string name, string value)
+        {
+            WaitFor(() => Value(controller, name) == value, name + " = " + value);
+        }
+
         private static string Value(InstrumentController controller, string name)
         {
             return ((Property)controller.FindSymbol(name)).ValueText;
@@ -43,6 +78,91 @@ namespace Embedded.Tests
             Assert.Null(driver.Communication);
             driver.Exit();
             driver.Dispose();
+        }
+
+        [Fact]
+        public void PumpFlowRampPressureLimitsPrimeAndOffReachTheEmulatedPump()
+        {
+            var controller = Connected(out var driver);
+            controller.SetProperty("ICS4500.Flow.Nominal", "1.2");
+            WaitForValue(controller, "ICS4500.Flow", "1.200 ml/min");
+            WaitForValue(controller, "ICS4500.PumpMode", "1 (On)");
+            controller.SetProperty("ICS4500.Pressure.PressureUpperLimit", "3000");
+            WaitForValue(controller, "ICS4500.Pressure.PressureUpperLimit", "3000.00 psi");
+
+            // A ramp keeps its start flow, sent when the run reaches the next sync.
+            controller.Ramp("ICS4500.Flow.Nominal", "1.5", "2.0", 1.0);
+            controller.Sync(0.0);
+            WaitForValue(controller, "ICS4500.Flow", "1.500 ml/min");
+
+            controller.RunCommand("ICS4500.Prime", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.PumpMode", "2 (Prime)");
+            controller.RunCommand("ICS4500.Off", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.PumpMode", "0 (Off)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void DetectorDataReachesTheChannelFromAcquisitionOnUntilOffAndABadWaveformIsRejected()
+        {
+            var controller = Connected(out var driver);
+            controller.SetProperty("CD.CellControl", "Normal");
+            controller.SetProperty("CD.Data_Collection_Rate", "10");
+            WaitForValue(controller, "CD.CellControl", "0 (Normal)");
+            var channel = controller.Devices.OfType<Channel>().Single(c => c.Name == "CD");
+
+            controller.RunCommand("CD.AcquisitionOn", Enumerable.Empty<string>());
+            WaitFor(() => channel.Points.Count >= 5, "CD data points");
+            controller.RunCommand("CD.AcquisitionOff", Enumerable.Empty<string>());
+            Thread.Sleep(300);
+            var stopped = channel.Points.Count;
+            Thread.Sleep(700);
+            Assert.Equal(stopped, channel.Points.Count);
+            // 10 Hz: a point every 100 ms.
+            Assert.Equal(100.0, channel.Points[1].Retention - channel.Points[0].Retention, 3);
+
+            // Two first steps (time 0) without a last step between them.
+            controller.Preflight(RunKind.SemanticCheck, new[]
+            {
+                "ED.Waveform(Time=0,Potential=0.1,LastStep=0,Ramp=0,GainRegion=0,Integration=0)",
+                "ED.Waveform(Time=0,Potential=0.2,LastStep=1,Ramp=0,GainRegion=0,Integration=0)",
+            });
+            Assert.Contains("Abort: Wf no last step", controller.Audits);
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void ColumnTemperatureHeatsUpToANewSetPointAndBecomesReady()
+        {
+            var controller = Connected(out var driver);
+            controller.SetProperty("Column_TC.ReadyTempDelta", "0.5");
+            controller.SetProperty("Column_TC.TemperatureSet", "36.5");
+            WaitForValue(controller, "Column_TC.Status", "0 (Under_temperature)");
+            Assert.Equal("0 (NotReady)", Value(controller, "Column_TC.TemperatureState"));
+            WaitForValue(controller, "Column_TC.TemperatureState", "1 (Ready)");
+            WaitForValue(controller, "Column_TC.TemperatureActual", "36.5 °C");
+            WaitForValue(controller, "Column_TC.Status", "2 (At_setpoint)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void RelaysValvesAndTheInjectValveInputPortFollowTheEmulatedDevice()
+        {
+            var controller = Connected(out var driver);
+            controller.RunCommand("Relay_1.Closed", Enumerable.Empty<string>());
+            controller.RunCommand("TTL_1.Off", Enumerable.Empty<string>());
+            controller.RunCommand("HP_Valve.B", Enumerable.Empty<string>());
+            WaitForValue(controller, "Relay_1.State", "1 (Closed)");
+            WaitForValue(controller, "TTL_1.State", "1 (Off)");
+            WaitForValue(controller, "HP_Valve.ActualState", "1 (B)");
+
+            var injectPort = controller.InputPorts.Single(p => p.Name == "InjectValve");
+            controller.RunCommand("InjectValve.Load", Enumerable.Empty<string>());
+            WaitFor(() => !injectPort.State && injectPort.Updates > 0, "inject valve input off");
+            controller.RunCommand("InjectValve.Inject", Enumerable.Empty<string>());
+            WaitFor(() => injectPort.State, "inject valve input on (remote inject)");
+            Assert.All(controller.InputPorts.Where(p => p.Name.StartsWith("TTL_Input", StringComparison.Ordinal)), p => Assert.False(p.State));
+            Close(controller, driver);
         }
     }
 }

@@ -141,7 +141,10 @@ namespace Mivotor.Torrerix.DDK.Host
             AcquisitionStateProperty = CreateBooleanProperty("AcquisitionState", "Acquisition state", "Off", "On");
             AcquisitionOnCommand = CreateCommand("AcquisitionOn", "Starts data acquisition");
             AcquisitionOffCommand = CreateCommand("AcquisitionOff", "Stops data acquisition");
+            // The host runs the acquisition: on starts a new recording, off ends it and tells the
+            // driver the data is finished.
             AcquisitionOnCommand.OnCommand += args => { lock (m_Points) m_Points.Clear(); };
+            AcquisitionOffCommand.OnCommand += args => OnDataFinished?.Invoke(new DataFinishedEventArgs());
         }
 
         public DoubleType SignalType { get; }
@@ -157,6 +160,7 @@ namespace Mivotor.Torrerix.DDK.Host
         public ICommand AcquisitionOffCommand { get; }
         public string PhysicalQuantity { get; set; }
         public bool NeedsIntegration { get; set; }
+        /// <summary>The driver said no more data comes (until new points arrive).</summary>
         public bool DataFinished { get; private set; }
         public event DataFinishedEventHandler OnDataFinished;
 
@@ -176,6 +180,7 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public void UpdateDataEx(DataPointEx[] data)
         {
+            DataFinished = false;
             int count;
             lock (m_Points)
             {
@@ -192,9 +197,9 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public void NoMoreData()
         {
+            if (!DataFinished)
+                Controller.Print("data " + Name + ": no more data");
             DataFinished = true;
-            Controller.Print("data " + Name + ": no more data");
-            OnDataFinished?.Invoke(new DataFinishedEventArgs());
         }
 
         public void CreateNoiseDriftCalculator(double defaultNoiseLimit, double defaultDriftLimit, double noiseMin, double noiseMax, int noiseDigits,
@@ -219,10 +224,15 @@ namespace Mivotor.Torrerix.DDK.Host
         public string Name { get; }
         public bool State { get; private set; }
 
+        public int Updates { get; private set; }
+
         public void Update(bool state)
         {
+            bool changed = Updates == 0 || state != State;
             State = state;
-            m_Controller.Print("input " + Name + " = " + (state ? "on" : "off"));
+            Updates++;
+            if (changed || m_Controller.PrintRepeatedValues)
+                m_Controller.Print("input " + Name + " = " + (state ? "on" : "off"));
         }
     }
 }

@@ -24,6 +24,7 @@ namespace Mivotor.Torrerix.DDK.Host
             "  seqend                                 sequence end\n" +
             "  wait <seconds>                         let time pass (worker threads keep running)\n" +
             "  ramp <symbol> <start> <end> <minutes>  ramp a double property (flow, concentration)\n" +
+            "  sync <minutes>                         the run reaches that program time (sync event)\n" +
             "  data                                   data points each channel received since its AcquisitionOn\n" +
             "  quit";
 
@@ -94,6 +95,9 @@ namespace Mivotor.Torrerix.DDK.Host
                     break;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(Word(words, 1), CultureInfo.InvariantCulture)));
+                    break;
+                case "sync":
+                    m_Controller.Sync(double.Parse(Word(words, 1), CultureInfo.InvariantCulture));
                     break;
                 case "ramp":
                     m_Controller.Ramp(Word(words, 1), Word(words, 2), Word(words, 3), double.Parse(Word(words, 4), CultureInfo.InvariantCulture));

@@ -32,6 +32,9 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public bool Connected { get; private set; }
 
+        /// <summary>False: a property update is printed only when its value changed (drivers that poll).</summary>
+        public bool PrintRepeatedValues { get; set; } = true;
+
         /// <summary>Set once the driver asked to be disconnected and the controller has done so.</summary>
         public ManualResetEvent DisconnectedByDriver { get; } = new ManualResetEvent(false);
 

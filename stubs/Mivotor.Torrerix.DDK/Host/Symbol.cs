@@ -62,9 +62,15 @@ namespace Mivotor.Torrerix.DDK.Host
             (preflight ? OnPreflightSetRamp : OnSetRamp)?.Invoke(args);
         }
 
+        private string m_PrintedValue;
+
         protected void Updated()
         {
-            Device.Controller.Print(FullName + " = " + ValueText);
+            var text = ValueText;
+            if (!Device.Controller.PrintRepeatedValues && text == m_PrintedValue)
+                return;
+            m_PrintedValue = text;
+            Device.Controller.Print(FullName + " = " + text);
         }
 
         protected void RaiseSet(SetPropertyEventArgs args, bool preflight)
