@@ -26,7 +26,7 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Addressing
             return FindServer(server).OpenDxControlChannel(callback);
         }
 
-        /// <summary>A channel to the named instrument of the server.</summary>
+        /// <summary>A channel to the named instrument of the server; like a WCF channel it is made without calling the server, its calls fail while the server is down.</summary>
         public static IWcfInstrument PreferredInstrumentChannel(string server, string instrumentName)
         {
             var instrument = FindServer(server).GetInstrument(instrumentName);
@@ -46,7 +46,6 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Addressing
                 throw new EndpointNotFoundException("No instrument server on " + server + ".");
             }
 
-            found.CheckUp();
             return found;
         }
     }

@@ -683,9 +683,10 @@ namespace Mivotor.Torrerix.Instruments.Server
                 Raise("BroadcastInjectResponse", null, injection);
                 lock (m_Lock)
                 {
-                    foreach (var channel in Definition.Channels.Where(c => !c.Is3D && method != null && method.AcquiredChannels.Contains(c.Name, StringComparer.OrdinalIgnoreCase)))
+                    foreach (var channel in Definition.Channels.Where(c => !c.Is3D && method != null && method.AcquiredChannels.ContainsKey(c.Name)))
                     {
-                        var buffer = new SignalBuffer { Unit = channel.Unit, Channel = channel.Name };
+                        var window = method.AcquiredChannels[channel.Name];
+                        var buffer = new SignalBuffer { Unit = channel.Unit, Channel = channel.Name, From = window.Key, To = window.Value ?? double.MaxValue };
                         m_Signals[injection.Uri + "|" + channel.Name] = buffer;
                         buffers.Add(buffer);
                     }
@@ -744,7 +745,7 @@ namespace Mivotor.Torrerix.Instruments.Server
                     for (; written < points && (written + 1) * step <= now; written++)
                     {
                         var time = Math.Round((written + 1) * step, 6);
-                        foreach (var buffer in buffers)
+                        foreach (var buffer in buffers.Where(b => time >= b.From && time <= b.To))
                         {
                             buffer.Times.Add(time);
                             buffer.Values.Add(SignalValue(buffer.Channel, time, runTime));
@@ -801,6 +802,8 @@ namespace Mivotor.Torrerix.Instruments.Server
         {
             public string Channel;
             public string Unit;
+            public double From;
+            public double To;
             public bool Finished;
             public readonly List<double> Times = new List<double>();
             public readonly List<double> Values = new List<double>();
@@ -840,7 +843,8 @@ namespace Mivotor.Torrerix.Instruments.Server
         public string Name;
         /// <summary>Step names with their values (null without one).</summary>
         public List<KeyValuePair<string, string>> Steps = new List<KeyValuePair<string, string>>();
-        public List<string> AcquiredChannels = new List<string>();
+        /// <summary>Channels with an AcqOn step, with the minutes they are recorded from and to (null: to the end).</summary>
+        public Dictionary<string, KeyValuePair<double, double?>> AcquiredChannels = new Dictionary<string, KeyValuePair<double, double?>>(StringComparer.OrdinalIgnoreCase);
         public double RunTime;
 
         public static MethodData From(byte[] data)
@@ -873,7 +877,16 @@ namespace Mivotor.Torrerix.Instruments.Server
                     method.Steps.Add(new KeyValuePair<string, string>(name, step.HasAttribute("Value") ? step.GetAttribute("Value") : null));
                     if (name.EndsWith(".AcqOn", StringComparison.OrdinalIgnoreCase))
                     {
-                        method.AcquiredChannels.Add(name.Substring(0, name.Length - ".AcqOn".Length));
+                        method.AcquiredChannels[name.Substring(0, name.Length - ".AcqOn".Length)] = new KeyValuePair<double, double?>(timed ? time : 0, null);
+                    }
+                    else if (name.EndsWith(".AcqOff", StringComparison.OrdinalIgnoreCase) && timed)
+                    {
+                        KeyValuePair<double, double?> window;
+                        var channel = name.Substring(0, name.Length - ".AcqOff".Length);
+                        if (method.AcquiredChannels.TryGetValue(channel, out window))
+                        {
+                            method.AcquiredChannels[channel] = new KeyValuePair<double, double?>(window.Key, time);
+                        }
                     }
                 }
 
