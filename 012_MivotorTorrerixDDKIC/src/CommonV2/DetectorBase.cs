@@ -9,9 +9,9 @@ using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.Common.Properties;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using CmHelpers;
 using System.Diagnostics;
-using Mivotor.Torrerix.DDK.IC.CommonV2.Communication.Messages;
 using System.ServiceModel;
 
 namespace Mivotor.Torrerix.DDK.IC.CommonV2
@@ -211,7 +211,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			{
 				if (fixedDataCollectionRates)
 				{
-					DataCollectionRateProperty = DriverHelper.CreateLegalValuesDoubleProperty(Ddk,
+					DataCollectionRateProperty = Common.DriverHelper.CreateLegalValuesDoubleProperty(Ddk,
 						                                                                     Device,
 						                                                                     DetectorConstants.DataCollectionRate,
 						                                                                     Properties.HelpId.DataCollectionRate,
@@ -276,7 +276,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			#region DataPolarity Symbols and Emulators
 			if (commandsData.ContainsKey(DetectorCommandType.DataPolarity))
 			{
-				DataPolarityProperty = DriverHelper.CreateNamedValueIntProperty(Ddk,
+				DataPolarityProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk,
 																				Device,
 																				DetectorConstants.DataPolarity,
 																				Properties.HelpId.DataPolarity,
@@ -326,7 +326,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
 				if (commandsData[DetectorCommandType.SerialNo].Setter() != null)
 				{
-					SetSerialNoProperty = DriverHelper.CreateSetSerialNumberProperty(Ddk, Device);
+					SetSerialNoProperty = Common.DriverHelper.CreateSetSerialNumberProperty(Ddk, Device);
 					SetSerialNoProperty.OnSetProperty += OnSetProperty;
 					SetSerialNoProperty.OnPreflightSetProperty += OnPreflightSetProperty;
 					SymbolsData[SetSerialNoProperty] = commandsData[DetectorCommandType.SerialNo];
@@ -542,7 +542,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			if (args.RunContext.IsManual)
 			{
 				PreflightData.DataCollectionRate = DataCollectionRateProperty.Value;
-				DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, args.RunContext);
+				Common.DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, args.RunContext);
 			}
 		}
 		
@@ -550,7 +550,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		{
 			if (args.Property == SetSerialNoProperty)
 			{
-				DriverHelper.PreflightSetSerialNo(Device, args);
+				Common.DriverHelper.PreflightSetSerialNo(Device, args);
 			}
 			else if (args.Property == DataCollectionRateProperty)
 			{
@@ -645,7 +645,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                             }
                         }
 
-                        var preflightCellControl = DriverHelper.GetPreflightCellControl(item.RunContext, DetectorNode);
+                        var preflightCellControl = Common.DriverHelper.GetPreflightCellControl(item.RunContext, DetectorNode);
                         // For an external pump, the cell may be on only when the planned flow is
                         // known and not zero.
                         if (preflightSharedParametersV2 != null && ExternalPump && preflightCellControl != null && preflightCellControl > 0)
@@ -852,8 +852,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 {
                     channel.DetectorFilter.SetFilterData(
                         channel.Channel.AverageProperty.Value == CommonConstants.On
-                        ? FilterType.Advanced
-                        : FilterType.Basic, FilterStep);
+                        ? FilterType.AverageFilter
+                        : FilterType.DownsamplingFilter, FilterStep);
                 }
             }
 		}
@@ -866,7 +866,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 			bool acquisitionRunning = AcquisitionRunning;
 			if (acquisitionRunning != m_PreviousAcquisitionRunning)
 			{
-				SetTrendDateTime(acquisitionRunning ? TrendFunction.AcquisitionOn : TrendFunction.AcquisitionOff);
+				SetTrendDateTime(acquisitionRunning ? TrendFunction.AcqOn : TrendFunction.AcqOff);
 			}
 			m_PreviousAcquisitionRunning = acquisitionRunning;
 
@@ -1125,7 +1125,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		/// </summary>
 		protected virtual bool CanCreateChannel(ConfigNode parentNode, ConfigNode node)
 		{
-			return DriverHelper.IsTrue(ConfigManager.GetNodeValue(ConfigNode.Detectors, parentNode, node, ConfigNode.Checked, CommonStringId.True.ToString()));
+			return Common.DriverHelper.IsTrue(ConfigManager.GetNodeValue(ConfigNode.Detectors, parentNode, node, ConfigNode.Checked, CommonStringId.True.ToString()));
 		}
 
 		/// <summary>
@@ -1174,11 +1174,11 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		
 		private void OnPumpModeChanged(PumpMode newMode)
 		{
-			// Properties are switched off only on a change into FlowZero or Prime, so a repeated
+			// Properties are switched off only on a change into Off (flow zero) or Prime, so a repeated
 			// mode does not audit again.
 			if (PumpMode != newMode)
 			{
-				if (newMode == PumpMode.FlowZero)
+				if (newMode == PumpMode.Off)
 				{
 					TurnOffProperties(Resources.ReasonFlow0);
 				}
@@ -1339,7 +1339,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		/// </pre>
 		protected virtual void PreflightOnSetFlowRate(IPort port, IRunContext runContext, float flowRate)
 		{
-			DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, runContext, flowRate);
+			Common.DriverHelper.SetPumpFlowPortPreflightFlow(PumpFlowPortUser, runContext, flowRate);
 		}
 	    #endregion PumpInterface
 
