@@ -19,12 +19,13 @@ namespace Start
 {
     internal static partial class Program
     {
-        [Command("print", "[--visible] [--selected] [--units] [--collapse <type>] [--print | --pdf <file>]  converts a grid of injections grouped by type into a print sheet (part 009), lists its cells, then opens the print preview, prints or exports to PDF")]
+        [Command("print", "[--visible] [--selected] [--units] [--collapse <type>] [--injections <n>] [--print | --pdf <file>]  converts a grid of n (6) injections grouped by type into a print sheet (part 009), lists its cells, then opens the print preview, prints or exports to PDF")]
         internal static int Print(string[] args)
         {
             var options = ConverterOptions.Default;
             string pdfFile = null, collapse = null;
             bool print = false;
+            int count = 6;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -35,6 +36,7 @@ namespace Start
                     case "--print": print = true; break;
                     case "--collapse" when i + 1 < args.Length: collapse = args[++i]; break;
                     case "--pdf" when i + 1 < args.Length: pdfFile = args[++i]; break;
+                    case "--injections" when i + 1 < args.Length && int.TryParse(args[i + 1], out count) && count > 0: i++; break;
                     default:
                         Console.Error.WriteLine("Unknown or incomplete option: " + args[i]);
                         return 2;
@@ -42,7 +44,7 @@ namespace Start
             }
 
             PrintingHost.LogOn();
-            List<IInjection> injections = PrintingHost.CreateInjections();
+            List<IInjection> injections = PrintingHost.CreateInjections(count);
             using (GridGroupingControl grid = PrintingHost.CreateGrid(injections))
             {
                 if (collapse != null)
@@ -104,8 +106,8 @@ namespace Start
                 AccessCheck.GrantedPrivileges.Add(privilege);
         }
 
-        /// <summary>Six injections of a sequence: a blank, two standards and three samples.</summary>
-        public static List<IInjection> CreateInjections()
+        /// <summary>The injections of a sequence: a blank, two standards and samples (three unless more are asked for).</summary>
+        public static List<IInjection> CreateInjections(int count = 6)
         {
             var injectionType = new TypeNumeric("InjectionType", string.Empty);
             injectionType.DiscreteValues.Add(new DiscreteValue<double>("Unknown", 0));
@@ -125,7 +127,8 @@ namespace Start
                 Tuple.Create("Sample 3", "RB3", 0.0, 25.0, 5.0),
             };
             var injections = new List<IInjection>();
-            foreach (var row in rows)
+            foreach (var row in rows.Take(count).Concat(Enumerable.Range(4, Math.Max(0, count - rows.Length)).Select(
+                         n => Tuple.Create("Sample " + n, "RC" + n, 0.0, 20.0, 1.0))))
             {
                 var injection = new Injection(row.Item1)
                 {
