@@ -599,6 +599,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect
             };
             Controls.Add(m_View);
+            // The view selects its first row when it is shown; the grid's own selection is shown instead.
+            m_View.HandleCreated += (sender, e) => m_View.BeginInvoke((Action)(() => { if (m_Table != null) ShowSelection(); }));
             TableDescriptor.Changed += (sender, e) => RefreshView();
         }
 
@@ -676,11 +678,20 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 else
                     for (int i = 0; i < values.Length; i++)
                         values[i] = Table.TableModel[rowIndex, indent + i].FormattedText;
-                int added = m_View.Rows.Add(values);
-                if (Table.SelectedRecords.Contains(element.GetRecord()) ||
-                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
-                    m_View.Rows[added].Selected = true;
+                m_View.Rows.Add(values);
             }
+            ShowSelection();
+        }
+
+        /// <summary>Highlights the rows of the selected records and of the selected row ranges.</summary>
+        private void ShowSelection()
+        {
+            m_View.ClearSelection();
+            List<Element> shown = Table.DisplayElements;
+            for (int i = 0; i < shown.Count && i < m_View.Rows.Count; i++)
+                if (Table.SelectedRecords.Contains(shown[i].GetRecord()) ||
+                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(i + 1)))
+                    m_View.Rows[i].Selected = true;
         }
 
         private static string CaptionText(Group group)
