@@ -1,10 +1,10 @@
 using CmHelpers;
-using Mivotor.Torrerix.DDK.Device.USBTCPComm;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver.Properties;
 using Mivotor.Torrerix.Symbols;
+using DriverHelper = Mivotor.Torrerix.DDK.IC.CommonV2.DriverHelper;
 using System;
 using System.Globalization;
 namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
@@ -130,7 +130,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // The property range uses configured-unit values, so limits entered by the user are
             // checked in that unit.
             ITypeDouble typePressure = m_DDK.CreateDouble(pressureMinimumPsi, pressureMaximumPsi, Definitions.PressureLimitDigits);
-            typePressure.Unit = DriverHelper.GetConfigPressureUnitType(configPressureUnit);
+            typePressure.Unit = Common.DriverHelper.GetConfigPressureUnitType(configPressureUnit);
 
             m_PressureStruct = m_OwnerDevice.CreateStruct(
                 CommonStringId.Pressure.ToString(),
@@ -289,11 +289,11 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             DriverHelper.AddCommand<float>(Communication, Commands.s_Dictionary[CommandId.PressureUpperLimit].Setter(), GetPressureFromArgument(args));
         }
 
-        [SetStatus(VICommand.PumpCheck, "pump check enable", typeof(short))]
-        [GetStatus(VICommand.PumpCheck, "pump check enable", typeof(short))]
+        [SetStatus(Commands.s_PumpCheckId, "pump check enable", typeof(short))]
+        [GetStatus(Commands.s_PumpCheckId, "pump check enable", typeof(short))]
 		public IIntProperty PumpCheckEnableProperty { get; set; }
 
-        [GetStatus(VICommand.PressureInstantaneous, "pump instantaneous", typeof(float))]
+        [GetStatus(Commands.s_PressureInstantaneousId, "pump instantaneous", typeof(float))]
         public float InstantaneousPressure
         {
             // PumpCheckEnable is FALSE - pump check failed.
@@ -323,8 +323,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [SetStatus(VICommand.PressureLowerLimit, "pressure limit low", typeof(float))]
-        [GetStatus(VICommand.PressureLowerLimit, "pressure limit low", typeof(float))]
+        [SetStatus(Commands.s_PressureLowerLimitId, "pressure limit low", typeof(float))]
+        [GetStatus(Commands.s_PressureLowerLimitId, "pressure limit low", typeof(float))]
         public float LowPressureLimit
         {
             get
@@ -340,8 +340,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [SetStatus(VICommand.PressureUpperLimit, "pressure limit high", typeof(float))]
-        [GetStatus(VICommand.PressureUpperLimit, "pressure limit high", typeof(float))]
+        [SetStatus(Commands.s_PressureUpperLimitId, "pressure limit high", typeof(float))]
+        [GetStatus(Commands.s_PressureUpperLimitId, "pressure limit high", typeof(float))]
         public float HighPressureLimit
         {
             get
