@@ -660,6 +660,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect
             };
             Controls.Add(m_View);
+            // The view selects its first row when it is shown; the grid's own selection is shown instead.
+            m_View.HandleCreated += (sender, e) => m_View.BeginInvoke((Action)(() => { if (m_Table != null) ShowSelection(); }));
             TableDescriptor.Changed += (sender, e) => RefreshView();
             m_View.SelectionChanged += OnViewSelectionChanged;
         }
@@ -788,10 +790,27 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                         values[i] = Table.TableModel[rowIndex, indent + i].FormattedText;
                 int added = m_View.Rows.Add(values);
                 m_View.Rows[added].Tag = element.GetRecord();
-                if (Table.SelectedRecords.Contains(element.GetRecord()) ||
-                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
-                    m_View.Rows[added].Selected = true;
             }
+            ShowSelection();
+        }
+
+        /// <summary>Highlights the rows of the selected records and of the selected row ranges.</summary>
+        private void ShowSelection()
+        {
+            bool refreshing = m_Refreshing;
+            m_Refreshing = true;
+            try { SelectViewRows(); }
+            finally { m_Refreshing = refreshing; }
+        }
+
+        private void SelectViewRows()
+        {
+            m_View.ClearSelection();
+            List<Element> shown = Table.DisplayElements;
+            for (int i = 0; i < shown.Count && i < m_View.Rows.Count; i++)
+                if (Table.SelectedRecords.Contains(shown[i].GetRecord()) ||
+                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(i + 1)))
+                    m_View.Rows[i].Selected = true;
         }
 
         private static string CaptionText(Group group)
