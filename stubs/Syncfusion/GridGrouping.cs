@@ -642,8 +642,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// A grouping grid: shows the records of its data source in the columns its table descriptor
     /// names, grouped, with summaries, in a read-only DataGridView (one grid row per shown element).
     /// </summary>
-    public class GridGroupingControl : UserControl
+    public class GridGroupingControl : UserControl, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         private object m_DataSource;
         private GridTable m_Table;
         private int m_UpdateDepth;

@@ -61,8 +61,11 @@ namespace Syncfusion.Windows.Forms.Tools
         public void SetPreferredSize(Control control, Size size) { control.Size = size; }
     }
 
-    public class TabControlAdv : TabControl
+    public class TabControlAdv : TabControl, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public bool ThemesEnabled { get; set; }
         public Type TabStyle { get; set; }
         public Color TabPanelBackColor { get; set; }
@@ -126,8 +129,11 @@ namespace Syncfusion.Windows.Forms.Tools
         public Color BorderColor { get; set; }
     }
 
-    public class ComboBoxAdv : ComboBox
+    public class ComboBoxAdv : ComboBox, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public VisualStyle Style { get; set; }
         public Office2007Theme Office2007ColorTheme { get; set; }
         public Color MetroColor { get; set; }
