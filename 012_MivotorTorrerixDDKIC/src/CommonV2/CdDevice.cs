@@ -8,6 +8,8 @@ using System.ServiceModel;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
+using CmHelpers;
 using CCommonConstants = Mivotor.Torrerix.DDK.IC.Common.CommonConstants;
 
 
@@ -105,7 +107,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             // this property without a null check.
             if (CommandsData.ContainsKey(CdCommandType.CellControl))
             {
-                CellControlProperty = DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl,
+                CellControlProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl,
                                                                                Properties.HelpId.CellControl, CellControlOptions);
                 CellControlProperty.Writeable = true;
                 CellControlProperty.AuditLevel = AuditLevel.Off;
