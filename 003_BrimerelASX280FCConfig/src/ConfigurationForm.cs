@@ -9,6 +9,7 @@ using System.Xml;
 using System.Globalization;
 using Brimerel.ASX280FC.Config.Properties;
 using Mivotor.Torrerix.DDK;
+using Mivotor.Torrerix.DDK.HelpTopics;
 
 namespace Brimerel.ASX280FC.Config
 {
@@ -103,8 +104,9 @@ namespace Brimerel.ASX280FC.Config
 
             List<string> errors = new List<string>();
             // Only top-level controls are scanned, and only the device name box ever gets an error
-            // set, so this list holds at most one message.
-            foreach (Control control in Controls)
+            // set, so this list holds at most one message. A snapshot: asking the provider may add
+            // controls to the form.
+            foreach (Control control in Controls.Cast<Control>().ToList())
             {
                 string error = _errorProvider.GetError(control);
                 if (!string.IsNullOrEmpty(error))
@@ -213,7 +215,7 @@ namespace Brimerel.ASX280FC.Config
         private void ShowHelp()
         {
             HelpManager helpManager = new HelpManager();
-            helpManager.CallHelpSystem(Handle, HelpTopics.TopicId.GeneralConfigurationofDriver);
+            helpManager.CallHelpSystem(Handle, TopicId.GeneralConfigurationofDriver);
         }
         #endregion Public Methods
 
