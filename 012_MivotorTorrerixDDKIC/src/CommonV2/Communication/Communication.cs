@@ -9,6 +9,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using Mivotor.Torrerix.Symbols;
+using AuditLevel = Mivotor.Torrerix.Symbols.AuditLevel;
 using Mivotor.Torrerix.DDK.IC.Common;
 using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using Mivotor.Torrerix.DDK.IC.Common.Properties;
@@ -1181,7 +1182,7 @@ public class Communication : ICommunication, IDisposable
 						// removed to get the ResponseError value, so code 9993 maps to
 						// ResponseError 3. Nonzero codes up to 9990 go to the GetError status
 						// handlers below with the raw packet.
-						var errorMessage = DriverHelper.GetErrorMessage((ResponseError)(firmwareError.Code - s_CommandErrorCodeStart));
+						var errorMessage = Common.DriverHelper.GetErrorMessage((ResponseError)(firmwareError.Code - s_CommandErrorCodeStart));
 						if (m_TotalFailedCmds < MaxFailedCmds)
 						{
 							m_TotalFailedCmds++;
