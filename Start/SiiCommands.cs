@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -32,15 +33,18 @@ namespace Start
                 InstrumentUri = new Uri("net.tcp://" + SiiServer + "/Instruments/" + Uri.EscapeDataString(instrumentName)),
                 DataVaultServer = SiiServer,
                 DataVault = "ChromeleonLocal",
+                KeepAliveCycleTime = TimeSpan.FromSeconds(1),
             };
         }
 
-        [Command("sii", "<instrument> [method.xml]  runs two injections on the stand-in server's HPLC1 through SiiCtrl (part 016)")]
+        [Command("sii", "<instrument> [method.xml] [--edit] [--hold] [--abort] [--smartx] [--server-down]  runs two injections on the stand-in server's HPLC1 through SiiCtrl (part 016)")]
         internal static int Sii(string[] args)
         {
-            if (args.Length < 1)
+            var options = new HashSet<string>(args.Where(a => a.StartsWith("--")));
+            var files = args.Where(a => !a.StartsWith("--")).ToList();
+            if (files.Count < 1)
             {
-                Console.Error.WriteLine("Usage: sii <instrument> [method.xml]");
+                Console.Error.WriteLine("Usage: sii <instrument> [method.xml] [--edit] [--hold] [--abort] [--smartx] [--server-down]");
                 return 2;
             }
 
@@ -51,7 +55,7 @@ namespace Start
                 ISiiInstrument instrument;
                 try
                 {
-                    instrument = SiiCtrl.CreateInstrument(SiiConfiguration(args[0]));
+                    instrument = SiiCtrl.CreateInstrument(SiiConfiguration(files[0]));
                 }
                 catch (SiiControlException e)
                 {
@@ -61,13 +65,21 @@ namespace Start
 
                 using (instrument)
                 {
-                    Console.WriteLine("Connected to {0}; SmartX supported: {1}", args[0], instrument.SupportsSmartX);
+                    Console.WriteLine("Connected to {0}; SmartX supported: {1}", files[0], instrument.SupportsSmartX);
                     foreach (var channel in instrument.GetChannel2DProperties())
                     {
                         Console.WriteLine("  " + channel);
                     }
 
-                    return RunInjections(instrument, args.Length > 1 ? File.ReadAllText(args[1]) : SiiDefaultMethod) ? 0 : 1;
+                    try
+                    {
+                        return new SiiRun(instrument, server, options).Run(files.Count > 1 ? File.ReadAllText(files[1]) : SiiDefaultMethod) ? 0 : 1;
+                    }
+                    catch (TimeoutException e)
+                    {
+                        Console.WriteLine(e.Message);
+                        return 1;
+                    }
                 }
             }
             finally
@@ -77,91 +89,182 @@ namespace Start
             }
         }
 
-        private static bool RunInjections(ISiiInstrument instrument, string methodXml)
+        /// <summary>One run of the sii command: prints what the instrument reports and waits for it.</summary>
+        private sealed class SiiRun
         {
-            var control = instrument.InjectionControl;
-            var finished = new AutoResetEvent(false);
-            var idle = new ManualResetEvent(false);
-            var signalsFinished = new AutoResetEvent(false);
-            control.InjectionsStatusChanged += state =>
-            {
-                Console.WriteLine("Collection: {0}", state);
-                if (state == InjectionCollectionState.Idle || state == InjectionCollectionState.Interrupted)
-                {
-                    idle.Set();
-                }
-            };
-            control.InjectionStatusChanged += (injection, status) =>
-            {
-                Console.WriteLine("Injection {0} ({1}): {2}", injection.Tag, injection.Position, status);
-                if (status == SiiInjectionStatus.Finished || status == SiiInjectionStatus.Interrupted)
-                {
-                    finished.Set();
-                }
-            };
-            control.Signal2DReceived += signals =>
-            {
-                foreach (var signal in signals)
-                {
-                    var points = signal.Value.DataPoints.ToList();
-                    Console.WriteLine("  Signal {0}: {1} points, {2:0.00}..{3:0.00} {4}, last {5} {6}, {7}",
-                        signal.Key, points.Count, points.First().X, points.Last().X, signal.Value.TimeUnit, points.Last().Y, signal.Value.SignalUnit, signal.Value.State);
-                }
+            private static readonly TimeSpan s_Timeout = TimeSpan.FromSeconds(60);
+            private readonly ISiiInstrument m_Instrument;
+            private readonly ISiiInjectionControl m_Control;
+            private readonly InstrumentServer m_Server;
+            private readonly HashSet<string> m_Options;
+            private readonly List<string> m_Events = new List<string>();
 
-                if (signals.Values.Any(signal => signal.State == SiiSignalState.Finished))
-                {
-                    signalsFinished.Set();
-                }
-            };
-            instrument.AuditTrailMessagesReceived += messages =>
+            public SiiRun(ISiiInstrument instrument, InstrumentServer server, HashSet<string> options)
             {
-                foreach (var message in messages)
+                m_Instrument = instrument;
+                m_Control = instrument.InjectionControl;
+                m_Server = server;
+                m_Options = options;
+                m_Control.InjectionsStatusChanged += state => Seen("Collection: " + state);
+                m_Control.InjectionStatusChanged += (injection, status) => Seen("Injection " + injection.Tag + " (" + injection.Position + "): " + status);
+                m_Control.Signal2DReceived += signals =>
                 {
-                    Console.WriteLine("  Audit: " + message);
-                }
-            };
-
-            control.InitializeInjectionCollection(null);
-            string methodName;
-            using (var reader = XmlReader.Create(new StringReader(methodXml)))
-            {
-                methodName = control.AddAndCacheMethod(reader, "Method1");
+                    foreach (var signal in signals)
+                    {
+                        var points = signal.Value.DataPoints.ToList();
+                        Seen(string.Format("  Signal {0}: {1} points, {2:0.00}..{3:0.00} {4}, last {5} {6}, {7}",
+                            signal.Key, points.Count, points.First().X, points.Last().X, signal.Value.TimeUnit, points.Last().Y, signal.Value.SignalUnit, signal.Value.State));
+                    }
+                };
+                instrument.AuditTrailMessagesReceived += messages =>
+                {
+                    foreach (var message in messages)
+                    {
+                        Seen("  Audit: " + message);
+                    }
+                };
             }
 
-            var microliter = CmSdk.GetUnitConverter().GetUnit("µl");
-            var first = control.CreateInjection(new ValueUnitPair(5, microliter), "RA1", SiiInjectionType.Unknown, methodName, "#1");
-            var second = control.CreateInjection(new ValueUnitPair(10, microliter), "RA2", SiiInjectionType.Unknown, methodName, "#2");
-            Console.WriteLine("Method {0}: {1}", methodName, first.GetMethodProperties().ToString().Replace(Environment.NewLine, Environment.NewLine + "  "));
-            Console.WriteLine("Method compatible: {0}{1}", first.IsMethodCompatible, string.Concat(first.GetIncompatibleMethodSteps().Select(s => "; unknown step " + s)));
-            control.Injections.AddRange(new[] { first, second });
-            Console.WriteLine("Run list: {0}", string.Join(", ", control.Injections.Select(i => i.Tag + " " + i.Position + " " + i.Volume)));
-
-            var validation = control.Validate();
-            Console.WriteLine("Validate: {0}{1}", validation.IsValid ? "valid" : "invalid", string.Concat(validation.Items.Select(i => "; " + i.Level + " " + i.DeviceName + ": " + i.Message)));
-            if (!validation.IsValid)
+            public bool Run(string methodXml)
             {
-                return false;
-            }
-
-            for (var i = 0; i < control.Injections.Count; i++)
-            {
-                var result = control.StartInjection(false);
-                Console.WriteLine("StartInjection: {0}{1}", result.IsValid ? "valid" : "invalid", string.Concat(result.Items.Select(item => "; " + item.Level + ": " + item.Message)));
-                if (!result.IsValid || !finished.WaitOne(TimeSpan.FromSeconds(60)))
+                if (m_Options.Contains("--smartx"))
                 {
-                    control.Abort();
+                    Print("ExecuteSmartStandby", m_Control.ExecuteSmartStandby());
+                    Wait("Collection: Idle");
+                }
+
+                m_Control.InitializeInjectionCollection(null);
+                string methodName;
+                using (var reader = XmlReader.Create(new StringReader(methodXml)))
+                {
+                    methodName = m_Control.AddAndCacheMethod(reader, "Method1");
+                }
+
+                if (m_Options.Contains("--smartx"))
+                {
+                    Print("ExecuteSmartStartup", m_Control.ExecuteSmartStartup(methodName));
+                    Wait("Collection: SmartStartupFinished");
+                }
+
+                var microliter = CmSdk.GetUnitConverter().GetUnit("µl");
+                Func<string, string, ISiiInjection> create = (tag, position) => m_Control.CreateInjection(new ValueUnitPair(5, microliter), position, SiiInjectionType.Unknown, methodName, tag);
+                var first = create("#1", "RA1");
+                Console.WriteLine("Method {0}: {1}", methodName, first.GetMethodProperties().ToString().Replace(Environment.NewLine, Environment.NewLine + "  "));
+                Console.WriteLine("Method compatible: {0}{1}", first.IsMethodCompatible, string.Concat(first.GetIncompatibleMethodSteps().Select(s => "; unknown step " + s)));
+                var injections = m_Control.Injections;
+                injections.AddRange(new[] { first, create("#2", "RA2") });
+                PrintRunList();
+                if (m_Options.Contains("--edit"))
+                {
+                    injections.Insert(1, create("#3", "RA3"));
+                    PrintRunList();
+                    injections.RemoveAt(0);
+                    PrintRunList();
+                    Console.WriteLine("Synchronize with RA1, RA3, RA4:");
+                    injections.Synchronize(new[] { create("#4", "RA1"), create("#5", "RA3"), create("#6", "RA4") });
+                    PrintRunList();
+                }
+
+                var validation = m_Control.Validate();
+                Print("Validate", validation);
+                if (!validation.IsValid)
+                {
                     return false;
                 }
 
-                // The next start requests signals afresh, so the last points are awaited first.
-                signalsFinished.WaitOne(TimeSpan.FromSeconds(2));
+                var hold = m_Options.Contains("--hold");
+                foreach (var injection in injections.ToList())
+                {
+                    Print("StartInjection", m_Control.StartInjection(hold));
+                    if (hold)
+                    {
+                        Wait("Injection " + injection.Tag + " (" + injection.Position + "): InjectStagePaused");
+                        Thread.Sleep(500);
+                        Console.WriteLine("ContinueWithInjectStage");
+                        m_Control.ContinueWithInjectStage();
+                    }
+
+                    if (m_Options.Contains("--abort"))
+                    {
+                        Wait("Injection " + injection.Tag + " (" + injection.Position + "): Running");
+                        Console.WriteLine("Abort");
+                        m_Control.Abort();
+                        Wait("Collection: Interrupted");
+                        break;
+                    }
+
+                    Wait("Injection " + injection.Tag + " (" + injection.Position + "): Finished");
+                    // The next start requests signals afresh, so the last points are awaited first.
+                    Wait("Finished", TimeSpan.FromSeconds(2));
+
+                    if (m_Options.Contains("--server-down") && injection == injections[0] && injections.Count > 1)
+                    {
+                        Console.WriteLine("The instrument server goes down for 2 s");
+                        m_Server.GoDown();
+                        Thread.Sleep(2000);
+                        m_Server.ComeUp();
+                        while (m_Server.Instruments[0].SubscriberCount == 0)
+                        {
+                            Thread.Sleep(100);
+                        }
+
+                        Console.WriteLine("The instrument server is back; subscribed again");
+                    }
+                }
+
+                m_Control.FinalizeInjectionCollection();
+                Wait("Collection: Idle");
+                // One more audit trail poll before the instrument is disposed.
+                Thread.Sleep(1500);
+                return true;
             }
 
-            control.FinalizeInjectionCollection();
-            idle.WaitOne(TimeSpan.FromSeconds(10));
-            // One more audit trail poll before the instrument is disposed.
-            Thread.Sleep(1500);
-            return true;
+            private void PrintRunList()
+            {
+                Console.WriteLine("Run list: {0}", string.Join(", ", m_Control.Injections.Select(i => i.Tag + " " + i.Position + " " + i.Volume)));
+            }
+
+            private static void Print(string call, ISiiValidationResult result)
+            {
+                Console.WriteLine("{0}: {1}{2}", call, result.IsValid ? "valid" : "invalid", string.Concat(result.Items.Select(i => "; " + i.Level + " " + i.DeviceName + ": " + i.Message)));
+            }
+
+            private void Seen(string line)
+            {
+                lock (m_Events)
+                {
+                    Console.WriteLine(line);
+                    m_Events.Add(line);
+                    Monitor.PulseAll(m_Events);
+                }
+            }
+
+            /// <summary>Waits until a line ending in the text is printed, and forgets the lines up to it.</summary>
+            private void Wait(string ending, TimeSpan? timeout = null)
+            {
+                var end = DateTime.UtcNow + (timeout ?? s_Timeout);
+                lock (m_Events)
+                {
+                    int index;
+                    while ((index = m_Events.FindIndex(e => e.EndsWith(ending))) < 0)
+                    {
+                        var left = end - DateTime.UtcNow;
+                        if (left <= TimeSpan.Zero)
+                        {
+                            if (timeout == null)
+                            {
+                                throw new TimeoutException("No \"" + ending + "\" within " + s_Timeout);
+                            }
+
+                            return;
+                        }
+
+                        Monitor.Wait(m_Events, left);
+                    }
+
+                    m_Events.RemoveRange(0, index + 1);
+                }
+            }
         }
     }
 }
