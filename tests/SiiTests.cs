@@ -33,9 +33,14 @@ namespace Embedded.Tests
             public readonly ConcurrentQueue<string> Events = new ConcurrentQueue<string>();
             public string MethodName;
 
-            public Rig(bool smartX = true)
+            public Rig(bool smartX = true, bool spectral = false)
             {
                 var definition = InstrumentDefinition.Hplc("HPLC1");
+                if (spectral)
+                {
+                    definition.Channels.Add(new ChannelDefinition { Name = "3DFIELD", Unit = "mAU", Minimum = -10, Maximum = 3000, Is3D = true });
+                }
+
                 definition.MillisecondsPerMinute = 300;
                 definition.StageMilliseconds = 10;
                 if (!smartX)
@@ -66,6 +71,7 @@ namespace Embedded.Tests
                     KeepAliveCycleTime = TimeSpan.FromMilliseconds(200),
                     MessageReadCycleTime = TimeSpan.FromMilliseconds(100),
                     Signal2DReadCycleTime = TimeSpan.FromMilliseconds(50),
+                    Signal3DReadCycleTime = TimeSpan.FromMilliseconds(50),
                     SleepAfterInstrumentQueueIdle = TimeSpan.FromMilliseconds(10),
                     WaitForAbortTimeout = TimeSpan.FromSeconds(5),
                     WaitForQueuePausedTimeout = TimeSpan.FromSeconds(5),
@@ -308,6 +314,35 @@ namespace Embedded.Tests
                 Assert.True(finished.WaitOne(10000));
                 Assert.Equal(100, points.Count);
                 Assert.Equal(Enumerable.Range(1, 100).Select(i => i / 100.0), points.Select(t => Math.Round(t, 6)));
+            }
+        }
+
+        [Fact]
+        public void SpectraOfA3DChannelArriveOnceAndInTimeOrder()
+        {
+            using (var rig = new Rig(spectral: true))
+            {
+                Assert.Equal("3DFIELD", Assert.Single(rig.Instrument.GetChannel3DProperties()).Name);
+                var spectra = new List<ISiiSignal3DDataPackage>();
+                rig.Control.Signal3DReceived += all =>
+                {
+                    List<ISiiSignal3DDataPackage> packages;
+                    if (all.TryGetValue("3DFIELD", out packages))
+                    {
+                        lock (spectra) spectra.AddRange(packages);
+                    }
+                };
+                rig.Initialize(Method.Replace("UV_VIS_1", "3DFIELD"));
+                var injection = rig.Injection("RA1");
+                Assert.Equal("3DFIELD", Assert.Single(injection.GetMethodProperties().Channels3D).Name);
+                rig.Control.Injections.Add(injection);
+                rig.Control.StartInjection(false);
+
+                Rig.WaitFor(() => { lock (spectra) return spectra.Count >= 100; });
+                Thread.Sleep(200);
+                Assert.Equal(Enumerable.Range(1, 100).Select(i => i / 100.0), spectra.Select(p => Math.Round(p.RetentionTime, 6)));
+                Assert.Equal(new[] { 200.0, 220, 240, 260, 280, 300, 320, 340, 360, 380, 400 }, spectra[0].DataPoints.Select(p => p.X));
+                Assert.Equal("nm", spectra[0].XAxisUnit);
             }
         }
 

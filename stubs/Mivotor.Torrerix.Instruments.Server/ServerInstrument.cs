@@ -21,6 +21,7 @@ namespace Mivotor.Torrerix.Instruments.Server
 {
     public class ServerInstrument : IWcfInstrument
     {
+        private static readonly double[] s_Wavelengths = Enumerable.Range(0, 11).Select(i => 200.0 + 20 * i).ToArray();
         private readonly object m_Lock = new object();
         private readonly InstrumentServer m_Server;
         private readonly List<DxControlChannel> m_Subscribers = new List<DxControlChannel>();
@@ -434,17 +435,28 @@ namespace Mivotor.Torrerix.Instruments.Server
             return result;
         }
 
-        /// <summary>The instruments of this stand-in have no 3D detector, so no spectra are recorded.</summary>
+        /// <summary>At most MaxCount spectra of a 3D channel from StartIndex on.</summary>
         public SpectralFieldResult GetSpectralFieldData(NativeSpectraRequest request)
         {
             m_Server.CheckUp();
-            return new SpectralFieldResult
+            var data = new SpectralFieldData { ChannelName = request.ChannelName, FirstSpectrumIndex = request.StartIndex, RawSpectra = new List<double[]>(), RetentionTimes = new List<double>(), Wavelengths = s_Wavelengths, State = SignalState.NotPresent };
+            lock (m_Lock)
             {
-                SpectralFieldData = new List<SpectralFieldData>
+                SignalBuffer buffer;
+                if (request.Injection != null && m_Signals.TryGetValue(request.Injection + "|" + request.ChannelName, out buffer) && buffer.Spectra != null)
                 {
-                    new SpectralFieldData { ChannelName = request.ChannelName, FirstSpectrumIndex = request.StartIndex, RawSpectra = new List<double[]>(), RetentionTimes = new List<double>(), State = SignalState.NotPresent },
-                },
-            };
+                    var count = Math.Max(0, Math.Min(request.MaxCount, buffer.Spectra.Count - request.StartIndex));
+                    data.RawSpectra.AddRange(buffer.Spectra.Skip(request.StartIndex).Take(count));
+                    data.RetentionTimes.AddRange(buffer.Times.Skip(request.StartIndex).Take(count));
+                    data.TotalSpectraCount = buffer.Spectra.Count;
+                    data.State = buffer.Finished ? SignalState.Finished : SignalState.InAcquisition;
+                    data.XAxisUnit = "nm";
+                    data.SignalUnit = buffer.Unit;
+                    data.TimeUnit = "min";
+                }
+            }
+
+            return new SpectralFieldResult { SpectralFieldData = new List<SpectralFieldData> { data } };
         }
 
         public OnlineAuditTrailData GetOnlineAuditTrail(OnlineAuditTrailRequest request)
@@ -683,10 +695,10 @@ namespace Mivotor.Torrerix.Instruments.Server
                 Raise("BroadcastInjectResponse", null, injection);
                 lock (m_Lock)
                 {
-                    foreach (var channel in Definition.Channels.Where(c => !c.Is3D && method != null && method.AcquiredChannels.ContainsKey(c.Name)))
+                    foreach (var channel in Definition.Channels.Where(c => method != null && method.AcquiredChannels.ContainsKey(c.Name)))
                     {
                         var window = method.AcquiredChannels[channel.Name];
-                        var buffer = new SignalBuffer { Unit = channel.Unit, Channel = channel.Name, From = window.Key, To = window.Value ?? double.MaxValue };
+                        var buffer = new SignalBuffer { Unit = channel.Unit, Channel = channel.Name, From = window.Key, To = window.Value ?? double.MaxValue, Spectra = channel.Is3D ? new List<double[]>() : null };
                         m_Signals[injection.Uri + "|" + channel.Name] = buffer;
                         buffers.Add(buffer);
                     }
@@ -694,7 +706,7 @@ namespace Mivotor.Torrerix.Instruments.Server
 
                 foreach (var buffer in buffers)
                 {
-                    Raise("StartedSignalRecording", null, injection, buffer.Channel);
+                    Raise(buffer.Spectra == null ? "StartedSignalRecording" : "Started3DFieldRecording", null, injection, buffer.Channel);
                 }
 
                 Raise("BroadcastStageChanged", "Run", injection);
@@ -747,8 +759,14 @@ namespace Mivotor.Torrerix.Instruments.Server
                         var time = Math.Round((written + 1) * step, 6);
                         foreach (var buffer in buffers.Where(b => time >= b.From && time <= b.To))
                         {
+                            var value = SignalValue(buffer.Channel, time, runTime);
                             buffer.Times.Add(time);
-                            buffer.Values.Add(SignalValue(buffer.Channel, time, runTime));
+                            buffer.Values.Add(value);
+                            if (buffer.Spectra != null)
+                            {
+                                // One absorption band around 260 nm, scaled by the signal.
+                                buffer.Spectra.Add(s_Wavelengths.Select(w => Math.Round(value * Math.Exp(-Math.Pow((w - 260) / 40, 2)), 3)).ToArray());
+                            }
                         }
                     }
                 }
@@ -802,6 +820,7 @@ namespace Mivotor.Torrerix.Instruments.Server
         {
             public string Channel;
             public string Unit;
+            public List<double[]> Spectra;
             public double From;
             public double To;
             public bool Finished;
