@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Mivotor.Torrerix.DDK.Host;
@@ -162,6 +163,64 @@ namespace Embedded.Tests
             controller.RunCommand("InjectValve.Inject", Enumerable.Empty<string>());
             WaitFor(() => injectPort.State, "inject valve input on (remote inject)");
             Assert.All(controller.InputPorts.Where(p => p.Name.StartsWith("TTL_Input", StringComparison.Ordinal)), p => Assert.False(p.State));
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void CalibrationTakesTheLockUpdatesCurrentValuesAndRefusesASecondOneMeanwhile()
+        {
+            var controller = Connected(out var driver);
+            controller.RunCommand("CD_Calibration.CellOffsetDummyLoad", Enumerable.Empty<string>());
+            Assert.Equal("1 (True)", Value(controller, "CD_Calibration.CalibrationInProgress"));
+            controller.RunCommand("Column_TC_Calibration.Heater", new[] { "HeaterSet1=40", "HeaterSet2=50", "HeaterMeasured1=41", "HeaterMeasured2=52" });
+            Assert.Contains("Error: Calibration in progress command ingored", controller.Audits);
+
+            var today = DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            WaitFor(() => Value(controller, "CD_Calibration.FineOffsetCurrentDate").StartsWith(today, StringComparison.Ordinal), "calibration result");
+            Assert.Equal("1.000000", Value(controller, "CD_Calibration.FineOffsetCurrentVal"));
+            Assert.False(Value(controller, "CD_Calibration.FineOffsetPreviousDate").StartsWith(today, StringComparison.Ordinal));
+            WaitForValue(controller, "CD_Calibration.CalibrationInProgress", "0 (False)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void ElectrolyticsOnTheirConnectorsTakeConcentrationCurrentAndMode()
+        {
+            var driver = new ICS4500Driver
+            {
+                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
+                    "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
+                    "<CR_TC><Checked>True</Checked></CR_TC></Pump></Driver></Configuration>",
+            };
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            Assert.Equal("1 (Suppressor)", Value(controller, "Electrolytics.ConnectorAType"));
+            Assert.Equal("1 (CR_TC)", Value(controller, "Electrolytics.ConnectorBType"));
+            Assert.Equal("1 (EluentGenerator)", Value(controller, "Electrolytics.ConnectorCType"));
+            Assert.Equal("09/01/2017", Value(controller, "EluentGenerator.CartridgeExpirationDate").Trim());
+
+            controller.SetProperty("EluentGenerator.Concentration", "20");
+            controller.SetProperty("EluentGenerator.Mode", "On");
+            controller.SetProperty("Suppressor.CurrentSet", "50");
+            controller.SetProperty("CR_TC_1.CR_TC", "On");
+            WaitForValue(controller, "EluentGenerator.Mode", "1 (On)");
+            WaitForValue(controller, "EluentGenerator.Concentration", "20.00 mM");
+            WaitForValue(controller, "Suppressor.CurrentSet", "50");
+            WaitForValue(controller, "CR_TC_1.CR_TC", "1 (On)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void BatchPreflightAbortsUntilTheConsumablesAreApproved()
+        {
+            var controller = Connected(out var driver);
+            const string refusal = "Abort: Obtain consumables approved caution messages from driver.";
+            controller.BatchPreflight(2);
+            Assert.Single(controller.Audits, refusal);
+            controller.RunCommand("ICS4500.ApproveConsumables", Enumerable.Empty<string>());
+            controller.BatchPreflight(2);
+            Assert.Single(controller.Audits, refusal);
             Close(controller, driver);
         }
     }

@@ -25,6 +25,7 @@ namespace Mivotor.Torrerix.DDK.Host
             "  wait <seconds>                         let time pass (worker threads keep running)\n" +
             "  ramp <symbol> <start> <end> <minutes>  ramp a double property (flow, concentration)\n" +
             "  sync <minutes>                         the run reaches that program time (sync event)\n" +
+            "  batch <injections>                     preflight a batch (sequence) of sample injections\n" +
             "  data                                   data points each channel received since its AcquisitionOn\n" +
             "  quit";
 
@@ -95,6 +96,9 @@ namespace Mivotor.Torrerix.DDK.Host
                     break;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(Word(words, 1), CultureInfo.InvariantCulture)));
+                    break;
+                case "batch":
+                    m_Controller.BatchPreflight(int.Parse(Word(words, 1), CultureInfo.InvariantCulture));
                     break;
                 case "sync":
                     m_Controller.Sync(double.Parse(Word(words, 1), CultureInfo.InvariantCulture));

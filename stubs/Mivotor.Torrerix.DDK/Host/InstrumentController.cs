@@ -216,6 +216,39 @@ namespace Mivotor.Torrerix.DDK.Host
             property.Ramp(property.Type.Parse(start), property.Type.Parse(end), minutes, new RunContext(RunKind.Manual, null), false);
         }
 
+        /// <summary>
+        /// Preflights a batch of sample injections (a sequence): BatchPreflightBegin, then
+        /// BatchPreflightEnd with one entry per injection.
+        /// </summary>
+        public void BatchPreflight(int injections)
+        {
+            var batch = new Batch(Enumerable.Range(0, injections).Select(i => new RunContext(RunKind.PreExecCheck, null) { IsSample = true }).ToList());
+            foreach (var device in m_Devices.ToList())
+                device.RaiseBatchPreflight(true, new BatchPreflightEventArgs(batch));
+            foreach (var device in m_Devices.ToList())
+                device.RaiseBatchPreflight(false, new BatchPreflightEventArgs(batch));
+        }
+
+        private class Batch : IBatchPreflight
+        {
+            public Batch(IList<RunContext> contexts)
+            {
+                Entries = contexts.Select(c => (IBatchEntry)new Entry(c)).ToList();
+            }
+
+            public IEnumerable<IBatchEntry> Entries { get; }
+
+            private class Entry : IBatchEntry
+            {
+                public Entry(IRunContext context)
+                {
+                    RunContext = context;
+                }
+
+                public IRunContext RunContext { get; }
+            }
+        }
+
         /// <summary>Raises the devices' sync event (the run reached a program time).</summary>
         public void Sync(double minutes)
         {
