@@ -10,13 +10,16 @@ namespace Start
 {
     internal static partial class Program
     {
-        [Command("columns", "[step ...]  opens the Column Manager on the injection table of the in-memory sequence; on OK prints the layout XML (part 005). Steps work the dialog: select:<column> click:<control> value:<control>=<n> check:<control>=true|false")]
+        [Command("columns", "[step ...]  opens the Column Manager on the injection table of the in-memory sequence; on OK prints the layout XML (part 005). Steps work the dialog: select:<column> click:<control> text:<control>=<text> value:<control>=<n> check:<control>=true|false (a/b: control b inside a)")]
         internal static int Columns(string[] args)
         {
             ColumnHost.LogOn();
             Sequence sequence = ColumnHost.CreateSequence();
             IInjection injection = sequence.Injections.First();
             var layout = new InjectionColumnLayout();
+            // The injection table shows the layout first; its columns take their fonts from the grid.
+            using (var grid = new Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl())
+                layout.ApplyTo(grid, sequence);
             var reportColumns = new ReportColumnInfo { Injection = injection, SelectedChannel = ColumnHost.Channels[0] };
             using (var form = new ColumnManagerForm(layout, CustomFieldContext.Sequence, null, new CustomFieldCollection(),
                 CustomFieldContext.Sequence, string.Empty, reportColumns, null, sequence))

@@ -105,7 +105,7 @@ namespace Start
 
         /// <summary>
         /// Shows the dialog; once it is up, works its controls as the steps say, each step being
-        /// "click:&lt;control&gt;", "select:&lt;list item text&gt;" (in the control's list view),
+        /// "click:&lt;control or tool button&gt;", "select:&lt;list item text&gt;" (in the control's list view),
         /// "value:&lt;control&gt;=&lt;number&gt;", "text:&lt;control&gt;=&lt;text&gt;" or "check:&lt;control&gt;=true|false".
         /// Without a step that closes it, the dialog waits for the user.
         /// </summary>
@@ -133,12 +133,27 @@ namespace Start
             return result;
         }
 
+        /// <summary>The control of that name under <paramref name="root"/>; "a/b" is control b under control a.</summary>
         public static Control Find(Control root, string name)
         {
-            Control[] found = root.Controls.Find(name, true);
-            if (found.Length == 0)
-                throw new ArgumentException("No control named " + name);
-            return found[0];
+            foreach (string part in name.Split('/'))
+            {
+                Control[] found = root.Controls.Find(part, true);
+                if (found.Length == 0)
+                    throw new ArgumentException("No control named " + name);
+                root = found[0];
+            }
+            return root;
+        }
+
+        private static ToolStripItem FindToolStripItem(Control root, string name)
+        {
+            foreach (Control control in root.Controls)
+            {
+                ToolStripItem item = (control as ToolStrip)?.Items.Find(name, true).FirstOrDefault() ?? FindToolStripItem(control, name);
+                if (item != null) return item;
+            }
+            return null;
         }
 
         private static void Perform(Form form, string step)
@@ -156,6 +171,12 @@ namespace Start
             switch (verb)
             {
                 case "click":
+                    ToolStripItem tool = FindToolStripItem(form, target);
+                    if (tool != null)
+                    {
+                        tool.PerformClick();
+                        break;
+                    }
                     Control control = Find(form, target);
                     if (!control.Enabled) throw new InvalidOperationException(target + " is disabled");
                     if (control is Button button) button.PerformClick();
@@ -176,7 +197,7 @@ namespace Start
                 case "text":
                     Control box = Find(form, target);
                     box.Text = value;
-                    box.Focus();
+                    form.ValidateChildren();
                     break;
                 case "check":
                     ((CheckBox)Find(form, target)).Checked = bool.Parse(value);

@@ -499,7 +499,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 			if ( fontInfo != null )
 			{
 				var fiSource = new GridFontInfoSerializationAdapter( fontInfo );
-				source.ReadObject( name, fiSource );
+				source.ReadObject( name, fiSource, false );
 			}
 		}
 
