@@ -216,6 +216,64 @@ namespace Embedded.Tests
             Assert.EndsWith("disconnected", result.Item1.Trim());
         }
 
+        // ---- the preflight rules (job 4), in simulation
+
+        private static string[] PreflightAudits(InstrumentController controller, RunKind kind, params string[] steps)
+        {
+            int before = controller.Audits.Count;
+            controller.Preflight(kind, steps);
+            return controller.Audits.Skip(before).ToArray();
+        }
+
+        [Fact]
+        public void RackAndModeSettingsAreRefusedAfterTheInitialSectionExceptInAnEmergency()
+        {
+            var controller = Simulated(out var driver, channels: 0);
+            var later = new[] { "1.0:Rack1=96", "1.0:CollectMode=1", "1.0:Rack(Rack1=96)", "1.0:MoveToRinsePosOnSeqEnd=0", "1.0:TubePosition=2" };
+            Assert.Equal(new[]
+            {
+                "Error: Rack1 can only be set in the initial section of the program.",
+                "Error: CollectMode can only be set in the initial section of the program.",
+                "Error: The Rack command can only be used in the initial section of the program.",
+                "Error: MoveToRinsePosOnSeqEnd can only be set in the initial section of the program.",
+                "Warning: TubePosition is only checked in the initial section of the program.",
+            }, PreflightAudits(controller, RunKind.PreExecCheck, later));
+            Assert.Empty(PreflightAudits(controller, RunKind.Emergency, later.Take(4).ToArray()));
+            controller.DisconnectDriver();
+        }
+
+        [Fact]
+        public void SawVerticalWithContinueIsAnErrorAndOneUnknownModeAWarning()
+        {
+            var controller = Simulated(out var driver);
+            Assert.Equal(new[] { "Error: CollectMode SawVertical can't be used with MovementMode Continue." },
+                PreflightAudits(controller, RunKind.PreExecCheck, "CollectMode=SawVertical", "MovementMode=Continue"));
+            Assert.Equal(new[] { "Warning: CollectMode and MovementMode are not both known; their combination can't be checked." },
+                PreflightAudits(controller, RunKind.SemanticCheck, "CollectMode=Vertical"));
+            controller.DisconnectDriver();
+        }
+
+        [Fact]
+        public void RackCombinationsAndTubePositionsAreCheckedAgainstTheRacks()
+        {
+            var controller = Simulated(out var driver, channels: 0);
+            // a rack after an unused one
+            Assert.Equal(new[] { "Error: Illegal combination of rack types." },
+                PreflightAudits(controller, RunKind.PreExecCheck, "Rack(Rack1=96,Rack2=0,Rack3=54,Rack4=0,Rack5=0,Rack6=0)"));
+            Assert.Equal("96 (96Pos)", Value(controller, "Rack1"));
+            Assert.Equal(new[] { "Warning: Not all rack types are specified; the rack combination can't be checked." },
+                PreflightAudits(controller, RunKind.SemanticCheck, "Rack1=54"));
+            // six bottles hold six tubes
+            Assert.Equal(new[] { "Error: The tube position is beyond the tubes of the installed racks." },
+                PreflightAudits(controller, RunKind.PreExecCheck, "Rack1=Bottle", "Rack2=Bottle", "Rack3=Bottle", "Rack4=Bottle", "Rack5=Bottle", "Rack6=Bottle", "TubePosition=7"));
+            // a tube position beyond the new racks goes back to 1 before the run
+            controller.SetProperty("TubePosition", "100");
+            PreflightAudits(controller, RunKind.PreExecCheck, "Rack1=54", "Rack2=0", "Rack3=0", "Rack4=0", "Rack5=0", "Rack6=0");
+            Assert.Equal("1", Value(controller, "TubePosition"));
+            Assert.Equal("54 (54Pos)", Value(controller, "Rack1"));
+            controller.DisconnectDriver();
+        }
+
         [Fact]
         public void ConfigurationDialogEditsTheSettingsAndRejectsAnInvalidName()
         {

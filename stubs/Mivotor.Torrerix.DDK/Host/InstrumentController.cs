@@ -250,11 +250,12 @@ namespace Mivotor.Torrerix.DDK.Host
         /// Preflights a program: steps "[minutes:]Symbol=value" (property) or
         /// "[minutes:]Command(name=value,...)"; steps without a time are in the initial section.
         /// Raises Begin, then per time Latch, the steps and Sync, then End, and TransferPreflightToRun
-        /// unless it is only a semantic check.
+        /// unless it is only a semantic check or the preflight found errors.
         /// </summary>
         public void Preflight(RunKind kind, IEnumerable<string> steps)
         {
             var context = new RunContext(kind, null);
+            int auditsBefore = Audits.Count;
             var parsed = steps.Select(ProgramStep.Parse).ToList();
             var devices = m_Devices.ToList();
             foreach (var d in devices) d.RaisePreflight("Begin", new PreflightEventArgs(context));
@@ -267,8 +268,15 @@ namespace Mivotor.Torrerix.DDK.Host
                 foreach (var d in devices) d.RaisePreflight("Sync", new PreflightEventArgs(context));
             }
             foreach (var d in devices) d.RaisePreflight("End", new PreflightEventArgs(context));
-            if (kind != RunKind.SemanticCheck)
-                foreach (var d in devices) d.RaisePreflight("TransferPreflightToRun", new PreflightEventArgs(context));
+            if (kind == RunKind.SemanticCheck)
+                return;
+            // A run does not start when its preflight found errors.
+            if (Audits.Skip(auditsBefore).Any(a => a.StartsWith("Error:", StringComparison.Ordinal) || a.StartsWith("Abort:", StringComparison.Ordinal)))
+            {
+                Print("preflight failed: the run does not start");
+                return;
+            }
+            foreach (var d in devices) d.RaisePreflight("TransferPreflightToRun", new PreflightEventArgs(context));
         }
 
         private class ProgramStep
