@@ -1,9 +1,13 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using System.Linq;
 using System.Threading;
 using Mivotor.Torrerix.DDK.Host;
+using Mivotor.Torrerix.DDK.IC.Common;
+using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
 using Xunit;
@@ -222,6 +226,76 @@ namespace Embedded.Tests
             controller.BatchPreflight(2);
             Assert.Single(controller.Audits, refusal);
             Close(controller, driver);
+        }
+
+        [Fact]
+        public void RfidSlotsAssignDeleteAndRescanAndTheSeparatorGetsItsQarPeakNamesFromQarXml()
+        {
+            var driver = new ICS4500Driver
+            {
+                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Rfid>true</Rfid></Pump></Driver></Configuration>",
+            };
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            Assert.Equal("035391", Value(controller, "ICS4500.Separator1.ProductId"));
+            WaitForValue(controller, "ICS4500.Separator1.QARPeakName01", "Fluoride");
+            Assert.Equal("Sulfate", Value(controller, "ICS4500.Separator1.QARPeakName07"));
+            Assert.Equal("n.a.", Value(controller, "ICS4500.Separator1.QARPeakName08"));
+
+            controller.RunCommand("ICS4500.RfidDelete01", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.RfidAssigned01", "3 (Deleted)");
+            controller.RunCommand("ICS4500.RfidAssign01", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.RfidAssigned01", "2 (Assigned)");
+            controller.RunCommand("ICS4500.Rescan", Enumerable.Empty<string>());
+            Assert.Equal("1 (Scanning)", Value(controller, "ICS4500.RescanStatus"));
+            WaitForValue(controller, "ICS4500.RescanStatus", "0 (Ready)");
+            Close(controller, driver);
+        }
+
+        private class ErrorContext : IErrorContext
+        {
+            public readonly List<string> Lines = new List<string>();
+
+            public void Audit(Mivotor.Torrerix.Symbols.AuditLevel auditLevel, string message)
+            {
+                Lines.Add(auditLevel + ": " + message);
+            }
+
+            public void Respond(ushort errorCode, DriverError driverError)
+            {
+                Lines.Add(driverError.Level + ": " + driverError.Message);
+            }
+        }
+
+        private static byte[] ErrorPacket(ushort code, string level)
+        {
+            return FirmwareCommand.ToBytes(new FirmwareCommand(new FirmwareCommandInfo(CommandType.Error, code, level), Encoding.ASCII.GetBytes("error")));
+        }
+
+        [Fact]
+        public void FirmwareErrorsAreReportedOnceAndClearedAfterTwoPollsWithoutThem()
+        {
+            var context = new ErrorContext();
+            var table = new Dictionary<ushort, DriverError>
+            {
+                { 0, new DriverError("No error", DriverErrorLevel.Ignore) },
+                { 1, new DriverError("Leak sensor wet", DriverErrorLevel.Warning) },
+            };
+            var manager = new AsciiErrorManager(context, table, null);
+
+            manager.ProcessErrorBuffer(ErrorPacket(1, "Warning"));
+            manager.ProcessErrorBuffer(ErrorPacket(1, "Warning"));
+            Assert.Equal(new[] { "Warning: Leak sensor wet" }, context.Lines);
+
+            manager.ProcessErrorBuffer(ErrorPacket(0, "info"));
+            Assert.Single(context.Lines);
+            manager.ProcessErrorBuffer(ErrorPacket(0, "info"));
+            Assert.Equal("Information: Error Cleared: Leak sensor wet", context.Lines[1]);
+
+            manager.ProcessErrorBuffer(ErrorPacket(7, "Serious"));
+            Assert.Equal("Warning: ASCIIError: Unknown Error Code = 0x07", context.Lines[2]);
+            Assert.Equal(3, context.Lines.Count);
         }
     }
 }

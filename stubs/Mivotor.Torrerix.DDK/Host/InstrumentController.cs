@@ -65,7 +65,15 @@ namespace Mivotor.Torrerix.DDK.Host
             Print("driver asked to disconnect");
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                DisconnectDriver();
+                try
+                {
+                    DisconnectDriver();
+                }
+                catch (Exception e)
+                {
+                    // The host stays up when a driver fails to disconnect.
+                    Print("disconnect failed: " + e.Message);
+                }
                 DisconnectedByDriver.Set();
             });
         }
