@@ -101,10 +101,17 @@ namespace Embedded.Tests
                 WaitFor(deviceOutput, "device on");
                 var output = new StringBuilder();
                 var start = Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " asx280fc " + config, output, true);
-                WaitFor(output, "connected");
+                WaitFor(output, "connect");
                 afterConnect?.Invoke(device, output);
-                start.StandardInput.Write(commands + "\nquit\n");
-                start.StandardInput.Close();
+                try
+                {
+                    start.StandardInput.Write(commands + "\nquit\n");
+                    start.StandardInput.Close();
+                }
+                catch (IOException)
+                {
+                    // Start ended: the connect failed
+                }
                 Assert.True(start.WaitForExit(60000), "Start did not end");
                 start.WaitForExit();
                 return Tuple.Create(Text(output), Text(deviceOutput));
@@ -134,6 +141,15 @@ namespace Embedded.Tests
             Assert.Contains("FractionCollector.FirmwareVersion = 1.02  text", result.Item1);
             Assert.Contains("audit FractionCollector Warning: Firmware version 1.02 is older than the recommended version 1.03.", result.Item1);
             Assert.Contains("FractionCollector.Rack2 = 96 (96Pos)  0..97", result.Item1);
+        }
+
+        [Fact]
+        public void ConnectRefusesAnotherDeviceModel()
+        {
+            var result = Serial("list", deviceOptions: "--model Other");
+            Assert.Equal("VERSS VERSS", Received(result.Item2));
+            Assert.Contains("audit FractionCollector Error: The connected device is not an ASX-280 fraction collector.", result.Item1);
+            Assert.Contains("connect failed: Connection to the device failed.", result.Item1);
         }
 
         [Fact]
