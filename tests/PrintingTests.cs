@@ -86,12 +86,17 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void UnitsAreAddedToNumbersWithAUnitOnly()
+        public void UnitsAreAddedToNumbersWithAUnitButNotToNamedValues()
         {
-            List<string> rows = Convert(ConverterOptions.Units);
+            List<string> rows = Convert(ConverterOptions.Units, grid =>
+            {
+                var volume = (Mivotor.Torrerix.Common.DataTypes.TypeNumeric)((IInjection)grid.Table.Records[5].GetData()).InjectVolume.Type;
+                volume.DiscreteValues.Add(new Mivotor.Torrerix.Common.DataTypes.DiscreteValue<double>("Full loop", 25));
+            });
 
             Assert.Equal("0: Blank | 1: RA1 | 2: Blank | 3: 10.0 [µl] | 4: 1", rows[2]);
             Assert.Equal("0: 1 injections | 3: 10.0", rows[3]);
+            Assert.Equal("0: Sample 3 | 1: RB3 | 2: Unknown | 3: Full loop | 4: 5", rows[11]);
         }
 
         [Fact]
