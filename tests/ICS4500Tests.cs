@@ -253,6 +253,23 @@ namespace Embedded.Tests
             Close(controller, driver);
         }
 
+        [Fact]
+        public void PreflightRefusesABadSerialNumberACellWithoutFlowInASampleAndAcquisitionWithoutRate()
+        {
+            var controller = Connected(out var driver);
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.SetSerialNo=ABC" });
+            Assert.Contains("Error: Invalid serial no", controller.Audits);
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=0", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=1", "ICS4500.PumpMode=On", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "CD.CellControl=Normal", "0.5:CD.AcquisitionOn", "1:CD.AcquisitionOff" });
+            Assert.Contains("Error: Must set dcr before acq on", controller.Audits);
+            Close(controller, driver);
+        }
+
         private class ErrorContext : IErrorContext
         {
             public readonly List<string> Lines = new List<string>();

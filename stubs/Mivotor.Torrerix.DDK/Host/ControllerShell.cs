@@ -17,7 +17,7 @@ namespace Mivotor.Torrerix.DDK.Host
             "  set <symbol> <value>                   set a property (number or named value)\n" +
             "  cmd <command> [name=value ...]         run a command\n" +
             "  collect start|switch|end <tube>        fraction collection events\n" +
-            "  preflight [semantic|pre-exec|emergency] <step> ...\n" +
+            "  preflight [semantic|pre-exec|emergency|sample] <step> ...\n" +
             "                                         preflight a program; step: [minutes:]Symbol=value\n" +
             "                                         or [minutes:]Command(name=value,...)\n" +
             "  broadcast <name>                       e.g. GetFractionTrayDescription\n" +
@@ -82,11 +82,14 @@ namespace Mivotor.Torrerix.DDK.Host
                 case "preflight":
                     var kind = RunKind.PreExecCheck;
                     var steps = words.Skip(1).ToList();
+                    bool sample = steps.Count > 0 && steps[0] == "sample";
+                    if (sample)
+                        steps.RemoveAt(0);
                     if (steps.Count > 0 && steps[0] == "semantic") kind = RunKind.SemanticCheck;
                     else if (steps.Count > 0 && steps[0] == "emergency") kind = RunKind.Emergency;
                     if (steps.Count > 0 && (steps[0] == "semantic" || steps[0] == "emergency" || steps[0] == "pre-exec"))
                         steps.RemoveAt(0);
-                    m_Controller.Preflight(kind, steps);
+                    m_Controller.Preflight(kind, steps, sample);
                     break;
                 case "broadcast":
                     m_Controller.Broadcast((Broadcast)Enum.Parse(typeof(Broadcast), Word(words, 1)));

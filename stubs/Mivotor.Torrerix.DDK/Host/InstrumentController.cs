@@ -298,7 +298,13 @@ namespace Mivotor.Torrerix.DDK.Host
         /// </summary>
         public void Preflight(RunKind kind, IEnumerable<string> steps)
         {
-            var context = new RunContext(kind, null);
+            Preflight(kind, steps, false);
+        }
+
+        /// <summary>The same, for the program of a sample injection when sample is true.</summary>
+        public void Preflight(RunKind kind, IEnumerable<string> steps, bool sample)
+        {
+            var context = new RunContext(kind, null) { IsSample = sample };
             int auditsBefore = Audits.Count;
             var parsed = steps.Select(ProgramStep.Parse).ToList();
             var devices = m_Devices.ToList();
@@ -366,6 +372,10 @@ namespace Mivotor.Torrerix.DDK.Host
                     command.Run(command.ParseArguments(Arguments), context, true);
                 else if (symbol is IntProperty property)
                     property.Preflight(property.Type.Parse(Value), context);
+                else if (symbol is DoubleProperty doubleProperty)
+                    doubleProperty.Preflight(doubleProperty.Type.Parse(Value), context);
+                else if (symbol is StringProperty stringProperty)
+                    stringProperty.Preflight(Value, context);
                 else
                     throw new ArgumentException(Symbol + " can't be set in a program");
             }
