@@ -55,18 +55,11 @@ namespace Embedded.Tests
             return dir.FullName;
         });
 
-        private static readonly Lazy<string> Shim = new Lazy<string>(() =>
+        private static Process Run(string file, string arguments, StringBuilder output = null, string preload = null)
         {
-            string shim = Path.Combine(Path.GetTempPath(), "asx280-ptyshim-" + Process.GetCurrentProcess().Id + ".so");
-            Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root.Value, "stubs/ASX280Device/ptyshim.c") + " -ldl").WaitForExit();
-            return shim;
-        });
-
-        private static Process Run(string file, string arguments, StringBuilder output = null, bool input = false)
-        {
-            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null, RedirectStandardInput = input };
-            if (file == "mono")
-                info.EnvironmentVariables["LD_PRELOAD"] = Shim.Value;
+            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null, RedirectStandardInput = preload != null };
+            if (preload != null)
+                info.EnvironmentVariables["LD_PRELOAD"] = preload;
             var process = Process.Start(info);
             if (output != null)
             {
@@ -93,6 +86,8 @@ namespace Embedded.Tests
         {
             string link = Path.Combine(Path.GetTempPath(), "asx280-" + Guid.NewGuid().ToString("N"));
             string config = link + ".xml";
+            string shim = link + ".so";
+            Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root.Value, "stubs/ASX280Device/ptyshim.c") + " -ldl").WaitForExit();
             File.WriteAllText(config, Configuration(false, link, channels));
             var deviceOutput = new StringBuilder();
             var device = Run("python3", Path.Combine(Root.Value, "stubs/ASX280Device/asx280_device.py") + " " + link + " " + deviceOptions, deviceOutput);
@@ -100,7 +95,7 @@ namespace Embedded.Tests
             {
                 WaitFor(deviceOutput, "device on");
                 var output = new StringBuilder();
-                var start = Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " asx280fc " + config, output, true);
+                var start = Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " asx280fc " + config, output, shim);
                 WaitFor(output, "connect");
                 afterConnect?.Invoke(device, output);
                 try
@@ -122,6 +117,7 @@ namespace Embedded.Tests
                 device.WaitForExit();
                 File.Delete(config);
                 File.Delete(link);
+                File.Delete(shim);
             }
         }
 
