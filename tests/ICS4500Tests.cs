@@ -194,7 +194,7 @@ namespace Embedded.Tests
             {
                 Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
                     "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
-                    "<CR_TC><Checked>True</Checked></CR_TC></Pump></Driver></Configuration>",
+                    "<CR_TC><Checked>True</Checked></CR_TC><PS21><Checked>True</Checked></PS21></Pump></Driver></Configuration>",
             };
             var controller = new InstrumentController(driver);
             controller.Init();
@@ -202,16 +202,23 @@ namespace Embedded.Tests
             Assert.Equal("1 (Suppressor)", Value(controller, "Electrolytics.ConnectorAType"));
             Assert.Equal("1 (CR_TC)", Value(controller, "Electrolytics.ConnectorBType"));
             Assert.Equal("1 (EluentGenerator)", Value(controller, "Electrolytics.ConnectorCType"));
+            Assert.Equal("1 (AUX_PS_1_Constant_Current)", Value(controller, "Electrolytics.ConnectorDType"));
             Assert.Equal("09/01/2017", Value(controller, "EluentGenerator.CartridgeExpirationDate").Trim());
 
             controller.SetProperty("EluentGenerator.Concentration", "20");
             controller.SetProperty("EluentGenerator.Mode", "On");
             controller.SetProperty("Suppressor.CurrentSet", "50");
             controller.SetProperty("CR_TC_1.CR_TC", "On");
+            controller.SetProperty("Aux_PowerSupply_1.Mode", "On");
             WaitForValue(controller, "EluentGenerator.Mode", "1 (On)");
             WaitForValue(controller, "EluentGenerator.Concentration", "20.00 mM");
             WaitForValue(controller, "Suppressor.CurrentSet", "50");
             WaitForValue(controller, "CR_TC_1.CR_TC", "1 (On)");
+            WaitForValue(controller, "Aux_PowerSupply_1.Mode", "1 (On)");
+
+            // A sample's program warns of the expired cartridge (09/01/2017).
+            controller.Preflight(RunKind.PreExecCheck, new[] { "EluentGenerator.Concentration=20" }, true);
+            Assert.Contains("Message: Eg cartridge expiration warning", controller.Audits);
             Close(controller, driver);
         }
 
