@@ -28,9 +28,12 @@ namespace Start
             }
             var shell = new ControllerShell(controller)
             {
-                ExtraHelp = "\n  send <query>                           a host query to the driver (OnSendReceive), e.g. IsModuleIdle",
+                ExtraHelp = "\n  send <query>                           a host query to the driver (OnSendReceive), e.g. IsModuleIdle" +
+                            "\n  error [<code> | clear <code>]          the device reports a firmware error code from now on, or stops; no code: list them",
                 ExtraCommands = words =>
                 {
+                    if (words[0] == "error")
+                        return Ics4500Error(driver, words);
                     if (words[0] != "send" || words.Length < 2)
                         return false;
                     driver.OnSendReceive(controller, string.Join(" ", words, 1, words.Length - 1), out string reply);
@@ -43,6 +46,24 @@ namespace Start
             driver.Exit();
             driver.Dispose();
             return 0;
+        }
+
+        private static bool Ics4500Error(ICS4500Driver driver, string[] words)
+        {
+            if (driver.Communication == null)
+            {
+                Console.WriteLine("not connected");
+                return true;
+            }
+            var errors = ICS4500ErrorLink.Of(driver);
+            if (words.Length == 3 && words[1] == "clear" && ushort.TryParse(words[2], out ushort cleared))
+                errors.Clear(cleared);
+            else if (words.Length == 2 && ushort.TryParse(words[1], out ushort code))
+                errors.Raise(code);
+            else if (words.Length != 1)
+                return false;
+            Console.WriteLine("device reports errors: " + (errors.Errors.Count == 0 ? "none" : string.Join(", ", errors.Errors)));
+            return true;
         }
     }
 }

@@ -321,5 +321,26 @@ namespace Embedded.Tests
             Assert.Equal("Warning: ASCIIError: Unknown Error Code = 0x07", context.Lines[2]);
             Assert.Equal(3, context.Lines.Count);
         }
+    
+        [Fact]
+        public void DeviceErrorsArePolledAuditedAtTheirLevelOnceAndClearedWhenAnotherErrorStays()
+        {
+            var controller = Connected(out var driver);
+            var device = Start.ICS4500ErrorLink.Of(driver);
+
+            device.Raise(1);
+            WaitFor(() => controller.Audits.Contains("Warning: Leak sensor wet"), "the leak error");
+            device.Raise(3);
+            WaitFor(() => controller.Audits.Contains("Abort: Load inject valve error"), "the valve error");
+            device.Clear(1);
+            WaitFor(() => controller.Audits.Contains("Information: Error Cleared: Leak sensor wet"), "the leak error cleared");
+            device.Clear(3);
+            Thread.Sleep(1000);
+
+            // Polled many times while they stood, each error was reported once.
+            Assert.Single(controller.Audits, "Warning: Leak sensor wet");
+            Assert.Single(controller.Audits, "Abort: Load inject valve error");
+            Close(controller, driver);
+        }
     }
 }
