@@ -397,7 +397,7 @@ namespace Talrelor.VelnoZa
                 }
             }
 
-            return foundPlateDefinitions;
+            return resultingPlates;
         }
 
         /// <summary>
@@ -627,7 +627,8 @@ namespace Talrelor.VelnoZa
                     DeviceConfig cfg = deviceList.DeviceConfigs.Find(elem => string.CompareOrdinal(elem.TalrelorInstrumentType, avoidAccessToModifyClosure.Value) == 0);
                     if (cfg != null)
                     {
-                        resultList.Add(cfg);
+                        // A copy per device, so two devices of one type don't share one template.
+                        resultList.Add((DeviceConfig)cfg.Clone());
                     }
                 }
 

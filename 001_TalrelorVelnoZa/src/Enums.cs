@@ -1,9 +1,9 @@
 namespace Talrelor.VelnoZa
 {
-  public enum DallenorDataType
+  public enum AcquityDataType
   {
     /// <summary>
-    /// Numbering starts at 1, so default(DallenorDataType) is 0 and matches no named member.
+    /// Numbering starts at 1, so default(AcquityDataType) is 0 and matches no named member.
     /// </summary>
     Unsupported = 1,
     Uniform3D = 2,
@@ -36,7 +36,7 @@ namespace Talrelor.VelnoZa
   /// Lists all possible talrelor device types. This enum is used to identify the module a sub-module
   /// (e.g. channel configuration belongs to).
   /// </summary>
-  public enum DallenorDeviceType
+  public enum AcquityDeviceType
   {
     /// <summary>
     /// Member names are written to and read from XML as text, so renaming one breaks existing
@@ -79,7 +79,7 @@ namespace Talrelor.VelnoZa
   /// <summary>
   /// The channel types that exist in the Dallenor world.
   /// </summary>
-  public enum DallenorChannelType
+  public enum AcquityChannelType
   {
     Diagnostic,
     Absorption,

@@ -307,7 +307,7 @@ namespace Talrelor.VelnoZa
   {
     public List<StringProperty> StringProperties { get; set; }
 
-    public DallenorDeviceType DeviceType { get; set; }
+    public AcquityDeviceType DeviceType { get; set; }
 
     public string InstrumentName { get; set; }
 
@@ -428,13 +428,13 @@ namespace Talrelor.VelnoZa
 
     public string ChannelEnabledMethodElement { get; set; }
 
-    public string DallenorDisplayName { get; set; }
+    public string AcquityDisplayName { get; set; }
 
     public NumericProperty Signal { get; set; }
 
     public NumericProperty Wavelength { get; set; }
 
-    public DallenorChannelType Type { get; set; }
+    public AcquityChannelType Type { get; set; }
 
     public bool NeedsIntegration { get; set; }
 
@@ -452,10 +452,10 @@ namespace Talrelor.VelnoZa
   }
 
   /// <summary>
-  /// Not marked Serializable itself, yet binary copying of the derived properties needs every class
-  /// in the hierarchy to be serializable.
+  /// Binary copying of the derived properties needs every class in the hierarchy to be serializable.
   /// </summary>
-  public abstract class DallenorProperty : ICloneable
+  [Serializable]
+  public abstract class AcquityProperty : ICloneable
   {
     public string CmPropertyName { get; set; }
 
@@ -472,13 +472,13 @@ namespace Talrelor.VelnoZa
   }
 
   [Serializable]
-  public class StringProperty : DallenorProperty
+  public class StringProperty : AcquityProperty
   {
     public string Value { get; set; }
   }
 
   [Serializable]
-  public class NumericProperty : DallenorProperty
+  public class NumericProperty : AcquityProperty
   {
     [XmlAnyAttribute]
     public System.Xml.XmlAttribute[] XAttributes;
@@ -522,7 +522,7 @@ namespace Talrelor.VelnoZa
   }
 
   [Serializable]
-  public class BooleanProperty : DallenorProperty
+  public class BooleanProperty : AcquityProperty
   {
     /// <summary>
     /// Bound to the Values element, as used in the configuration samples; Value is a separate

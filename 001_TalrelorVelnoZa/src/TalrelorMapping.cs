@@ -21,7 +21,7 @@ namespace Talrelor.VelnoZa
 
     public string ModuleIdentifier { get; set; }
 
-    public DallenorDeviceType DeviceType { get; set; }
+    public AcquityDeviceType DeviceType { get; set; }
   }
 
   public class SupportedTimeUnits

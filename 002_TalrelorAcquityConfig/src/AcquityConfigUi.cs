@@ -121,7 +121,7 @@ namespace Talrelor.Acquity.Config
                     || this.m_AcqConfiguration.Driver == null)
                 {
                     // With no configuration or driver loaded, the mode is reported as Virtual.
-                    return OperationMode.Virtual;
+                    return OperationMode.DemoRead;
                 }
 
                 return this.m_AcqConfiguration.Driver.OperationMode;
@@ -343,7 +343,7 @@ namespace Talrelor.Acquity.Config
             // Pages are rebuilt, so names registered by the old pages must not count as
             // duplicates.
             this.m_ValidationHelper.Reset();
-            Driver driverCfg = this.m_AcqConfiguration.Driver;
+            Talrelor.VelnoZa.Driver driverCfg = this.m_AcqConfiguration.Driver;
 
             if (m_IsWizardMode)
             {
@@ -765,7 +765,7 @@ namespace Talrelor.Acquity.Config
                 if (m_AcqConfiguration != null && 
                     m_AcqConfiguration.Driver != null)
                 {
-                    if (m_AcqConfiguration.Driver.OperationMode == OperationMode.Virtual)
+                    if (m_AcqConfiguration.Driver.OperationMode == OperationMode.DemoRead)
                     {
                         return Talrelor.Acquity.Config.Properties.Resources.HID_Virtual;
                     }

@@ -37,7 +37,7 @@ namespace Talrelor.Acquity.Config
         private void SetupChanLabel(ChannelConfig cfg, int idx)
         {
             // The 3D field channel gets a fixed label, and other channels are numbered by idx.
-            if (cfg.Type == AcquityChannelType.FieldChannel)
+            if (cfg.Type == AcquityChannelType.Field3D)
             {
                 this.m_LaChanName.Text = Properties.Resources.LabelText_3DField;
             }

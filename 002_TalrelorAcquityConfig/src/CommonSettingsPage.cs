@@ -11,14 +11,13 @@ using Mivotor.Torrerix.DDK;
 using Mivotor.Torrerix.DDK.HelpTopics;
 using Talrelor.VelnoZa;
 using Talrelor.Acquity.Driver;
-using AcquityConfigUi;
 using Mivotor.Common;
 using System.Diagnostics;
 using System.Linq;
 
 namespace Talrelor.Acquity.Config
 {
-  public partial class CommonSettingsPage : UserControl, IWizardPage
+  public partial class CommonSettingsPage : UserControl, AcquityConfigUi.IWizardPage
   {
     #region nested Types
 
@@ -113,7 +112,7 @@ namespace Talrelor.Acquity.Config
     /// </summary>
     private readonly List<Control> m_InstrumentSelectionControls;
     private readonly ConfigHelper m_ConfigHelper;
-    private readonly AcquityConfigUi.AcquityConfigUi m_MainForm;
+    private readonly AcquityConfigUi m_MainForm;
     private readonly TopicId m_TopicId;
     private readonly XmlHelper m_XmlHelper;
     private readonly ValidationHelper m_ValidationHelper;
@@ -128,7 +127,7 @@ namespace Talrelor.Acquity.Config
     private Dictionary<string, string> m_StoredDeviceSelection;
     private Configuration m_Config;
 
-    internal CommonSettingsPage(Configuration config, AcquityConfigUi.AcquityConfigUi mainForm, bool isDebug, int wizardPageIndex, ValidationHelper validator)
+    internal CommonSettingsPage(Configuration config, AcquityConfigUi mainForm, bool isDebug, int wizardPageIndex, ValidationHelper validator)
     {
       // While this flag is set, the handlers fired by InitPage act as start-up: selection changes
       // do not mark the page dirty, live mode is detected even without a prior demo mode, and
@@ -192,7 +191,7 @@ namespace Talrelor.Acquity.Config
       {
         // m_ActiveMode still holds the previous mode here. Detection runs only when leaving demo
         // playback or during start-up, not when switching between live and recording.
-        if ((m_ActiveMode == OperationMode.Demo) || m_InitContext)
+        if ((m_ActiveMode == OperationMode.DemoRead) || m_InitContext)
         {
           ChangeToRealMode();
         }
@@ -205,7 +204,7 @@ namespace Talrelor.Acquity.Config
     {
       if (m_RbDemoRead.Checked)
       {
-        m_ActiveMode = OperationMode.Demo;
+        m_ActiveMode = OperationMode.DemoRead;
         ChangeToDemoMode();
       }
       else
@@ -222,12 +221,12 @@ namespace Talrelor.Acquity.Config
 
       if (m_RbDemoWrite.Checked)
       {
-        if ((m_ActiveMode == OperationMode.Demo) || m_InitContext)
+        if ((m_ActiveMode == OperationMode.DemoRead) || m_InitContext)
         {
           ChangeToRealMode();
         }
 
-        m_ActiveMode = OperationMode.Record;
+        m_ActiveMode = OperationMode.DemoWrite;
         CheckEnteredDemoFileName();
       }
     }
@@ -238,7 +237,7 @@ namespace Talrelor.Acquity.Config
       {
         m_ErrorProvider.Clear();
         string ret;
-        m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", SendRecieveCommands.LaunchConsoleRequest, SendReceiveSplit, IsWizardMode),
+        m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", SendRecieveCommands.GetConnectionInfo, SendReceiveSplit, IsWizardMode),
                                     out ret);
 
         var answer = new CmdResponse(ret);
@@ -277,7 +276,7 @@ namespace Talrelor.Acquity.Config
           string recieved;
           // The wizard flag is sent as "True" or "False", followed by the selected devices.
           m_SendReceive.SendReceiveEx(
-            string.Format(CultureInfo.InvariantCulture, "{0};{1};{2}", SendRecieveCommands.LaunchConsoleRequest,
+            string.Format(CultureInfo.InvariantCulture, "{0};{1};{2}", SendRecieveCommands.GetConnectionInfo,
                           IsWizardMode, GetUsedModules()), out recieved);
           var cmdRespSendReciev = new CmdResponse(recieved);
 
@@ -618,7 +617,7 @@ namespace Talrelor.Acquity.Config
             m_RbDemoRead.Enabled = false;
           }
           break;
-        case OperationMode.Demo:
+        case OperationMode.DemoRead:
           m_RbDemoRead.Checked = true;
           m_BuDumpInfos.Enabled = false;
           if (checkForWizMode)
@@ -626,7 +625,7 @@ namespace Talrelor.Acquity.Config
             m_RbDemoOff.Enabled = m_RbDemoWrite.Enabled = false;
           }
           break;
-        case OperationMode.Record:
+        case OperationMode.DemoWrite:
           // Enables "off" and checks "record".
           m_RbDemoOff.Enabled = m_RbDemoWrite.Checked = true;
           m_BuDumpInfos.Enabled = true;
@@ -671,7 +670,7 @@ namespace Talrelor.Acquity.Config
         {
           string ret;
           m_SendReceive.SendReceiveEx(
-            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.DemoFilesFromFolder), out ret);
+            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.ListDemoFileNames), out ret);
           var answer = new CmdResponse(ret);
 
           if (answer.Result != Result.Success)
@@ -717,7 +716,7 @@ namespace Talrelor.Acquity.Config
         string recieved;
 
         m_SendReceive.SendReceiveEx(
-          string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", SendRecieveCommands.InstrumentsFromCfgRequest,
+          string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", SendRecieveCommands.GetConnectedDevices,
                         SendReceiveSplit, IsWizardMode), out recieved);
 
         var cmdRespSendReciev = new CmdResponse(recieved);
@@ -756,17 +755,17 @@ namespace Talrelor.Acquity.Config
                 // Types missing from the identification list are kept as NOT_SUPPORTED, which
                 // matches none of the four type filters below, so they appear in no control.
                 var unsupportedItem = new TalrelorDeviceIdentification
-                                        {TalrelorInstrumentType = identifierAndSerialNo[0], DeviceType = AcquityDeviceType.NOT_SUPPORTED};
+                                        {TalrelorInstrumentType = identifierAndSerialNo[0], DeviceType = AcquityDeviceType.Generic};
                 var talrelorIdentDataBindingItem = new TalrelorIdentDataBindingItem(unsupportedItem, serial);
                           
                 m_ExtItemList.Add(talrelorIdentDataBindingItem);
               }
             }
 
-            FillModuleCobo(m_CoboPumps, AcquityDeviceType.PUMP);
-            FillDetectorCheckListBox(m_DetectorCheckBoxList, AcquityDeviceType.DETECTOR);
-            FillModuleCobo(m_CoboSamplers, AcquityDeviceType.SAMPLE_MANAGER);
-            FillModuleCobo(m_CoboColumns, AcquityDeviceType.COLUMN_MANAGER);
+            FillModuleCobo(m_CoboPumps, AcquityDeviceType.Pump);
+            FillDetectorCheckListBox(m_DetectorCheckBoxList, AcquityDeviceType.Detector);
+            FillModuleCobo(m_CoboSamplers, AcquityDeviceType.AutoSampler);
+            FillModuleCobo(m_CoboColumns, AcquityDeviceType.Oven);
 
             if (m_MainForm != null)
             {
@@ -971,7 +970,7 @@ namespace Talrelor.Acquity.Config
         }
 
         string ret;
-        m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.DemoConfigDetect), out ret);
+        m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.ChangeToDemoMode), out ret);
  
         var answer = new CmdResponse(ret);
         // During start-up the lists are not refilled here; InitPage fills them after the mode
@@ -1004,7 +1003,7 @@ namespace Talrelor.Acquity.Config
       
       string ret;
 
-      m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.RealConfigDetect), out ret);
+      m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.IsRealModePossible), out ret);
 
       var answer = new CmdResponse(ret);
 
@@ -1152,9 +1151,9 @@ namespace Talrelor.Acquity.Config
 
       // The framework update carries the current selection; only the later responses are read.
       // Configuration and status must come back non-empty, the plate setup may be missing.
-      m_SendReceive.SendReceiveEx(CreateInitFrameworkCmd(SendRecieveCommands.UpdFrameworkConfigRequest), out ret);
+      m_SendReceive.SendReceiveEx(CreateInitFrameworkCmd(SendRecieveCommands.InitFramework), out ret);
       m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}",
-                                                SendRecieveCommands.InstallConfigFileRequest), out ret);
+                                                SendRecieveCommands.GetDallenorConfiguration), out ret);
       var fwAnswer = new CmdResponse(ret);
 
       if (fwAnswer.Success)
@@ -1163,7 +1162,7 @@ namespace Talrelor.Acquity.Config
       }
 
       m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}",
-                                                SendRecieveCommands.PlateSetupRequest), out ret);
+                                                SendRecieveCommands.GetPlateSetup), out ret);
       fwAnswer = new CmdResponse(ret);
       if (fwAnswer.Success)
       {
@@ -1171,7 +1170,7 @@ namespace Talrelor.Acquity.Config
       }
 
       m_SendReceive.SendReceiveEx(string.Format(CultureInfo.InvariantCulture, "{0}",
-                                                SendRecieveCommands.MachineConfigStatusRequest), out ret);
+                                                SendRecieveCommands.GetStatusDetail), out ret);
       fwAnswer = new CmdResponse(ret);
       if (fwAnswer.Success)
       {
@@ -1270,11 +1269,11 @@ namespace Talrelor.Acquity.Config
       // Outside wizard mode the current selection is appended as built by CreateInitFrameworkCmd.
       if (IsWizardMode) {
         m_SendReceive.SendReceiveEx(
-          string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.FinalRealConfigDetect), out ret);
+          string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.ChangeToRealMode), out ret);
       }
       else
       {
-        m_SendReceive.SendReceiveEx(CreateInitFrameworkCmd(SendRecieveCommands.FinalRealConfigDetect), out ret);
+        m_SendReceive.SendReceiveEx(CreateInitFrameworkCmd(SendRecieveCommands.ChangeToRealMode), out ret);
       }
       
       var answer = new CmdResponse(ret);
@@ -1362,7 +1361,7 @@ namespace Talrelor.Acquity.Config
 
     #region IWizardPage impl
 
-    void IWizardPage.Dispose()
+    void AcquityConfigUi.IWizardPage.Dispose()
     {
       Dispose(true);
     }

@@ -104,7 +104,7 @@ namespace Talrelor.Acquity.Config
                     m_TopicId = (m_Config is DetectorConfig ? TopicId.HidKey_AcquityDetector3DChannelSettings : TopicId.HidKey_AcquityDetectorChannelSettings);
                     MaximizeChannelControl();
                     break;
-                case AcquityDeviceType.Sampler:
+                case AcquityDeviceType.AutoSampler:
                 {
                     SamplerConfig samplerConfig = m_Config as SamplerConfig;
                     if (samplerConfig != null)
@@ -122,7 +122,7 @@ namespace Talrelor.Acquity.Config
                     }
                 }
                 break;
-                case AcquityDeviceType.ChromatographyPump:
+                case AcquityDeviceType.Pump:
                     MaximizeChannelControl();
                     m_TopicId = TopicId.HidKey_AcquityPumpChannelSettings;
                     break;
@@ -266,7 +266,7 @@ namespace Talrelor.Acquity.Config
 			Focus();
 		  	// On sampler pages, focus moves on to the plate control after the page itself is
 		  	// focused.
-		  	if ((m_Config != null) && (m_Config.DeviceType == AcquityDeviceType.Sampler))
+		  	if ((m_Config != null) && (m_Config.DeviceType == AcquityDeviceType.AutoSampler))
 			{
 				m_SamplerPlateConfigControl.Focus();
 			}

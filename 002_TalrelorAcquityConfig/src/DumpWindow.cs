@@ -115,7 +115,7 @@ namespace Talrelor.Acquity.Config
 			}
 			catch (Exception e)
 			{
-				MessageBox.Show(String.Format(CultureInfo.CurrentCulture, Resources.ERR_InitTalrelorException), e.Message);
+				MessageBox.Show(String.Format(CultureInfo.CurrentCulture, Resources.ERR_InitTalrelorException, e.Message));
 				m_InitSuccessful = false;
 			}
 

@@ -131,7 +131,7 @@ namespace Talrelor.Acquity.Config
         {
             // The panel is hidden for non-3D devices and for 3D devices without 3D channels. In
             // both cases m_3DChanCfg stays null, so the 3D Validated handlers write nothing.
-            if ((m_DevCfg == null) || (m_DevCfg.DeviceType != AcquityDeviceType.Detector3D))
+            if ((m_DevCfg == null) || (m_DevCfg.DeviceType != AcquityDeviceType.Detector))
             {
                 m_3dPanel.Visible = false;
                 return;
@@ -385,7 +385,7 @@ namespace Talrelor.Acquity.Config
         /// is in the range of available table rows or not.
         /// </summary>
         /// <param name="index">index to check</param>
-        /// <returns>true, if index is within the row count or it is the latest item in the list +1 -> available for new entry</returns>
+        /// <returns>true, if index is within the row count</returns>
         private bool IsRowIndexValid(int index)
         {
             if (m_ChannelDataGrid == null ||
@@ -394,7 +394,7 @@ namespace Talrelor.Acquity.Config
                 return false;
             }
 
-            if (index > m_ChannelDataGrid.Rows.Count ||
+            if (index >= m_ChannelDataGrid.Rows.Count ||
                 index < 0)
             {
                 return false;

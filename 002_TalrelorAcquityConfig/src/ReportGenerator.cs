@@ -50,7 +50,7 @@ namespace Talrelor.Acquity.Config
 
             // Only the Real mode omits the demo file line; Read, Write and any other mode all
             // print it.
-            if (driver.OperationMode != OperationMode.OperationModeReal)
+            if (driver.OperationMode != OperationMode.Real)
             {
                 desFormat = CommonResource.MSG_REP_DEMO_FILE_NAME;
                 report.AppendFormat(CultureInfo.CurrentCulture, desFormat, "\t", driver.DemoFile);
@@ -348,11 +348,11 @@ namespace Talrelor.Acquity.Config
         {
             switch (mode)
             {
-                case OperationMode.OperationModeRead:
+                case OperationMode.DemoRead:
                     return CommonResource.MSG_REP_OPERATION_MODE_READ;
-                case OperationMode.OperationModeWrite:
+                case OperationMode.DemoWrite:
                     return CommonResource.MSG_REP_OPERATION_MODE_WRITE;
-                case OperationMode.OperationModeReal:
+                case OperationMode.Real:
                     return CommonResource.MSG_REP_OPERATION_MODE_REAL;
                 default:
                     return string.Empty;

@@ -115,7 +115,7 @@ namespace Talrelor.Acquity.Config
 
                 // Get supported plates.
                 m_MainForm.GetSendReceive.SendReceiveEx(
-                    string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.CommandGetSupportedPlateTypes),
+                    string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.GetSupportedPlates),
                     out xmlResult);
 
                 // Create result and check for succees.
@@ -204,7 +204,7 @@ namespace Talrelor.Acquity.Config
         /// <param name="e">EvenArgs</param>
         private void SamplerPlateConfig_Validated(object sender, EventArgs e)
         {
-            if (null != m_SamplerCfg && null != m_MainForm && m_MainForm.CurrentOpearationMode == OperationMode.Configuration)
+            if (null != m_SamplerCfg && null != m_MainForm && m_MainForm.CurrentOpearationMode == OperationMode.Real)
             {
                 m_SamplerCfg.HasSampleOrganizer = checkBoSampleOrganizer.Checked;
                 if ((null != m_SamplerCfg.PlateConfig) && (null != m_PlateBindingContainer) && (null != m_SupportedPlates))
@@ -313,7 +313,7 @@ namespace Talrelor.Acquity.Config
                     // An out-of-range number is only flagged in Configuration mode. Text that does
                     // not parse is flagged in every mode.
                     if ((m_MainForm != null)
-                        && (m_MainForm.CurrentOpearationMode == OperationMode.Configuration))
+                        && (m_MainForm.CurrentOpearationMode == OperationMode.Real))
                     {
                         m_ErrProvider.SetError(teboNumOfPlates, String.Format(CultureInfo.CurrentCulture, Resources.ERR_InvalidNumberOfPlates, MaxNumOfPlates));
                         if (m_MainForm != null)
@@ -433,7 +433,7 @@ namespace Talrelor.Acquity.Config
                         XmlDocument statusXmlDoc = new XmlDocument();
 
                         sendRecv.SendReceiveEx(
-                            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.CommandGetDeviceConfiguration),
+                            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.GetDallenorConfiguration),
                             out xmlResult);
                         CmdResponse resp = new CmdResponse(xmlResult);
                         if (resp.Success == true)
@@ -447,7 +447,7 @@ namespace Talrelor.Acquity.Config
 
                         // Get the device status.
                         sendRecv.SendReceiveEx(
-                            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.CommandGetDeviceStatistics),
+                            string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.GetStatusDetail),
                             out xmlResult);
                         resp = new CmdResponse(xmlResult);
                         if (resp.Success == true)
@@ -516,7 +516,7 @@ namespace Talrelor.Acquity.Config
 
                     // Editing is only possible while configuring in wizard mode. Otherwise the
                     // inputs are disabled and the grid is read-only.
-                    bool isEditable = (m_MainForm.CurrentOpearationMode == OperationMode.Configuration) && m_MainForm.IsWizardMode;
+                    bool isEditable = (m_MainForm.CurrentOpearationMode == OperationMode.Real) && m_MainForm.IsWizardMode;
 
                     checkBoSampleOrganizer.Enabled = isEditable;
                     teboNumOfPlates.Enabled = isEditable;
@@ -581,7 +581,7 @@ namespace Talrelor.Acquity.Config
             {
                 string xmlResult;
                 m_MainForm.GetSendReceive.SendReceiveEx(
-                string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.CommandGetSupportedPlateTypes),
+                string.Format(CultureInfo.InvariantCulture, "{0}", SendRecieveCommands.GetSupportedPlates),
                 out xmlResult);
                 CmdResponse resp = new CmdResponse(xmlResult);
                 if (resp.Success == true)
