@@ -18,12 +18,12 @@ namespace Talrelor.Acquity.Config
     /// </summary>
     public partial class GenericDeviceView : UserControl, AcquityConfigUi.IWizardPage
     {
-        private const string ColumnFactor = "colHeader_Factor";
-        private const string ColumnMin = "colHeader_Min";
-        private const string ColumnMax = "colHeader_Max";
-        private const string ColumnUnit = "colHeader_Unit";
-        private const string ColumnAcqDisplayName = "colHeader_AcqDisplayName";
-        private const string ColumncChanEnbaleElem = "colHeader_ChanEnbaleElem";
+        private const string ColumnFactor = "signalFactorDataGridViewTextBoxColumn";
+        private const string ColumnMin = "minimumDataGridViewTextBoxColumn";
+        private const string ColumnMax = "maximumDataGridViewTextBoxColumn";
+        private const string ColumnUnit = "unitDataGridViewTextBoxColumn";
+        private const string ColumnAcqDisplayName = "acquityDisplayNameDataGridViewTextBoxColumn";
+        private const string ColumncChanEnbaleElem = "channelActiveMethodElementDataGridViewTextBoxColumn";
 
         /// <summary>
         /// These indices follow the designer's AddRange order (name, type, factor, unit, min, max,
@@ -239,7 +239,10 @@ namespace Talrelor.Acquity.Config
 
         private void m_ChannelDataGrid_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            if (!IsRowIndexValid(e.RowIndex))
+            // Rows the grid drops itself when it rebinds (Mono's grid does so when it is placed on
+            // the page) leave the bound list whole: only a deleted row removes its channel.
+            if (!IsRowIndexValid(e.RowIndex) || m_DevCfg == null || m_DevCfg.Channels == null ||
+                channelCfgDataBindingObjectBindingSource.Count >= m_DevCfg.Channels.Count)
             {
                 return;
             }
