@@ -46,6 +46,9 @@ namespace Mivotor.Torrerix.DDK
     public interface IConfigSendReceive
     {
         void SendReceive(string input, out string output);
+
+        /// <summary>The same for the plug-ins that use the extended channel (part 002).</summary>
+        void SendReceiveEx(string input, out string output);
     }
 
     /// <summary>Opens the help for a topic; the stand-in has no help system and prints the topic.</summary>
@@ -63,5 +66,12 @@ namespace Mivotor.Torrerix.DDK.HelpTopics
     public enum TopicId
     {
         GeneralConfigurationofDriver,
+        CntxtGroupGeneral,
+        CommonSettingsPage,
+        HidKey_AcquityDetector3DChannelSettings,
+        HidKey_AcquityDetectorChannelSettings,
+        HidKey_AcquityAutomatedSamplerSettings,
+        HidKey_AcquityPumpChannelSettings,
+        UUCDetectorReference,
     }
 }
