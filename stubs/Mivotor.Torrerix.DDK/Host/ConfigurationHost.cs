@@ -23,5 +23,11 @@ namespace Mivotor.Torrerix.DDK.Host
             // controller, so there is no IDDK to hand it.
             m_Driver.OnSendReceive(null, input, out output);
         }
+
+        /// <summary>The extended channel goes to the same driver.</summary>
+        public void SendReceiveEx(string input, out string output)
+        {
+            SendReceive(input, out output);
+        }
     }
 }
