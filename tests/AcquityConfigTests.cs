@@ -44,6 +44,8 @@ namespace Embedded.Tests
             };
             ((IConfigurationPlugin)ui).Configuration = xml;
             ((IConfigurationPlugin)ui).ShowConfigurationDialog(host);
+            // Closed, so that other tests looking for open forms don't find it.
+            ui.Dispose();
             if (failure != null)
                 throw new Exception("user step failed", failure);
             return ui;
@@ -174,10 +176,14 @@ namespace Embedded.Tests
         public void ReportListsModeDevicesChannelsInjectionAndPlates()
         {
             var instrument = new AcquityInstrument(AcquityConfigHost.DefaultDevices.Split(';'));
-            IConfigurationPlugin plugin = new AcquityConfigUi();
-            plugin.Configuration = ExistingConfiguration(instrument);
-
-            string report = plugin.ConfigurationReport;
+            string report, connectInfo;
+            using (var ui = new AcquityConfigUi())
+            {
+                IConfigurationPlugin plugin = ui;
+                plugin.Configuration = ExistingConfiguration(instrument);
+                report = plugin.ConfigurationReport;
+                connectInfo = ui.ConnectInfo;
+            }
 
             Assert.Contains("Operation Mode: Real", report);
             Assert.Contains("Device Name: SampleManager", report);
@@ -185,7 +191,7 @@ namespace Embedded.Tests
             Assert.Contains("Loop Size: 10 µl", report);
             Assert.Contains("1. ANSI-48Vial2mLHolder", report);
             Assert.Contains("2. 96WellPlateDef", report);
-            Assert.Equal("Real", ((IConfigurationDescriptors)plugin).ConnectInfo);
+            Assert.Equal("Real", connectInfo);
         }
 
         [Fact]
@@ -227,6 +233,8 @@ namespace Embedded.Tests
                 timer.Start();
                 Field<TabControl>(u, "m_TabControl").SelectedIndex = 0;
                 Field<Button>(Field<CommonSettingsPage>(u, "m_FirstPage"), "m_BuDumpInfos").PerformClick();
+                foreach (var window in Application.OpenForms.OfType<DumpWindow>().ToList())
+                    window.Dispose();
                 Finish(u);
             });
 
