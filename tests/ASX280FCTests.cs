@@ -55,18 +55,11 @@ namespace Embedded.Tests
             return dir.FullName;
         });
 
-        private static readonly Lazy<string> Shim = new Lazy<string>(() =>
+        private static Process Run(string file, string arguments, StringBuilder output = null, string preload = null)
         {
-            string shim = Path.Combine(Path.GetTempPath(), "asx280-ptyshim-" + Process.GetCurrentProcess().Id + ".so");
-            Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root.Value, "stubs/ASX280Device/ptyshim.c") + " -ldl").WaitForExit();
-            return shim;
-        });
-
-        private static Process Run(string file, string arguments, StringBuilder output = null, bool input = false)
-        {
-            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null, RedirectStandardInput = input };
-            if (file == "mono")
-                info.EnvironmentVariables["LD_PRELOAD"] = Shim.Value;
+            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null, RedirectStandardInput = preload != null };
+            if (preload != null)
+                info.EnvironmentVariables["LD_PRELOAD"] = preload;
             var process = Process.Start(info);
             if (output != null)
             {
@@ -93,6 +86,8 @@ namespace Embedded.Tests
         {
             string link = Path.Combine(Path.GetTempPath(), "asx280-" + Guid.NewGuid().ToString("N"));
             string config = link + ".xml";
+            string shim = link + ".so";
+            Run("gcc", "-shared -fPIC -o " + shim + " " + Path.Combine(Root.Value, "stubs/ASX280Device/ptyshim.c") + " -ldl").WaitForExit();
             File.WriteAllText(config, Configuration(false, link, channels));
             var deviceOutput = new StringBuilder();
             var device = Run("python3", Path.Combine(Root.Value, "stubs/ASX280Device/asx280_device.py") + " " + link + " " + deviceOptions, deviceOutput);
@@ -100,11 +95,18 @@ namespace Embedded.Tests
             {
                 WaitFor(deviceOutput, "device on");
                 var output = new StringBuilder();
-                var start = Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " asx280fc " + config, output, true);
-                WaitFor(output, "connected");
+                var start = Run("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " asx280fc " + config, output, shim);
+                WaitFor(output, "connect");
                 afterConnect?.Invoke(device, output);
-                start.StandardInput.Write(commands + "\nquit\n");
-                start.StandardInput.Close();
+                try
+                {
+                    start.StandardInput.Write(commands + "\nquit\n");
+                    start.StandardInput.Close();
+                }
+                catch (IOException)
+                {
+                    // Start ended: the connect failed
+                }
                 Assert.True(start.WaitForExit(60000), "Start did not end");
                 start.WaitForExit();
                 return Tuple.Create(Text(output), Text(deviceOutput));
@@ -115,6 +117,7 @@ namespace Embedded.Tests
                 device.WaitForExit();
                 File.Delete(config);
                 File.Delete(link);
+                File.Delete(shim);
             }
         }
 
@@ -134,6 +137,15 @@ namespace Embedded.Tests
             Assert.Contains("FractionCollector.FirmwareVersion = 1.02  text", result.Item1);
             Assert.Contains("audit FractionCollector Warning: Firmware version 1.02 is older than the recommended version 1.03.", result.Item1);
             Assert.Contains("FractionCollector.Rack2 = 96 (96Pos)  0..97", result.Item1);
+        }
+
+        [Fact]
+        public void ConnectRefusesAnotherDeviceModel()
+        {
+            var result = Serial("list", deviceOptions: "--model Other");
+            Assert.Equal("VERSS VERSS", Received(result.Item2));
+            Assert.Contains("audit FractionCollector Error: The connected device is not an ASX-280 fraction collector.", result.Item1);
+            Assert.Contains("connect failed: Connection to the device failed.", result.Item1);
         }
 
         [Fact]
