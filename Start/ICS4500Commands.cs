@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Mivotor.Torrerix.DDK.Helpers;
 using Mivotor.Torrerix.DDK.Host;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
 
@@ -29,11 +30,14 @@ namespace Start
             var shell = new ControllerShell(controller)
             {
                 ExtraHelp = "\n  send <query>                           a host query to the driver (OnSendReceive), e.g. IsModuleIdle" +
-                            "\n  error [<code> | clear <code>]          the device reports a firmware error code from now on, or stops; no code: list them",
+                            "\n  error [<code> | clear <code>]          the device reports a firmware error code from now on, or stops; no code: list them" +
+                            "\n  usb [<address>]                        attaches a stand-in device (boot loader) at the USB address; no address: list them and what they received",
                 ExtraCommands = words =>
                 {
                     if (words[0] == "error")
                         return Ics4500Error(driver, words);
+                    if (words[0] == "usb")
+                        return Ics4500Usb(words);
                     if (words[0] != "send" || words.Length < 2)
                         return false;
                     driver.OnSendReceive(controller, string.Join(" ", words, 1, words.Length - 1), out string reply);
@@ -46,6 +50,18 @@ namespace Start
             driver.Exit();
             driver.Dispose();
             return 0;
+        }
+
+        private static bool Ics4500Usb(string[] words)
+        {
+            if (words.Length == 2)
+                MUsbTcpComm.Attach(new MUsbTcpDevice(words[1]));
+            else if (words.Length != 1)
+                return false;
+            foreach (var device in MUsbTcpComm.Attached)
+                Console.WriteLine("usb " + device.Address + ": " + (device.Downloading ? "downloading, " : device.Downloaded ? "downloaded, " : "") +
+                                  device.Blocks.Count + " firmware blocks, " + device.Firmware.Length + " bytes");
+            return true;
         }
 
         private static bool Ics4500Error(ICS4500Driver driver, string[] words)

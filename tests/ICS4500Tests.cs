@@ -342,5 +342,33 @@ namespace Embedded.Tests
             Assert.Single(controller.Audits, "Abort: Load inject valve error");
             Close(controller, driver);
         }
+    
+        [Fact]
+        public void FirmwareDownloadSendsTheFileInBlocksToTheDeviceAtTheAddress()
+        {
+            var controller = Connected(out var driver);
+            var file = System.IO.Path.GetTempFileName();
+            var firmware = Enumerable.Range(0, 2600).Select(i => (byte)(i * 7)).ToArray();
+            System.IO.File.WriteAllBytes(file, firmware);
+            var device = new Mivotor.Torrerix.DDK.Helpers.MUsbTcpDevice("USB-7");
+            Mivotor.Torrerix.DDK.Helpers.MUsbTcpComm.Attach(device);
+            try
+            {
+                Assert.Equal("OK", Send(driver, controller, "StartDownloadFirmware|USB-7|" + file));
+                Assert.Equal("OK", Send(driver, controller, "DownloadFirmware"));
+                Assert.Equal("OK", Send(driver, controller, "DownloadFirmware"));
+                Assert.Equal("Done", Send(driver, controller, "DownloadFirmware"));
+
+                Assert.Equal(new[] { 1024, 1024, 552 }, device.Blocks.Select(block => block.Length));
+                Assert.Equal(firmware, device.Firmware);
+                Send(driver, controller, "FirmwareDownloaded");
+            }
+            finally
+            {
+                Mivotor.Torrerix.DDK.Helpers.MUsbTcpComm.Detach(device);
+                Close(controller, driver);
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }
