@@ -126,7 +126,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 					using (var itemCache = new Mivotor.Torrerix.Data.ItemCache())
 					{
 						// Set per task and cleared in the finally block below.
-						Chromeleon.Data.ItemCache.Current = itemCache;
+						Mivotor.Torrerix.Data.ItemCache.Current = itemCache;
 
 						if (Mivotor.Torrerix.Data.ItemCache.TryExists(taskData.DataVaultUri))
 						{
@@ -212,12 +212,12 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 				}
 				finally
 				{
-					Chromeleon.Data.ItemCache.Current = null;
+					Mivotor.Torrerix.Data.ItemCache.Current = null;
 				}
 			}
 		}
 
-		private bool VerifyDataVault(Chromeleon.Data.IDataSource dataVault)
+		private bool VerifyDataVault(Mivotor.Torrerix.Data.IDataSource dataVault)
 		{
 			var dataVaultStatusManager = DataVaultStatusManagerHelper.GetDataVaultStatusManager(dataVault);
 

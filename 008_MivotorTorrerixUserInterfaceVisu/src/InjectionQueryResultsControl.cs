@@ -1043,7 +1043,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 						if (quickPrint || printDialog.ShowDialog() == DialogResult.OK)
 						{
 							printDocument.PrinterSettings = printDialog.PrinterSettings;
-							PreparePrinting(printDocument, printDialog.PrinterSettings.PrintRange == PrintRange.Selection ? GroupingGridConverter.ConverterOptions.OnlySelectedRecords : GroupingGridConverter.ConverterOptions.None);
+							PreparePrinting(printDocument, printDialog.PrinterSettings.PrintRange == PrintRange.Selection ? GroupingGridConverter.ConverterOptions.SelectedRows : GroupingGridConverter.ConverterOptions.Default);
 							PrintEngine printEngine = new PrintEngine();
 							printEngine.Print(printDocument);
 						}

@@ -373,7 +373,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
         {
             if (sourceProcessingMethod != null)
             {
-                Chromeleon.Data.IDataItem copiedDataItem;
+                Mivotor.Torrerix.Data.IDataItem copiedDataItem;
                 var result = CopyDataItem(urisMap, sequence, sourceProcessingMethod, sequence.ProcessingMethods, conflictResolutionInfos, out copiedDataItem);
                 // The reference is changed only when the copy was renamed. Otherwise the copied
                 // injection keeps its reference by name.
@@ -387,7 +387,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
                 {
                     foreach (var spectraLibrary in GetSpectraLibraries(sourceProcessingMethod))
                     {
-                        Chromeleon.Data.IDataItem copiedSpectraLibrary;
+                        Mivotor.Torrerix.Data.IDataItem copiedSpectraLibrary;
                         CopyDataItem(urisMap, sequence, spectraLibrary, sequence.SpectraLibraries, conflictResolutionInfos, out copiedSpectraLibrary);
                         // The lookup matches a relative library reference by the file name of the
                         // source library URL. Only when the library copy was renamed is the
@@ -403,7 +403,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
             }
             if (sourceInstrumentMethod != null)
             {
-                Chromeleon.Data.IDataItem copiedDataItem;
+                Mivotor.Torrerix.Data.IDataItem copiedDataItem;
                 CopyDataItem(urisMap, sequence, sourceInstrumentMethod, sequence.InstrumentMethods, conflictResolutionInfos, out copiedDataItem);
                 if (injection.InstrumentMethodName != copiedDataItem.Name)
                 {
@@ -436,13 +436,13 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
         /// <param name="conflictResolutionInfoList">list of renames that are being performed</param>
         /// <param name="copiedDataItem">copied dataitem</param>
         private static bool CopyDataItem(IDictionary<Uri, Uri> copiedUriMap, ISequence sequence,
-                                         Chromeleon.Data.IDataItem dataItem, IDictionary<string, Chromeleon.Data.IDataItem> destinationItemList, 
-                                         IList<ConflictResolutionInfo> conflictResolutionInfoList, out Chromeleon.Data.IDataItem copiedDataItem)
+                                         Mivotor.Torrerix.Data.IDataItem dataItem, IDictionary<string, Mivotor.Torrerix.Data.IDataItem> destinationItemList, 
+                                         IList<ConflictResolutionInfo> conflictResolutionInfoList, out Mivotor.Torrerix.Data.IDataItem copiedDataItem)
         {
             var sourceUri = dataItem.Url;
             if (!copiedUriMap.ContainsKey(sourceUri))
             {
-                Chromeleon.Data.IDataItem newDataItem;
+                Mivotor.Torrerix.Data.IDataItem newDataItem;
                 if (destinationItemList.ContainsKey(dataItem.Name))
                 {
                     // The name is already taken in the new sequence, so the copy gets a duplicate
@@ -503,7 +503,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
             {
                 // The tab is passed as a format argument to the header resource, so the header
                 // columns line up with the tab-separated rows.
-                writer.WriteLine(Chromeleon.UserInterface.VisualComponents.InjectionQueryView.Properties.Resources.SaveInjectionQueryResultConflictResolutionHeaderRow, "\t");
+                writer.WriteLine(Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView.Properties.Resources.SaveInjectionQueryResultConflictResolutionHeaderRow, "\t");
 
                 foreach (var info in renamed)
                 {
@@ -522,7 +522,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
             using (TransactionScope scope = new TransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.MaxValue))
             {
                 // If the sequence already exist, delete it.
-                Chromeleon.Data.IDataItem destinationSequence;
+                Mivotor.Torrerix.Data.IDataItem destinationSequence;
                 if (ItemCache.TryGetItem(destinationSequenceUri, out destinationSequence))
                 {
                     // An existing sequence at the target URI is replaced. Because of the
@@ -568,7 +568,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
         private static string CreateConflictRenamesFile(ISequence sequence, IEnumerable<ConflictResolutionInfo> renamed)
         {
             // create an associated object to pick up the file
-            var associatedFile = new AssociatedFile(Chromeleon.UserInterface.VisualComponents.InjectionQueryView.Properties.Resources.SaveInjectionQueryResultRenameFileName + ".txt", false, Properties.Resources.ConflictRenames);
+            var associatedFile = new AssociatedFile(Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView.Properties.Resources.SaveInjectionQueryResultRenameFileName + ".txt", false, Properties.Resources.ConflictRenames);
 
             // write the temporary file with the information about the conflicts and renames
             var tempFileSpec = GetTempFilePath();
