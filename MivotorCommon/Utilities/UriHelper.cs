@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 
@@ -54,6 +55,43 @@ namespace Mivotor.Common.Utilities
             return !uri.HostNameType.Equals(UriHostNameType.IPv4) && !otherUri.HostNameType.Equals(UriHostNameType.IPv4) &&
                    String.Equals(host.Split('.')[0], otherHost.Split('.')[0], StringComparison.OrdinalIgnoreCase) &&
                    (host.IndexOf('.') < 0 || otherHost.IndexOf('.') < 0);
+        }
+
+        /// <summary>Compares URIs by their full text, ignoring case.</summary>
+        public static readonly IEqualityComparer<Uri> UriComparer = new UriTextComparer();
+
+        /// <summary>The last path segment, unescaped, without its extension.</summary>
+        public static string ItemName(this Uri uri)
+        {
+            return System.IO.Path.GetFileNameWithoutExtension(ItemNameWithExtension(uri));
+        }
+
+        /// <summary>The last path segment, unescaped.</summary>
+        public static string ItemNameWithExtension(this Uri uri)
+        {
+            string path = uri.IsAbsoluteUri ? uri.AbsolutePath : uri.OriginalString;
+            path = path.TrimEnd('/');
+            return Uri.UnescapeDataString(path.Substring(path.LastIndexOf('/') + 1));
+        }
+
+        /// <summary>The URI without its last path segment.</summary>
+        public static Uri ParentUri(this Uri uri)
+        {
+            string text = uri.GetLeftPart(UriPartial.Path).TrimEnd('/');
+            int slash = text.LastIndexOf('/');
+            return slash <= uri.GetLeftPart(UriPartial.Authority).Length ? new Uri(uri.GetLeftPart(UriPartial.Authority) + "/") : new Uri(text.Substring(0, slash));
+        }
+
+        private class UriTextComparer : IEqualityComparer<Uri>
+        {
+            public bool Equals(Uri x, Uri y)
+            {
+                if (ReferenceEquals(x, y)) return true;
+                if (x == null || y == null) return false;
+                return String.Equals(x.ToString(), y.ToString(), StringComparison.OrdinalIgnoreCase);
+            }
+
+            public int GetHashCode(Uri obj) { return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.ToString()); }
         }
 
         private static bool IsLocal(string host)

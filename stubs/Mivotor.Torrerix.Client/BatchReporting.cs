@@ -37,6 +37,15 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting
     public class BatchReportInjectionCollection : List<IInjection>
     {
         public BatchReportInjectionCollection(List<IInjection> injections) : base(injections) { }
+
+        /// <summary>The injections to report on, with the item they were selected in and the injections selected.</summary>
+        public BatchReportInjectionCollection(IDataItem source, IEnumerable<IInjection> injections, IEnumerable<IInjection> selectedInjections, bool selectedOnly)
+            : base(selectedOnly ? selectedInjections : injections)
+        {
+            Source = source;
+        }
+
+        public IDataItem Source { get; private set; }
     }
 
     public static class Utilities

@@ -57,6 +57,29 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
             FrameTransactionContext context;
             return item != null && s_Contexts.TryGetValue(item, out context) ? context : null;
         }
+
+        /// <summary>True when a frame holds unsaved changes of the item.</summary>
+        public static bool IsTransactionContextModified(IDataItem item)
+        {
+            var context = GetTxContext(item);
+            return context != null && context.AllModifiedDataItems.Count > 0;
+        }
+
+        /// <summary>Saves the item's pending changes: the in-memory items hold them already, so the context is emptied.</summary>
+        public static void DoSaveAll(IDataItem item, IWin32Window owner)
+        {
+            var context = GetTxContext(item);
+            if (context != null)
+                context.AllModifiedDataItems.Clear();
+        }
+
+        /// <summary>Drops the item's pending changes from its frame's context.</summary>
+        public static void RollbackAllItems(IDataItem item)
+        {
+            var context = GetTxContext(item);
+            if (context != null)
+                context.AllModifiedDataItems.Clear();
+        }
     }
 }
 

@@ -6,7 +6,7 @@ using Mivotor.Torrerix.Common.UserManagement.Core;
 
 namespace Mivotor.Torrerix.Data
 {
-    public static class AccessCheck
+    public static partial class AccessCheck
     {
         /// <summary>The privileges of the logged-on user; the host fills it at logon.</summary>
         public static ISet<string> GrantedPrivileges { get; } = new HashSet<string>(StringComparer.Ordinal);

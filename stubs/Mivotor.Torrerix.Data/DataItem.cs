@@ -9,7 +9,7 @@ using Mivotor.Torrerix.Common.DataTypes;
 
 namespace Mivotor.Torrerix.Data
 {
-    public abstract class DataItem : IParentItem
+    public abstract partial class DataItem : IParentItem
     {
         private readonly ChildCollection m_Children = new ChildCollection();
         private IParentItem m_Parent;
@@ -63,13 +63,13 @@ namespace Mivotor.Torrerix.Data
         public void Delete() { Deleted = true; Parent = null; }
 
         public IEnumerable<ICm6HistoryEntry> Cm6History { get { return new ICm6HistoryEntry[0]; } }
-        public IItemList ContainingList { get { return null; } }
-        public bool Copied { get { return false; } }
-        public Guid CopiedId { get { return Guid.Empty; } }
+        public IItemList ContainingList { get { return GetContainingList(); } }
+        public bool Copied { get; private set; }
+        public Guid CopiedId { get; private set; }
         public ITransactionLogEntry CreationLogEntry { get { return null; } }
         public Version CurrentTypeVersion { get { return new Version(1, 0); } }
         public Version MinimumTypeVersion { get { return new Version(1, 0); } }
-        public IDataSource DataSource { get { return null; } }
+        public IDataSource DataSource { get { return FindDataSource(); } }
         public string Extension { get { return string.Empty; } }
         public void ForceChanged() { OnPropertyChanged(string.Empty); }
         public IEnumerable<ParentChildRelationType> GetChildRelations(Type childType) { return new ParentChildRelationType[0]; }
@@ -106,7 +106,7 @@ namespace Mivotor.Torrerix.Data
         public IDataItem ResurrectChildItem(IDataItem oldChildVersion, PairPredicate<IDataItem> revertChild) { return oldChildVersion; }
         public IDataItem ResurrectChildItem(IDataItem oldChildVersion) { return oldChildVersion; }
 
-        public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback) { throw new NotSupportedException("The data layer stand-in does not copy items."); }
+        public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback) { return CopyItem(parent, name, copyChild, options, progressCallback); }
         public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options) { return CopyTo(parent, name, copyChild, options, null); }
         public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild) { return CopyTo(parent, name, copyChild, CopyOptions.None, null); }
         public IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback) { return CopyTo(parent, Name, copyChild, options, progressCallback); }
@@ -137,6 +137,7 @@ namespace Mivotor.Torrerix.Data
         {
             private readonly List<IDataItem> m_Items = new List<IDataItem>();
             public int Count { get { return m_Items.Count; } }
+            public IEnumerable<ISpectraLibrary> SpectraLibraries { get { return System.Linq.Enumerable.OfType<ISpectraLibrary>(m_Items); } }
             public void Add(IDataItem item) { m_Items.Add(item); }
             public void Remove(IDataItem item) { m_Items.Remove(item); }
             public IEnumerator<IDataItem> GetEnumerator() { return m_Items.GetEnumerator(); }
@@ -145,38 +146,38 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>An injection held in memory; its fields keep what is set on them.</summary>
-    public class Injection : DataItem, IInjection
+    public partial class Injection : DataItem, IInjection
     {
         public Injection() : this(string.Empty) { }
         public Injection(string name) : base(name) { }
 
-        public IAuditTrail AuditTrail { get { return null; } }
+        public IAuditTrail AuditTrail { get { return m_AuditTrail; } }
         public NumericValue AutoDilutionRatio { get; set; } = new NumericValue();
         public StringValue Category { get; set; } = new StringValue();
         public StringValue Comment { get; set; } = new StringValue();
         public StringValue ConcentrationLevel { get; set; } = new StringValue();
-        public ICustomFieldValueCollection CustomFieldValues { get { return null; } }
+        public ICustomFieldValueCollection CustomFieldValues { get { return CustomFieldValueStore; } }
         public NumericValue DilutionFactor { get; set; } = new NumericValue();
         public StringValue Guid { get; set; } = new StringValue();
         public bool HasRawData() { return false; }
         public StringValue Identification { get; set; } = new StringValue();
         public DateTimeOffsetValue InjectTime { get; set; } = new DateTimeOffsetValue();
         public NumericValue InjectVolume { get; set; } = new NumericValue();
-        public IInstrumentMethod InstrumentMethod { get; set; }
+        public IInstrumentMethod InstrumentMethod { get { return FindMethod<IInstrumentMethod>(InstrumentMethodName); } set { InstrumentMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
         public StringValue InstrumentMethodName { get; set; } = new StringValue();
         public bool IsRetentionTimeStandard { get; set; }
         public NumericValue IstdAmount { get; set; } = new NumericValue();
         public IMSRawItemList MSRawItems { get { return null; } }
         public NumericValue NumberOfReinjections { get; set; } = new NumericValue();
         public StringValue Position { get; set; } = new StringValue();
-        public IProcessingMethod ProcessingMethod { get; set; }
+        public IProcessingMethod ProcessingMethod { get { return FindMethod<IProcessingMethod>(ProcessingMethodName); } set { ProcessingMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
         public StringValue ProcessingMethodName { get; set; } = new StringValue();
         public StringValue ReplicateId { get; set; } = new StringValue();
         public void ResetAcquisitionState(bool implicitUpdate = false) { }
-        public ISignalList Signals { get { return null; } }
+        public ISignalList Signals { get { return m_Signals; } }
         public ITransactionLogEntry SingleInjectionLockLogEntry { get { return null; } }
         public bool SingleInjectionLocked { get; set; }
-        public ISpectralFieldList SpectralFields { get { return null; } }
+        public ISpectralFieldList SpectralFields { get { return m_SpectralFields; } }
         public StringValue SpikeGroup { get; set; } = new StringValue();
         public NumericValue Status { get; set; } = new NumericValue();
         public NumericValue Type { get; set; } = new NumericValue();
@@ -202,17 +203,10 @@ namespace Mivotor.Torrerix.Data
     }
 
     /// <summary>A sequence held in memory; its injections are the injection children.</summary>
-    public class Sequence : DataItem, ISequence
+    public partial class Sequence : DataItem, ISequence
     {
         public Sequence(string name) : base(name) { }
 
-        public IEnumerable<IInjection> Injections
-        {
-            get
-            {
-                foreach (IDataItem child in Children)
-                    if (child is IInjection injection) yield return injection;
-            }
-        }
+        public IInjectionList Injections { get { return m_Injections ?? (m_Injections = new InjectionList(this)); } }
     }
 }

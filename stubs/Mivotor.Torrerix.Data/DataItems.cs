@@ -133,41 +133,41 @@ namespace Mivotor.Torrerix.Data
         ISequence Sequence { get; }
     }
 
-    public interface ISequence : IParentItem { }
+    public partial interface ISequence : IParentItem { }
     public interface IPeak : IDataItem { }
-    public interface IInstrumentMethod : IDataItem { }
-    public interface IProcessingMethod : IDataItem { }
-    public interface ISpectraLibrary : IDataItem { }
-    public interface IDataPresentationLayout : IDataItem { }
+    public partial interface IInstrumentMethod : IDataItem { }
+    public partial interface IProcessingMethod : IDataItem { }
+    public partial interface ISpectraLibrary : IDataItem { }
+    public partial interface IDataPresentationLayout : IDataItem { }
 
     /// <summary>The children of a parent item.</summary>
-    public interface IChildCollection : IEnumerable<IDataItem>
+    public partial interface IChildCollection : IEnumerable<IDataItem>
     {
         int Count { get; }
     }
 
     // Types the contracts above only name; the parts pass them through without reading them.
-    public interface IAuditTrail { }
-    public interface ICustomFieldValueCollection { }
+    public partial interface IAuditTrail { }
+    public partial interface ICustomFieldValueCollection { }
     public interface IMSRawItemList { }
-    public interface ISignalList { }
-    public interface ISpectralFieldList { }
+    public partial interface ISignalList { }
+    public partial interface ISpectralFieldList { }
     public interface ITransactionLogEntry { }
     public interface ICm6HistoryEntry { }
     public interface IItemList { }
-    public interface IDataSource { }
+    public partial interface IDataSource { }
     public interface IRawDataStatistic { }
     public interface IDataSourceHost { }
     public interface IItemAuditTrailEntry { }
     public interface ILockStatus { }
     public interface IRedirectInfo { }
-    public interface ILockableItem { }
+    public partial interface ILockableItem { }
     public interface ITransactionLockStatus { }
     public interface IDataItemVersionInfo { }
     public enum ItemOperation { Create, Modify, Delete }
     public enum ParentChildRelationType { None, Child }
     public enum ItemReloadOptions { None }
-    [Flags] public enum CopyOptions { None = 0 }
+    [Flags] public enum CopyOptions { None = 0, MarkCopy = 1 }
     public delegate bool CopyProgressCallback(IDataItem item);
     public delegate bool PairPredicate<T>(T first, T second);
     public class DataItemCommittedEventArgs : EventArgs { }

@@ -56,13 +56,24 @@ namespace Mivotor.Torrerix.Common.DataTypes
     public class TypeString : IType
     {
         public TypeString() { Name = "String"; }
+        public TypeString(int maxLength, string defaultValue) : this() { MaxLength = maxLength; DefaultValue = defaultValue; }
         public string Name { get; set; }
-        public object Clone() { return new TypeString { Name = Name }; }
+        public int MaxLength { get; set; }
+        public string DefaultValue { get; set; }
+        public object Clone() { return new TypeString { Name = Name, MaxLength = MaxLength, DefaultValue = DefaultValue }; }
+        public override bool Equals(object obj)
+        {
+            var other = obj as TypeString;
+            return other != null && other.Name == Name && other.MaxLength == MaxLength;
+        }
+        public override int GetHashCode() { return (Name ?? string.Empty).GetHashCode() ^ MaxLength; }
     }
 
-    public interface IValue
+    public interface IValue : ICloneable
     {
         IType ChromeleonType { get; }
+        /// <summary>The value as text, as a grid or an editor binds it.</summary>
+        string BindingValue { get; set; }
     }
 
     public class StringValue : IValue
@@ -71,7 +82,10 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public StringValue(string value) { Value = value; }
         public string Value { get; set; }
         public IType ChromeleonType { get; } = new TypeString();
+        public string BindingValue { get { return Value; } set { Value = value; } }
+        public object Clone() { return new StringValue(Value); }
         public override string ToString() { return Value ?? string.Empty; }
+        public static implicit operator string(StringValue value) { return value == null ? null : value.Value; }
     }
 
     /// <summary>A number of a numeric type; a value that names a discrete value shows its name.</summary>
@@ -82,6 +96,24 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public double? Value { get; set; }
         public ITypeNumeric Type { get; set; }
         public IType ChromeleonType { get { return Type; } }
+
+        public string BindingValue
+        {
+            get { return Value.HasValue ? Value.Value.ToString(CultureInfo.CurrentCulture) : string.Empty; }
+            set
+            {
+                double number;
+                Value = double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out number) ? number : (double?)null;
+            }
+        }
+
+        public object Clone() { return new NumericValue(Value, Type); }
+        public static explicit operator double(NumericValue value) { return value.Value.Value; }
+        public static explicit operator int(NumericValue value) { return (int)value.Value.Value; }
+        public static bool operator ==(NumericValue value, Mivotor.Torrerix.Data.InjectionStatus status) { return !ReferenceEquals(value, null) && value.Value == (int)status; }
+        public static bool operator !=(NumericValue value, Mivotor.Torrerix.Data.InjectionStatus status) { return !(value == status); }
+        public override bool Equals(object obj) { return ReferenceEquals(this, obj); }
+        public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
@@ -100,6 +132,16 @@ namespace Mivotor.Torrerix.Common.DataTypes
     {
         public DateTimeOffset? Value { get; set; }
         public IType ChromeleonType { get; } = new TypeString { Name = "DateTimeOffset" };
+        public string BindingValue
+        {
+            get { return ToString(); }
+            set
+            {
+                DateTimeOffset time;
+                Value = DateTimeOffset.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out time) ? time : (DateTimeOffset?)null;
+            }
+        }
+        public object Clone() { return new DateTimeOffsetValue { Value = Value }; }
         public override string ToString() { return Value.HasValue ? Value.Value.ToString(CultureInfo.CurrentCulture) : string.Empty; }
     }
 }
