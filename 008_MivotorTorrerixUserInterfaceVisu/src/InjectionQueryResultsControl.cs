@@ -1043,7 +1043,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 						if (quickPrint || printDialog.ShowDialog() == DialogResult.OK)
 						{
 							printDocument.PrinterSettings = printDialog.PrinterSettings;
-							PreparePrinting(printDocument, printDialog.PrinterSettings.PrintRange == PrintRange.Selection ? GroupingGridConverter.ConverterOptions.SelectedRows : GroupingGridConverter.ConverterOptions.Default);
+							PreparePrinting(printDocument, printDialog.PrinterSettings.PrintRange == PrintRange.Selection ? Printing.GroupingGridConverter.ConverterOptions.SelectedRows : Printing.GroupingGridConverter.ConverterOptions.Default);
 							PrintEngine printEngine = new PrintEngine();
 							printEngine.Print(printDocument);
 						}
@@ -1060,7 +1060,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 			}
 		}
 
-		private void PreparePrinting(IPrintDocument printDocument, GroupingGridConverter.ConverterOptions options)
+		private void PreparePrinting(IPrintDocument printDocument, Printing.GroupingGridConverter.ConverterOptions options)
 		{
 			try
 			{

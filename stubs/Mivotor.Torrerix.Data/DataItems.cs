@@ -50,7 +50,6 @@ namespace Mivotor.Torrerix.Data
         bool IsTypeVersioned { get; }
         System.Collections.ObjectModel.ReadOnlyCollection<IItemAuditTrailEntry> ItemAuditTrail { get; }
         ITransactionLogEntry LastUpdateLogEntry { get; }
-        void LoadData(bool bulkLoad);
         ILockStatus LockStatus { get; }
         bool Locked { get; }
         IDataItem MakeCurrentVersion(PairPredicate<IDataItem> revertChild);
@@ -131,6 +130,8 @@ namespace Mivotor.Torrerix.Data
         NumericValue Type { get; set; }
         NumericValue Weight { get; set; }
         ISequence Sequence { get; }
+        /// <summary>Reads the injection's data; bulkLoad reads its sequence's other injections with it.</summary>
+        void LoadData(bool bulkLoad);
     }
 
     public partial interface ISequence : IParentItem { }

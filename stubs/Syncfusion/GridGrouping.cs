@@ -10,17 +10,18 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Syncfusion.Collections.BinaryTree;
+using Syncfusion.Collections;
 using Syncfusion.Grouping;
 
 namespace Syncfusion.Windows.Forms.Grid.Grouping
 {
-    public enum GridTableCellType { AnyCell, RecordFieldCell, ColumnHeaderCell, GroupCaptionCell, SummaryFieldCell, SummaryRowHeaderCell, EmptyCell }
+    public enum GridTableCellType { AnyCell, RecordFieldCell, ColumnHeaderCell, GroupCaptionCell, SummaryFieldCell, SummaryRowHeaderCell, EmptyCell, AlternateRecordFieldCell, RecordRowHeaderCell, RecordPreviewCell }
 
     /// <summary>A collection that tells its owner when it changes.</summary>
     public class DescriptorCollection<T> : Collection<T>
     {
-        internal event EventHandler Changed;
-        private void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
+        public event ListPropertyChangedEventHandler Changed;
+        private void OnChanged() { Changed?.Invoke(this, new ListPropertyChangedEventArgs()); }
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); OnChanged(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
         protected override void SetItem(int index, T item) { base.SetItem(index, item); OnChanged(); }
@@ -28,22 +29,21 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public void AddRange(IEnumerable<T> items) { foreach (T item in items) Add(item); }
     }
 
-    public class GridTableCellStyleInfoIdentity
+    public partial class GridTableCellStyleInfoIdentity : GridStyleInfoIdentityBase
     {
         internal GridTableCellStyleInfoIdentity(int rowIndex, int colIndex, Element displayElement, GridTableCellType cellType)
+            : base(rowIndex, colIndex)
         {
-            RowIndex = rowIndex; ColIndex = colIndex; DisplayElement = displayElement; TableCellType = cellType;
+            DisplayElement = displayElement; TableCellType = cellType;
         }
 
-        public int RowIndex { get; }
-        public int ColIndex { get; }
         public Element DisplayElement { get; }
         public GridTableCellType TableCellType { get; }
     }
 
-    public class GridTableCellStyleInfo : GridStyleInfo
+    public partial class GridTableCellStyleInfo : GridStyleInfo
     {
-        public GridTableCellStyleInfoIdentity CellIdentity { get; internal set; }
+        public new GridTableCellStyleInfoIdentity CellIdentity { get { return Identity as GridTableCellStyleInfoIdentity; } internal set { Identity = value; } }
         public GridTableCellStyleInfoIdentity TableCellIdentity { get { return CellIdentity; } }
     }
 
@@ -57,7 +57,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     public delegate void GridTableCellStyleInfoEventHandler(object sender, GridTableCellStyleInfoEventArgs e);
 
     /// <summary>The cell styles of one kind of grid row.</summary>
-    public class GridAppearance
+    public partial class GridAppearance
     {
         public GridTableCellStyleInfo AnyCell { get; } = new GridTableCellStyleInfo();
         public GridTableCellStyleInfo AnyRecordFieldCell { get; } = new GridTableCellStyleInfo();
@@ -69,7 +69,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridTableCellStyleInfo RowHeaderCell { get; } = new GridTableCellStyleInfo();
     }
 
-    public class GridTableOptionsStyleInfo
+    public partial class GridTableOptionsStyleInfo
     {
         public int RecordRowHeight { get; set; } = 20;
         public int SummaryRowHeight { get; set; } = 20;
@@ -77,7 +77,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int CaptionRowHeight { get; set; } = 22;
     }
 
-    public class GridGroupOptionsStyleInfo
+    public partial class GridGroupOptionsStyleInfo
     {
         public string CaptionText { get; set; } = "{CategoryCaption}: {Category} - {RecordCount} Items";
         public bool ShowCaption { get; set; } = true;
@@ -100,7 +100,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    public class GridColumnDescriptor
+    public partial class GridColumnDescriptor
     {
         public GridColumnDescriptor() : this(string.Empty) { }
         public GridColumnDescriptor(string name) : this(name, name) { }
@@ -119,7 +119,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridAppearance Appearance { get; } = new GridAppearance();
     }
 
-    public class GridColumnDescriptorCollection : DescriptorCollection<GridColumnDescriptor>
+    public partial class GridColumnDescriptorCollection : DescriptorCollection<GridColumnDescriptor>
     {
         public GridColumnDescriptor this[string name]
         {
@@ -148,7 +148,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public string Name { get; set; }
     }
 
-    public class GridVisibleColumnDescriptorCollection : DescriptorCollection<GridVisibleColumnDescriptor>
+    public partial class GridVisibleColumnDescriptorCollection : DescriptorCollection<GridVisibleColumnDescriptor>
     {
         public GridVisibleColumnDescriptor Add(string name)
         {
@@ -163,13 +163,13 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public void Remove(string name) { int index = IndexOf(name); if (index >= 0) RemoveAt(index); }
     }
 
-    public class SortColumnDescriptor
+    public partial class SortColumnDescriptor
     {
         public SortColumnDescriptor(string name) { Name = name; }
         public string Name { get; set; }
     }
 
-    public class SortColumnDescriptorCollection : DescriptorCollection<SortColumnDescriptor>
+    public partial class SortColumnDescriptorCollection : DescriptorCollection<SortColumnDescriptor>
     {
         public void Add(string name) { Add(new SortColumnDescriptor(name)); }
     }
@@ -239,7 +239,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public class GridRelationDescriptorCollection : DescriptorCollection<GridRelationDescriptor> { }
 
-    public class GridTableDescriptor : TableDescriptor
+    public partial class GridTableDescriptor : TableDescriptor
     {
         public GridTableDescriptor()
         {
@@ -336,8 +336,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public class GridNestedTable : NestedTable { }
 
-    /// <summary>The cell styles of the shown rows: row 1 is the first shown element, column 0 the row header.</summary>
-    public class GridTableModel : GridModel
+    /// <summary>The cell styles of the shown rows: row 0 is the first shown element, column 0 the row header.</summary>
+    public partial class GridTableModel : GridModel
     {
         private readonly GridTable m_Table;
 
@@ -349,7 +349,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    public class GridTable : Table
+    public partial class GridTable : Table
     {
         private readonly GridGroupingControl m_Grid;
         private bool m_Dirty = true;
@@ -413,8 +413,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 style.CopyFrom(descriptor.Appearance.AnyRecordFieldCell);
                 style.CopyFrom(column.Appearance.AnyRecordFieldCell);
                 FieldDescriptor field = descriptor.Fields[column.MappingName];
-                if (field != null)
+                if (descriptor.UnboundFields.Contains(column.MappingName))
+                    style.CellValue = m_Grid.GetUnboundValue(element.GetRecord(), descriptor.UnboundFields[column.MappingName]);
+                else if (field != null)
                     style.CellValue = element.GetRecord().GetValue(field);
+                else
+                    style.CellValue = element.GetRecord().GetValue(column.MappingName);
             }
             else if (element is GridSummaryRow summaryRow && column != null)
             {
@@ -441,7 +445,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             GridCellModelBase cellModel;
             TableModel.CellModels.TryGetValue(style.CellType, out cellModel);
             style.CellModel = cellModel;
-            style.CellIdentity = new GridTableCellStyleInfoIdentity(rowIndex, colIndex, element, cellType);
+            style.CellIdentity = new GridTableCellStyleInfoIdentity(rowIndex, colIndex, element, cellType) { Column = column };
             m_Grid.RaiseQueryCellStyleInfo(style);
             return style;
         }
@@ -478,6 +482,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             var top = new GridGroup { Grid = m_Grid, Name = string.Empty, GroupLevel = 0, ParentTable = this };
             foreach (object data in list)
                 BuiltRecords.Add(new Record(this, data));
+            BuiltUnsortedRecords = BuiltRecords.ToList();
+            BuiltRecords = SortRecords(BuiltRecords);
             FillGroup(top, BuiltRecords, 0, expandedStates);
             BuiltTopLevelGroup = top;
 
@@ -509,7 +515,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             string mappingName = column != null ? column.MappingName : groupedColumn;
             foreach (IGrouping<string, Record> categoryRecords in records
                          .GroupBy(record => Convert.ToString(record.GetValue(mappingName)))
-                         .OrderBy(item => item.Key, StringComparer.CurrentCulture))
+                         .OrderBy(item => item.Key, descriptor.GroupedColumns[level].SortDirection == ListSortDirection.Descending
+                             ? (IComparer<string>)new ReverseComparer(StringComparer.CurrentCulture) : StringComparer.CurrentCulture))
             {
                 var child = new GridGroup
                 {
@@ -562,7 +569,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    public class GridTableControl
+    public partial class GridTableControl : GridControlBase
     {
         private readonly GridGroupingControl m_Grid;
         internal GridTableControl(GridGroupingControl grid) { m_Grid = grid; }
@@ -574,7 +581,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridCellRendererBase GetCellRenderer(int rowIndex, int colIndex)
         {
             GridCellModelBase model = m_Grid.Table.TableModel[rowIndex, colIndex].CellModel;
-            return model == null ? null : model.CreateRenderer(m_Grid);
+            return model == null ? null : model.CreateRenderer(this);
         }
     }
 
@@ -582,7 +589,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// A grouping grid: shows the records of its data source in the columns its table descriptor
     /// names, grouped, with summaries, in a read-only DataGridView (one grid row per shown element).
     /// </summary>
-    public class GridGroupingControl : UserControl
+    public partial class GridGroupingControl : UserControl
     {
         private object m_DataSource;
         private GridTable m_Table;
@@ -598,7 +605,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
                 RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect
             };
-            Controls.Add(m_View);
+            TableControl.Dock = DockStyle.Fill;
+            TableControl.Controls.Add(m_View);
+            Controls.Add(TableControl);
+            HookView(m_View);
             TableDescriptor.Changed += (sender, e) => RefreshView();
         }
 
@@ -620,7 +630,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             get { return m_DataSource; }
             set
             {
+                var oldList = m_DataSource as IBindingList;
+                if (oldList != null) oldList.ListChanged -= OnDataSourceListChanged;
                 m_DataSource = value;
+                var newList = m_DataSource as IBindingList;
+                if (newList != null) newList.ListChanged += OnDataSourceListChanged;
                 Table.Invalidate();
                 RefreshView();
             }
@@ -650,9 +664,16 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         /// <summary>Fills the view from the shown elements: captions, header, records and summaries.</summary>
-        private void RefreshView()
+        internal void RefreshView()
         {
             if (m_UpdateDepth > 0 || m_Table == null || m_Table.Building) return;
+            m_RefreshingView = true;
+            try { FillView(); }
+            finally { m_RefreshingView = false; }
+        }
+
+        private void FillView()
+        {
             GridTableDescriptor descriptor = TableDescriptor;
             List<Element> shown = Table.DisplayElements;
             m_View.Rows.Clear();
@@ -677,6 +698,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     for (int i = 0; i < values.Length; i++)
                         values[i] = Table.TableModel[rowIndex, indent + i].FormattedText;
                 int added = m_View.Rows.Add(values);
+                m_View.Rows[added].Height = Math.Max(2, RowHeightOf(element));
                 if (Table.SelectedRecords.Contains(element.GetRecord()) ||
                     Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
                     m_View.Rows[added].Selected = true;

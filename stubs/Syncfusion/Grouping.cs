@@ -24,7 +24,7 @@ namespace Syncfusion.Grouping
     public enum SummaryType { Count, DoubleAggregate, Int32Aggregate, UserDefinedSummary }
 
     /// <summary>One row of a table as the grid shows it.</summary>
-    public abstract class Element
+    public abstract partial class Element
     {
         public abstract DisplayElementKind Kind { get; }
         public Table ParentTable { get; internal set; }
@@ -35,14 +35,14 @@ namespace Syncfusion.Grouping
         /// <summary>The grouping level of the group the element belongs to (0 is the table's top level).</summary>
         public int ChildTableGroupLevel { get { return ParentGroup == null ? 0 : ParentGroup.GroupLevel; } }
 
-        /// <summary>The element's grid row (1 for the first shown row), or -1 when it is not shown.</summary>
+        /// <summary>The element's grid row, its index in DisplayElements (0 for the first shown row), or -1 when it is not shown.</summary>
         public int GetRowIndex() { return ParentTable == null ? -1 : ParentTable.GetRowIndexOf(this); }
 
         public virtual Record GetRecord() { return null; }
         public static Record GetRecord(Element element) { return element?.GetRecord(); }
     }
 
-    public class Record : Element
+    public partial class Record : Element
     {
         private readonly object m_Data;
 
@@ -100,7 +100,7 @@ namespace Syncfusion.Grouping
     public class NestedTablesCollection : List<NestedTable> { }
 
     /// <summary>The records that share one value (Category) of the grouped column (Name).</summary>
-    public class Group
+    public partial class Group
     {
         private bool m_IsExpanded = true;
 
@@ -110,7 +110,7 @@ namespace Syncfusion.Grouping
         public Group ParentGroup { get; internal set; }
         public Table ParentTable { get; internal set; }
         public TableDescriptor ParentTableDescriptor { get { return ParentTable?.TableDescriptor; } }
-        public List<Group> Groups { get; } = new List<Group>();
+        public GroupsInDetailsCollection Groups { get; } = new GroupsInDetailsCollection();
         public List<Record> Records { get; } = new List<Record>();
         public List<Element> Elements { get; } = new List<Element>();
 
@@ -149,7 +149,7 @@ namespace Syncfusion.Grouping
         public string Name { get; set; } = string.Empty;
     }
 
-    public class FieldDescriptor
+    public partial class FieldDescriptor
     {
         private PropertyDescriptor m_Property;
 
@@ -168,7 +168,7 @@ namespace Syncfusion.Grouping
         }
     }
 
-    public class FieldDescriptorCollection : Collection<FieldDescriptor>
+    public partial class FieldDescriptorCollection : Collection<FieldDescriptor>
     {
         internal event EventHandler Changed;
 
@@ -341,7 +341,7 @@ namespace Syncfusion.Grouping
     /// The records of a data source, grouped by the descriptor's grouped columns. Elements are all
     /// rows as if every group were expanded; DisplayElements only the rows shown.
     /// </summary>
-    public abstract class Table : Element
+    public abstract partial class Table : Element
     {
         private List<Element> m_DisplayElements;
 
@@ -355,6 +355,9 @@ namespace Syncfusion.Grouping
         protected Group BuiltTopLevelGroup { get; set; }
         public List<Record> Records { get { EnsureBuilt(); return BuiltRecords; } }
         public List<Record> FilteredRecords { get { return Records; } }
+        /// <summary>The records in the order of the data source.</summary>
+        public List<Record> UnsortedRecords { get { EnsureBuilt(); return BuiltUnsortedRecords; } }
+        protected List<Record> BuiltUnsortedRecords { get; set; } = new List<Record>();
         protected List<Record> BuiltRecords { get; set; } = new List<Record>();
         protected List<Element> BuiltElements { get; set; } = new List<Element>();
 
@@ -391,14 +394,13 @@ namespace Syncfusion.Grouping
 
         internal int GetRowIndexOf(Element element)
         {
-            int index = DisplayElements.IndexOf(element);
-            return index < 0 ? -1 : index + 1;
+            return DisplayElements.IndexOf(element);
         }
 
         public Element GetDisplayElementAt(int rowIndex)
         {
             List<Element> shown = DisplayElements;
-            return rowIndex >= 1 && rowIndex <= shown.Count ? shown[rowIndex - 1] : null;
+            return rowIndex >= 0 && rowIndex < shown.Count ? shown[rowIndex] : null;
         }
     }
 }

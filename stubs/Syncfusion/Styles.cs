@@ -62,6 +62,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridBorder
     {
+        public GridBorder() : this(GridBorderStyle.Standard) { }
         public GridBorder(GridBorderStyle style) : this(style, SystemColors.ControlDark, GridBorderWeight.Thin) { }
         public GridBorder(GridBorderStyle style, Color color) : this(style, color, GridBorderWeight.Thin) { }
         public GridBorder(GridBorderStyle style, Color color, GridBorderWeight weight)
@@ -150,7 +151,7 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>The appearance and content of one grid cell.</summary>
-    public class GridStyleInfo : StyleInfoBase
+    public partial class GridStyleInfo : StyleInfoBase
     {
         public void CopyFrom(GridStyleInfo style) { MergeFrom(style); }
 
@@ -191,14 +192,14 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>Creates the renderer that draws cells of a cell type.</summary>
-    public class GridCellModelBase
+    public partial class GridCellModelBase
     {
         public GridCellModelBase(GridModel grid) { Grid = grid; }
         public GridModel Grid { get; }
         public virtual GridCellRendererBase CreateRenderer(Control control) { return new GridCellRendererBase(control, this); }
     }
 
-    public class GridStaticCellModel : GridCellModelBase
+    public partial class GridStaticCellModel : GridCellModelBase
     {
         public GridStaticCellModel(GridModel grid) : base(grid) { }
     }
@@ -213,20 +214,20 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridCheckBoxCellModel(GridModel grid) : base(grid) { }
     }
 
-    public class GridCellRendererBase
+    public partial class GridCellRendererBase
     {
         public GridCellRendererBase(Control grid, GridCellModelBase cellModel) { Grid = grid; Model = cellModel; }
         public Control Grid { get; }
         public GridCellModelBase Model { get; }
     }
 
-    public class GridStaticCellRenderer : GridCellRendererBase
+    public partial class GridStaticCellRenderer : GridCellRendererBase
     {
         public GridStaticCellRenderer(Control grid, GridCellModelBase cellModel) : base(grid, cellModel) { }
     }
 
     /// <summary>A grid's cell types (by name) and its selected ranges.</summary>
-    public class GridModel
+    public partial class GridModel
     {
         public GridModel()
         {
@@ -243,7 +244,7 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>A cell range: rows Top..Bottom and columns Left..Right; 0 means "all" for a whole row or column.</summary>
-    public class GridRangeInfo
+    public partial class GridRangeInfo
     {
         public enum RangeType { Cells, Rows, Cols, Table }
 
@@ -282,7 +283,7 @@ namespace Syncfusion.Windows.Forms.Grid
         }
     }
 
-    public class GridModelSelections
+    public partial class GridModelSelections
     {
         private readonly GridRangeInfoList m_Ranges = new GridRangeInfoList();
 

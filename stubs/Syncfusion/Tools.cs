@@ -6,8 +6,9 @@ using System.Windows.Forms;
 namespace Syncfusion.Windows.Forms.Tools
 {
     public enum LauncherStyle { Office12, Office2007 }
+    public enum ToolStripBorderStyle { None, Etched, StaticEdge }
 
-    public class ToolStripEx : ToolStrip
+    public partial class ToolStripEx : ToolStrip
     {
         public enum ColorScheme { Office2007Blue, Blue, Silver, Black, Managed }
 
@@ -17,5 +18,6 @@ namespace Syncfusion.Windows.Forms.Tools
         public ColorScheme OfficeColorScheme { get; set; }
         public bool ShowLauncher { get; set; }
         public bool ShowCaption { get; set; }
+        public ToolStripBorderStyle BorderStyle { get; set; }
     }
 }
