@@ -182,12 +182,12 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities
 
     public static class SequenceHelper
     {
-        /// <summary>The channels of the injections' signals: those evaluated in any injection, and the others.</summary>
+        /// <summary>The channels of the injections' signals: those evaluated (with a chromatogram) in any injection, and the others.</summary>
         public static void GetChannelNames(IEnumerable<IInjection> injections, bool includeSpectralFields, out IList<string> evaluated, out IList<string> notEvaluated)
         {
             var signals = injections.Where(injection => injection != null && injection.Signals != null).SelectMany(injection => injection.Signals).ToList();
-            var evaluatedNames = signals.Where(signal => signal.Evaluated).Select(signal => signal.Name).Distinct(StringComparer.CurrentCultureIgnoreCase).ToList();
-            var otherNames = signals.Select(signal => signal.Name).Distinct(StringComparer.CurrentCultureIgnoreCase)
+            var evaluatedNames = signals.Where(signal => signal.Chromatogram != null).Select(signal => signal.Channel.Name).Distinct(StringComparer.CurrentCultureIgnoreCase).ToList();
+            var otherNames = signals.Select(signal => signal.Channel.Name).Distinct(StringComparer.CurrentCultureIgnoreCase)
                 .Where(name => !evaluatedNames.Contains(name, StringComparer.CurrentCultureIgnoreCase)).ToList();
             evaluatedNames.Sort(ChannelNameComparer.Instance);
             otherNames.Sort(ChannelNameComparer.Instance);
@@ -250,7 +250,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities
         {
             var sequence = injection.Sequence as Sequence;
             string preferred = sequence == null ? null : sequence.PreferredChannel;
-            return !string.IsNullOrEmpty(preferred) && injection.Signals != null && injection.Signals.Any(signal => string.Equals(signal.Name, preferred, StringComparison.CurrentCultureIgnoreCase))
+            return !string.IsNullOrEmpty(preferred) && injection.Signals != null && injection.Signals.Any(signal => string.Equals(signal.Channel.Name, preferred, StringComparison.CurrentCultureIgnoreCase))
                 ? preferred : string.Empty;
         }
 
@@ -258,7 +258,7 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities
         public static Image CreateChromatogramThumbnail(this IInjection injection, string channel, IDictionary<string, object> styles, out string error)
         {
             error = null;
-            var signal = injection.Signals == null ? null : injection.Signals.FirstOrDefault(item => string.Equals(item.Name, channel, StringComparison.CurrentCultureIgnoreCase));
+            var signal = injection.Signals == null ? null : injection.Signals.FirstOrDefault(item => string.Equals(item.Channel.Name, channel, StringComparison.CurrentCultureIgnoreCase));
             if (signal == null)
             {
                 error = injection.Signals != null && injection.Signals.Count == 0 && injection.SpectralFields != null && injection.SpectralFields.Count > 0

@@ -163,18 +163,18 @@ namespace Mivotor.Torrerix.Data
         public StringValue Identification { get; set; } = new StringValue();
         public DateTimeOffsetValue InjectTime { get; set; } = new DateTimeOffsetValue();
         public NumericValue InjectVolume { get; set; } = new NumericValue();
-        public IInstrumentMethod InstrumentMethod { get { return FindMethod<IInstrumentMethod>(InstrumentMethodName); } set { InstrumentMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
+        public IInstrumentMethod InstrumentMethod { get { return FindMethod<IInstrumentMethod>(InstrumentMethodName) ?? m_AssignedInstrumentMethod; } set { m_AssignedInstrumentMethod = value; InstrumentMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
         public StringValue InstrumentMethodName { get; set; } = new StringValue();
         public bool IsRetentionTimeStandard { get; set; }
         public NumericValue IstdAmount { get; set; } = new NumericValue();
         public IMSRawItemList MSRawItems { get { return null; } }
         public NumericValue NumberOfReinjections { get; set; } = new NumericValue();
         public StringValue Position { get; set; } = new StringValue();
-        public IProcessingMethod ProcessingMethod { get { return FindMethod<IProcessingMethod>(ProcessingMethodName); } set { ProcessingMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
+        public IProcessingMethod ProcessingMethod { get { return FindMethod<IProcessingMethod>(ProcessingMethodName) ?? m_AssignedProcessingMethod; } set { m_AssignedProcessingMethod = value; ProcessingMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
         public StringValue ProcessingMethodName { get; set; } = new StringValue();
         public StringValue ReplicateId { get; set; } = new StringValue();
         public void ResetAcquisitionState(bool implicitUpdate = false) { }
-        public ISignalList Signals { get { return m_Signals; } }
+        public ISignalList Signals { get; set; }
         public ITransactionLogEntry SingleInjectionLockLogEntry { get { return null; } }
         public bool SingleInjectionLocked { get; set; }
         public ISpectralFieldList SpectralFields { get { return m_SpectralFields; } }

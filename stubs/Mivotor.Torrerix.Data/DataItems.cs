@@ -135,9 +135,16 @@ namespace Mivotor.Torrerix.Data
     }
 
     public partial interface ISequence : IParentItem { }
-    public interface IPeak : IDataItem { }
+    public interface IPeak : IDataItem
+    {
+        IComponent AssignedComponent { get; }
+        IChromatogram Chromatogram { get; }
+    }
     public partial interface IInstrumentMethod : IDataItem { }
-    public partial interface IProcessingMethod : IDataItem { }
+    public partial interface IProcessingMethod : IDataItem
+    {
+        IComponentList Components { get; }
+    }
     public partial interface ISpectraLibrary : IDataItem { }
     public partial interface IDataPresentationLayout : IDataItem { }
 
@@ -151,12 +158,19 @@ namespace Mivotor.Torrerix.Data
     public partial interface IAuditTrail { }
     public partial interface ICustomFieldValueCollection { }
     public interface IMSRawItemList { }
-    public partial interface ISignalList { }
+    public partial interface ISignalList : IEnumerable<ISignal>
+    {
+        bool TryGetValue(string name, out ISignal signal);
+        int Count { get; }
+    }
     public partial interface ISpectralFieldList { }
     public interface ITransactionLogEntry { }
     public interface ICm6HistoryEntry { }
     public interface IItemList { }
-    public partial interface IDataSource { }
+    public partial interface IDataSource
+    {
+        Configuration.DataSourceType Type { get; }
+    }
     public interface IRawDataStatistic { }
     public interface IDataSourceHost { }
     public interface IItemAuditTrailEntry { }

@@ -20,7 +20,6 @@ namespace Mivotor.Torrerix.Common
 
 namespace Mivotor.Torrerix.Data.Configuration
 {
-    public enum DataSourceType { Local, Network, Lp }
     public class DataVaultSettings { }
     public class DataVaultConnectionParameters { }
 }
@@ -65,10 +64,7 @@ namespace Mivotor.Torrerix.Data
         public DataException(string message) : base(message) { }
     }
 
-    public partial interface IDataSource : IParentItem
-    {
-        DataSourceType Type { get; }
-    }
+    public partial interface IDataSource : IParentItem { }
 
     public partial interface ISequence
     {
@@ -109,37 +105,9 @@ namespace Mivotor.Torrerix.Data
         string Instrument { get; }
     }
 
-    public interface ISignal
-    {
-        string Name { get; }
-        /// <summary>True when the channel has been evaluated (peaks detected).</summary>
-        bool Evaluated { get; }
-        /// <summary>Retention time (min) and response pairs.</summary>
-        IList<System.Drawing.PointF> Points { get; }
-    }
-
-    public partial interface ISignalList : IEnumerable<ISignal>
-    {
-        int Count { get; }
-    }
-
     public partial interface ISpectralFieldList
     {
         int Count { get; }
-    }
-
-    public interface ICustomField
-    {
-        string MappingName { get; }
-        string ShortName { get; }
-        string LongName { get; }
-        IType TypeDefinition { get; }
-        Type ValueItemType { get; }
-    }
-
-    public interface ICustomFieldCollection : IEnumerable<ICustomField>
-    {
-        void Add(ICustomField field);
     }
 
     public interface ICustomFieldValue
@@ -158,7 +126,7 @@ namespace Mivotor.Torrerix.Data
         void Add(AssociatedFile file);
     }
 
-    public interface IInjectionQueryDataItem : IDataItem
+    public partial interface IInjectionQueryDataItem : IDataItem
     {
         string ViewLayout { get; set; }
         string PreferredChannel { get; set; }
@@ -300,14 +268,9 @@ namespace Mivotor.Torrerix.Data
             get { return m_CustomFieldValues ?? (m_CustomFieldValues = new CustomFieldValueCollection(this)); }
         }
         private readonly AuditTrailInfo m_AuditTrail = new AuditTrailInfo();
-        private readonly SignalList m_Signals = new SignalList();
+        private IProcessingMethod m_AssignedProcessingMethod;
+        private IInstrumentMethod m_AssignedInstrumentMethod;
         private readonly SpectralFieldList m_SpectralFields = new SpectralFieldList();
-
-        /// <summary>Adds a channel's signal (retention time, response) to the injection's raw data.</summary>
-        public void AddSignal(string name, bool evaluated, IEnumerable<System.Drawing.PointF> points)
-        {
-            m_Signals.Add(new Signal(name, evaluated, points.ToList()));
-        }
 
         /// <summary>Adds a 3D (spectral) field to the injection's raw data.</summary>
         public void AddSpectralField() { m_SpectralFields.Count++; }
@@ -327,23 +290,13 @@ namespace Mivotor.Torrerix.Data
         {
             var injection = (Injection)copy;
             injection.m_AuditTrail.Instrument = m_AuditTrail.Instrument;
-            foreach (var signal in m_Signals)
-                injection.m_Signals.Add(signal);
+            injection.Signals = Signals;
             injection.m_SpectralFields.Count = m_SpectralFields.Count;
             injection.SingleInjectionLocked = SingleInjectionLocked;
         }
 
         private class AuditTrailInfo : IAuditTrail { public string Instrument { get; set; } }
 
-        private class Signal : ISignal
-        {
-            public Signal(string name, bool evaluated, IList<System.Drawing.PointF> points) { Name = name; Evaluated = evaluated; Points = points; }
-            public string Name { get; private set; }
-            public bool Evaluated { get; private set; }
-            public IList<System.Drawing.PointF> Points { get; private set; }
-        }
-
-        private class SignalList : List<ISignal>, ISignalList { }
         private class SpectralFieldList : ISpectralFieldList { public int Count { get; set; } }
 
         /// <summary>The values of the sequence's injection custom fields for this injection.</summary>
@@ -359,7 +312,7 @@ namespace Mivotor.Torrerix.Data
                 get
                 {
                     var sequence = m_Injection.Parent as ISequence;
-                    return sequence == null ? Enumerable.Empty<ICustomField>() : sequence.Injections.CustomFields;
+                    return sequence == null ? Enumerable.Empty<ICustomField>() : sequence.Injections.CustomFields.OfType<ICustomField>();
                 }
             }
 
@@ -392,43 +345,6 @@ namespace Mivotor.Torrerix.Data
         }
     }
 
-    public class CustomField : ICustomField
-    {
-        public CustomField(string mappingName, string shortName, string longName, IType typeDefinition)
-            : this(mappingName, shortName, longName, typeDefinition, typeDefinition is ITypeNumeric ? typeof(NumericValue) : typeof(StringValue)) { }
-
-        public CustomField(string mappingName, string shortName, string longName, IType typeDefinition, Type valueItemType)
-        {
-            MappingName = mappingName;
-            ShortName = shortName;
-            LongName = longName;
-            TypeDefinition = typeDefinition;
-            ValueItemType = valueItemType;
-        }
-
-        public string MappingName { get; private set; }
-        public string ShortName { get; private set; }
-        public string LongName { get; private set; }
-        public IType TypeDefinition { get; private set; }
-        public Type ValueItemType { get; private set; }
-    }
-
-    public class CustomFieldCollection : ICustomFieldCollection
-    {
-        private readonly List<ICustomField> m_Fields = new List<ICustomField>();
-
-        /// <summary>Adds the field; a mapping name may be there only once.</summary>
-        public void Add(ICustomField field)
-        {
-            if (m_Fields.Any(item => item.MappingName == field.MappingName))
-                throw new DataException("The custom field " + field.MappingName + " exists already.");
-            m_Fields.Add(field);
-        }
-
-        public IEnumerator<ICustomField> GetEnumerator() { return m_Fields.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
     public class Folder : DataItem
     {
         public Folder(string name) : base(name) { }
@@ -459,18 +375,6 @@ namespace Mivotor.Torrerix.Data
         internal static bool Matches(Uri first, Uri second)
         {
             return string.Equals(first.ToString().TrimEnd('/'), second.ToString().TrimEnd('/'), StringComparison.OrdinalIgnoreCase);
-        }
-    }
-
-    public class ProcessingMethod : DataItem, IProcessingMethod
-    {
-        public ProcessingMethod(string name) : base(name) { }
-        public SpectraLibraryScreening SpectraLibraryScreening { get; } = new SpectraLibraryScreening();
-
-        protected override void CopyStateTo(DataItem copy)
-        {
-            foreach (var reference in SpectraLibraryScreening.LibraryReferences)
-                ((ProcessingMethod)copy).SpectraLibraryScreening.LibraryReferences.Add(new LibraryReference { Url = reference.Url });
         }
     }
 

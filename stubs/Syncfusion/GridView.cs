@@ -24,22 +24,18 @@ namespace Syncfusion.Collections
     public delegate void ListPropertyChangedEventHandler(object sender, ListPropertyChangedEventArgs e);
 }
 
+
 namespace Syncfusion.Drawing
 {
-    public class BrushInfo
+    public partial class BrushInfo
     {
+        /// <summary>An empty brush: no colour.</summary>
         public BrushInfo() { }
-        public BrushInfo(Color color) { BackColor = color; }
-        public Color BackColor { get; set; }
     }
 }
 
 namespace Syncfusion.Windows.Forms
 {
-    public enum OfficeScrollBars { Default, Office2007, Metro }
-    public enum Office2007ColorScheme { Blue, Silver, Black, Managed }
-    public enum GridVisualStyles { SystemTheme, Office2003, Office2007Blue, Office2007Silver, Office2007Black }
-
     /// <summary>Scrolling with the middle mouse button; none is active in the stand-in.</summary>
     public class IntelliMouseDragScroll
     {
@@ -92,12 +88,6 @@ namespace Syncfusion.Grouping
         public object Value { get; set; }
     }
 
-    public partial class FieldDescriptor
-    {
-        /// <summary>For an unbound field: the fields its value depends on.</summary>
-        public string ReferencedFields { get; set; }
-    }
-
     public class RecordFilterDescriptorCollection : Collection<object>
     {
         public event ListPropertyChangedEventHandler Changed;
@@ -109,8 +99,6 @@ namespace Syncfusion.Grouping
 
 namespace Syncfusion.Windows.Forms.Grid
 {
-    [Flags]
-    public enum GridSelectionFlags { None = 0, Row = 1, Column = 2, Table = 4, Cell = 8, Multiple = 16, Shift = 32, Keyboard = 64, AlphaBlend = 128, Any = 255 }
     public enum GridCellSizeKind { ActualSize, VisibleSize }
 
     /// <summary>The identity of a cell style: the cell it belongs to.</summary>
@@ -349,14 +337,12 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public bool VerticalPixelScroll { get; set; }
         public bool AllowDragColumns { get; set; }
         public bool AllowMultiColumnSort { get; set; } = true;
-        public GridSelectionFlags AllowSelection { get; set; } = GridSelectionFlags.Any;
         public bool ShowRecordPlusMinus { get; set; }
     }
 
     public partial class GridGroupOptionsStyleInfo
     {
         public bool ShowFilterBar { get; set; }
-        public bool ShowAddNewRecordBeforeDetails { get; set; }
     }
 
     public partial class GridAppearance
@@ -384,7 +370,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     public partial class GridTableDescriptor
     {
         private SortColumnDescriptorCollection m_SortedColumns;
-        private FieldDescriptorCollection m_UnboundFields;
 
         public SortColumnDescriptorCollection SortedColumns
         {
@@ -399,28 +384,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             }
         }
 
-        /// <summary>Fields whose values the grid asks for through its QueryValue event.</summary>
-        public FieldDescriptorCollection UnboundFields
-        {
-            get
-            {
-                if (m_UnboundFields == null)
-                {
-                    m_UnboundFields = new FieldDescriptorCollection();
-                    m_UnboundFields.FieldsChanged += (sender, e) => OnChanged();
-                }
-                return m_UnboundFields;
-            }
-        }
-
         public RecordFilterDescriptorCollection RecordFilters { get; } = new RecordFilterDescriptorCollection();
-        public string FrozenColumn { get; set; } = string.Empty;
-        public bool AllowEdit { get; set; } = true;
-        public bool AllowNew { get; set; } = true;
-        public bool AllowRemove { get; set; } = true;
-
-        /// <summary>The visible column index of a grid column (the indent columns come first).</summary>
-        public int ColIndexToField(int colIndex) { return colIndex - GetColumnIndentCount(); }
 
         public void ResetSortedColumns() { SortedColumns.Clear(); }
         public void ResetGroupedColumns() { GroupedColumns.Clear(); }
@@ -552,31 +516,22 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    /// <summary>The current cell of a table control.</summary>
-    public class GridCurrentCell
+    public partial class GridCurrentCell
     {
         private readonly GridTableControl m_Control;
-        internal GridCurrentCell(GridTableControl control) { m_Control = control; RowIndex = -1; ColIndex = -1; }
 
-        public int RowIndex { get; private set; }
-        public int ColIndex { get; private set; }
+        internal GridCurrentCell(GridTableControl control, int rowIndex, int colIndex) : this(rowIndex, colIndex) { m_Control = control; }
+
         public bool HasCurrentCell { get { return RowIndex >= 0 && ColIndex >= 0; } }
+        /// <summary>The stand-in's cells are read-only: a cell is never being edited.</summary>
         public bool IsEditing { get { return false; } }
 
-        public bool MoveTo(int rowIndex, int colIndex)
-        {
-            RowIndex = rowIndex;
-            ColIndex = colIndex;
-            m_Control.OnCurrentCellMoved();
-            return true;
-        }
+        public bool MoveTo(int rowIndex, int colIndex) { return m_Control != null && m_Control.MoveCurrentCell(rowIndex, colIndex); }
 
         public bool MoveTo(GridRangeInfo range)
         {
-            return MoveTo(range.Top, range.Type == GridRangeInfo.RangeType.Rows ? m_Control.TableDescriptor.GetColumnIndentCount() : range.Left);
+            return MoveTo(range.Top, range.Type == GridRangeInfo.RangeType.Rows && m_Control != null ? m_Control.TableDescriptor.GetColumnIndentCount() : range.Left);
         }
-
-        internal void Reset() { RowIndex = -1; ColIndex = -1; }
     }
 
     /// <summary>Where the table control's cells are on the screen.</summary>
@@ -638,13 +593,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public partial class GridTableControl
     {
-        private GridCurrentCell m_CurrentCell;
         private GridViewLayout m_ViewLayout;
 
         public GridTable Table { get { return m_Grid.Table; } }
         public GridTableDescriptor TableDescriptor { get { return m_Grid.TableDescriptor; } }
         public GridGroupingControl GroupingControl { get { return m_Grid; } }
-        public GridCurrentCell CurrentCell { get { return m_CurrentCell ?? (m_CurrentCell = new GridCurrentCell(this)); } }
         public GridViewLayout ViewLayout { get { return m_ViewLayout ?? (m_ViewLayout = new GridViewLayout(this)); } }
         public ToolTip CellToolTip { get; } = new ToolTip();
 
@@ -695,7 +648,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         internal Rectangle GetCellBounds(int rowIndex, int colIndex) { return m_Grid.GetCellBounds(rowIndex, colIndex); }
 
-        internal void OnCurrentCellMoved() { m_Grid.SelectCurrentRow(CurrentCell.RowIndex); }
+        internal bool MoveCurrentCell(int rowIndex, int colIndex) { return m_Grid.MoveCurrentCell(rowIndex, colIndex); }
 
         internal bool OnActivateToolTip(int rowIndex, int colIndex, GridStyleInfo style)
         {
@@ -707,7 +660,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public partial class GridGroupingControl : ISupportInitialize
     {
-        private bool m_RefreshingView;
         private bool m_ShowGroupDropArea;
         private readonly Dictionary<int, int> m_RowHeights = new Dictionary<int, int>();
 
@@ -719,15 +671,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public int UpdateDisplayFrequency { get; set; }
         public bool BindToCurrencyManager { get; set; } = true;
         public bool AllowSetCurrentRecordOnFocus { get; set; }
-        public bool AutoPopulateRelations { get; set; } = true;
         public BorderStyle BorderStyle { get; set; }
-        public OfficeScrollBars GridOfficeScrollBars { get; set; }
-        public GridVisualStyles GridVisualStyles { get; set; }
-        public bool Office2007ScrollBars { get; set; }
-        public Office2007ColorScheme Office2007ScrollBarsColorScheme { get; set; }
-        public bool ShowNestedPropertiesFields { get; set; } = true;
         public ShowRelationFields ShowRelationFields { get; set; }
-        public string VersionInfo { get; set; }
 
         public event EventHandler<GridTableControlKeyEventArgs> TableControlCurrentCellKeyDown;
         public event EventHandler<GridTableControlPrepareViewStyleInfoEventArgs> TableControlPrepareViewStyleInfo;
@@ -810,14 +755,17 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 m_View.InvalidateRow(row);
         }
 
-        internal void SelectCurrentRow(int rowIndex)
+        /// <summary>Makes the cell current and selects its row.</summary>
+        internal bool MoveCurrentCell(int rowIndex, int colIndex)
         {
-            if (m_RefreshingView) return;
-            if (rowIndex >= 0 && rowIndex < m_View.Rows.Count)
-            {
-                m_View.ClearSelection();
-                m_View.Rows[rowIndex].Selected = true;
-            }
+            int viewColumn = colIndex - TableDescriptor.GetColumnIndentCount();
+            if (rowIndex < 0 || rowIndex >= m_View.Rows.Count || m_View.Columns.Count == 0)
+                return false;
+            viewColumn = Math.Max(0, Math.Min(viewColumn, m_View.Columns.Count - 1));
+            m_View.CurrentCell = m_View.Rows[rowIndex].Cells[viewColumn];
+            m_View.ClearSelection();
+            m_View.Rows[rowIndex].Selected = true;
+            return true;
         }
 
         private GridTableCellStyleInfo ViewStyle(int viewRow, int viewColumn)
@@ -897,7 +845,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                     RefreshView();
                 }
                 else
-                    TableControl.CurrentCell.MoveTo(e.RowIndex, colIndex);
+                    MoveCurrentCell(e.RowIndex, colIndex);
             };
 
             view.CellMouseDoubleClick += (sender, e) =>
@@ -935,7 +883,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
             view.SelectionChanged += (sender, e) =>
             {
-                if (m_RefreshingView) return;
+                if (m_Refreshing) return;
                 var rows = view.SelectedRows.Cast<DataGridViewRow>().Select(row => row.Index).OrderBy(index => index).ToList();
                 var selections = TableModel.Selections;
                 var clickRange = view.CurrentCell == null ? null : GridRangeInfo.Row(view.CurrentCell.RowIndex);
@@ -954,7 +902,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
             view.ColumnWidthChanged += (sender, e) =>
             {
-                if (m_RefreshingView) return;
+                if (m_Refreshing) return;
                 var column = TableDescriptor.Columns[TableDescriptor.VisibleColumns[e.Column.Index].Name];
                 if (column != null) column.Width = e.Column.Width;
                 TableModel.OnColWidthsChanged(TableDescriptor.GetColumnIndentCount() + e.Column.Index);

@@ -32,14 +32,32 @@ namespace Mivotor.Torrerix.Common.DataTypes
         }
     }
 
+    /// <summary>A type whose settings can be taken over from another type of its kind.</summary>
+    public interface IUpdatableType
+    {
+        void Update(IType other);
+    }
+
     public interface ITypeNumeric : IType
     {
         string DefaultUnit { get; }
         DiscreteValueCollection<double> DiscreteValues { get; }
     }
 
-    public class TypeNumeric : ITypeNumeric
+    public class TypeNumeric : ITypeNumeric, IUpdatableType
     {
+        /// <summary>The smallest and largest value allowed; null for no limit.</summary>
+        public double? Minimum { get; set; }
+        public double? Maximum { get; set; }
+
+        public void Update(IType other)
+        {
+            var numeric = other as TypeNumeric;
+            if (numeric == null) return;
+            Minimum = numeric.Minimum;
+            Maximum = numeric.Maximum;
+        }
+
         public TypeNumeric() : this("Numeric", string.Empty) { }
         public TypeNumeric(string name, string defaultUnit) { Name = name; DefaultUnit = defaultUnit ?? string.Empty; }
         public string Name { get; set; }
@@ -47,26 +65,35 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public DiscreteValueCollection<double> DiscreteValues { get; } = new DiscreteValueCollection<double>();
         public object Clone()
         {
-            var clone = new TypeNumeric(Name, DefaultUnit);
+            var clone = new TypeNumeric(Name, DefaultUnit) { Minimum = Minimum, Maximum = Maximum };
             clone.DiscreteValues.AddRange(DiscreteValues);
             return clone;
         }
     }
 
-    public class TypeString : IType
+    public class TypeString : IType, IUpdatableType
     {
         public TypeString() { Name = "String"; }
         public TypeString(int maxLength, string defaultValue) : this() { MaxLength = maxLength; DefaultValue = defaultValue; }
         public string Name { get; set; }
-        public int MaxLength { get; set; }
+        /// <summary>The longest text allowed; null for no limit.</summary>
+        public int? MaxLength { get; set; }
         public string DefaultValue { get; set; }
         public object Clone() { return new TypeString { Name = Name, MaxLength = MaxLength, DefaultValue = DefaultValue }; }
+
+        public void Update(IType other)
+        {
+            var text = other as TypeString;
+            if (text != null) MaxLength = text.MaxLength;
+        }
+
         public override bool Equals(object obj)
         {
             var other = obj as TypeString;
             return other != null && other.Name == Name && other.MaxLength == MaxLength;
         }
-        public override int GetHashCode() { return (Name ?? string.Empty).GetHashCode() ^ MaxLength; }
+
+        public override int GetHashCode() { return (Name ?? string.Empty).GetHashCode() ^ MaxLength.GetHashCode(); }
     }
 
     public interface IValue : ICloneable
@@ -85,7 +112,8 @@ namespace Mivotor.Torrerix.Common.DataTypes
         public string BindingValue { get { return Value; } set { Value = value; } }
         public object Clone() { return new StringValue(Value); }
         public override string ToString() { return Value ?? string.Empty; }
-        public static implicit operator string(StringValue value) { return value == null ? null : value.Value; }
+
+        public static implicit operator string(StringValue value) { return value?.Value; }
     }
 
     /// <summary>A number of a numeric type; a value that names a discrete value shows its name.</summary>
@@ -126,6 +154,17 @@ namespace Mivotor.Torrerix.Common.DataTypes
         }
 
         public override string ToString() { return ToString(null, CultureInfo.CurrentCulture); }
+
+        /// <summary>A status value compared with a data status (the injection's Status holds the status number).</summary>
+        public static bool operator ==(NumericValue value, Mivotor.Torrerix.Data.DataStatus status)
+        {
+            return value != null && value.Value.HasValue && value.Value.Value == (double)status;
+        }
+
+        public static bool operator !=(NumericValue value, Mivotor.Torrerix.Data.DataStatus status)
+        {
+            return !(value == status);
+        }
     }
 
     public class DateTimeOffsetValue : IValue

@@ -1,5 +1,3 @@
-// Stand-in for the Mivotor.Common grid extensions' column mappers: a list of column schemas, and
-// the values of a row object read and written by column name through its public properties.
 using System;
 using System.Collections;
 using System.Collections.Generic;

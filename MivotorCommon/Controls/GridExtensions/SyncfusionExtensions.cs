@@ -1,5 +1,3 @@
-// Stand-in for the Mivotor.Common grid extensions for the Syncfusion grid: the row header and
-// multi-select filter cell models, and a tool strip text box that finds text in a grid's cells.
 using System;
 using System.Globalization;
 using System.Windows.Forms;
