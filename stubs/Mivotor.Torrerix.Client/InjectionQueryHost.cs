@@ -15,6 +15,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Mivotor.Torrerix.Data;
 using Mivotor.Torrerix.Functionality.DataItemUtilities;
+using Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects;
 using Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
 
 namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
@@ -129,6 +130,53 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
         }
     }
 
+    /// <summary>
+    /// Thumbnails of an injection's chromatogram and the format they are cached in (PNG bytes).
+    /// Plot styles are the numeric attributes of the data presentation layout's Plot element
+    /// (TimeMin, TimeMax, SignalMin, SignalMax).
+    /// </summary>
+    public static class ChromatogramPlotCache
+    {
+        public const string ThreeDOnlyError = "The injection holds 3D data only.";
+        public static readonly Size ThumbnailSize = new Size(150, 40);
+
+        public static bool Is3DOnlyError(string error)
+        {
+            return string.Equals(error, ThreeDOnlyError, StringComparison.Ordinal);
+        }
+
+        public static byte[] ExtractMetafileData(Image image)
+        {
+            if (image == null)
+                return null;
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        public static Image GetImageFromData(byte[] data)
+        {
+            using (var stream = new MemoryStream(data))
+            using (var image = Image.FromStream(stream))
+                return new Bitmap(image);
+        }
+
+        public static Dictionary<string, object> ExtractPlotStyles(XmlDocument layout)
+        {
+            var styles = new Dictionary<string, object>(StringComparer.Ordinal);
+            var plot = layout == null ? null : layout.SelectSingleNode("//Plot") as XmlElement;
+            if (plot != null)
+                foreach (XmlAttribute attribute in plot.Attributes)
+                {
+                    double number;
+                    styles[attribute.Name] = double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : attribute.Value;
+                }
+            return styles;
+        }
+    }
+
     public static class DataVaultFavorites
     {
         /// <summary>The vault's name and host, as the console lists it.</summary>
@@ -193,53 +241,6 @@ namespace Mivotor.Torrerix.Functionality.DataItemUtilities
             otherNames.Sort(ChannelNameComparer.Instance);
             evaluated = evaluatedNames;
             notEvaluated = otherNames;
-        }
-    }
-
-    /// <summary>
-    /// Thumbnails of an injection's chromatogram and the format they are cached in (PNG bytes).
-    /// Plot styles are the numeric attributes of the data presentation layout's Plot element
-    /// (TimeMin, TimeMax, SignalMin, SignalMax).
-    /// </summary>
-    public static class ChromatogramPlotCache
-    {
-        public const string ThreeDOnlyError = "The injection holds 3D data only.";
-        public static readonly Size ThumbnailSize = new Size(150, 40);
-
-        public static bool Is3DOnlyError(string error)
-        {
-            return string.Equals(error, ThreeDOnlyError, StringComparison.Ordinal);
-        }
-
-        public static byte[] ExtractMetafileData(Image image)
-        {
-            if (image == null)
-                return null;
-            using (var stream = new MemoryStream())
-            {
-                image.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
-        public static Image GetImageFromData(byte[] data)
-        {
-            using (var stream = new MemoryStream(data))
-            using (var image = Image.FromStream(stream))
-                return new Bitmap(image);
-        }
-
-        public static Dictionary<string, object> ExtractPlotStyles(XmlDocument layout)
-        {
-            var styles = new Dictionary<string, object>(StringComparer.Ordinal);
-            var plot = layout == null ? null : layout.SelectSingleNode("//Plot") as XmlElement;
-            if (plot != null)
-                foreach (XmlAttribute attribute in plot.Attributes)
-                {
-                    double number;
-                    styles[attribute.Name] = double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : attribute.Value;
-                }
-            return styles;
         }
     }
 
@@ -426,6 +427,18 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
                 s_Frames.Add(frame);
             }
             return frame;
+        }
+    }
+}
+
+namespace Mivotor.Torrerix.CommonControls.Printing.Utilities
+{
+    public static class PrintHeaderHelper
+    {
+        /// <summary>The query's name for a print header, with the user who prints it.</summary>
+        public static string GetInjectionQueryNameWithOperator(IInjectionQueryDataItem query)
+        {
+            return string.Format(CultureInfo.CurrentCulture, "{0} ({1})", query == null ? string.Empty : query.Name, Environment.UserName);
         }
     }
 }

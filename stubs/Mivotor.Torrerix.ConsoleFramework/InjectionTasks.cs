@@ -100,12 +100,12 @@ namespace Mivotor.Torrerix.ConsoleFramework
             }
         }
 
-        public void RemoveInjectionTasks(IList<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
+        public void RemoveInjectionTasks(IEnumerable<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
         {
             RemoveInjectionTasks(injectionUris, channel, null, subscribers);
         }
 
-        public void RemoveInjectionTasks(IList<Uri> injectionUris, string channel, Func<IInjection, InjectionTask, InjectionTaskResult> action, IEnumerable<InjectionTaskSubscriber> subscribers)
+        public void RemoveInjectionTasks(IEnumerable<Uri> injectionUris, string channel, Func<IInjection, InjectionTask, InjectionTaskResult> action, IEnumerable<InjectionTaskSubscriber> subscribers)
         {
             lock (m_Lock)
                 foreach (var task in Matching(injectionUris, channel, subscribers).Where(task => action == null || task.Action == action).ToList())
@@ -113,7 +113,7 @@ namespace Mivotor.Torrerix.ConsoleFramework
         }
 
         /// <summary>Moves the matching queued tasks behind all others.</summary>
-        public void DemoteInjectionTasks(IList<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
+        public void DemoteInjectionTasks(IEnumerable<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
         {
             lock (m_Lock)
                 foreach (var task in Matching(injectionUris, channel, subscribers).ToList())
@@ -125,10 +125,13 @@ namespace Mivotor.Torrerix.ConsoleFramework
         }
 
         /// <summary>The tasks still queued or running for the injections.</summary>
-        public IList<InjectionTask> GetTasks(IList<Uri> injectionUris)
+        public IList<InjectionTask> GetTasks(IEnumerable<Uri> injectionUris)
         {
             lock (m_Lock)
-                return m_Queue.Where(task => injectionUris.Contains(task.InjectionUri)).ToList();
+            {
+                var uris = new HashSet<Uri>(injectionUris);
+                return m_Queue.Where(task => uris.Contains(task.InjectionUri)).ToList();
+            }
         }
 
         /// <summary>True while tasks are queued or running.</summary>
@@ -138,10 +141,11 @@ namespace Mivotor.Torrerix.ConsoleFramework
         }
 
         // An empty or null channel matches every channel.
-        private IEnumerable<InjectionTask> Matching(IList<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
+        private IEnumerable<InjectionTask> Matching(IEnumerable<Uri> injectionUris, string channel, IEnumerable<InjectionTaskSubscriber> subscribers)
         {
             var subscriberList = subscribers == null ? null : subscribers.ToList();
-            return m_Queue.Where(task => injectionUris.Contains(task.InjectionUri) &&
+            var uris = new HashSet<Uri>(injectionUris);
+            return m_Queue.Where(task => uris.Contains(task.InjectionUri) &&
                 (string.IsNullOrEmpty(channel) || string.Equals(channel, task.Channel, StringComparison.CurrentCultureIgnoreCase)) &&
                 (subscriberList == null || subscriberList.Contains(task.Subscriber)));
         }

@@ -18,6 +18,18 @@ namespace Mivotor.Torrerix.Common
     public enum DataSourceUserLevel { User, Administrator }
 }
 
+namespace Mivotor.Torrerix.Data.Definitions
+{
+    /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
+    internal static class NamespaceMarker { }
+}
+
+namespace Mivotor.Torrerix.Common.Features.BatchReporting
+{
+    /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
+    internal static class NamespaceMarker { }
+}
+
 namespace Mivotor.Torrerix.Data.Configuration
 {
     public class DataVaultSettings { }
@@ -343,6 +355,57 @@ namespace Mivotor.Torrerix.Data
             public ICustomField CustomField { get; private set; }
             public IValue Value { get; private set; }
         }
+    }
+
+    /// <summary>An injection property as the sample table shows it.</summary>
+    public class SampleProperty
+    {
+        public SampleProperty(string name) { Name = name; }
+        /// <summary>The property's name on an injection.</summary>
+        public string Name { get; private set; }
+    }
+
+    /// <summary>The injection properties of the sample table and their fields (short and long names).</summary>
+    public static class SampleDefaults
+    {
+        public static readonly SampleProperty Type = new SampleProperty("Type");
+        public static readonly SampleProperty Position = new SampleProperty("Position");
+        public static readonly SampleProperty InjectVolume = new SampleProperty("InjectVolume");
+        public static readonly SampleProperty InstrumentMethodName = new SampleProperty("InstrumentMethodName");
+        public static readonly SampleProperty ProcessingMethodName = new SampleProperty("ProcessingMethodName");
+        public static readonly SampleProperty Status = new SampleProperty("Status");
+        public static readonly SampleProperty InjectTime = new SampleProperty("InjectTime");
+        public static readonly SampleProperty Weight = new SampleProperty("Weight");
+        public static readonly SampleProperty DilutionFactor = new SampleProperty("DilutionFactor");
+        public static readonly SampleProperty IstdAmount = new SampleProperty("IstdAmount");
+        public static readonly SampleProperty Identification = new SampleProperty("Identification");
+        public static readonly SampleProperty ReplicateId = new SampleProperty("ReplicateId");
+        public static readonly SampleProperty Comment = new SampleProperty("Comment");
+        public static readonly SampleProperty ConcentrationLevel = new SampleProperty("ConcentrationLevel");
+        public static readonly SampleProperty SpikeGroup = new SampleProperty("SpikeGroup");
+        public static readonly SampleProperty Guid = new SampleProperty("Guid");
+        public static readonly SampleProperty NumberOfReinjections = new SampleProperty("NumberOfReinjections");
+
+        public static readonly IDictionary<string, IField> PropertyFields = new Dictionary<string, IField>
+        {
+            { "Type", new Field("Type", "Type", "Injection type") },
+            { "Position", new Field("Position", "Position", "Sampler position") },
+            { "InjectVolume", new Field("InjectVolume", "Inj. Vol.", "Injection volume") },
+            { "InstrumentMethodName", new Field("InstrumentMethodName", "Instrument Method", "Instrument method") },
+            { "ProcessingMethodName", new Field("ProcessingMethodName", "Processing Method", "Processing method") },
+            { "Status", new Field("Status", "Status", "Injection status") },
+            { "InjectTime", new Field("InjectTime", "Inject Time", "Injection time") },
+            { "Weight", new Field("Weight", "Weight", "Sample weight") },
+            { "DilutionFactor", new Field("DilutionFactor", "Dil. Factor", "Dilution factor") },
+            { "IstdAmount", new Field("IstdAmount", "ISTD Amount", "Internal standard amount") },
+            { "Identification", new Field("Identification", "Identification", "Identification") },
+            { "ReplicateId", new Field("ReplicateId", "Replicate ID", "Replicate ID") },
+            { "Comment", new Field("Comment", "Comment", "Comment") },
+            { "ConcentrationLevel", new Field("ConcentrationLevel", "Level", "Concentration level") },
+            { "SpikeGroup", new Field("SpikeGroup", "Spike Group", "Spike group") },
+            { "Guid", new Field("Guid", "Guid", "Injection GUID") },
+            { "NumberOfReinjections", new Field("NumberOfReinjections", "Reinjections", "Number of reinjections") },
+        };
     }
 
     public class Folder : DataItem

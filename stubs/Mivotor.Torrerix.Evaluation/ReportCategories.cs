@@ -381,3 +381,11 @@ namespace Mivotor.Torrerix.Evaluation.ReportCategories.Utilities
         }
     }
 }
+
+// Kept apart from the help stand-in: a part that sees this namespace resolves "Data.X" inside
+// Mivotor.Torrerix.UserInterface.* to it instead of Mivotor.Torrerix.Data.
+namespace Mivotor.Torrerix.UserInterface.Data
+{
+    /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
+    internal static class NamespaceMarker { }
+}

@@ -57,9 +57,3 @@ namespace Mivotor.Torrerix.UserInterface.IconManagement
     /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
     internal static class NamespaceMarker { }
 }
-
-namespace Mivotor.Torrerix.UserInterface.Data
-{
-    /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
-    internal static class NamespaceMarker { }
-}

@@ -9,6 +9,8 @@ using Mivotor.Torrerix.Data;
 namespace Mivotor.Torrerix.UserInterface.CommonControls.ObjectPicker
 {
     public enum ObjectPickerView { List, Details, Tree }
+    /// <summary>Uri: pick listed items only; UriAndBrowsing: also name a new item in the folder of InitialUrl.</summary>
+    public enum PickMode { Uri, UriAndBrowsing }
 
     public class ObjectPickerDialog : Form
     {
@@ -32,6 +34,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ObjectPicker
             Width = 400;
             Height = 300;
             m_List.DisplayMember = "Item2";
+            Controls.Add(m_Name);
         }
 
         public string Title
@@ -47,6 +50,14 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ObjectPicker
         }
 
         public ObjectPickerView DefaultView { get; set; }
+        public PickMode PickMode { get; set; }
+        /// <summary>The name offered for a new item (UriAndBrowsing).</summary>
+        public string InitialName { get { return m_Name.Text; } set { m_Name.Text = value; } }
+        /// <summary>An item in the folder the dialog starts in.</summary>
+        public Uri InitialUrl { get; set; }
+        /// <summary>Ask before an existing item is picked for a new one; kept, the host asks.</summary>
+        public bool OverwritePrompt { get; set; }
+        private readonly TextBox m_Name = new TextBox { Dock = DockStyle.Bottom };
 
         public void AddFilter(ItemTypeId typeId)
         {
@@ -62,7 +73,17 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ObjectPicker
 
         public IList<Uri> SelectedUrls
         {
-            get { return m_List.SelectedItems.Cast<Tuple<ItemTypeId, string, Uri>>().Select(i => i.Item3).ToList(); }
+            get
+            {
+                var picked = m_List.SelectedItems.Cast<Tuple<ItemTypeId, string, Uri>>().Select(i => i.Item3).ToList();
+                // With nothing picked, a named new item goes into the folder of InitialUrl.
+                if (picked.Count == 0 && PickMode == PickMode.UriAndBrowsing && InitialUrl != null && !string.IsNullOrWhiteSpace(m_Name.Text))
+                {
+                    string folder = InitialUrl.GetLeftPart(UriPartial.Path).TrimEnd('/');
+                    picked.Add(new Uri(folder.Substring(0, folder.LastIndexOf('/') + 1) + Uri.EscapeDataString(m_Name.Text.Trim())));
+                }
+                return picked;
+            }
         }
     }
 }

@@ -77,14 +77,14 @@ namespace Syncfusion.Grouping
 
     public class FieldValueEventArgs : EventArgs
     {
-        public FieldValueEventArgs(Record record, FieldDescriptor field, TableDescriptor tableDescriptor)
+        public FieldValueEventArgs(Record record, FieldDescriptor field, Syncfusion.Windows.Forms.Grid.Grouping.GridTableDescriptor tableDescriptor)
         {
             Record = record; Field = field; TableDescriptor = tableDescriptor;
         }
 
         public Record Record { get; private set; }
         public FieldDescriptor Field { get; private set; }
-        public TableDescriptor TableDescriptor { get; private set; }
+        public Syncfusion.Windows.Forms.Grid.Grouping.GridTableDescriptor TableDescriptor { get; private set; }
         public object Value { get; set; }
     }
 
@@ -202,10 +202,11 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridRowColHidingEventArgs : CancelEventArgs
     {
-        public GridRowColHidingEventArgs(int from, int to, bool hide) { From = from; To = to; Hide = hide; }
+        public GridRowColHidingEventArgs(int from, int to, bool[] values) { From = from; To = to; Values = values; }
         public int From { get; private set; }
         public int To { get; private set; }
-        public bool Hide { get; private set; }
+        /// <summary>For each row or column from From to To: true when it is to be hidden.</summary>
+        public bool[] Values { get; private set; }
     }
 
     public class GridSelectionChangingEventArgs : CancelEventArgs
@@ -299,7 +300,7 @@ namespace Syncfusion.Windows.Forms.Grid
         public GridControlBase ActiveGridView { get; internal set; }
 
         internal void OnColWidthsChanged(int col) { ColWidthsChanged?.Invoke(this, new GridRowColSizeChangedEventArgs(col, col)); }
-        internal bool OnColsHiding(int col) { var e = new GridRowColHidingEventArgs(col, col, true); ColsHiding?.Invoke(this, e); return !e.Cancel; }
+        internal bool OnColsHiding(int col) { var e = new GridRowColHidingEventArgs(col, col, new[] { true }); ColsHiding?.Invoke(this, e); return !e.Cancel; }
         internal int OnRowHeightsChanging(int row, int height)
         {
             var e = new GridRowColSizeChangingEventArgs(row, row, new[] { height });
