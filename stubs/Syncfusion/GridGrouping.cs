@@ -649,8 +649,11 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     /// A grouping grid: shows the records of its data source in the columns its table descriptor
     /// names, grouped, with summaries, in a read-only DataGridView (one grid row per shown element).
     /// </summary>
-    public partial class GridGroupingControl : UserControl
+    public partial class GridGroupingControl : UserControl, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         private object m_DataSource;
         private GridTable m_Table;
         private int m_UpdateDepth;
@@ -670,6 +673,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             TableControl.Controls.Add(m_View);
             Controls.Add(TableControl);
             HookView(m_View);
+            // The view selects its first row when it is shown; the grid's own selection is shown instead.
+            m_View.HandleCreated += (sender, e) => m_View.BeginInvoke((Action)(() => { if (m_Table != null) ShowSelection(); }));
             TableDescriptor.Changed += (sender, e) => RefreshView();
             m_View.SelectionChanged += OnViewSelectionChanged;
         }
@@ -803,10 +808,27 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 int added = m_View.Rows.Add(values);
                 m_View.Rows[added].Height = Math.Max(2, RowHeightOf(element));
                 m_View.Rows[added].Tag = element.GetRecord();
-                if (Table.SelectedRecords.Contains(element.GetRecord()) ||
-                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(rowIndex)))
-                    m_View.Rows[added].Selected = true;
             }
+            ShowSelection();
+        }
+
+        /// <summary>Highlights the rows of the selected records and of the selected row ranges.</summary>
+        private void ShowSelection()
+        {
+            bool refreshing = m_Refreshing;
+            m_Refreshing = true;
+            try { SelectViewRows(); }
+            finally { m_Refreshing = refreshing; }
+        }
+
+        private void SelectViewRows()
+        {
+            m_View.ClearSelection();
+            List<Element> shown = Table.DisplayElements;
+            for (int i = 0; i < shown.Count && i < m_View.Rows.Count; i++)
+                if (Table.SelectedRecords.Contains(shown[i].GetRecord()) ||
+                    Table.TableModel.Selections.GetSelectedRows(true, false).AnyRangeContains(GridRangeInfo.Row(i)))
+                    m_View.Rows[i].Selected = true;
         }
 
         private static string CaptionText(Group group)

@@ -659,7 +659,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
     }
 
-    public partial class GridGroupingControl : ISupportInitialize
+    public partial class GridGroupingControl
     {
         private bool m_ShowGroupDropArea;
         private readonly Dictionary<int, int> m_RowHeights = new Dictionary<int, int>();
@@ -684,8 +684,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public event EventHandler<FieldValueEventArgs> QueryValue;
         public event EventHandler<GridCellTextEventArgs> QueryCellFormattedText;
 
-        public void BeginInit() { BeginUpdate(); }
-        public void EndInit() { EndUpdate(true); }
 
         /// <summary>The value of an unbound field, as the QueryValue handlers give it.</summary>
         internal object GetUnboundValue(Record record, FieldDescriptor field)
