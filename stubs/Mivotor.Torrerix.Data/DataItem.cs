@@ -36,12 +36,17 @@ namespace Mivotor.Torrerix.Data
             }
         }
 
-        /// <summary>The item's own URL when set, else the parent's URL with the name appended.</summary>
+        /// <summary>
+        /// The item's own URL when set, else the parent's URL with the name appended; an item in no
+        /// vault yet (just created) has a transient URL in the host's unsaved space.
+        /// </summary>
         public Uri Url
         {
             get
             {
-                if (m_Url != null || m_Parent == null || m_Parent.Url == null)
+                if (m_Url == null && m_Parent == null)
+                    return new Uri("chrom://localhost/~unsaved/" + Id.ToString("N") + "/" + Uri.EscapeDataString(Name ?? string.Empty));
+                if (m_Url != null || m_Parent.Url == null)
                     return m_Url;
                 string parentUrl = m_Parent.Url.ToString().TrimEnd('/') + "/";
                 return new Uri(new Uri(parentUrl), Uri.EscapeDataString(Name ?? string.Empty));

@@ -260,6 +260,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     {
         public GridTableDescriptor()
         {
+            Columns.Changed += (sender, e) => VisibleColumns.Follow(Columns);
             Columns.Changed += (sender, e) => OnChanged();
             VisibleColumns.Changed += (sender, e) => OnChanged();
             GroupedColumns.Changed += (sender, e) => OnChanged();
@@ -641,7 +642,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridCellRendererBase GetCellRenderer(int rowIndex, int colIndex)
         {
             GridCellModelBase model = m_Grid.Table.TableModel[rowIndex, colIndex].CellModel;
-            return model == null ? null : model.CreateRenderer(this);
+            return model == null ? null : GetRenderer(model);
         }
     }
 

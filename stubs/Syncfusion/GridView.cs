@@ -297,7 +297,8 @@ namespace Syncfusion.Windows.Forms.Grid
         public event EventHandler<GridRowColSizeChangedEventArgs> RowHeightsChanged;
         public event EventHandler<GridSelectionChangingEventArgs> SelectionChanging;
 
-        public GridControlBase ActiveGridView { get; internal set; }
+        /// <summary>The control that shows the grid.</summary>
+        public virtual GridControlBase ActiveGridView { get { return null; } }
 
         internal void OnColWidthsChanged(int col) { ColWidthsChanged?.Invoke(this, new GridRowColSizeChangedEventArgs(col, col)); }
         internal bool OnColsHiding(int col) { var e = new GridRowColHidingEventArgs(col, col, new[] { true }); ColsHiding?.Invoke(this, e); return !e.Cancel; }
@@ -368,6 +369,57 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public ListSortDirection SortDirection { get; set; }
     }
 
+    /// <summary>
+    /// Until it is changed directly, the visible columns are all columns in their order (they follow
+    /// the columns collection); a name already visible is not added twice.
+    /// </summary>
+    public partial class GridVisibleColumnDescriptorCollection
+    {
+        private bool m_Following = true;
+        private bool m_Updating;
+
+        internal void Follow(GridColumnDescriptorCollection columns)
+        {
+            if (!m_Following) return;
+            m_Updating = true;
+            try
+            {
+                Clear();
+                foreach (var column in columns)
+                    Add(column.Name);
+            }
+            finally { m_Updating = false; }
+        }
+
+        internal void ResetToColumns(GridColumnDescriptorCollection columns)
+        {
+            m_Following = true;
+            Follow(columns);
+        }
+
+        protected override void InsertItem(int index, GridVisibleColumnDescriptor item)
+        {
+            if (!m_Updating)
+            {
+                m_Following = false;
+                if (Contains(item.Name)) return;
+            }
+            base.InsertItem(index, item);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            if (!m_Updating) m_Following = false;
+            base.RemoveItem(index);
+        }
+
+        protected override void ClearItems()
+        {
+            if (!m_Updating) m_Following = false;
+            base.ClearItems();
+        }
+    }
+
     public partial class GridTableDescriptor
     {
         private SortColumnDescriptorCollection m_SortedColumns;
@@ -389,7 +441,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         public void ResetSortedColumns() { SortedColumns.Clear(); }
         public void ResetGroupedColumns() { GroupedColumns.Clear(); }
-        public void ResetVisibleColumns() { VisibleColumns.Clear(); }
+        public void ResetVisibleColumns() { VisibleColumns.ResetToColumns(Columns); }
         public void ResetColumns() { Columns.Clear(); }
         public void ResetUnboundFields() { UnboundFields.Clear(); }
         public void ResetFields() { Fields.Clear(); }
@@ -402,6 +454,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         private GridRowHeights m_RowHeights;
 
         public GridCutPaste CutPaste { get { return m_CutPaste ?? (m_CutPaste = new GridCutPaste(this)); } }
+        public override GridControlBase ActiveGridView { get { return m_Table.Grid.TableControl; } }
         public GridRowHeights RowHeights { get { return m_RowHeights ?? (m_RowHeights = new GridRowHeights(this)); } }
 
         internal GridTable Table { get { return m_Table; } }
@@ -649,6 +702,28 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         internal Rectangle GetCellBounds(int rowIndex, int colIndex) { return m_Grid.GetCellBounds(rowIndex, colIndex); }
 
+        private readonly Dictionary<GridCellModelBase, GridCellRendererBase> m_Renderers = new Dictionary<GridCellModelBase, GridCellRendererBase>();
+
+        /// <summary>The model's renderer in this control: made once, kept until the control is disposed.</summary>
+        internal GridCellRendererBase GetRenderer(GridCellModelBase model)
+        {
+            GridCellRendererBase renderer;
+            if (!m_Renderers.TryGetValue(model, out renderer))
+                m_Renderers[model] = renderer = model.CreateRenderer(this);
+            return renderer;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                foreach (var renderer in m_Renderers.Values)
+                    renderer.Dispose();
+                m_Renderers.Clear();
+            }
+            base.Dispose(disposing);
+        }
+
         internal bool MoveCurrentCell(int rowIndex, int colIndex) { return m_Grid.MoveCurrentCell(rowIndex, colIndex); }
 
         internal bool OnActivateToolTip(int rowIndex, int colIndex, GridStyleInfo style)
@@ -775,7 +850,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>Connects the view's painting, clicks, keys, selection and column changes to the grid's events.</summary>
         private void HookView(DataGridView view)
         {
-            TableModel.ActiveGridView = TableControl;
             view.MultiSelect = true;
             view.ShowCellToolTips = false;
             view.AllowUserToResizeRows = false;
@@ -802,8 +876,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 if (custom)
                 {
                     e.PaintBackground(e.CellBounds, (e.State & DataGridViewElementStates.Selected) != 0);
-                    using (var renderer = model.CreateRenderer(TableControl))
-                        renderer.Draw(e.Graphics, e.CellBounds, e.RowIndex, colIndex, style);
+                    TableControl.GetRenderer(model).Draw(e.Graphics, e.CellBounds, e.RowIndex, colIndex, style);
                     e.Handled = true;
                     return;
                 }

@@ -48,6 +48,13 @@ namespace Mivotor.Common.Controls.Helpers
 
         public new event EventHandler<DataEventArgs<string>> LinkClicked;
 
+        // Without text a link label has no link layout yet (Mono's then fails on the mouse): an empty
+        // label ignores the mouse.
+        protected override void OnMouseMove(MouseEventArgs e) { if (base.Text.Length > 0) base.OnMouseMove(e); }
+        protected override void OnMouseDown(MouseEventArgs e) { if (base.Text.Length > 0) base.OnMouseDown(e); }
+        protected override void OnMouseUp(MouseEventArgs e) { if (base.Text.Length > 0) base.OnMouseUp(e); }
+        protected override void OnMouseLeave(EventArgs e) { if (base.Text.Length > 0) base.OnMouseLeave(e); }
+
         protected override void OnLinkClicked(LinkLabelLinkClickedEventArgs e)
         {
             base.OnLinkClicked(e);
