@@ -219,7 +219,11 @@ namespace Start
                     if (image != null)
                     {
                         using (var thumbnail = image.GetImage(row, col))
-                            cells.Add(thumbnail != null ? "plot " + thumbnail.Width + "x" + thumbnail.Height : "no plot: " + grid.TableControl.GetTableViewStyleInfo(row, col).CellTipText);
+                        {
+                            var item = (InjectionQueryResultItem)element.GetRecord().GetData();
+                            cells.Add(thumbnail != null ? "plot " + thumbnail.Width + "x" + thumbnail.Height
+                                : item.Has3DFieldsOnly ? "no plot (3D data only)" : "no plot " + grid.TableControl.GetTableViewStyleInfo(row, col).CellTipText);
+                        }
                     }
                     else
                         cells.Add(grid.TableModel[row, col].FormattedText);
