@@ -21,6 +21,10 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 using Xunit;
 using ConverterOptions = Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridConverter.ConverterOptions;
 
+// The query view's tests open windows and pump their messages; Mono's Windows Forms does not take
+// windows on several threads at once, so the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Embedded.Tests
 {
     public class InjectionQueryTests
