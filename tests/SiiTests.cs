@@ -196,6 +196,17 @@ namespace Embedded.Tests
                     Assert.Equal(common, kept);
                     rig.Control.FinalizeInjectionCollection();
                 }
+
+                // A finished injection at the front is left out of the comparison and stays.
+                rig.Initialize();
+                rig.Control.Injections.AddRange(new[] { rig.Injection("RA1", "a"), rig.Injection("RA2", "b"), rig.Injection("RA3", "c") });
+                rig.Control.StartInjection(false);
+                Rig.WaitFor(() => rig.Seen("a").Contains("Finished"));
+                var b = rig.Control.Injections[1];
+                rig.Control.Injections.Synchronize(new[] { rig.Injection("RA2"), rig.Injection("RA4") });
+                Assert.Equal(new[] { "RA1", "RA2", "RA4" }, rig.Control.Injections.Select(i => i.Position));
+                Assert.Same(b, rig.Control.Injections[1]);
+                Assert.Equal(rig.Control.Injections.Select(i => i.Id), rig.ServerInstrument.TransientInjections.Select(i => i.ReplicateId));
             }
         }
 
