@@ -1,8 +1,13 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using System.Linq;
 using System.Threading;
 using Mivotor.Torrerix.DDK.Host;
+using Mivotor.Torrerix.DDK.IC.Common;
+using Mivotor.Torrerix.DDK.IC.Common.Communication;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
 using Xunit;
@@ -163,6 +168,158 @@ namespace Embedded.Tests
             WaitFor(() => injectPort.State, "inject valve input on (remote inject)");
             Assert.All(controller.InputPorts.Where(p => p.Name.StartsWith("TTL_Input", StringComparison.Ordinal)), p => Assert.False(p.State));
             Close(controller, driver);
+        }
+
+        [Fact]
+        public void CalibrationTakesTheLockUpdatesCurrentValuesAndRefusesASecondOneMeanwhile()
+        {
+            var controller = Connected(out var driver);
+            controller.RunCommand("CD_Calibration.CellOffsetDummyLoad", Enumerable.Empty<string>());
+            Assert.Equal("1 (True)", Value(controller, "CD_Calibration.CalibrationInProgress"));
+            controller.RunCommand("Column_TC_Calibration.Heater", new[] { "HeaterSet1=40", "HeaterSet2=50", "HeaterMeasured1=41", "HeaterMeasured2=52" });
+            Assert.Contains("Error: Calibration in progress command ingored", controller.Audits);
+
+            var today = DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            WaitFor(() => Value(controller, "CD_Calibration.FineOffsetCurrentDate").StartsWith(today, StringComparison.Ordinal), "calibration result");
+            Assert.Equal("1.000000", Value(controller, "CD_Calibration.FineOffsetCurrentVal"));
+            Assert.False(Value(controller, "CD_Calibration.FineOffsetPreviousDate").StartsWith(today, StringComparison.Ordinal));
+            WaitForValue(controller, "CD_Calibration.CalibrationInProgress", "0 (False)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void ElectrolyticsOnTheirConnectorsTakeConcentrationCurrentAndMode()
+        {
+            var driver = new ICS4500Driver
+            {
+                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
+                    "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
+                    "<CR_TC><Checked>True</Checked></CR_TC><PS21><Checked>True</Checked></PS21></Pump></Driver></Configuration>",
+            };
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            Assert.Equal("1 (Suppressor)", Value(controller, "Electrolytics.ConnectorAType"));
+            Assert.Equal("1 (CR_TC)", Value(controller, "Electrolytics.ConnectorBType"));
+            Assert.Equal("1 (EluentGenerator)", Value(controller, "Electrolytics.ConnectorCType"));
+            Assert.Equal("1 (AUX_PS_1_Constant_Current)", Value(controller, "Electrolytics.ConnectorDType"));
+            Assert.Equal("09/01/2017", Value(controller, "EluentGenerator.CartridgeExpirationDate").Trim());
+
+            controller.SetProperty("EluentGenerator.Concentration", "20");
+            controller.SetProperty("EluentGenerator.Mode", "On");
+            controller.SetProperty("Suppressor.CurrentSet", "50");
+            controller.SetProperty("CR_TC_1.CR_TC", "On");
+            controller.SetProperty("Aux_PowerSupply_1.Mode", "On");
+            WaitForValue(controller, "EluentGenerator.Mode", "1 (On)");
+            WaitForValue(controller, "EluentGenerator.Concentration", "20.00 mM");
+            WaitForValue(controller, "Suppressor.CurrentSet", "50");
+            WaitForValue(controller, "CR_TC_1.CR_TC", "1 (On)");
+            WaitForValue(controller, "Aux_PowerSupply_1.Mode", "1 (On)");
+
+            // A sample's program warns of the expired cartridge (09/01/2017).
+            controller.Preflight(RunKind.PreExecCheck, new[] { "EluentGenerator.Concentration=20" }, true);
+            Assert.Contains("Message: Eg cartridge expiration warning", controller.Audits);
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void BatchPreflightAbortsUntilTheConsumablesAreApproved()
+        {
+            var controller = Connected(out var driver);
+            const string refusal = "Abort: Obtain consumables approved caution messages from driver.";
+            controller.BatchPreflight(2);
+            Assert.Single(controller.Audits, refusal);
+            controller.RunCommand("ICS4500.ApproveConsumables", Enumerable.Empty<string>());
+            controller.BatchPreflight(2);
+            Assert.Single(controller.Audits, refusal);
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void RfidSlotsAssignDeleteAndRescanAndTheSeparatorGetsItsQarPeakNamesFromQarXml()
+        {
+            var driver = new ICS4500Driver
+            {
+                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Rfid>true</Rfid></Pump></Driver></Configuration>",
+            };
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            Assert.Equal("035391", Value(controller, "ICS4500.Separator1.ProductId"));
+            WaitForValue(controller, "ICS4500.Separator1.QARPeakName01", "Fluoride");
+            Assert.Equal("Sulfate", Value(controller, "ICS4500.Separator1.QARPeakName07"));
+            Assert.Equal("n.a.", Value(controller, "ICS4500.Separator1.QARPeakName08"));
+
+            controller.RunCommand("ICS4500.RfidDelete01", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.RfidAssigned01", "3 (Deleted)");
+            controller.RunCommand("ICS4500.RfidAssign01", Enumerable.Empty<string>());
+            WaitForValue(controller, "ICS4500.RfidAssigned01", "2 (Assigned)");
+            controller.RunCommand("ICS4500.Rescan", Enumerable.Empty<string>());
+            Assert.Equal("1 (Scanning)", Value(controller, "ICS4500.RescanStatus"));
+            WaitForValue(controller, "ICS4500.RescanStatus", "0 (Ready)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void PreflightRefusesABadSerialNumberACellWithoutFlowInASampleAndAcquisitionWithoutRate()
+        {
+            var controller = Connected(out var driver);
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.SetSerialNo=ABC" });
+            Assert.Contains("Error: Invalid serial no", controller.Audits);
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=0", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=1", "ICS4500.PumpMode=On", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "CD.CellControl=Normal", "0.5:CD.AcquisitionOn", "1:CD.AcquisitionOff" });
+            Assert.Contains("Error: Must set dcr before acq on", controller.Audits);
+            Close(controller, driver);
+        }
+
+        private class ErrorContext : IErrorContext
+        {
+            public readonly List<string> Lines = new List<string>();
+
+            public void Audit(Mivotor.Torrerix.Symbols.AuditLevel auditLevel, string message)
+            {
+                Lines.Add(auditLevel + ": " + message);
+            }
+
+            public void Respond(ushort errorCode, DriverError driverError)
+            {
+                Lines.Add(driverError.Level + ": " + driverError.Message);
+            }
+        }
+
+        private static byte[] ErrorPacket(ushort code, string level)
+        {
+            return FirmwareCommand.ToBytes(new FirmwareCommand(new FirmwareCommandInfo(CommandType.Error, code, level), Encoding.ASCII.GetBytes("error")));
+        }
+
+        [Fact]
+        public void FirmwareErrorsAreReportedOnceAndClearedAfterTwoPollsWithoutThem()
+        {
+            var context = new ErrorContext();
+            var table = new Dictionary<ushort, DriverError>
+            {
+                { 0, new DriverError("No error", DriverErrorLevel.Ignore) },
+                { 1, new DriverError("Leak sensor wet", DriverErrorLevel.Warning) },
+            };
+            var manager = new AsciiErrorManager(context, table, null);
+
+            manager.ProcessErrorBuffer(ErrorPacket(1, "Warning"));
+            manager.ProcessErrorBuffer(ErrorPacket(1, "Warning"));
+            Assert.Equal(new[] { "Warning: Leak sensor wet" }, context.Lines);
+
+            manager.ProcessErrorBuffer(ErrorPacket(0, "info"));
+            Assert.Single(context.Lines);
+            manager.ProcessErrorBuffer(ErrorPacket(0, "info"));
+            Assert.Equal("Information: Error Cleared: Leak sensor wet", context.Lines[1]);
+
+            manager.ProcessErrorBuffer(ErrorPacket(7, "Serious"));
+            Assert.Equal("Warning: ASCIIError: Unknown Error Code = 0x07", context.Lines[2]);
+            Assert.Equal(3, context.Lines.Count);
         }
     }
 }

@@ -65,7 +65,15 @@ namespace Mivotor.Torrerix.DDK.Host
             Print("driver asked to disconnect");
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                DisconnectDriver();
+                try
+                {
+                    DisconnectDriver();
+                }
+                catch (Exception e)
+                {
+                    // The host stays up when a driver fails to disconnect.
+                    Print("disconnect failed: " + e.Message);
+                }
                 DisconnectedByDriver.Set();
             });
         }
@@ -216,6 +224,39 @@ namespace Mivotor.Torrerix.DDK.Host
             property.Ramp(property.Type.Parse(start), property.Type.Parse(end), minutes, new RunContext(RunKind.Manual, null), false);
         }
 
+        /// <summary>
+        /// Preflights a batch of sample injections (a sequence): BatchPreflightBegin, then
+        /// BatchPreflightEnd with one entry per injection.
+        /// </summary>
+        public void BatchPreflight(int injections)
+        {
+            var batch = new Batch(Enumerable.Range(0, injections).Select(i => new RunContext(RunKind.PreExecCheck, null) { IsSample = true }).ToList());
+            foreach (var device in m_Devices.ToList())
+                device.RaiseBatchPreflight(true, new BatchPreflightEventArgs(batch));
+            foreach (var device in m_Devices.ToList())
+                device.RaiseBatchPreflight(false, new BatchPreflightEventArgs(batch));
+        }
+
+        private class Batch : IBatchPreflight
+        {
+            public Batch(IList<RunContext> contexts)
+            {
+                Entries = contexts.Select(c => (IBatchEntry)new Entry(c)).ToList();
+            }
+
+            public IEnumerable<IBatchEntry> Entries { get; }
+
+            private class Entry : IBatchEntry
+            {
+                public Entry(IRunContext context)
+                {
+                    RunContext = context;
+                }
+
+                public IRunContext RunContext { get; }
+            }
+        }
+
         /// <summary>Raises the devices' sync event (the run reached a program time).</summary>
         public void Sync(double minutes)
         {
@@ -257,7 +298,13 @@ namespace Mivotor.Torrerix.DDK.Host
         /// </summary>
         public void Preflight(RunKind kind, IEnumerable<string> steps)
         {
-            var context = new RunContext(kind, null);
+            Preflight(kind, steps, false);
+        }
+
+        /// <summary>The same, for the program of a sample injection when sample is true.</summary>
+        public void Preflight(RunKind kind, IEnumerable<string> steps, bool sample)
+        {
+            var context = new RunContext(kind, null) { IsSample = sample };
             int auditsBefore = Audits.Count;
             var parsed = steps.Select(ProgramStep.Parse).ToList();
             var devices = m_Devices.ToList();
@@ -325,6 +372,10 @@ namespace Mivotor.Torrerix.DDK.Host
                     command.Run(command.ParseArguments(Arguments), context, true);
                 else if (symbol is IntProperty property)
                     property.Preflight(property.Type.Parse(Value), context);
+                else if (symbol is DoubleProperty doubleProperty)
+                    doubleProperty.Preflight(doubleProperty.Type.Parse(Value), context);
+                else if (symbol is StringProperty stringProperty)
+                    stringProperty.Preflight(Value, context);
                 else
                     throw new ArgumentException(Symbol + " can't be set in a program");
             }
