@@ -18,12 +18,12 @@ namespace Talrelor.Acquity.Config
     /// </summary>
     public partial class GenericDeviceView : UserControl, AcquityConfigUi.IWizardPage
     {
-        private const string ColumnFactor = "colHeader_Factor";
-        private const string ColumnMin = "colHeader_Min";
-        private const string ColumnMax = "colHeader_Max";
-        private const string ColumnUnit = "colHeader_Unit";
-        private const string ColumnAcqDisplayName = "colHeader_AcqDisplayName";
-        private const string ColumncChanEnbaleElem = "colHeader_ChanEnbaleElem";
+        private const string ColumnFactor = "signalFactorDataGridViewTextBoxColumn";
+        private const string ColumnMin = "minimumDataGridViewTextBoxColumn";
+        private const string ColumnMax = "maximumDataGridViewTextBoxColumn";
+        private const string ColumnUnit = "unitDataGridViewTextBoxColumn";
+        private const string ColumnAcqDisplayName = "acquityDisplayNameDataGridViewTextBoxColumn";
+        private const string ColumncChanEnbaleElem = "channelActiveMethodElementDataGridViewTextBoxColumn";
 
         /// <summary>
         /// These indices follow the designer's AddRange order (name, type, factor, unit, min, max,
@@ -131,7 +131,7 @@ namespace Talrelor.Acquity.Config
         {
             // The panel is hidden for non-3D devices and for 3D devices without 3D channels. In
             // both cases m_3DChanCfg stays null, so the 3D Validated handlers write nothing.
-            if ((m_DevCfg == null) || (m_DevCfg.DeviceType != AcquityDeviceType.Detector3D))
+            if ((m_DevCfg == null) || (m_DevCfg.DeviceType != AcquityDeviceType.Detector))
             {
                 m_3dPanel.Visible = false;
                 return;
@@ -239,7 +239,10 @@ namespace Talrelor.Acquity.Config
 
         private void m_ChannelDataGrid_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            if (!IsRowIndexValid(e.RowIndex))
+            // Rows the grid drops itself when it rebinds (Mono's grid does so when it is placed on
+            // the page) leave the bound list whole: only a deleted row removes its channel.
+            if (!IsRowIndexValid(e.RowIndex) || m_DevCfg == null || m_DevCfg.Channels == null ||
+                channelCfgDataBindingObjectBindingSource.Count >= m_DevCfg.Channels.Count)
             {
                 return;
             }
@@ -385,7 +388,7 @@ namespace Talrelor.Acquity.Config
         /// is in the range of available table rows or not.
         /// </summary>
         /// <param name="index">index to check</param>
-        /// <returns>true, if index is within the row count or it is the latest item in the list +1 -> available for new entry</returns>
+        /// <returns>true, if index is within the row count</returns>
         private bool IsRowIndexValid(int index)
         {
             if (m_ChannelDataGrid == null ||
@@ -394,7 +397,7 @@ namespace Talrelor.Acquity.Config
                 return false;
             }
 
-            if (index > m_ChannelDataGrid.Rows.Count ||
+            if (index >= m_ChannelDataGrid.Rows.Count ||
                 index < 0)
             {
                 return false;
