@@ -194,7 +194,7 @@ namespace Embedded.Tests
             {
                 Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
                     "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
-                    "<CR_TC><Checked>True</Checked></CR_TC></Pump></Driver></Configuration>",
+                    "<CR_TC><Checked>True</Checked></CR_TC><PS21><Checked>True</Checked></PS21></Pump></Driver></Configuration>",
             };
             var controller = new InstrumentController(driver);
             controller.Init();
@@ -202,16 +202,23 @@ namespace Embedded.Tests
             Assert.Equal("1 (Suppressor)", Value(controller, "Electrolytics.ConnectorAType"));
             Assert.Equal("1 (CR_TC)", Value(controller, "Electrolytics.ConnectorBType"));
             Assert.Equal("1 (EluentGenerator)", Value(controller, "Electrolytics.ConnectorCType"));
+            Assert.Equal("1 (AUX_PS_1_Constant_Current)", Value(controller, "Electrolytics.ConnectorDType"));
             Assert.Equal("09/01/2017", Value(controller, "EluentGenerator.CartridgeExpirationDate").Trim());
 
             controller.SetProperty("EluentGenerator.Concentration", "20");
             controller.SetProperty("EluentGenerator.Mode", "On");
             controller.SetProperty("Suppressor.CurrentSet", "50");
             controller.SetProperty("CR_TC_1.CR_TC", "On");
+            controller.SetProperty("Aux_PowerSupply_1.Mode", "On");
             WaitForValue(controller, "EluentGenerator.Mode", "1 (On)");
             WaitForValue(controller, "EluentGenerator.Concentration", "20.00 mM");
             WaitForValue(controller, "Suppressor.CurrentSet", "50");
             WaitForValue(controller, "CR_TC_1.CR_TC", "1 (On)");
+            WaitForValue(controller, "Aux_PowerSupply_1.Mode", "1 (On)");
+
+            // A sample's program warns of the expired cartridge (09/01/2017).
+            controller.Preflight(RunKind.PreExecCheck, new[] { "EluentGenerator.Concentration=20" }, true);
+            Assert.Contains("Message: Eg cartridge expiration warning", controller.Audits);
             Close(controller, driver);
         }
 
@@ -250,6 +257,23 @@ namespace Embedded.Tests
             controller.RunCommand("ICS4500.Rescan", Enumerable.Empty<string>());
             Assert.Equal("1 (Scanning)", Value(controller, "ICS4500.RescanStatus"));
             WaitForValue(controller, "ICS4500.RescanStatus", "0 (Ready)");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void PreflightRefusesABadSerialNumberACellWithoutFlowInASampleAndAcquisitionWithoutRate()
+        {
+            var controller = Connected(out var driver);
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.SetSerialNo=ABC" });
+            Assert.Contains("Error: Invalid serial no", controller.Audits);
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=0", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+            controller.Preflight(RunKind.PreExecCheck, new[] { "ICS4500.Flow.Nominal=1", "ICS4500.PumpMode=On", "ED.CellControl=On" }, true);
+            Assert.Single(controller.Audits, "Error: Cant turn on cell");
+
+            controller.Preflight(RunKind.PreExecCheck, new[] { "CD.CellControl=Normal", "0.5:CD.AcquisitionOn", "1:CD.AcquisitionOff" });
+            Assert.Contains("Error: Must set dcr before acq on", controller.Audits);
             Close(controller, driver);
         }
 
@@ -296,6 +320,27 @@ namespace Embedded.Tests
             manager.ProcessErrorBuffer(ErrorPacket(7, "Serious"));
             Assert.Equal("Warning: ASCIIError: Unknown Error Code = 0x07", context.Lines[2]);
             Assert.Equal(3, context.Lines.Count);
+        }
+    
+        [Fact]
+        public void DeviceErrorsArePolledAuditedAtTheirLevelOnceAndClearedWhenAnotherErrorStays()
+        {
+            var controller = Connected(out var driver);
+            var device = Start.ICS4500ErrorLink.Of(driver);
+
+            device.Raise(1);
+            WaitFor(() => controller.Audits.Contains("Warning: Leak sensor wet"), "the leak error");
+            device.Raise(3);
+            WaitFor(() => controller.Audits.Contains("Abort: Load inject valve error"), "the valve error");
+            device.Clear(1);
+            WaitFor(() => controller.Audits.Contains("Information: Error Cleared: Leak sensor wet"), "the leak error cleared");
+            device.Clear(3);
+            Thread.Sleep(1000);
+
+            // Polled many times while they stood, each error was reported once.
+            Assert.Single(controller.Audits, "Warning: Leak sensor wet");
+            Assert.Single(controller.Audits, "Abort: Load inject valve error");
+            Close(controller, driver);
         }
     }
 }
