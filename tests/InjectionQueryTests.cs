@@ -207,6 +207,31 @@ namespace Embedded.Tests
         }
 
         [Fact]
+        public void TheConsoleObjectOffersCopyForASelectionAndReportsTheSelectedUris()
+        {
+            QueryHost.CreateVault();
+            var console = new ConsoleEnvironment { SelectedDataItem = QueryHost.Query };
+            var consoleObject = new InjectionQueryViewConsoleObject(console);
+            // Before the view exists the console's status questions get no answer.
+            Assert.Null(consoleObject.GetStatus(ConsoleObjectStatus.UriCollection));
+
+            Form window;
+            var view = QueryHost.OpenView(out window, out console);
+            using (window)
+            {
+                consoleObject = (InjectionQueryViewConsoleObject)console.SelectedObject;
+                Assert.True(QueryHost.Search(view));
+                Assert.Equal(ConsoleFeatures.CreateEditProcessing | ConsoleFeatures.DataEditable, consoleObject.Features);
+
+                QueryHost.SelectRecords(view, new[] { 1, 2 });
+                Assert.Equal(ConsoleFeatures.CreateEditProcessing | ConsoleFeatures.DataEditable | ConsoleFeatures.EditCopy, consoleObject.Features);
+                var injections = ((IEnumerable<Uri>)consoleObject.GetStatus(ConsoleObjectStatus.IteratedUriCollection)).ToList();
+                Assert.Equal(2, injections.Count);
+                Assert.Equal(new[] { QueryHost.Query.Url }.Concat(injections), (IEnumerable<Uri>)consoleObject.GetStatus(ConsoleObjectStatus.UriCollection));
+            }
+        }
+
+        [Fact]
         public void AConflictListsAFieldByItsQueryAndAnItemByItsPath()
         {
             var field = new InjectionQuerySequenceGenerator.ConflictResolutionInfo(new Uri("chrom://host/V/Seq%201?Seq%201%20-%20Field"), new Uri("chrom://host/V/New?Field_1"));
