@@ -23,7 +23,13 @@ namespace Mivotor.Torrerix.Data
         IEnumerable<KeyValuePair<string, IType>> TypeDefinitionCollection { get; }
     }
 
-    public interface ICustomField : IField, ICloneable { }
+    public interface ICustomField : IField, ICloneable
+    {
+        /// <summary>The type of the field's values.</summary>
+        IType TypeDefinition { get; }
+        /// <summary>The class of the field's values.</summary>
+        Type ValueItemType { get; }
+    }
 
     /// <summary>A field held in memory.</summary>
     public class Field : IField
@@ -50,9 +56,23 @@ namespace Mivotor.Torrerix.Data
     {
         public CustomField(string name, IType type) : base(name, name, name, new KeyValuePair<string, IType>(name, type)) { }
 
+        public CustomField(string mappingName, string shortName, string longName, IType type)
+            : this(mappingName, shortName, longName, type, type is ITypeNumeric ? typeof(NumericValue) : typeof(StringValue)) { }
+
+        public CustomField(string mappingName, string shortName, string longName, IType type, Type valueItemType)
+            : base(mappingName, shortName, longName, new KeyValuePair<string, IType>(mappingName, type))
+        {
+            m_ValueItemType = valueItemType;
+        }
+
+        private Type m_ValueItemType;
+
+        public IType TypeDefinition { get { return Types.Count == 0 ? null : Types[0].Value; } }
+        public Type ValueItemType { get { return m_ValueItemType ?? (TypeDefinition is ITypeNumeric ? typeof(NumericValue) : typeof(StringValue)); } }
+
         public object Clone()
         {
-            var clone = new CustomField(MappingName, null) { ShortName = ShortName, LongName = LongName };
+            var clone = new CustomField(MappingName, null) { ShortName = ShortName, LongName = LongName, m_ValueItemType = m_ValueItemType };
             clone.Types.Clear();
             clone.Types.AddRange(Types.Select(pair => new KeyValuePair<string, IType>(pair.Key, (IType)pair.Value?.Clone())));
             return clone;
@@ -74,7 +94,7 @@ namespace Mivotor.Torrerix.Data
     /// <summary>An object that holds custom formulas (a sequence or an injection query).</summary>
     public interface ICustomFormulaSource { }
 
-    public interface IInjectionQueryDataItem : IDataItem { }
+    public partial interface IInjectionQueryDataItem : IDataItem { }
 
     public interface IChannel
     {
@@ -85,6 +105,8 @@ namespace Mivotor.Torrerix.Data
     {
         IChannel Channel { get; }
         IChromatogram Chromatogram { get; }
+        /// <summary>The raw data: retention time (min) and response pairs.</summary>
+        IList<System.Drawing.PointF> Points { get; }
     }
 
     public interface IChromatogram
@@ -197,6 +219,15 @@ namespace Mivotor.Torrerix.Data
     {
         public ProcessingMethodData(string name) : base(name) { }
         public IComponentList Components { get; } = new ComponentList();
+        public SpectraLibraryScreening SpectraLibraryScreening { get; } = new SpectraLibraryScreening();
+
+        protected override void CopyStateTo(DataItem copy)
+        {
+            var method = (ProcessingMethodData)copy;
+            ((ComponentList)method.Components).AddRange(Components);
+            foreach (var reference in SpectraLibraryScreening.LibraryReferences)
+                method.SpectraLibraryScreening.LibraryReferences.Add(new LibraryReference { Url = reference.Url });
+        }
     }
 
     public class Channel : IChannel
@@ -244,6 +275,7 @@ namespace Mivotor.Torrerix.Data
 
         public IChannel Channel { get; }
         public IChromatogram Chromatogram { get; }
+        public IList<System.Drawing.PointF> Points { get; } = new List<System.Drawing.PointF>();
     }
 
     /// <summary>The signals of an injection by channel name.</summary>
@@ -252,6 +284,7 @@ namespace Mivotor.Torrerix.Data
         private readonly Dictionary<string, ISignal> m_Signals = new Dictionary<string, ISignal>(StringComparer.OrdinalIgnoreCase);
 
         public void Add(ISignal signal) { m_Signals[signal.Channel.Name] = signal; }
+        public int Count { get { return m_Signals.Count; } }
         public bool TryGetValue(string name, out ISignal signal) { return m_Signals.TryGetValue(name ?? string.Empty, out signal); }
         public IEnumerator<ISignal> GetEnumerator() { return m_Signals.Values.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -260,7 +293,7 @@ namespace Mivotor.Torrerix.Data
 
 namespace Mivotor.Torrerix.Data.Configuration
 {
-    public enum DataSourceType { FileSystem, Database }
+    public enum DataSourceType { FileSystem, Database, Lp }
 }
 
 namespace Mivotor.Torrerix.Data.Common
