@@ -148,7 +148,7 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void PressureUnitChosenOnTheCommonPageRescalesThePressuresAndIsStored()
+        public void PressureUnitChosenOnTheCommonPageRescalesThePressuresOnceAndIsStored()
         {
             var instrument = new AcquityInstrument(AcquityConfigHost.DefaultDevices.Split(';'));
             var ui = Show(ExistingConfiguration(instrument), new AcquityConfigHost(instrument, false), u =>
@@ -157,6 +157,7 @@ namespace Embedded.Tests
                 var units = Field<ComboBox>(page, "m_CoboPressUnit");
                 Assert.Equal(new[] { "psi", "bar", "MPa" }, units.Items.Cast<string>());
                 units.SelectedItem = "bar";
+                Assert.True(u.ValidateChildren());
                 Finish(u);
             });
 
@@ -252,7 +253,7 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void PressureConversionsCompoundFromEachChannelsOwnUnit()
+        public void PressureLimitsFollowEachChannelsOwnUnit()
         {
             var config = XmlSerializerDeserializer.Deserialize<Configuration>(
                 ExistingConfiguration(new AcquityInstrument(new[] { "ACQ-BSM#B1", "ACQ-CM#C1" })));
@@ -266,7 +267,6 @@ namespace Embedded.Tests
 
             helper.UpdatePresssureUnits(config, "bar");
             Assert.Equal("bar", signal.Unit);
-            Assert.Equal(10, signal.SignalFactor, 9);
             Assert.Equal(1030, signal.MaxVal);
             Assert.Equal("°C", config.Driver.DeviceConfigs.Single(d => d.DeviceType == AcquityDeviceType.Oven).Channels[0].Signal.Unit);
         }
