@@ -50,7 +50,6 @@ namespace Mivotor.Torrerix.Data
         bool IsTypeVersioned { get; }
         System.Collections.ObjectModel.ReadOnlyCollection<IItemAuditTrailEntry> ItemAuditTrail { get; }
         ITransactionLogEntry LastUpdateLogEntry { get; }
-        void LoadData(bool bulkLoad);
         ILockStatus LockStatus { get; }
         bool Locked { get; }
         IDataItem MakeCurrentVersion(PairPredicate<IDataItem> revertChild);
@@ -131,44 +130,44 @@ namespace Mivotor.Torrerix.Data
         NumericValue Type { get; set; }
         NumericValue Weight { get; set; }
         ISequence Sequence { get; }
+        /// <summary>Reads the injection's data; bulkLoad reads its sequence's other injections with it.</summary>
+        void LoadData(bool bulkLoad);
     }
 
-    public interface ISequence : IParentItem
-    {
-        IEnumerable<IInjection> Injections { get; }
-    }
+    public partial interface ISequence : IParentItem { }
     public interface IPeak : IDataItem
     {
         IComponent AssignedComponent { get; }
         IChromatogram Chromatogram { get; }
     }
-    public interface IInstrumentMethod : IDataItem { }
-    public interface IProcessingMethod : IDataItem
+    public partial interface IInstrumentMethod : IDataItem { }
+    public partial interface IProcessingMethod : IDataItem
     {
         IComponentList Components { get; }
     }
-    public interface ISpectraLibrary : IDataItem { }
-    public interface IDataPresentationLayout : IDataItem { }
+    public partial interface ISpectraLibrary : IDataItem { }
+    public partial interface IDataPresentationLayout : IDataItem { }
 
     /// <summary>The children of a parent item.</summary>
-    public interface IChildCollection : IEnumerable<IDataItem>
+    public partial interface IChildCollection : IEnumerable<IDataItem>
     {
         int Count { get; }
     }
 
     // Types the contracts above only name; the parts pass them through without reading them.
-    public interface IAuditTrail { }
-    public interface ICustomFieldValueCollection { }
+    public partial interface IAuditTrail { }
+    public partial interface ICustomFieldValueCollection { }
     public interface IMSRawItemList { }
-    public interface ISignalList : IEnumerable<ISignal>
+    public partial interface ISignalList : IEnumerable<ISignal>
     {
         bool TryGetValue(string name, out ISignal signal);
+        int Count { get; }
     }
-    public interface ISpectralFieldList { }
+    public partial interface ISpectralFieldList { }
     public interface ITransactionLogEntry { }
     public interface ICm6HistoryEntry { }
     public interface IItemList { }
-    public interface IDataSource
+    public partial interface IDataSource
     {
         Configuration.DataSourceType Type { get; }
     }
@@ -177,13 +176,13 @@ namespace Mivotor.Torrerix.Data
     public interface IItemAuditTrailEntry { }
     public interface ILockStatus { }
     public interface IRedirectInfo { }
-    public interface ILockableItem { }
+    public partial interface ILockableItem { }
     public interface ITransactionLockStatus { }
     public interface IDataItemVersionInfo { }
     public enum ItemOperation { Create, Modify, Delete }
     public enum ParentChildRelationType { None, Child }
     public enum ItemReloadOptions { None }
-    [Flags] public enum CopyOptions { None = 0 }
+    [Flags] public enum CopyOptions { None = 0, MarkCopy = 1 }
     public delegate bool CopyProgressCallback(IDataItem item);
     public delegate bool PairPredicate<T>(T first, T second);
     public class DataItemCommittedEventArgs : EventArgs { }

@@ -8,7 +8,7 @@ namespace Syncfusion.Drawing
     public enum GradientStyle { None, Horizontal, Vertical, ForwardDiagonal, BackwardDiagonal }
 
     /// <summary>A background brush: a gradient of two colours; the stand-in paints the first.</summary>
-    public class BrushInfo
+    public partial class BrushInfo
     {
         public BrushInfo(GradientStyle style, Color color1, Color color2)
         {
@@ -28,7 +28,7 @@ namespace Syncfusion.Windows.Forms
     public enum Office2007Theme { Blue, Silver, Black, Managed, Default, Custom }
     public enum VisualStyle { Default, Office2007, Office2007Blue, Office2010, Office2016Colorful, Metro }
     public enum ButtonAppearance { Classic, Office2007, Metro }
-    public enum OfficeScrollBars { None, Office2007, Office2010, Metro }
+    public enum OfficeScrollBars { None, Office2007, Office2010, Metro, Default }
     public enum GridVisualStyles { SystemTheme, Office2007Blue, Office2007Silver, Office2007Black, Metro }
     public enum Office2007ColorScheme { Blue, Silver, Black, Managed }
 
