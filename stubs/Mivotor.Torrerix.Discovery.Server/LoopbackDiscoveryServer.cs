@@ -44,7 +44,11 @@ namespace Mivotor.Torrerix.Discovery.Server
         /// <summary>The plain TCP binding the stand-in's endpoints, its clients and the subscribers' notification hosts use.</summary>
         public static Binding CreateBinding()
         {
-            return new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = Int32.MaxValue, SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(10), OpenTimeout = TimeSpan.FromSeconds(10), CloseTimeout = TimeSpan.FromSeconds(5) };
+            var tcp = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = Int32.MaxValue };
+            // Mono's NetTcpBinding always carries transaction flow, whose channel factory and listener
+            // leave a TransactionScope open on the thread that opens them; the loopback binding leaves it out.
+            var elements = tcp.CreateBindingElements().Where(e => !(e is TransactionFlowBindingElement));
+            return new CustomBinding(elements.ToArray()) { SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(10), OpenTimeout = TimeSpan.FromSeconds(10), CloseTimeout = TimeSpan.FromSeconds(5) };
         }
 
         /// <summary>The address of an endpoint of this server with the path of the given URI (as Addressing makes it).</summary>
