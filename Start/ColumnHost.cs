@@ -104,32 +104,65 @@ namespace Start
         }
 
         /// <summary>
-        /// Shows the dialog; once it is up, works its controls as the steps say, each step being
-        /// "click:&lt;control or tool button&gt;", "select:&lt;list item text&gt;" (in the control's list view),
-        /// "value:&lt;control&gt;=&lt;number&gt;", "text:&lt;control&gt;=&lt;text&gt;" or "check:&lt;control&gt;=true|false".
-        /// Without a step that closes it, the dialog waits for the user.
+        /// Shows the dialog; once it is up, works the controls of the topmost open dialog (so also
+        /// of a dialog a step opens) as the steps say, each step being "click:&lt;control or tool
+        /// button&gt;", "select:&lt;list item text&gt;" (in the column list), "value:&lt;control&gt;=&lt;number&gt;",
+        /// "text:&lt;control&gt;=&lt;text&gt;" or "check:&lt;control&gt;=true|false". Without a step that
+        /// closes it, the dialog waits for the user.
         /// </summary>
         public static DialogResult ShowDialog(Form form, IEnumerable<string> steps)
         {
-            var list = steps.ToList();
+            var queue = new Queue<string>(steps);
             Exception failure = null;
-            if (list.Count > 0)
-                form.Shown += (sender, e) => form.BeginInvoke(new Action(() =>
+            var timer = new Timer { Interval = 50 };
+            // Forms open when each running step began; a step still running has opened a dialog
+            // and waits in it, so the next step waits for that dialog to show.
+            var running = new Stack<int>();
+            timer.Tick += (sender, e) =>
+            {
+                if (queue.Count == 0)
+                {
+                    timer.Stop();
+                    return;
+                }
+                List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+                if (running.Count > 0 && open.Count <= running.Peek()) return;
+                Form target = open.LastOrDefault();
+                if (target == null || !target.Visible) return;
+                string step = queue.Dequeue();
+                running.Push(open.Count);
+                target.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        foreach (string step in list)
-                            Perform(form, step);
+                        Perform(target, step);
                     }
                     catch (Exception x)
                     {
-                        failure = x;
-                        form.DialogResult = DialogResult.Abort;
+                        failure = new InvalidOperationException("Step " + step + ": " + x.Message, x);
+                        queue.Clear();
+                        foreach (Form form2 in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                            form2.DialogResult = DialogResult.Abort;
+                    }
+                    finally
+                    {
+                        running.Pop();
                     }
                 }));
-            DialogResult result = form.ShowDialog();
+            };
+            if (queue.Count > 0)
+                form.Shown += (sender, e) => timer.Start();
+            DialogResult result;
+            try
+            {
+                result = form.ShowDialog();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
             if (failure != null)
-                throw new InvalidOperationException(failure.Message, failure);
+                throw failure;
             return result;
         }
 

@@ -72,20 +72,30 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void ColumnManagerDialogHidesMovesAndFreezesColumnsOnAClone()
+        public void ColumnManagerDialogHidesMovesFreezesAndAddsCustomAndReportColumnsOnAClone()
         {
             Sequence sequence = ColumnHost.CreateSequence();
             var layout = new InjectionColumnLayout();
-            using (var form = CreateColumnManager(sequence, layout, new ReportColumnInfo { Injection = sequence.Injections.First(), SelectedChannel = "UV_VIS_1" }))
+            var reportColumns = new ReportColumnInfo { Injection = sequence.Injections.First(), SelectedChannel = "UV_VIS_1" };
+            using (var form = CreateColumnManager(sequence, layout, reportColumns))
             {
                 DialogResult result = ColumnHost.ShowDialog(form, new[]
                 {
                     "select:Comment", "click:m_ButtonMoveDown", "select:Position", "click:m_ButtonMoveUp",
-                    "value:m_NumericUpDownFrozenColumns=2", "check:m_GlobalStatisticsCheckBox=false", "click:m_ButtonOk"
+                    "value:m_NumericUpDownFrozenColumns=2", "check:m_GlobalStatisticsCheckBox=false",
+                    "click:m_ButtonAddCustomVariable", "text:m_NameTextBox=Purity", "click:m_OkButton",
+                    "click:m_ButtonAddCustomVariable", "text:m_NameTextBox=Batch", "click:m_OkButton",
+                    "select:CV: Batch", "click:m_ButtonDeleteVariable",
+                    "click:m_ButtonAddResultVariable", "click:m_CreateNewReportVariable", "click:nextButton",
+                    "text:m_FormulaTextBox=peak.amount", "click:nextButton", "click:finishButton",
+                    "click:m_ButtonOk"
                 });
                 Assert.Equal(DialogResult.OK, result);
                 var edited = (InjectionColumnLayout)form.EditedObject;
-                Assert.Equal(new[] { "Position", "Name", "InjectVolume", "Amounts", "Comment(hidden)" }, Order(edited));
+                string reportColumnId = reportColumns.AddedColumns.Single().Id;
+                Assert.Equal(new[] { "Position", "Name", "InjectVolume", "Amounts", "Comment(hidden)", "Purity", reportColumnId }, Order(edited));
+                Assert.Equal("peak.amount", reportColumns.AddedColumns.Single().Formula);
+                Assert.Equal(new[] { "Purity" }, form.AddedCustomFields.Select(f => f.ShortName));
                 Assert.Equal(2, edited.FrozenColumns);
                 Assert.False(edited.GlobalStatistics);
                 Assert.Equal(new[] { "Name", "Position", "InjectVolume", "Amounts", "Comment" }, Order(layout));
