@@ -125,7 +125,8 @@ namespace Start
                     timer.Stop();
                     return;
                 }
-                List<Form> open = Application.OpenForms.Cast<Form>().ToList();
+                // Only this thread's dialogs: other threads may show dialogs of their own meanwhile.
+                List<Form> open = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList();
                 if (running.Count > 0 && open.Count <= running.Peek()) return;
                 Form target = open.LastOrDefault();
                 if (target == null || !target.Visible) return;
@@ -141,7 +142,7 @@ namespace Start
                     {
                         failure = new InvalidOperationException("Step " + step + ": " + x.Message, x);
                         queue.Clear();
-                        foreach (Form form2 in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                        foreach (Form form2 in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).Reverse().ToList())
                             form2.DialogResult = DialogResult.Abort;
                     }
                     finally

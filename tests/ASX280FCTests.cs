@@ -305,7 +305,7 @@ namespace Embedded.Tests
                     () =>
                     {
                         // the error message box; the dialog stays open behind it
-                        var messages = Application.OpenForms.Cast<Form>().Where(f => f != form).ToList();
+                        var messages = Application.OpenForms.Cast<Form>().Where(f => f != form && !f.InvokeRequired).ToList();
                         Assert.Equal("MessageBoxForm", messages.Single().GetType().Name);
                         messages.ForEach(f => f.Close());
                     },
