@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using Mivotor.Common.Serialization;
@@ -14,39 +12,21 @@ using Mivotor.Torrerix.Common.DataVaultUnavailability;
 using Mivotor.Torrerix.Common.UserManagement.AccessControl;
 using Mivotor.Torrerix.Discovery.Interfaces;
 using Mivotor.Torrerix.Discovery.Interfaces.Storage;
-using Mivotor.Torrerix.Discovery.Server;
 
 namespace Start
 {
-    /// <summary>Receives the stand-in discovery server's change notifications for the service command.</summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    internal sealed class NotificationPrinter : INotificationClient
-    {
-        public readonly List<string> Received = new List<string>();
-        public readonly AutoResetEvent Arrived = new AutoResetEvent(false);
-
-        public void ProcessServiceChanges(string hostName, ServiceConnectionInfo info)
-        {
-            lock (Received) Received.Add("from " + hostName + ": " + info);
-            Arrived.Set();
-        }
-    }
-
     internal static partial class Program
     {
-        private const Addressing.CertificateVersions V2 = Addressing.CertificateVersions.V2;
-        private const Addressing.DiscoveryBindingVersions B3 = Addressing.DiscoveryBindingVersions.V3;
-
-        [Command("service", "<host> [port]  describes a data vault and an instrument controller on <host>, prints the endpoint URIs, the CmData and DataContract XML read back, then publishes, subscribes, finds by type and stores a panel set through the loopback discovery server stand-in on 127.0.0.1:[port] (default 1325) (part 007)")]
+        [Command("service", "<host>  describes a data vault and an instrument controller on <host>, prints the endpoint URIs, the CmData and DataContract XML read back, then stores a panel set on <host>'s discovery server the way part 007 connects, which stops at the licence refusal (part 007)")]
         internal static int Service(string[] args)
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: service <host> [port]");
+                Console.Error.WriteLine("usage: service <host>");
                 return 2;
             }
             string host = args[0];
-            int port = args.Length > 1 ? Int32.Parse(args[1], CultureInfo.InvariantCulture) : Addressing.Port;
+            int port = Addressing.Port;
 
             ServiceInfo vault = CreateDataVaultInfo(host, port);
             ServiceInfo controller = CreateControllerInfo(host, port);
@@ -72,8 +52,8 @@ namespace Start
             Console.WriteLine("read back: " + controllerBack);
             Console.WriteLine("running sequences: " + String.Join(", ", controllerBack.Services[0].RunningSequenceCollection()));
 
-            Console.WriteLine("== loopback discovery server stand-in on 127.0.0.1:" + port);
-            return RunAgainstServer(host, port, vault, controller);
+            Console.WriteLine("== remote panel set store on " + host);
+            return RemoteStorage(host);
         }
 
         internal static ServiceInfo CreateDataVaultInfo(string host, int port)
@@ -160,90 +140,22 @@ namespace Start
                 return (T)new DataContractSerializer(typeof(T)).ReadObject(xmlReader);
         }
 
-        private static int RunAgainstServer(string host, int port, ServiceInfo vault, ServiceInfo controller)
+        private static int RemoteStorage(string host)
         {
-            using (var server = new LoopbackDiscoveryServer(port))
-            {
-                var printer = new NotificationPrinter();
-                var notifyAddress = new Uri("net.tcp://127.0.0.1:" + (port + 1) + "/" + Addressing.NotificationClientPath(V2, B3));
-                var notificationHost = new ServiceHost(printer);
-                notificationHost.AddServiceEndpoint(typeof(INotificationClient), LoopbackDiscoveryServer.CreateBinding(), notifyAddress);
-                notificationHost.Open();
-                try
-                {
-                    var binding = LoopbackDiscoveryServer.CreateBinding();
-                    var subscriptions = ChannelFactory<ISubscriptionManager3>.CreateChannel(binding,
-                        new EndpointAddress(server.EndpointFor(Addressing.SubscriptionManager3ServiceUri(host, V2, B3))));
-                    subscriptions.UpdateSubscriptions(new ServiceInfo("Start", notifyAddress.ToString(), true, "subscriber"));
-                    // The subscription is one-way: publish only once the server has taken it.
-                    server.Service.WaitForSubscribers(1, TimeSpan.FromSeconds(5));
-
-                    var publisher = ChannelFactory<IConfirmingPublisher>.CreateChannel(binding,
-                        new EndpointAddress(server.EndpointFor(Addressing.ConfirmingPublisherServiceUri(host, V2, B3))));
-                    Console.WriteLine("publish data vault: " + publisher.Publish(new ServiceConnectionInfo(ServiceType.DataVault, new[] { vault })));
-                    Console.WriteLine("publish instrument controller: " + publisher.Publish(new ServiceConnectionInfo(ServiceType.InstrumentServer, new[] { controller })));
-                    Console.WriteLine("publish with type All: " + publisher.Publish(new ServiceConnectionInfo(ServiceType.All, new[] { controller })));
-                    Console.WriteLine("unpublish instrument controller: " + publisher.Unpublish(new ServiceConnectionInfo(ServiceType.InstrumentServer, new[] { controller })));
-
-                    ServiceConnectionInfo vaults = subscriptions.GetServices(ServiceType.DataVault, DateTimeOffset.MinValue, -1);
-                    Console.WriteLine("find DataVault: " + vaults);
-                    Console.WriteLine("  found vault id " + vaults.Services[0].Id());
-                    Console.WriteLine("find InstrumentServer: " + subscriptions.GetServices(ServiceType.InstrumentServer, DateTimeOffset.MinValue, -1));
-                    Console.WriteLine("find All with the current tag: " + subscriptions.GetServices(ServiceType.All, DateTimeOffset.MinValue, vaults.InvalidationTag));
-                    ((IClientChannel)subscriptions).Close();
-                    ((IClientChannel)publisher).Close();
-
-                    for (int i = 0; i < 3 && printer.Arrived.WaitOne(TimeSpan.FromSeconds(2)); i++)
-                        Thread.Sleep(100);
-                    lock (printer.Received)
-                        foreach (var notification in printer.Received)
-                            Console.WriteLine("notification " + notification);
-
-                    RemoteStorage(host, server);
-                }
-                finally
-                {
-                    notificationHost.Close();
-                }
-            }
-            return 0;
-        }
-
-        private static void RemoteStorage(string host, LoopbackDiscoveryServer server)
-        {
-            var allowed = Addressing.AllowedDomainItemStorageManagerSettings(host, Addressing.CertificateVersions.All).ToList();
+            var set = new SinglePanelSetData { Name = "RemoteSet" };
+            set.Panels.Add(SinglePanelData.PanelAddress("Pump"));
             try
             {
-                Addressing.CreateDomainItemStorageManager(allowed[0], TimeSpan.FromSeconds(5));
+                Addressing.MultiEndpointRetry(Addressing.AllowedDomainItemStorageManagerSettings(host, Addressing.CertificateVersions.All),
+                    (settings, open) => (IClientChannel)Addressing.CreateDomainItemStorageManager(settings, open), TimeSpan.FromSeconds(5),
+                    proxy => ((IDomainItemStorageManager)proxy).SaveItem("Operator", DomainItemTypes.PanelSet, set.Name, set.ToBytes()));
+                Console.WriteLine("remote save: " + set.Name);
             }
             catch (System.Security.SecurityException e)
             {
-                Console.WriteLine("certificate-secured store proxy: refused: " + e.Message);
+                Console.WriteLine("remote save: refused: " + e.Message);
             }
-
-            // The stand-in speaks plain TCP: each allowed setting is tried on 127.0.0.1 at its path.
-            Func<Addressing.ConnectionSettings, TimeSpan?, IClientChannel> proxyFactory = (settings, open) =>
-                (IClientChannel)ChannelFactory<IDomainItemStorageManager>.CreateChannel(LoopbackDiscoveryServer.CreateBinding(),
-                    new EndpointAddress(server.EndpointFor(settings.Uri)));
-            const string user = "Operator";
-            var set = new SinglePanelSetData { Name = "RemoteSet" };
-            set.Panels.Add(SinglePanelData.PanelAddress("Pump"));
-            Addressing.MultiEndpointRetry(allowed, proxyFactory, null,
-                proxy => ((IDomainItemStorageManager)proxy).SaveItem(user, DomainItemTypes.PanelSet, set.Name, set.ToBytes()));
-            Console.WriteLine("remote query: " + Addressing.MultiEndpointRetry(allowed, proxyFactory, null,
-                proxy => ((IDomainItemStorageManager)proxy).QueryItems(DomainItemTypes.PanelSet, "Remote*")));
-            byte[] loaded = Addressing.MultiEndpointRetry(allowed, proxyFactory, null,
-                proxy => ((IDomainItemStorageManager)proxy).LoadItem(user, DomainItemTypes.PanelSet, "RemoteSet"));
-            Console.WriteLine("remote load: " + SinglePanelSetData.Create(loaded).ToXElement());
-            try
-            {
-                Addressing.MultiEndpointRetry(allowed, proxyFactory, null,
-                    proxy => ((IDomainItemStorageManager)proxy).LoadItem(user, DomainItemTypes.PanelSet, "Missing"));
-            }
-            catch (FaultException<DiscoveryServerFault> fault)
-            {
-                Console.WriteLine("remote load of Missing: DiscoveryServerFault: " + fault.Detail.Message);
-            }
+            return 0;
         }
     }
 }

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Security;
-using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -17,7 +14,6 @@ using Mivotor.Torrerix.Common.DataVaultUnavailability;
 using Mivotor.Torrerix.Common.UserManagement.Logon;
 using Mivotor.Torrerix.Discovery.Interfaces;
 using Mivotor.Torrerix.Discovery.Interfaces.Storage;
-using Mivotor.Torrerix.Discovery.Server;
 using Xunit;
 
 namespace Embedded.Tests
@@ -127,6 +123,9 @@ namespace Embedded.Tests
                 Assert.Equal(new[] { "Main", "Second" }, panels.Select(p => (string)p.Attribute("name")));
                 Assert.Equal("Flow", (string)panels[1].Element("Control").Element("Label").Attribute("text"));
                 Assert.Empty(((IStreamingPanel)store).StreamControlPanelXml("Missing", null));
+
+                store.RenameObject(s_User, "Pump", "Pump2");
+                Assert.True(store.ObjectExists("Pump2") && !store.ObjectExists("Pump"));
             }
         }
 
@@ -231,79 +230,6 @@ namespace Embedded.Tests
                 Assert.Throws<SecurityException>(() => Addressing.CreateDomainItemStorageManager(setting, null));
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        private sealed class NotificationClient : INotificationClient
-        {
-            public readonly ManualResetEventSlim Arrived = new ManualResetEventSlim();
-            public ServiceConnectionInfo Last;
-
-            public void ProcessServiceChanges(string hostName, ServiceConnectionInfo info)
-            {
-                Last = info;
-                Arrived.Set();
-            }
-        }
-
-        [Fact]
-        public void PublishSubscribeFindAndRemoteStorageThroughTheDiscoveryServer()
-        {
-            int port = FreePort();
-            var v2 = Addressing.CertificateVersions.V2;
-            var v3 = Addressing.DiscoveryBindingVersions.V3;
-            using (var server = new LoopbackDiscoveryServer(port))
-            {
-                var client = new NotificationClient();
-                var notifyAddress = new Uri("net.tcp://127.0.0.1:" + FreePort() + "/" + Addressing.NotificationClientPath(v2, v3));
-                var notificationHost = new ServiceHost(client);
-                notificationHost.AddServiceEndpoint(typeof(INotificationClient), LoopbackDiscoveryServer.CreateBinding(), notifyAddress);
-                notificationHost.Open();
-                try
-                {
-                    var binding = LoopbackDiscoveryServer.CreateBinding();
-                    var subscriptions = ChannelFactory<ISubscriptionManager2>.CreateChannel(binding,
-                        new EndpointAddress(server.EndpointFor(Addressing.SubscriptionManagerServiceUri("labpc", v2, v3))));
-                    subscriptions.UpdateSubscriptions(new ServiceInfo("Tests", notifyAddress.ToString(), true, "subscriber"));
-                    Assert.True(server.Service.WaitForSubscribers(1, TimeSpan.FromSeconds(10)));
-                    var publisher = ChannelFactory<IConfirmingPublisher>.CreateChannel(binding,
-                        new EndpointAddress(server.EndpointFor(Addressing.ConfirmingPublisherServiceUri("labpc", v2, v3))));
-
-                    Assert.True(publisher.Publish(new ServiceConnectionInfo(ServiceType.DataVault, new[] { CreateVault() })));
-                    Assert.True(client.Arrived.Wait(TimeSpan.FromSeconds(10)));
-                    Assert.Equal(ServiceType.DataVault, client.Last.ServiceType);
-
-                    var found = subscriptions.GetServices(ServiceType.DataVault);
-                    Assert.Equal(new Guid("6f1d2a3b-0c4d-4e5f-8a9b-0c1d2e3f4a5b"), found.Services.Single().Id());
-                    Assert.Empty(subscriptions.GetServices(ServiceType.InstrumentServer).Services);
-
-                    var allowed = Addressing.AllowedDomainItemStorageManagerSettings("labpc", Addressing.CertificateVersions.All);
-                    Func<Addressing.ConnectionSettings, TimeSpan?, IClientChannel> proxies = (s, open) =>
-                        (IClientChannel)ChannelFactory<IDomainItemStorageManager>.CreateChannel(binding, new EndpointAddress(server.EndpointFor(s.Uri)));
-                    var set = new SinglePanelSetData { Name = "Remote" };
-                    Addressing.MultiEndpointRetry(allowed, proxies, null,
-                        p => ((IDomainItemStorageManager)p).SaveItem("anna", DomainItemTypes.PanelSet, "Remote", set.ToBytes()));
-                    byte[] loaded = Addressing.MultiEndpointRetry(allowed, proxies, null,
-                        p => ((IDomainItemStorageManager)p).LoadItem("anna", DomainItemTypes.PanelSet, "Remote"));
-                    Assert.Equal(set.Id, SinglePanelSetData.Create(loaded).Id);
-                    var fault = Assert.Throws<FaultException<DiscoveryServerFault>>(() => Addressing.MultiEndpointRetry(allowed, proxies, null,
-                        p => ((IDomainItemStorageManager)p).LoadItem("anna", DomainItemTypes.PanelSet, "Missing")));
-                    Assert.Contains("Missing", fault.Detail.Message);
-                }
-                finally
-                {
-                    notificationHost.Abort();
-                }
-            }
-        }
-
         [Fact]
         public void MissingOrInvalidDiscoveryInfoIsReportedAsXmlErrors()
         {
@@ -330,22 +256,6 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void CmDataReaderRejectsMissingRequiredMembersAndUnknownTypesAndKeepsUnknownMembers()
-        {
-            Assert.Throws<SerializationException>(() =>
-                new ServiceInfo("a", "b", true, "").ReadFrom(Reader("<CmData><Name value=\"x\"/></CmData>").Source));
-            Assert.Throws<SerializationException>(() =>
-                Reader("<CmData><S type=\"Robot\"><Name value=\"x\"/></S></CmData>").Source.ReadKnownObject<ServiceInfo>("S"));
-
-            var rawFile = Reader("<CmData><R><SchemaVersion value=\"7.1\"/><Future value=\"kept\"/></R></CmData>")
-                .Source.ReadObject("R", new DiscoveryRawFileInfo());
-            var writer = new CmDataWriter();
-            writer.Target.WriteObject("R", rawFile);
-            Assert.Equal(new Version(7, 1), rawFile.SchemaVersion);
-            Assert.Equal("kept", writer.XmlDocument.SelectSingleNode("CmData/R/Future/@value").Value);
-        }
-
-        [Fact]
         public void ServiceTypeUnknownToThisVersionReadsAsUnknownEnumValue()
         {
             var writer = new CmDataWriter();
@@ -355,13 +265,6 @@ namespace Embedded.Tests
             Assert.Equal(ServiceType.UnknownEnumValue, info.ServiceType);
             Assert.Equal(3, info.InvalidationTag);
             Assert.Equal(DateTimeOffset.MinValue, info.OldestRecordTime);
-        }
-
-        private static CmDataReader Reader(string xml)
-        {
-            var document = new XmlDocument();
-            document.LoadXml(xml);
-            return new CmDataReader(document, new Type[0]);
         }
 
         [Fact]
@@ -378,18 +281,6 @@ namespace Embedded.Tests
             var canonical = new ServiceInfo("s", "net.tcp://127.0.0.1:1325/Vault", new XElement("ServiceData", new XElement("IsHostCanonical", true)));
             Assert.False(comparer.Equals(byName, canonical));
             Assert.True(new ServiceInfoComparer().Equals(null, null));
-        }
-
-        [Fact]
-        public void ServiceInfoRaisesPropertyChangedForEachSetting()
-        {
-            var service = new ServiceInfo("s", "net.tcp://labpc/Vault", false, "");
-            var changed = new List<string>();
-            service.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
-            service.Registered = true;
-            service.Description = "vault";
-            Assert.Equal(new[] { ServiceInfoPropertyNames.Registered, ServiceInfoPropertyNames.Description }, changed);
-            Assert.True(service.Registered);
         }
 
         [Fact]

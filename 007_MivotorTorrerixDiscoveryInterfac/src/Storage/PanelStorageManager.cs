@@ -257,6 +257,7 @@ namespace Mivotor.Torrerix.Discovery.Interfaces.Storage
 			{
 				throw new ArgumentNullException("newName");
 			}
+			base.RenameObject(logonUserData, oldName, newName);
 		}
 
 		/// <summary>
