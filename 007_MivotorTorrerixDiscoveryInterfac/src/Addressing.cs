@@ -830,26 +830,25 @@ namespace Mivotor.Torrerix.Discovery.Interfaces
                     Monitor.Enter(m_TcpBindingLock, ref lockWasTaken);
                     if (m_TcpBinding == null)
                     {
-                        NetTcpBinding binding = new NetTcpBinding();
-                        binding.PortSharingEnabled = true;
-                        binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
-                        binding.MaxReceivedMessageSize = Int32.MaxValue;
-                        binding.MaxBufferSize = Int32.MaxValue;
-                        binding.MaxBufferPoolSize = Int32.MaxValue;
-                        binding.MaxConnections = m_MaxConnections;
-                        binding.ListenBacklog = m_ListenBacklog;
+                        m_TcpBinding = new NetTcpBinding();
+                        m_TcpBinding.PortSharingEnabled = true;
+                        m_TcpBinding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
+                        m_TcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                        m_TcpBinding.MaxBufferSize = Int32.MaxValue;
+                        m_TcpBinding.MaxBufferPoolSize = Int32.MaxValue;
+                        m_TcpBinding.MaxConnections = m_MaxConnections;
+                        m_TcpBinding.ListenBacklog = m_ListenBacklog;
                         // Mono's NetTcpBinding has no reliable session.
-                        if (binding.ReliableSession != null)
+                        if (m_TcpBinding.ReliableSession != null)
                         {
-                            binding.ReliableSession.Enabled = true;
-                            binding.ReliableSession.Ordered = true;
-                            binding.ReliableSession.InactivityTimeout = m_ReliableSessionTimeout;
+                        m_TcpBinding.ReliableSession.Enabled = true;
+                        m_TcpBinding.ReliableSession.Ordered = true;
                         }
-                        binding.ReceiveTimeout = m_ReceiveTimeout;
-                        binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Certificate;
-                        binding.SendTimeout = m_SendTimeout;
-                        // Assigned only when fully configured, so no caller gets a half-configured binding.
-                        m_TcpBinding = binding;
+                        m_TcpBinding.ReceiveTimeout = m_ReceiveTimeout;
+                        if (m_TcpBinding.ReliableSession != null)
+                        m_TcpBinding.ReliableSession.InactivityTimeout = m_ReliableSessionTimeout;
+                        m_TcpBinding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Certificate;
+                        m_TcpBinding.SendTimeout = m_SendTimeout;
                     }
                     return m_TcpBinding;
                 }
