@@ -137,6 +137,8 @@ namespace Embedded.Tests
             Assert.Contains("FractionCollector.FirmwareVersion = 1.02  text", result.Item1);
             Assert.Contains("audit FractionCollector Warning: Firmware version 1.02 is older than the recommended version 1.03.", result.Item1);
             Assert.Contains("FractionCollector.Rack2 = 96 (96Pos)  0..97", result.Item1);
+            // quit straight after connecting: the worker ends without polling the closed port
+            Assert.DoesNotContain("does not answer", result.Item1);
         }
 
         [Fact]

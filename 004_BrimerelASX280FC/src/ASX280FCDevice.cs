@@ -1019,6 +1019,8 @@ namespace Brimerel.ASX280FC
                     m_WorkerThread = new Thread(WorkerThreadBody);
                     // The worker is only started after a successful connect to real hardware.
                     m_WorkerThread.Name = "ASX-280-FC worker thread";
+                    ThreadBreak = false;
+                    m_ResetEvent.Reset();
                     m_WorkerThread.Start();
                 }
                 else
@@ -1048,6 +1050,7 @@ namespace Brimerel.ASX280FC
             m_SymbolFirmwareVersion.Update(string.Empty);
 
             //  Ask the WorkerThread to exit (cleanly shutdown the connection).
+            ThreadBreak = true;
             m_ResetEvent.Set();
         }
 
@@ -2478,12 +2481,6 @@ namespace Brimerel.ASX280FC
         /// </summary>
         private void WorkerThreadBody()
         {
-            ThreadBreak = false;
-
-            // Cleared at thread start, because OnDisconnect leaves the event set and nothing else
-            // resets it.
-            m_ResetEvent.Reset();
-
             // The WorkerThread is started in the OnConnect and after returning reports
             // the connection to the device being established.
 
