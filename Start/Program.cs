@@ -43,7 +43,15 @@ namespace Start
                     Console.Error.WriteLine("  " + c.Item1.Name + " " + c.Item1.Usage);
                 return 2;
             }
-            return (int)command.Item2.Invoke(null, new object[] { args.Skip(1).ToArray() });
+            try
+            {
+                return (int)command.Item2.Invoke(null, new object[] { args.Skip(1).ToArray() });
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e.GetBaseException().Message.Replace(Environment.NewLine, " "));
+                return 1;
+            }
         }
     }
 }

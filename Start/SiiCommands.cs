@@ -129,8 +129,8 @@ namespace Start
             {
                 if (m_Options.Contains("--smartx"))
                 {
-                    Print("ExecuteSmartStandby", m_Control.ExecuteSmartStandby());
-                    Wait("Collection: Idle");
+                    if (Print("ExecuteSmartStandby", m_Control.ExecuteSmartStandby()))
+                        Wait("Collection: Idle");
                 }
 
                 m_Control.InitializeInjectionCollection(null);
@@ -142,8 +142,8 @@ namespace Start
 
                 if (m_Options.Contains("--smartx"))
                 {
-                    Print("ExecuteSmartStartup", m_Control.ExecuteSmartStartup(methodName));
-                    Wait("Collection: SmartStartupFinished");
+                    if (Print("ExecuteSmartStartup", m_Control.ExecuteSmartStartup(methodName)))
+                        Wait("Collection: SmartStartupFinished");
                 }
 
                 var microliter = CmSdk.GetUnitConverter().GetUnit("µl");
@@ -224,9 +224,10 @@ namespace Start
                 Console.WriteLine("Run list: {0}", string.Join(", ", m_Control.Injections.Select(i => i.Tag + " " + i.Position + " " + i.Volume)));
             }
 
-            private static void Print(string call, ISiiValidationResult result)
+            private static bool Print(string call, ISiiValidationResult result)
             {
                 Console.WriteLine("{0}: {1}{2}", call, result.IsValid ? "valid" : "invalid", string.Concat(result.Items.Select(i => "; " + i.Level + " " + i.DeviceName + ": " + i.Message)));
+                return result.IsValid;
             }
 
             private void Seen(string line)
