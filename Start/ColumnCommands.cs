@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Mivotor.Common.ReportFormula;
 using Mivotor.Torrerix.Data;
@@ -10,13 +12,15 @@ namespace Start
 {
     internal static partial class Program
     {
-        [Command("columns", "[step ...]  opens the Column Manager on the injection table of the in-memory sequence; on OK prints the layout XML (part 005). Steps work the dialog: select:<column> click:<control> text:<control>=<text> value:<control>=<n> check:<control>=true|false (a/b: control b inside a)")]
+        [Command("columns", "[layout.xml] [step ...]  opens the Column Manager on the injection table of the in-memory sequence, in the layout a file holds (XML as printed here) or else the default one; on OK prints the layout XML (part 005). Steps work the dialog: select:<column> click:<control> text:<control>=<text> value:<control>=<n> check:<control>=true|false (a/b: control b inside a)")]
         internal static int Columns(string[] args)
         {
             ColumnHost.LogOn();
             Sequence sequence = ColumnHost.CreateSequence();
             IInjection injection = sequence.Injections.First();
-            var layout = new InjectionColumnLayout();
+            // A first argument that is not a step ("verb:...") names a saved layout.
+            bool saved = args.Length > 0 && !Regex.IsMatch(args[0], "^[a-z]+:");
+            InjectionColumnLayout layout = saved ? ColumnHost.FromXml(File.ReadAllText(args[0])) : new InjectionColumnLayout();
             // The injection table shows the layout first; its columns take their fonts from the grid.
             using (var grid = new Syncfusion.Windows.Forms.Grid.Grouping.GridGroupingControl())
                 layout.ApplyTo(grid, sequence);
@@ -24,7 +28,7 @@ namespace Start
             using (var form = new ColumnManagerForm(layout, CustomFieldContext.Sequence, null, new CustomFieldCollection(),
                 CustomFieldContext.Sequence, string.Empty, reportColumns, null, sequence))
             {
-                DialogResult result = ColumnHost.ShowDialog(form, args);
+                DialogResult result = ColumnHost.ShowDialog(form, saved ? args.Skip(1) : args);
                 Console.WriteLine("Dialog result: " + result);
                 if (result != DialogResult.OK)
                     return 1;
@@ -38,7 +42,7 @@ namespace Start
             return 0;
         }
 
-        [Command("column-value", "\"<formula>\" [\"<header>\" [\"<unit>\"]]  makes a report column with the formula and prints its value for each injection and channel of the in-memory sequence, with n, sum, mean, SD and RSD (part 005)")]
+        [Command("column-value", "\"<formula>\" [\"<header>\" [\"<unit>\"]]  makes a report column with the formula for each channel and prints its value for each injection and channel of the in-memory sequence, with n, sum, mean, SD and RSD (part 005)")]
         internal static int ColumnValue(string[] args)
         {
             if (args.Length < 1)
@@ -46,8 +50,7 @@ namespace Start
                 Console.Error.WriteLine("usage: column-value \"<formula>\" [\"<header>\" [\"<unit>\"]]   e.g. column-value 'peak.area*2' '\"Double area\"' 'chm.signalUnit+\"*min\"'");
                 return 2;
             }
-            var column = new ReportColumn { Formula = args[0], HeaderFormula = args.Length > 1 ? args[1] : "\"Value\"", UnitFormula = args.Length > 2 ? args[2] : "\"\"", Format = "0.000" };
-            var parsed = new ReportFormula(column.Formula);
+            var parsed = new ReportFormula(args[0]);
             if (parsed.ParseError != null)
             {
                 Console.WriteLine("Parse error at column {0}: {1}", parsed.ParseError.Column, parsed.ParseError.Message);
@@ -57,6 +60,8 @@ namespace Start
             bool failed = false;
             foreach (string channel in ColumnHost.Channels)
             {
+                // A column per channel, as the injection table has: a column's first value fixes its component.
+                var column = new ReportColumn { Formula = args[0], HeaderFormula = args.Length > 1 ? args[1] : "\"Value\"", UnitFormula = args.Length > 2 ? args[2] : "\"\"", Format = "0.000" };
                 ReportColumnCache.ResetActive();
                 var values = new List<double>();
                 foreach (IInjection injection in sequence.Injections)

@@ -287,11 +287,11 @@ namespace Start
             UpdateGrid(grid, sequence);
         }
 
-        /// <summary>A column whose field has no value type cannot be edited in the grid.</summary>
+        /// <summary>A column whose field has no value type cannot be edited in the grid; nor can one read from a saved layout that this layout lacks (its types are not saved).</summary>
         protected override void UpdateColumnInfoType(GridGroupingControl gridCtrl, ISequence sequence, ColumnInfo colInfo)
         {
             if (gridCtrl.TableDescriptor.Columns.Contains(colInfo.OriginalName))
-                gridCtrl.TableDescriptor.Columns[colInfo.OriginalName].ReadOnly = colInfo.ReadOnly || colInfo.Types.Count == 0;
+                gridCtrl.TableDescriptor.Columns[colInfo.OriginalName].ReadOnly = colInfo.ReadOnly || colInfo.Types == null || colInfo.Types.Count == 0;
         }
 
         public override object Clone()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -34,6 +35,19 @@ namespace Embedded.Tests
                 layout.ApplyTo(grid, sequence);
             return new ColumnManagerForm(layout, CustomFieldContext.Sequence, null, new CustomFieldCollection(),
                 CustomFieldContext.Sequence, string.Empty, reportColumns, null, sequence);
+        }
+
+        /// <summary>Runs Start.exe with the arguments; returns what it printed.</summary>
+        private static string RunStart(string arguments, out int exitCode)
+        {
+            var info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " " + arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                exitCode = process.ExitCode;
+                return output;
+            }
         }
 
         // Jobs
@@ -189,6 +203,36 @@ namespace Embedded.Tests
             var error = new Mivotor.Common.ReportFormula.ReportFormula("peak.width").ComputeResult(context);
             Assert.True(error.IsError);
             Assert.Contains("peak.width", error.ErrorValue.Message);
+        }
+
+        [Fact]
+        public void ColumnValueCommandGivesValuesOnEveryChannel()
+        {
+            int exitCode;
+            string output = RunStart("column-value peak.area", out exitCode);
+            Assert.Equal(0, exitCode);
+            Assert.Contains("Sample B     UV_VIS_2  1.400", output);
+            Assert.Contains("UV_VIS_2: RV: Value (component Paraxanthine)", output);
+        }
+
+        [Fact]
+        public void ColumnsCommandOpensOnASavedLayout()
+        {
+            var saved = new InjectionColumnLayout();
+            saved.ColumnVisibilityManagement.Remove(saved.GetColumnInfo("Name"));
+            saved.GetColumnInfo("Comment").Visible = false;
+            saved.FrozenColumns = 2;
+            // A column the layout lacks (a custom variable added in the earlier run) comes back without types.
+            saved.ColumnVisibilityManagement.Add(new ColumnInfo(new Field("Purity", "CV: Purity", "Purity"), true, 100, GridCellTypeName.TextBox, null));
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, ColumnHost.ToXml(saved));
+            int exitCode;
+            string output = RunStart("columns " + file + " click:m_ButtonOk", out exitCode);
+            File.Delete(file);
+            Assert.Equal(0, exitCode);
+            InjectionColumnLayout edited = ColumnHost.FromXml(output.Substring(output.IndexOf("<CmData>")));
+            Assert.Equal(new[] { "Position", "InjectVolume", "Amounts", "Comment(hidden)", "Purity", "Name" }, Order(edited));
+            Assert.Equal(2, edited.FrozenColumns);
         }
 
         [Fact]
