@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using ICS4500ErrorRegister;
 using Mivotor.Torrerix.DDK.Helpers;
 using Mivotor.Torrerix.DDK.Host;
+using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
 using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
 
 namespace Start
@@ -49,6 +51,9 @@ namespace Start
             controller.DisconnectDriver();
             driver.Exit();
             driver.Dispose();
+            // A firmware download left unfinished keeps the driver's USB link open, and its
+            // thread would keep the program alive: end it here.
+            Environment.Exit(0);
             return 0;
         }
 
@@ -71,7 +76,7 @@ namespace Start
                 Console.WriteLine("not connected");
                 return true;
             }
-            var errors = ICS4500ErrorLink.Of(driver);
+            var errors = ICS4500Host.ErrorLink(driver);
             if (words.Length == 3 && words[1] == "clear" && ushort.TryParse(words[2], out ushort cleared))
                 errors.Clear(cleared);
             else if (words.Length == 2 && ushort.TryParse(words[1], out ushort code))
@@ -80,6 +85,21 @@ namespace Start
                 return false;
             Console.WriteLine("device reports errors: " + (errors.Errors.Count == 0 ? "none" : string.Join(", ", errors.Errors)));
             return true;
+        }
+    }
+
+    public static class ICS4500Host
+    {
+        /// <summary>The error register stand-in in front of the connected driver's link; put there on first use.</summary>
+        public static ICS4500ErrorLink ErrorLink(ICS4500Driver driver)
+        {
+            var communication = (Communication)driver.Communication;
+            if (communication.DataProvider is ICS4500ErrorLink existing)
+                return existing;
+            var errorLink = new ICS4500ErrorLink(communication.DataProvider);
+            // The driver builds its communication itself; the link is swapped under it.
+            typeof(Communication).GetProperty("DataProvider").SetValue(communication, errorLink);
+            return errorLink;
         }
     }
 }

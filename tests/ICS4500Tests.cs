@@ -277,6 +277,27 @@ namespace Embedded.Tests
             Close(controller, driver);
         }
 
+        [Fact]
+        public void CdSlopeCalibrationLeavesTheQdMidRangeSlopeAlone()
+        {
+            var controller = Connected(out var driver);
+            controller.RunCommand("CD_Calibration.CellSlopeConstant", Enumerable.Empty<string>());
+            WaitForValue(controller, "CD_Calibration.MidSlopeCurrentVal", "2.0000000000");
+            Thread.Sleep(1000);
+            Assert.Equal("1.0000000000", Value(controller, "QD_Calibration.MidSlopeCurrentVal"));
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void PumpDegasSlopeCalibrationRunsThroughTheEmulator()
+        {
+            var controller = Connected(out var driver);
+            controller.RunCommand("ICS4500_Calibration.Slope", Enumerable.Empty<string>());
+            Assert.Equal("1 (True)", Value(controller, "ICS4500_Calibration.CalibrationInProgress"));
+            WaitForValue(controller, "ICS4500_Calibration.CalibrationInProgress", "0 (False)");
+            Close(controller, driver);
+        }
+
         private class ErrorContext : IErrorContext
         {
             public readonly List<string> Lines = new List<string>();
@@ -318,6 +339,7 @@ namespace Embedded.Tests
             Assert.Equal("Information: Error Cleared: Leak sensor wet", context.Lines[1]);
 
             manager.ProcessErrorBuffer(ErrorPacket(7, "Serious"));
+            manager.ProcessErrorBuffer(ErrorPacket(7, "Serious"));
             Assert.Equal("Warning: ASCIIError: Unknown Error Code = 0x07", context.Lines[2]);
             Assert.Equal(3, context.Lines.Count);
         }
@@ -326,7 +348,7 @@ namespace Embedded.Tests
         public void DeviceErrorsArePolledAuditedAtTheirLevelOnceAndClearedWhenAnotherErrorStays()
         {
             var controller = Connected(out var driver);
-            var device = Start.ICS4500ErrorLink.Of(driver);
+            var device = Start.ICS4500Host.ErrorLink(driver);
 
             device.Raise(1);
             WaitFor(() => controller.Audits.Contains("Warning: Leak sensor wet"), "the leak error");
@@ -369,6 +391,27 @@ namespace Embedded.Tests
                 Close(controller, driver);
                 System.IO.File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void StartTakesTheDriverOfflineWhenItAsksAndEndsAfterQuitThoughADownloadWasLeftUnfinished()
+        {
+            var file = System.IO.Path.GetTempFileName();
+            var start = Process.Start(new ProcessStartInfo("mono", System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Start.exe") + " ics4500")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+            });
+            var output = start.StandardOutput.ReadToEndAsync();
+            start.StandardInput.Write("usb USB-7\nsend StartDownloadFirmware|USB-7|" + file + "\nquit\n");
+            start.StandardInput.Close();
+            bool ended = start.WaitForExit(60000);
+            if (!ended)
+                start.Kill();
+            System.IO.File.Delete(file);
+
+            Assert.True(ended, "Start did not end after quit");
+            Assert.Contains("driver asked to disconnect", output.Result);
+            Assert.DoesNotContain("disconnect failed", output.Result);
         }
     }
 }

@@ -810,11 +810,11 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Extended, CalibrationHistory.Previous), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdExtendedSlopePrevious)},
             {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Extended, CalibrationHistory.Factory), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdExtendedSlopeFactory)},
             {CalibrationIdHelper.GetOffsetHistoryId(CalibrationId.Mid, CalibrationHistory.Current), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidOffsetCurrent)},
-            {CalibrationIdHelper.GetOffsetHistoryId(CalibrationId.Mid, CalibrationHistory.Previous), CreateByteCommandData<FirmwareCalibrationData>(CommandId.CdMidOffsetPrevious)},
-            {CalibrationIdHelper.GetOffsetHistoryId(CalibrationId.Mid, CalibrationHistory.Factory), CreateByteCommandData<FirmwareCalibrationData>(CommandId.CdMidOffsetFactory)},
-            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Current), CreateByteCommandData<FirmwareCalibrationData>(CommandId.CdMidSlopeCurrent)},
-            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Previous), CreateByteCommandData<FirmwareCalibrationData>(CommandId.CdMidSlopePrevious)},
-            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Factory), CreateByteCommandData<FirmwareCalibrationData>(CommandId.CdMidSlopeFactory)}
+            {CalibrationIdHelper.GetOffsetHistoryId(CalibrationId.Mid, CalibrationHistory.Previous), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidOffsetPrevious)},
+            {CalibrationIdHelper.GetOffsetHistoryId(CalibrationId.Mid, CalibrationHistory.Factory), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidOffsetFactory)},
+            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Current), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidSlopeCurrent)},
+            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Previous), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidSlopePrevious)},
+            {CalibrationIdHelper.GetSlopeHistoryId(CalibrationId.Mid, CalibrationHistory.Factory), CreateByteCommandData<FirmwareCalibrationData>(CommandId.QdMidSlopeFactory)}
         };
 
         #endregion

@@ -324,6 +324,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             {
                 PumpDegas ps = new PumpDegas(m_Ddk, Driver, Device, m_Driver.Config.GetName(ConfigNode.Pump_Degas, ConfigNode.Pump));
                 Driver.SymbolGroups.Add(ps);
+                Driver.SymbolGroups.Add(new PumpDegasCalibration(m_Ddk, Driver, Device, ICS4500CommandsData.s_PumpDegasCalDictionary));
             }
             this.m_OutputStateGroup = new OutputStateGroup(this.m_Ddk, this.Driver, this.Device, this.Driver.Config, this.Driver.SymbolGroups, this.Driver.RemoteInjectPorts);
             this.m_InputStateGroup = new InputStateGroup(this.m_Ddk, this.Driver, this.Device, this.Driver.Config, this.Driver.SymbolGroups, this.Driver.RemoteInjectPorts);
@@ -393,7 +394,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
             this.m_UserDataStatusProperty = DriverHelper.CreateNamedValueIntProperty(this.m_Ddk, this.Device, ICS4500Device.s_UserDataStatus, HelpId.UserDataStatus, typeof(UserDataState));
             this.m_UserDataStatusProperty.AuditLevel = AuditLevel.Normal;
-            // User data starts as Saved, so the save-user-data preflight does not abort on that
+            // User data starts as Ready, so the save-user-data preflight does not abort on that
             // check before the first status update.
             this.m_UserDataStatusProperty.Update((int)UserDataState.Ready);
 

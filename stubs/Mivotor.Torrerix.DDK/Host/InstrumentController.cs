@@ -1,12 +1,11 @@
 // Stand-in for the platform's instrument controller: a plain in-memory host that loads one driver
 // through the DDK, keeps the devices, symbols and values it creates, raises the host's events when
-// told to, records audit messages and handles the driver's Disconnect request asynchronously.
+// told to, records audit messages and takes the driver offline when it asks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Mivotor.Torrerix.Symbols;
 
 namespace Mivotor.Torrerix.DDK.Host
@@ -35,9 +34,6 @@ namespace Mivotor.Torrerix.DDK.Host
         /// <summary>False: a property update is printed only when its value changed (drivers that poll).</summary>
         public bool PrintRepeatedValues { get; set; } = true;
 
-        /// <summary>Set once the driver asked to be disconnected and the controller has done so.</summary>
-        public ManualResetEvent DisconnectedByDriver { get; } = new ManualResetEvent(false);
-
         /// <summary>Audit messages as "Level: text", in the order they came.</summary>
         public IList<string> Audits
         {
@@ -60,22 +56,12 @@ namespace Mivotor.Torrerix.DDK.Host
 
         public void Disconnect()
         {
-            // Called by the driver, possibly on its own worker thread, which the driver's
-            // Disconnect joins: so the host takes the driver offline from another thread.
+            // Called by the driver once it has disconnected itself (both drivers here close their
+            // link first): the host takes it offline and does not call its Disconnect again.
             Print("driver asked to disconnect");
-            ThreadPool.QueueUserWorkItem(_ =>
-            {
-                try
-                {
-                    DisconnectDriver();
-                }
-                catch (Exception e)
-                {
-                    // The host stays up when a driver fails to disconnect.
-                    Print("disconnect failed: " + e.Message);
-                }
-                DisconnectedByDriver.Set();
-            });
+            lock (m_Lock)
+                Connected = false;
+            Print("disconnected");
         }
 
         public void DisconnectDriver()

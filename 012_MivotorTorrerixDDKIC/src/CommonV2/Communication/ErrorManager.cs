@@ -66,7 +66,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
 
         /// <summary>
         /// Makes the error active (errors at level Ignore stay out); an error code the table does not
-        /// hold is audited as unknown.
+        /// hold becomes a warning that it is unknown, kept (among the inactive errors once seen) and
+        /// reported like a known one.
         /// </summary>
         protected void ProcessError(FirmwareError firmwareError)
         {
@@ -76,11 +77,10 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
             }
 
             DriverError error;
-            if (!m_ErrorTable.TryGetValue(firmwareError.Code, out error))
+            if (!m_ErrorTable.TryGetValue(firmwareError.Code, out error) && !m_InactiveErrors.TryGetValue(firmwareError.Code, out error))
             {
-                m_Context.Audit(AuditLevel.Warning, string.Format(CultureInfo.CurrentCulture, Common.Properties.Error.ASCIIErrorFormat,
-                    Common.Properties.Error.UnknownError + " ", string.Format(CultureInfo.CurrentCulture, Common.Properties.Error.Code, firmwareError.Code)));
-                return;
+                error = new DriverError(string.Format(CultureInfo.CurrentCulture, Common.Properties.Error.ASCIIErrorFormat,
+                    Common.Properties.Error.UnknownError + " ", string.Format(CultureInfo.CurrentCulture, Common.Properties.Error.Code, firmwareError.Code)), DriverErrorLevel.Warning);
             }
 
             if (error.Level == DriverErrorLevel.Ignore)

@@ -1,13 +1,12 @@
 // Stand-in for the ICS-4500's firmware error register. The driver's own emulated link answers every
-// error poll with "No Error"; this link sits in front of it on the driver's communication and
-// answers the driver's error polls (GetError) with the firmware error packets of the errors raised
-// from Start, one error per poll in turn, until they are cleared. Every other packet goes to the
-// emulated link unchanged.
+// error poll with "No Error"; this link sits in front of it on the driver's communication (Start
+// puts it there) and answers the driver's error polls (GetError) with the firmware error packets of
+// the errors raised, one error per poll in turn, until they are cleared. Every other packet goes to
+// the emulated link unchanged.
 using System.Collections.Generic;
 using Mivotor.Torrerix.DDK.IC.CommonV2.Communication;
-using Mivotor.Torrerix.DDK.IC.ICS4500Driver;
 
-namespace Start
+namespace ICS4500ErrorRegister
 {
     public sealed class ICS4500ErrorLink : IDataProvider
     {
@@ -16,21 +15,10 @@ namespace Start
         private readonly Queue<byte> m_Reply = new Queue<byte>();
         private int m_Next;
 
-        private ICS4500ErrorLink(IDataProvider link)
+        /// <summary>The error register in front of the link.</summary>
+        public ICS4500ErrorLink(IDataProvider link)
         {
             m_Link = link;
-        }
-
-        /// <summary>The error register in front of the connected driver's link; put there on first use.</summary>
-        public static ICS4500ErrorLink Of(ICS4500Driver driver)
-        {
-            var communication = (Communication)driver.Communication;
-            if (communication.DataProvider is ICS4500ErrorLink existing)
-                return existing;
-            var errorLink = new ICS4500ErrorLink(communication.DataProvider);
-            // The driver builds its communication itself; the link is swapped under it.
-            typeof(Communication).GetProperty("DataProvider").SetValue(communication, errorLink);
-            return errorLink;
         }
 
         /// <summary>The device reports this firmware error code from now on.</summary>
