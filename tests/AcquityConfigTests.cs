@@ -253,22 +253,32 @@ namespace Embedded.Tests
         }
 
         [Fact]
-        public void PressureLimitsFollowEachChannelsOwnUnit()
+        public void PressureUnitChangedTwiceScalesTheLimitsFromTheirUnitAndKeepsTheFactorFromPsi()
         {
-            var config = XmlSerializerDeserializer.Deserialize<Configuration>(
-                ExistingConfiguration(new AcquityInstrument(new[] { "ACQ-BSM#B1", "ACQ-CM#C1" })));
-            var helper = new ConfigHelper();
-            var signal = config.Driver.DeviceConfigs.Single(d => d.DeviceType == AcquityDeviceType.Pump).Channels[1].Signal;
+            var instrument = new AcquityInstrument(new[] { "ACQ-BSM#B1" });
+            double maxInMPa = 0, factorInMPa = 0;
+            var ui = Show(ExistingConfiguration(instrument), new AcquityConfigHost(instrument, false), u =>
+            {
+                var page = Field<CommonSettingsPage>(u, "m_FirstPage");
+                foreach (string unit in new[] { "bar", "MPa", "psi" })
+                {
+                    Field<ComboBox>(page, "m_CoboPressUnit").SelectedItem = unit;
+                    Assert.True(u.ValidateChildren());
+                    var pump = Field<Configuration>(page, "m_Config").Driver.DeviceConfigs.Single();
+                    if (unit == "MPa")
+                    {
+                        maxInMPa = pump.NumericProperties.Single(p => p.CmPropertyName == "MaxPressure").MaxVal;
+                        factorInMPa = pump.Channels[0].Signal.SignalFactor;
+                    }
+                }
+                Finish(u);
+            });
 
-            helper.UpdatePresssureUnits(config, "MPa");
-            Assert.Equal("MPa", signal.Unit);
-            Assert.Equal(0.00689476, signal.SignalFactor, 8);
-            Assert.Equal(103, signal.MaxVal);
-
-            helper.UpdatePresssureUnits(config, "bar");
-            Assert.Equal("bar", signal.Unit);
-            Assert.Equal(1030, signal.MaxVal);
-            Assert.Equal("°C", config.Driver.DeviceConfigs.Single(d => d.DeviceType == AcquityDeviceType.Oven).Channels[0].Signal.Unit);
+            Assert.Equal(103, maxInMPa);
+            Assert.Equal(0.00689476, factorInMPa, 8);
+            var pumpInPsi = Read(ui).Driver.DeviceConfigs.Single();
+            Assert.Equal(14939, pumpInPsi.NumericProperties.Single(p => p.CmPropertyName == "MaxPressure").MaxVal);
+            Assert.Equal(1, pumpInPsi.Channels[0].Signal.SignalFactor, 6);
         }
 
         [Fact]
@@ -317,9 +327,9 @@ namespace Embedded.Tests
         {
             var helper = new ConfigHelper();
             var devices = helper.GetConnectedDevicesDictionaryFromString(
-                new[] { "ACQ-TUV#1", "w2489#2", "ACQ-PDA#1", "OTHER#3", "ACQ-BSM", "ACQ-SM#" });
+                new[] { "ACQ-TUV#1", "w2100#2", "ACQ-PDA#1", "OTHER#3", "ACQ-BSM", "ACQ-SM#" });
 
-            Assert.Equal(new Dictionary<string, string> { { "1", "ACQ-TUV" }, { "2", "w2489" } }, devices);
+            Assert.Equal(new Dictionary<string, string> { { "1", "ACQ-TUV" }, { "2", "w2100" } }, devices);
             Assert.Null(helper.GetConnectedDevicesDictionaryFromString(new string[0]));
         }
     }

@@ -1165,7 +1165,7 @@ namespace Talrelor.VelnoZa
                             try
                             {
                                 // True selects the psi-based factor for device properties. Channel
-                                // properties below pass false and scale from their own unit.
+                                // properties below pass false and scale their own factor.
                                 UpdateSignalPropertiesDueToUnitConversion(config.NumericProperties, selectedUnit, true);
                             }
                             catch (ArgumentException)
@@ -1220,22 +1220,21 @@ namespace Talrelor.VelnoZa
             List<NumericProperty> signalPropertiesToChange = properties.FindAll(elem => PhysicalUnits.IsConvertible(PhysicalUnits.FindForNonLocalizedName(elem.Unit), newPhysicalUnit));
             foreach (NumericProperty numericProp in signalPropertiesToChange)
             {
-                double factor;
+                double factor = PhysicalUnits.Convert(PhysicalUnits.FindForNonLocalizedName(numericProp.Unit), newPhysicalUnit, 1);
                 if (detailedStatusValuesInPsi)
                 {
                     // Device-level pressures are reported in psi regardless of their stored Unit,
-                    // so the factor always starts from psi. For example, psi to bar gives about
-                    // 0.0689, so a MaxVal of 15000 becomes 1034 after rounding.
-                    factor = PhysicalUnits.Convert(Unit.PRESSURE_PSI, newPhysicalUnit, 1);
+                    // so the signal factor always starts from psi. For example, psi to bar gives
+                    // about 0.0689.
+                    numericProp.SignalFactor = PhysicalUnits.Convert(Unit.PRESSURE_PSI, newPhysicalUnit, 1);
                 }
                 else
                 {
-                    // Channel values are scaled from the property's own current unit, so
-                    // converting twice in a row compounds correctly from the latest unit.
-                    factor = PhysicalUnits.Convert(PhysicalUnits.FindForNonLocalizedName(numericProp.Unit), newPhysicalUnit, 1);
+                    // A channel's signal factor is scaled on from the unit it is in now, so it
+                    // stays the factor from the unit the instrument reports.
+                    numericProp.SignalFactor *= factor;
                 }
 
-                numericProp.SignalFactor = factor;
                 numericProp.Unit = newPhysicalUnitNlgName;
                 // Limits are rounded to whole numbers after scaling, so fractional limits are
                 // lost. This also means repeated conversions back and forth may not return the

@@ -567,15 +567,10 @@ namespace Talrelor.Acquity.Config
         }
         if (m_CoboPressUnit.SelectedItem != null)
         {
-          // Stored as the non-localized unit name; the combo shows the localized one. The page is
-          // validated each time focus leaves it: only a changed unit rescales the pressures.
-          string pressureUnit =
+          // Stored as the non-localized unit name; the combo shows the localized one.
+          m_Config.Driver.SystemPressureUnit =
             PhysicalUnits.GetNonLocalizedName(PhysicalUnits.FindForLocalizedName(m_CoboPressUnit.SelectedItem as string));
-          if (pressureUnit != m_Config.Driver.SystemPressureUnit)
-          {
-            m_Config.Driver.SystemPressureUnit = pressureUnit;
-            m_ConfigHelper.UpdatePresssureUnits(m_Config, m_Config.Driver.SystemPressureUnit);
-          }
+          m_ConfigHelper.UpdatePresssureUnits(m_Config, m_Config.Driver.SystemPressureUnit);
         }
       }
       // The flag is cleared before the device pages are recreated from the rebuilt configuration.
