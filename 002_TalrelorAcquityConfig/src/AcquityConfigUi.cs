@@ -120,7 +120,7 @@ namespace Talrelor.Acquity.Config
                 if (this.m_AcqConfiguration == null 
                     || this.m_AcqConfiguration.Driver == null)
                 {
-                    // With no configuration or driver loaded, the mode is reported as Virtual.
+                    // With no configuration or driver loaded, the mode is reported as DemoRead.
                     return OperationMode.DemoRead;
                 }
 

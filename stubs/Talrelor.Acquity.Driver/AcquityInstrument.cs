@@ -240,7 +240,7 @@ namespace Talrelor.Acquity.Driver
       return root.ToString(SaveOptions.DisableFormatting);
     }
 
-    /// <summary>"ACQ-TUV#123" → "TUV"; other families keep their whole type ("W2489").</summary>
+    /// <summary>"ACQ-TUV#123" → "TUV"; other families keep their whole type ("W2100").</summary>
     private static string TypeOf(string device)
     {
       string type = device.Split('#')[0];
