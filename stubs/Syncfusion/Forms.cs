@@ -12,14 +12,10 @@ namespace Syncfusion.Drawing
     {
         public BrushInfo(GradientStyle style, Color color1, Color color2)
         {
-            GradientStyle = style;
             BackColor = color1;
-            ForeColor = color2;
         }
 
-        public GradientStyle GradientStyle { get; }
         public Color BackColor { get; }
-        public Color ForeColor { get; }
     }
 }
 
@@ -38,11 +34,7 @@ namespace Syncfusion.Windows.Forms
         public static Office2007Theme GetColorTable(Office2007Theme theme) { return theme; }
     }
 
-    public class Office2007Form : Form
-    {
-        public Office2007Theme ColorScheme { get; set; }
-        public bool UseOffice2007SchemeBackColor { get; set; }
-    }
+    public class Office2007Form : Form { }
 
     public class ButtonAdv : Button
     {

@@ -117,7 +117,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
     public partial class GridColumnDescriptor
     {
-        public GridColumnDescriptor() : this(string.Empty) { }
         public GridColumnDescriptor(string name) : this(name, name) { }
         public GridColumnDescriptor(string name, string mappingName) : this(name, mappingName, name) { }
         public GridColumnDescriptor(string name, string mappingName, string headerText)
@@ -144,13 +143,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridColumnDescriptor FindByMappingName(string mappingName)
         {
             return this.FirstOrDefault(column => string.Equals(column.MappingName, mappingName, StringComparison.Ordinal));
-        }
-
-        public GridColumnDescriptor Add(string name)
-        {
-            var column = new GridColumnDescriptor(name);
-            Add(column);
-            return column;
         }
 
         public bool Contains(string name) { return this[name] != null; }
@@ -193,7 +185,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     public class GridSummaryColumnDescriptor : SummaryDescriptor
     {
         public GridSummaryColumnDescriptor() { }
-        public GridSummaryColumnDescriptor(string name) { Name = name; }
         public GridSummaryColumnDescriptor(string name, SummaryType summaryType, string dataMember, string format)
         {
             Name = name; SummaryType = summaryType; DataMember = dataMember; Format = format;
@@ -337,7 +328,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         }
 
         public override DisplayElementKind Kind { get { return DisplayElementKind.Caption; } }
-        public Group ParentChildTable { get { return ParentGroup; } }
         public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
         public GridAppearance Appearance { get { return ParentTableDescriptor.Appearance; } }
     }
@@ -363,7 +353,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
     public class GridRecordRow : RecordRow
     {
         public GridRecordRow(RecordRowsPart part) : base(part) { }
-        public new GridTableDescriptor ParentTableDescriptor { get { return (GridTableDescriptor)base.ParentTableDescriptor; } }
     }
 
     public class GridNestedTable : NestedTable { }

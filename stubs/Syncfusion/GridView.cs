@@ -69,12 +69,6 @@ namespace Syncfusion.Grouping
         public new int GetRowIndex() { return DisplayElement == null ? -1 : DisplayElement.GetRowIndex(); }
     }
 
-    public partial class FieldDescriptorCollection
-    {
-        /// <summary>Raised when a field is added or removed.</summary>
-        public event EventHandler FieldsChanged { add { Changed += value; } remove { Changed -= value; } }
-    }
-
     public class FieldValueEventArgs : EventArgs
     {
         public FieldValueEventArgs(Record record, FieldDescriptor field, Syncfusion.Windows.Forms.Grid.Grouping.GridTableDescriptor tableDescriptor)
@@ -193,26 +187,21 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridRowColSizeChangingEventArgs : CancelEventArgs
     {
-        public GridRowColSizeChangingEventArgs(int from, int to, int[] values) { From = from; To = to; Values = values; }
-        public int From { get; private set; }
-        public int To { get; private set; }
+        public GridRowColSizeChangingEventArgs(int[] values) { Values = values; }
         /// <summary>The new sizes; handlers may change them.</summary>
         public int[] Values { get; private set; }
     }
 
     public class GridRowColHidingEventArgs : CancelEventArgs
     {
-        public GridRowColHidingEventArgs(int from, int to, bool[] values) { From = from; To = to; Values = values; }
         public int From { get; private set; }
-        public int To { get; private set; }
-        /// <summary>For each row or column from From to To: true when it is to be hidden.</summary>
+        /// <summary>For each row or column from From on: true when it is to be hidden.</summary>
         public bool[] Values { get; private set; }
     }
 
     public class GridSelectionChangingEventArgs : CancelEventArgs
     {
-        public GridSelectionChangingEventArgs(GridRangeInfo range, GridRangeInfo clickRange) { Range = range; ClickRange = clickRange; }
-        public GridRangeInfo Range { get; private set; }
+        public GridSelectionChangingEventArgs(GridRangeInfo clickRange) { ClickRange = clickRange; }
         public GridRangeInfo ClickRange { get; private set; }
     }
 
@@ -226,9 +215,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
     public class GridActivateToolTipEventArgs : CancelEventArgs
     {
-        public GridActivateToolTipEventArgs(int rowIndex, int colIndex, GridStyleInfo style) { RowIndex = rowIndex; ColIndex = colIndex; Style = style; }
-        public int RowIndex { get; private set; }
-        public int ColIndex { get; private set; }
+        public GridActivateToolTipEventArgs(GridStyleInfo style) { Style = style; }
         public GridStyleInfo Style { get; private set; }
     }
 
@@ -301,17 +288,16 @@ namespace Syncfusion.Windows.Forms.Grid
         public virtual GridControlBase ActiveGridView { get { return null; } }
 
         internal void OnColWidthsChanged(int col) { ColWidthsChanged?.Invoke(this, new GridRowColSizeChangedEventArgs(col, col)); }
-        internal bool OnColsHiding(int col) { var e = new GridRowColHidingEventArgs(col, col, new[] { true }); ColsHiding?.Invoke(this, e); return !e.Cancel; }
         internal int OnRowHeightsChanging(int row, int height)
         {
-            var e = new GridRowColSizeChangingEventArgs(row, row, new[] { height });
+            var e = new GridRowColSizeChangingEventArgs(new[] { height });
             RowHeightsChanging?.Invoke(this, e);
             return e.Cancel ? -1 : e.Values[0];
         }
         internal void OnRowHeightsChanged(int row) { RowHeightsChanged?.Invoke(this, new GridRowColSizeChangedEventArgs(row, row)); }
-        internal bool OnSelectionChanging(GridRangeInfo range, GridRangeInfo clickRange)
+        internal bool OnSelectionChanging(GridRangeInfo clickRange)
         {
-            var e = new GridSelectionChangingEventArgs(range, clickRange);
+            var e = new GridSelectionChangingEventArgs(clickRange);
             SelectionChanging?.Invoke(this, e);
             return !e.Cancel;
         }
@@ -456,8 +442,6 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         public GridCutPaste CutPaste { get { return m_CutPaste ?? (m_CutPaste = new GridCutPaste(this)); } }
         public override GridControlBase ActiveGridView { get { return m_Table.Grid.TableControl; } }
         public GridRowHeights RowHeights { get { return m_RowHeights ?? (m_RowHeights = new GridRowHeights(this)); } }
-
-        internal GridTable Table { get { return m_Table; } }
 
         /// <summary>The texts of the row's visible cells, tab-separated.</summary>
         internal string GetRowText(int rowIndex)
@@ -726,9 +710,9 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
         internal bool MoveCurrentCell(int rowIndex, int colIndex) { return m_Grid.MoveCurrentCell(rowIndex, colIndex); }
 
-        internal bool OnActivateToolTip(int rowIndex, int colIndex, GridStyleInfo style)
+        internal bool OnActivateToolTip(GridStyleInfo style)
         {
-            var e = new GridActivateToolTipEventArgs(rowIndex, colIndex, style);
+            var e = new GridActivateToolTipEventArgs(style);
             ActivateToolTip?.Invoke(this, e);
             return e.Cancel;
         }
@@ -949,7 +933,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             {
                 if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
                 var style = ViewStyle(e.RowIndex, e.ColumnIndex);
-                if (!TableControl.OnActivateToolTip(e.RowIndex, TableDescriptor.GetColumnIndentCount() + e.ColumnIndex, style))
+                if (!TableControl.OnActivateToolTip(style))
                     e.ToolTipText = style.CellTipText;
             };
 
@@ -959,7 +943,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
                 var rows = view.SelectedRows.Cast<DataGridViewRow>().Select(row => row.Index).OrderBy(index => index).ToList();
                 var selections = TableModel.Selections;
                 var clickRange = view.CurrentCell == null ? null : GridRangeInfo.Row(view.CurrentCell.RowIndex);
-                if (!TableModel.OnSelectionChanging(rows.Count == 0 ? null : GridRangeInfo.Rows(rows.First(), rows.Last()), clickRange))
+                if (!TableModel.OnSelectionChanging(clickRange))
                     return;
                 selections.Clear();
                 Table.SelectedRecords.Clear();

@@ -235,7 +235,6 @@ namespace Syncfusion.Grouping
         public double Sum { get; }
         public double Minimum { get; }
         public double Maximum { get; }
-        public double Average { get { return Count == 0 ? double.NaN : Sum / Count; } }
 
         public override SummaryBase Combine(SummaryBase other)
         {
@@ -329,11 +328,8 @@ namespace Syncfusion.Grouping
     {
         private readonly List<SelectedRecord> m_Items = new List<SelectedRecord>();
 
-        public int Count { get { return m_Items.Count; } }
-        public SelectedRecord this[int index] { get { return m_Items[index]; } }
         public bool Contains(Record record) { return m_Items.Any(item => item.Record == record); }
         public void Add(Record record) { if (!Contains(record)) m_Items.Add(new SelectedRecord(record)); }
-        public void Remove(Record record) { m_Items.RemoveAll(item => item.Record == record); }
         public void Clear() { m_Items.Clear(); }
         public IEnumerator<SelectedRecord> GetEnumerator() { return m_Items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

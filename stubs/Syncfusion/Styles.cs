@@ -60,11 +60,7 @@ namespace Syncfusion.Windows.Forms.Grid
     /// <summary>Margins inside a cell's border.</summary>
     public class GridMarginsInfo
     {
-        public GridMarginsInfo(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public int Left { get; }
-        public int Top { get; }
-        public int Right { get; }
-        public int Bottom { get; }
+        public GridMarginsInfo(int left, int top, int right, int bottom) { }
     }
 
     public static class GridCellTypeName
@@ -168,7 +164,6 @@ namespace Syncfusion.Windows.Forms.Grid
     public class GridCheckBoxOptions : ICloneable
     {
         public string CheckedValue { get; set; } = "True";
-        public string UncheckedValue { get; set; } = "False";
         public string IndetermValue { get; set; } = string.Empty;
         public object Clone() { return MemberwiseClone(); }
     }

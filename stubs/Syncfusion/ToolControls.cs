@@ -25,7 +25,6 @@ namespace Syncfusion.Windows.Forms.Tools
         private readonly Dictionary<Control, string> m_Cards = new Dictionary<Control, string>();
         private string m_SelectedCard;
 
-        public CardLayout() { }
         public CardLayout(IContainer container) { container?.Add(this); }
 
         public Control ContainerControl { get; set; }
@@ -49,12 +48,6 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             m_Cards[control] = name;
             if (m_SelectedCard != null) control.Visible = name == m_SelectedCard;
-        }
-
-        public string GetCardName(Control control)
-        {
-            string name;
-            return m_Cards.TryGetValue(control, out name) ? name : null;
         }
 
         public void SetMinimumSize(Control control, Size size) { control.MinimumSize = size; }

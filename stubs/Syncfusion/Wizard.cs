@@ -15,17 +15,7 @@ namespace Syncfusion.Windows.Forms.Tools.Wizard
 
 namespace Syncfusion.Windows.Forms.Tools
 {
-    public class WizardPageSelectEventArgs : EventArgs
-    {
-        public WizardPageSelectEventArgs(WizardControlPage oldPage, WizardControlPage newPage)
-        {
-            OldPage = oldPage;
-            NewPage = newPage;
-        }
-
-        public WizardControlPage OldPage { get; }
-        public WizardControlPage NewPage { get; }
-    }
+    public class WizardPageSelectEventArgs : EventArgs { }
 
     public class WizardContainer : Panel { }
 
@@ -58,7 +48,6 @@ namespace Syncfusion.Windows.Forms.Tools
 
     public class WizardControlPage : Panel, ISupportInitialize
     {
-        public WizardControlPage() { }
         public WizardControlPage(IContainer container) { container?.Add(this); }
 
         public bool BackVisible { get; set; } = true;
@@ -164,7 +153,6 @@ namespace Syncfusion.Windows.Forms.Tools
             get { return m_SelectedPage; }
             set
             {
-                WizardControlPage old = m_SelectedPage;
                 m_SelectedPage = value;
                 if (m_InitDepth > 0 || value == null) return;
                 foreach (WizardControlPage page in m_Pages)
@@ -180,7 +168,7 @@ namespace Syncfusion.Windows.Forms.Tools
                 HelpButton.Visible = value.HelpVisible;
                 if (Description != null && value.Description != null) Description.Text = value.Description;
                 value.RaisePageLoad();
-                AfterPageSelect?.Invoke(this, new WizardPageSelectEventArgs(old, value));
+                AfterPageSelect?.Invoke(this, new WizardPageSelectEventArgs());
                 ArrangeButtons();
             }
         }
