@@ -42,10 +42,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting
         public BatchReportInjectionCollection(IDataItem source, IEnumerable<IInjection> injections, IEnumerable<IInjection> selectedInjections, bool selectedOnly)
             : base(selectedOnly ? selectedInjections : injections)
         {
-            Source = source;
         }
-
-        public IDataItem Source { get; private set; }
     }
 
     public static class Utilities

@@ -48,9 +48,6 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
     {
         private static readonly ConditionalWeakTable<IDataItem, FrameTransactionContext> s_Contexts = new ConditionalWeakTable<IDataItem, FrameTransactionContext>();
 
-        /// <summary>Opens (or returns) the transaction context of the frame that edits the item.</summary>
-        public static FrameTransactionContext Open(IDataItem item) { return s_Contexts.GetValue(item, key => new FrameTransactionContext()); }
-
         /// <summary>The item's frame transaction context, or null when no frame edits it.</summary>
         public static FrameTransactionContext GetTxContext(IDataItem item)
         {

@@ -338,24 +338,11 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
     {
         public InjectionNavigationGroup(string name, IEnumerable<IInjection> injections)
         {
-            Name = name;
-            Injections = injections.Where(injection => injection != null).ToList();
-            Groups = new List<InjectionNavigationGroup>();
         }
 
         public InjectionNavigationGroup(string name, IEnumerable<InjectionNavigationGroup> groups)
         {
-            Name = name;
-            Injections = new List<IInjection>();
-            Groups = groups.ToList();
         }
-
-        public string Name { get; private set; }
-        public IList<IInjection> Injections { get; private set; }
-        public IList<InjectionNavigationGroup> Groups { get; private set; }
-
-        /// <summary>All injections of the group and its subgroups, in order.</summary>
-        public IEnumerable<IInjection> AllInjections { get { return Injections.Concat(Groups.SelectMany(group => group.AllInjections)); } }
     }
 }
 
@@ -367,30 +354,16 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
         internal FrameInfo(IDataItem item) { Item = item; }
 
         public IDataItem Item { get; private set; }
-        public IInjection Injection { get; internal set; }
-        public string Channel { get; internal set; }
-        public IDataPresentationLayout Layout { get; internal set; }
-        public InjectionNavigationGroup NavigationGroup { get; private set; }
-        public string ActiveCategory { get; private set; }
-        public bool IsActive { get; private set; }
 
-        public void ActivateFrame()
-        {
-            foreach (var frame in FrameManager.OpenFrames)
-                frame.IsActive = false;
-            IsActive = true;
-        }
-
-        public void SelectActiveCategory(string category) { ActiveCategory = category; }
-        public void UpdateSortGroupInfo(InjectionNavigationGroup navigationGroup) { NavigationGroup = navigationGroup; }
+        public void ActivateFrame() { }
+        public void SelectActiveCategory(string category) { }
+        public void UpdateSortGroupInfo(InjectionNavigationGroup navigationGroup) { }
     }
 
     /// <summary>The client's open frames: one per sequence or query item.</summary>
     public static class FrameManager
     {
         private static readonly List<FrameInfo> s_Frames = new List<FrameInfo>();
-
-        public static IList<FrameInfo> OpenFrames { get { return s_Frames; } }
 
         public static FrameInfo FindFrameOfItem(IDataItem item)
         {
@@ -399,24 +372,13 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.DataPresentation.Frame
 
         public static FrameInfo OpenSequenceFrame(Sequence sequence, IInjection injection, string channel)
         {
-            var frame = Open(sequence);
-            frame.Injection = injection;
-            frame.Channel = channel;
-            return frame;
+            return Open(sequence);
         }
 
         public static FrameInfo OpenQueryFrame(IInjectionQueryDataItem query, InjectionNavigationGroup navigationGroup, IInjection injection, string channel, IDataPresentationLayout layout)
         {
-            var frame = Open(query);
-            if (navigationGroup != null)
-                frame.UpdateSortGroupInfo(navigationGroup);
-            frame.Injection = injection;
-            frame.Channel = channel;
-            frame.Layout = layout;
-            return frame;
+            return Open(query);
         }
-
-        public static void CloseAll() { s_Frames.Clear(); }
 
         private static FrameInfo Open(IDataItem item)
         {

@@ -46,7 +46,6 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.BatchReporting.Preview
         public event EventHandler Changed;
         public int CurrentPage { get; private set; }
         public int PageCount { get { return m_Pages.Count; } }
-        public double ZoomFactor { get { return m_ZoomFactor; } }
 
         public void GotoPage(int pageNumber)
         {

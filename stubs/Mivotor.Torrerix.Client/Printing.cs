@@ -17,16 +17,13 @@ namespace Mivotor.Torrerix.CommonControls.Printing
         IPrintDataContext Context { get; }
         IEnumerable<IPrintSheet> Sheets { get; }
         PrinterSettings PrinterSettings { get; set; }
-        PageOrientation PageOrientation { get; }
         IPrintSheet this[string name] { get; }
         IPrintSheet AddSheet(string name);
-        void Close();
     }
 
     public interface IPrintSheet
     {
         ISheet Renderer { get; }
-        IPrintDocument PrintDocument { get; }
     }
 
     /// <summary>An object that writes itself into a print sheet from a row on and returns the next free row.</summary>

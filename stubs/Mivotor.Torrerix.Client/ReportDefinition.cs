@@ -28,12 +28,10 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition.Batch
     {
         public SetupCondition(bool enabled, InjectionTypes injectionTypes, ExtendedCondition extendedCondition)
         {
-            Enabled = enabled; InjectionTypes = injectionTypes; ExtendedCondition = extendedCondition;
+            Enabled = enabled;
         }
 
         public bool Enabled { get; }
-        public InjectionTypes InjectionTypes { get; }
-        public ExtendedCondition ExtendedCondition { get; }
     }
 
     public interface ISheetSetup
@@ -198,7 +196,6 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
         public IPrintSettings PrintSettings { get; } = new PrintSettings();
         public IExportSettings ExportSettings { get; } = new ExportSettings();
         public ICollection<ISheetDescription> SheetCollection { get { return m_Sheets; } }
-        public bool IsDisposed { get; private set; }
 
         /// <summary>Inserts a new sheet, named "SheetN" with the lowest free N, before the sheet at index.</summary>
         public ISheetDescription InsertSheet(int index)
@@ -216,6 +213,6 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.ReportDefinition
             set { m_Workbook.CurrentSheetIndex = m_Sheets.IndexOf(value); }
         }
 
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }

@@ -26,7 +26,6 @@ namespace Mivotor.Common.Controls
         public int Right { get; }
         public int Bottom { get; }
         public int Width { get { return Right - Left + 1; } }
-        public int Height { get { return Bottom - Top + 1; } }
         public override string ToString() { return string.Format("({0},{1})-({2},{3})", Left, Top, Right, Bottom); }
     }
 
@@ -100,10 +99,9 @@ namespace Mivotor.Common.Controls
 
     public class PageBreaks
     {
-        public PageBreaks(IList<int> columnPageBreaks, IList<int> rowPageBreaks) { ColumnPageBreaks = columnPageBreaks; RowPageBreaks = rowPageBreaks; }
+        public PageBreaks(IList<int> columnPageBreaks) { ColumnPageBreaks = columnPageBreaks; }
         /// <summary>The first column of each page after the first.</summary>
         public IList<int> ColumnPageBreaks { get; }
-        public IList<int> RowPageBreaks { get; }
     }
 
     public interface ISpreadsheetPrintEngine
@@ -345,7 +343,6 @@ namespace Mivotor.Common.Controls
         public ISheet CurrentSheet { get { return Sheets.Count == 0 ? null : Sheets[m_CurrentSheetIndex]; } }
         public ISpreadsheetPrintEngine PrintEngine { get { return this; } }
         public int SuppressedSheetChanges { get; internal set; }
-        public bool IsDisposed { get; private set; }
 
         /// <summary>Raised when the current sheet changes while no suppression scope is open.</summary>
         public event EventHandler CurrentSheetChanged;
@@ -374,11 +371,10 @@ namespace Mivotor.Common.Controls
         {
             Sheet sheet = (Sheet)CurrentSheet;
             SheetPageLayout layout = SheetPageLayout.Create(sheet, SheetPageLayout.PrintableArea(sheet.PageSetup.Orientation), usedRangeOnly);
-            return new PageBreaks(layout.ColumnBands.Skip(1).Select(band => band.Item1).ToList(),
-                                  layout.RowBands.Skip(1).Select(band => band.Item1).ToList());
+            return new PageBreaks(layout.ColumnBands.Skip(1).Select(band => band.Item1).ToList());
         }
 
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     /// <summary>How a sheet falls on pages: bands of columns across and of rows down, each fitting a page.</summary>
