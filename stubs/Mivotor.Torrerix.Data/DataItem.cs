@@ -76,7 +76,6 @@ namespace Mivotor.Torrerix.Data
         public Version MinimumTypeVersion { get { return new Version(1, 0); } }
         public IDataSource DataSource { get { return FindDataSource(); } }
         public string Extension { get { return string.Empty; } }
-        public void ForceChanged() { OnPropertyChanged(string.Empty); }
         public IEnumerable<ParentChildRelationType> GetChildRelations(Type childType) { return new ParentChildRelationType[0]; }
         public IDataItem GetCurrentVersion() { return this; }
         public IRawDataStatistic GetRawDataStatistic() { return null; }
@@ -90,37 +89,18 @@ namespace Mivotor.Torrerix.Data
         public ITransactionLogEntry LastUpdateLogEntry { get { return null; } }
         public ILockStatus LockStatus { get { return null; } }
         public bool Locked { get { return false; } }
-        public IDataItem MakeCurrentVersion(PairPredicate<IDataItem> revertChild) { return this; }
-        public IDataItem MakeCurrentVersion() { return this; }
         public ParentChildRelationType ParentRelation { get { return m_Parent == null ? ParentChildRelationType.None : ParentChildRelationType.Child; } }
         public IRedirectInfo RedirectInfo { get { return null; } }
-        public bool Reload(ItemReloadOptions options) { return false; }
-        public bool Reload() { return false; }
-        public void Revert(int versionNumber, PairPredicate<IDataItem> revertChild) { throw new NotSupportedException("The data layer stand-in keeps no versions."); }
-        public void Revert(int versionNumber) { Revert(versionNumber, null); }
         public ILockableItem TopLockingItem { get { return null; } }
         public ITransactionLockStatus TransactionLockStatus { get { return null; } }
-        public bool TypeHasUrlLimit { get { return false; } }
-        public void UpdateFrom(IDataItem item) { Name = item.Name; }
         public ITransactionLogEntry VersionCreationLogEntry { get { return null; } }
         public System.Collections.ObjectModel.ReadOnlyCollection<IDataItemVersionInfo> VersionInfoList { get { return new List<IDataItemVersionInfo>().AsReadOnly(); } }
         public ITransactionLogEntry VersionInvalidationLogEntry { get { return null; } }
         public int VersionNumber { get { return 1; } }
         public long VersionTransactionNumber { get { return 0; } }
-        public void AddAuditTrailEntry(ItemOperation operation, string description) { }
-        public IDataItem ResurrectChildItem(IDataItem oldChildVersion, PairPredicate<IDataItem> revertChild) { return oldChildVersion; }
-        public IDataItem ResurrectChildItem(IDataItem oldChildVersion) { return oldChildVersion; }
 
         public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback) { return CopyItem(parent, name, copyChild, options, progressCallback); }
-        public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options) { return CopyTo(parent, name, copyChild, options, null); }
-        public IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild) { return CopyTo(parent, name, copyChild, CopyOptions.None, null); }
-        public IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback) { return CopyTo(parent, Name, copyChild, options, progressCallback); }
-        public IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options) { return CopyTo(parent, Name, copyChild, options, null); }
-        public IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild) { return CopyTo(parent, Name, copyChild, CopyOptions.None, null); }
-        public IDataItem CopyTo(IParentItem parent, string name, CopyOptions options, CopyProgressCallback progressCallback) { return CopyTo(parent, name, null, options, progressCallback); }
-        public IDataItem CopyTo(IParentItem parent, string name, CopyOptions options) { return CopyTo(parent, name, null, options, null); }
         public IDataItem CopyTo(IParentItem parent, string name) { return CopyTo(parent, name, null, CopyOptions.None, null); }
-        public IDataItem CopyTo(IParentItem parent, CopyOptions options, CopyProgressCallback progressCallback) { return CopyTo(parent, Name, null, options, progressCallback); }
         public IDataItem CopyTo(IParentItem parent, CopyOptions options) { return CopyTo(parent, Name, null, options, null); }
         public IDataItem CopyTo(IParentItem parent) { return CopyTo(parent, Name, null, CopyOptions.None, null); }
 
@@ -132,11 +112,6 @@ namespace Mivotor.Torrerix.Data
         public event EventHandler<DisposeEventArgs> ChildrenDisposed;
         public event EventHandler<DisposeEventArgs> ChildrenDisposing;
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string name)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        }
 
         private class ChildCollection : IChildCollection
         {
@@ -178,7 +153,6 @@ namespace Mivotor.Torrerix.Data
         public IProcessingMethod ProcessingMethod { get { return FindMethod<IProcessingMethod>(ProcessingMethodName) ?? m_AssignedProcessingMethod; } set { m_AssignedProcessingMethod = value; ProcessingMethodName = new StringValue(value == null ? string.Empty : value.Name); } }
         public StringValue ProcessingMethodName { get; set; } = new StringValue();
         public StringValue ReplicateId { get; set; } = new StringValue();
-        public void ResetAcquisitionState(bool implicitUpdate = false) { }
         public ISignalList Signals { get; set; }
         public ITransactionLogEntry SingleInjectionLockLogEntry { get { return null; } }
         public bool SingleInjectionLocked { get; set; }
@@ -204,7 +178,6 @@ namespace Mivotor.Torrerix.Data
             }
         }
 
-        public void MoveTo(int index, IParentItem parent, bool skipTypeChecks = false) { Parent = parent; }
     }
 
     /// <summary>A sequence held in memory; its injections are the injection children.</summary>

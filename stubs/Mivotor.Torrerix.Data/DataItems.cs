@@ -17,15 +17,7 @@ namespace Mivotor.Torrerix.Data
         bool Copied { get; }
         Guid CopiedId { get; }
         IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback);
-        IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild, CopyOptions options);
-        IDataItem CopyTo(IParentItem parent, string name, Predicate<IDataItem> copyChild);
-        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options, CopyProgressCallback progressCallback);
-        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild, CopyOptions options);
-        IDataItem CopyTo(IParentItem parent, Predicate<IDataItem> copyChild);
-        IDataItem CopyTo(IParentItem parent, string name, CopyOptions options, CopyProgressCallback progressCallback);
-        IDataItem CopyTo(IParentItem parent, string name, CopyOptions options);
         IDataItem CopyTo(IParentItem parent, string name);
-        IDataItem CopyTo(IParentItem parent, CopyOptions options, CopyProgressCallback progressCallback);
         IDataItem CopyTo(IParentItem parent, CopyOptions options);
         IDataItem CopyTo(IParentItem parent);
         ITransactionLogEntry CreationLogEntry { get; }
@@ -36,7 +28,6 @@ namespace Mivotor.Torrerix.Data
         void Delete();
         bool Deleted { get; }
         string Extension { get; }
-        void ForceChanged();
         IEnumerable<ParentChildRelationType> GetChildRelations(Type childType);
         IDataItem GetCurrentVersion();
         IRawDataStatistic GetRawDataStatistic();
@@ -52,31 +43,22 @@ namespace Mivotor.Torrerix.Data
         ITransactionLogEntry LastUpdateLogEntry { get; }
         ILockStatus LockStatus { get; }
         bool Locked { get; }
-        IDataItem MakeCurrentVersion(PairPredicate<IDataItem> revertChild);
-        IDataItem MakeCurrentVersion();
         Version MinimumTypeVersion { get; }
         string Name { get; set; }
         IParentItem Parent { get; set; }
         ParentChildRelationType ParentRelation { get; }
         IEnumerable<Type> ParentTypes { get; }
         IRedirectInfo RedirectInfo { get; }
-        bool Reload(ItemReloadOptions options);
-        bool Reload();
-        void Revert(int versionNumber, PairPredicate<IDataItem> revertChild);
-        void Revert(int versionNumber);
         event EventHandler<DataItemRolledBackEventArgs> RolledBack;
         ILockableItem TopLockingItem { get; }
         Transaction Transaction { get; }
         ITransactionLockStatus TransactionLockStatus { get; }
-        bool TypeHasUrlLimit { get; }
-        void UpdateFrom(IDataItem item);
         Uri Url { get; }
         ITransactionLogEntry VersionCreationLogEntry { get; }
         System.Collections.ObjectModel.ReadOnlyCollection<IDataItemVersionInfo> VersionInfoList { get; }
         ITransactionLogEntry VersionInvalidationLogEntry { get; }
         int VersionNumber { get; }
         long VersionTransactionNumber { get; }
-        void AddAuditTrailEntry(ItemOperation operation, string description);
     }
 
     public interface IParentItem : IDataItem
@@ -86,14 +68,11 @@ namespace Mivotor.Torrerix.Data
         IChildCollection Children { get; }
         event EventHandler<DisposeEventArgs> ChildrenDisposed;
         event EventHandler<DisposeEventArgs> ChildrenDisposing;
-        IDataItem ResurrectChildItem(IDataItem oldChildVersion, PairPredicate<IDataItem> revertChild);
-        IDataItem ResurrectChildItem(IDataItem oldChildVersion);
     }
 
     public interface IOrderedItem : IDataItem
     {
         int RelativeId { get; }
-        void MoveTo(int index, IParentItem parent, bool skipTypeChecks = false);
     }
 
     public interface IInjection : IParentItem, IOrderedItem
@@ -120,7 +99,6 @@ namespace Mivotor.Torrerix.Data
         IProcessingMethod ProcessingMethod { get; set; }
         StringValue ProcessingMethodName { get; set; }
         StringValue ReplicateId { get; set; }
-        void ResetAcquisitionState(bool implicitUpdate = false);
         ISignalList Signals { get; }
         ITransactionLogEntry SingleInjectionLockLogEntry { get; }
         bool SingleInjectionLocked { get; set; }

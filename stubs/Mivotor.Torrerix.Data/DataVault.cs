@@ -49,11 +49,6 @@ namespace Mivotor.Torrerix.Data.Common
     /// </summary>
     public interface IReportDefinition : IDataItem { }
 
-    public class ReportDefinition : DataItem, IReportDefinition
-    {
-        public ReportDefinition(string name) : base(name) { }
-    }
-
     /// <summary>The comments given to data transactions, in order; the vaults' audit trail.</summary>
     public static class TransactionHelper
     {
@@ -287,9 +282,6 @@ namespace Mivotor.Torrerix.Data
         /// <summary>Adds a 3D (spectral) field to the injection's raw data.</summary>
         public void AddSpectralField() { m_SpectralFields.Count++; }
 
-        /// <summary>The instrument that acquired the injection (its audit trail).</summary>
-        public string AcquiringInstrument { get { return m_AuditTrail.Instrument; } set { m_AuditTrail.Instrument = value; } }
-
         private T FindMethod<T>(StringValue name) where T : class, IDataItem
         {
             string methodName = name;
@@ -457,22 +449,6 @@ namespace Mivotor.Torrerix.Data
         public InstrumentMethod(string name) : base(name) { }
     }
 
-    public class SpectraLibrary : DataItem, ISpectraLibrary
-    {
-        public SpectraLibrary(string name) : base(name) { }
-    }
-
-    public class DataPresentationLayout : DataItem, IDataPresentationLayout
-    {
-        public DataPresentationLayout(string name) : base(name) { }
-        public XmlDocument XmlData { get; set; }
-
-        protected override void CopyStateTo(DataItem copy)
-        {
-            ((DataPresentationLayout)copy).XmlData = XmlData == null ? null : (XmlDocument)XmlData.Clone();
-        }
-    }
-
     /// <summary>A file kept with a sequence; SetData reads its content.</summary>
     public class AssociatedFile : DataItem
     {
@@ -481,8 +457,6 @@ namespace Mivotor.Torrerix.Data
             IsLink = isLink;
             Description = description;
         }
-
-        public AssociatedFile(string name) : this(name, false, string.Empty) { }
 
         public bool IsLink { get; private set; }
         public string Description { get; private set; }

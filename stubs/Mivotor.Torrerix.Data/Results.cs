@@ -82,7 +82,6 @@ namespace Mivotor.Torrerix.Data
     public interface IFieldCollection : IEnumerable<IField>
     {
         void Add(IField field);
-        int Count { get; }
     }
 
     public class FieldCollection : List<IField>, IFieldCollection { }
@@ -294,12 +293,6 @@ namespace Mivotor.Torrerix.Data
 namespace Mivotor.Torrerix.Data.Configuration
 {
     public enum DataSourceType { FileSystem, Database, Lp }
-}
-
-namespace Mivotor.Torrerix.Data.Common
-{
-    /// <summary>Marks the namespace, which the callers import and take no type from.</summary>
-    internal static class NamespaceMarker { }
 }
 
 namespace Mivotor.Torrerix.Data.Utilities

@@ -8,7 +8,6 @@ namespace Mivotor.Torrerix.Common.DataTypes
 {
     public interface IType : ICloneable
     {
-        string Name { get; }
     }
 
     public interface IDiscreteValue<T>
