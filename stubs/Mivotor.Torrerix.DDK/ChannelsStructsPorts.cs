@@ -52,7 +52,6 @@ namespace Mivotor.Torrerix.Symbols
     /// <summary>A ramp of a property: from the program time over Duration.</summary>
     public class SetRampEventArgs : EventArgs
     {
-        public IProperty Property { get; set; }
         public IRunContext RunContext { get; set; }
         public RetentionTime RetentionTime { get; set; }
         public RetentionTime Duration { get; set; }
@@ -91,10 +90,8 @@ namespace Mivotor.Torrerix.Symbols
     {
         public FlowHandlerPreflightData(int components)
         {
-            Components = components;
         }
 
-        public int Components { get; }
         public bool bCurveSetInThisTimestamp;
         public bool bCurveSetInThisPGM;
         public bool bAtLeastOneSolventSetAtThisTimeStep;
@@ -170,17 +167,13 @@ namespace Mivotor.Torrerix.Symbols
     {
         public RuntimeEventArgs(RetentionTime retentionTime)
         {
-            RetentionTime = retentionTime;
         }
-
-        public RetentionTime RetentionTime { get; }
     }
 
     public delegate void RuntimeEventHandler(RuntimeEventArgs args);
 
     public interface IProgramStep
     {
-        RetentionTime RetentionTime { get; }
     }
 
     public interface IPropertyAssignmentStep : IProgramStep
@@ -213,7 +206,6 @@ namespace Mivotor.Torrerix.DDK
 
     public interface IPort
     {
-        string Name { get; }
     }
 
     /// <summary>A driver that owns ports (e.g. remote inject inputs).</summary>

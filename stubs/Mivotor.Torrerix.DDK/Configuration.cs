@@ -12,10 +12,7 @@ namespace Mivotor.Torrerix.DDK
     {
         public CustomIconAttribute(string fileName)
         {
-            FileName = fileName;
         }
-
-        public string FileName { get; }
     }
 
     public enum InstrumentID

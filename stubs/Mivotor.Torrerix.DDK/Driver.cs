@@ -11,17 +11,12 @@ namespace Mivotor.Torrerix.DDK
     {
         public DriverIDAttribute(string id)
         {
-            ID = id;
         }
-
-        public string ID { get; }
     }
 
     public interface IDriver
     {
-        string Configuration { get; set; }
         void Init(IDDK ddk);
-        void Exit();
         void Connect();
         void Disconnect();
     }

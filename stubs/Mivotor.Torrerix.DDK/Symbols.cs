@@ -192,7 +192,6 @@ namespace Mivotor.Torrerix.Symbols
 
     public interface IParameter
     {
-        string Name { get; }
     }
 
     public interface IIntParameter : IParameter
@@ -204,7 +203,6 @@ namespace Mivotor.Torrerix.Symbols
     public interface IDoubleParameter : IParameter
     {
         bool Required { get; set; }
-        AuditLevel AuditLevel { get; set; }
     }
 
     public interface IParameterValue
@@ -253,7 +251,6 @@ namespace Mivotor.Torrerix.Symbols
     {
         IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type);
         IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type);
-        IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble type);
         IStringProperty CreateProperty(string name, string helpText, ITypeString type);
         IIntProperty CreateProperty(string name, string helpText, ITypeInt type);
         IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble type);

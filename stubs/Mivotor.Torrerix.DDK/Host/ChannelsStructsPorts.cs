@@ -65,11 +65,9 @@ namespace Mivotor.Torrerix.DDK.Host
         {
             m_Device = device;
             Name = name;
-            HelpText = helpText;
         }
 
         public string Name { get; }
-        public string HelpText { get; }
         public AuditLevel AuditLevel { get; set; }
         public IProperty DefaultGetProperty { get; set; }
         public IProperty DefaultSetProperty { get; set; }
@@ -130,7 +128,6 @@ namespace Mivotor.Torrerix.DDK.Host
         internal Channel(InstrumentController controller, string name, string helpText, DoubleType signalType)
             : base(controller, name, helpText, string.Empty)
         {
-            SignalType = signalType;
             TimeStepFactorProperty = CreateProperty("TimeStepFactor", "Time step factor", new IntType(1, 10000));
             TimeStepDivisorProperty = CreateProperty("TimeStepDivisor", "Time step divisor", new IntType(1, 10000));
             AverageProperty = CreateBooleanProperty("Average", "Average", "Off", "On");
@@ -147,7 +144,6 @@ namespace Mivotor.Torrerix.DDK.Host
             AcquisitionOffCommand.OnCommand += args => OnDataFinished?.Invoke(new DataFinishedEventArgs());
         }
 
-        public DoubleType SignalType { get; }
         public IIntProperty TimeStepDivisorProperty { get; }
         public IIntProperty TimeStepFactorProperty { get; }
         public IIntProperty AverageProperty { get; }

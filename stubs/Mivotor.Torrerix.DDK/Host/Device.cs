@@ -15,15 +15,10 @@ namespace Mivotor.Torrerix.DDK.Host
         {
             Controller = controller;
             Name = name;
-            HelpText = helpText;
-            Prefix = prefix;
         }
 
         internal InstrumentController Controller { get; }
         public string Name { get; }
-        public string HelpText { get; }
-        /// <summary>Prefix of the symbols the host's own engine adds (fraction collection).</summary>
-        public string Prefix { get; }
         public AuditLevel AuditLevel { get; set; }
         public IList<Symbol> Symbols { get { return m_Symbols; } }
 
@@ -39,24 +34,16 @@ namespace Mivotor.Torrerix.DDK.Host
         public event RuntimeEventHandler OnSync;
         public event BroadcastEventHandler OnPreflightBroadcast;
 
-        /// <summary>The device this one is shown under, if any.</summary>
-        public IDevice Owner { get; private set; }
         public int InstrumentMap { get { return 1; } }
         public bool ImmediateNotReady { get; set; }
 
         public void SetOwner(IDevice owner)
         {
-            Owner = owner;
         }
 
         public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt type)
         {
             return Add(new IntProperty(this, id.ToString(), string.Empty, (IntType)type));
-        }
-
-        public IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble type)
-        {
-            return Add(new DoubleProperty(this, id.ToString(), string.Empty, (DoubleType)type));
         }
 
         public IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble type)
@@ -96,11 +83,6 @@ namespace Mivotor.Torrerix.DDK.Host
         internal void RaiseSync(RuntimeEventArgs args)
         {
             OnSync?.Invoke(args);
-        }
-
-        internal void RaisePreflightBroadcast(BroadcastEventArgs args)
-        {
-            OnPreflightBroadcast?.Invoke(args);
         }
 
         public IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString type)
@@ -170,10 +152,8 @@ namespace Mivotor.Torrerix.DDK.Host
         internal FractionCollection(InstrumentController controller, string name, string prefix, int maximumNumberOfDetectionChannels)
             : base(controller, name, string.Empty, prefix)
         {
-            MaximumNumberOfDetectionChannels = maximumNumberOfDetectionChannels;
         }
 
-        public int MaximumNumberOfDetectionChannels { get; }
         public string TrayDescription { get; private set; }
         public int TotalNumberInstalled { get; private set; }
 

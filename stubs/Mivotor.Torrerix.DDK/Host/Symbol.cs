@@ -58,7 +58,6 @@ namespace Mivotor.Torrerix.DDK.Host
         /// <summary>Raises the ramp handlers (a ramp step of a program, or a user's ramp).</summary>
         public void RaiseRamp(SetRampEventArgs args, bool preflight)
         {
-            args.Property = this;
             (preflight ? OnPreflightSetRamp : OnSetRamp)?.Invoke(args);
         }
 
@@ -120,10 +119,8 @@ namespace Mivotor.Torrerix.DDK.Host
     {
         internal StringProperty(Device device, string name, string helpText, StringType type) : base(device, name, helpText)
         {
-            Type = type;
         }
 
-        public StringType Type { get; }
         public string Value { get; private set; }
         public override string ValueText { get { return Value ?? "(none)"; } }
 
@@ -157,7 +154,6 @@ namespace Mivotor.Torrerix.DDK.Host
         {
         }
 
-        public IList<Parameter> Parameters { get { return m_Parameters; } }
         public object CustomData { get; set; }
         IDevice ICommand.Device { get { return Device; } }
         public event CommandEventHandler OnCommand;
@@ -357,10 +353,7 @@ namespace Mivotor.Torrerix.DDK.Host
     {
         internal StringType(int length)
         {
-            Length = length;
         }
-
-        public int Length { get; }
     }
 
     public enum RunKind
