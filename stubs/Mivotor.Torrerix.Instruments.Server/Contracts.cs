@@ -183,8 +183,7 @@ namespace Mivotor.Torrerix.Instruments.Server
 
     public class PropertyValuesRequestParameters
     {
-        public PropertyValuesRequestParameters(bool converted) { Converted = converted; }
-        public bool Converted { get; private set; }
+        public PropertyValuesRequestParameters(bool converted) { }
     }
 
     public class SingleSignalRequest
@@ -244,7 +243,6 @@ namespace Mivotor.Torrerix.Instruments.Server
     /// <summary>Spectra of one 3D channel from FirstSpectrumIndex on; RawSpectra[i] was taken at RetentionTimes[i] over Wavelengths.</summary>
     public class SpectralFieldData
     {
-        public string ChannelName { get; set; }
         public int FirstSpectrumIndex { get; set; }
         public int TotalSpectraCount { get; set; }
         public List<double[]> RawSpectra { get; set; }
@@ -262,13 +260,7 @@ namespace Mivotor.Torrerix.Instruments.Server
         public List<SpectralFieldData> SpectralFieldData { get; set; }
     }
 
-    public class InstrumentServerFault
-    {
-        public string Message { get; set; }
-    }
+    public class InstrumentServerFault { }
 
-    public class ControlMissingFault
-    {
-        public string Message { get; set; }
-    }
+    public class ControlMissingFault { }
 }

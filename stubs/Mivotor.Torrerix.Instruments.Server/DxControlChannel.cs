@@ -35,7 +35,7 @@ namespace Mivotor.Torrerix.Instruments.Server
             if (instrument == null)
             {
                 throw new FaultException<InstrumentServerFault>(
-                    new InstrumentServerFault { Message = "Unknown instrument " + parameters.InstrumentName },
+                    new InstrumentServerFault(),
                     "Unknown instrument " + parameters.InstrumentName);
             }
 

@@ -31,7 +31,6 @@ namespace Mivotor.Torrerix.Instruments.Server
         private readonly List<OnlineAuditTrailMessage> m_AuditTrail = new List<OnlineAuditTrailMessage>();
         private readonly Dictionary<string, string> m_Properties = new Dictionary<string, string>();
         private QueueEntry m_Transient;
-        private MethodData m_StandbyMethod;
         private MethodData m_SmartStartupMethod;
         private QueueState m_QueueState = QueueState.Idle;
         private int m_ETag;
@@ -56,7 +55,6 @@ namespace Mivotor.Torrerix.Instruments.Server
         public InstrumentDefinition Definition { get; private set; }
         public InstrumentServer Server { get { return m_Server; } }
         public Client.Instrument Client { get; private set; }
-        public QueueCompletionOperation CompletionOperation { get; private set; }
 
         public int SubscriberCount
         {
@@ -195,7 +193,6 @@ namespace Mivotor.Torrerix.Instruments.Server
                 switch (method.Kind)
                 {
                     case InstrumentMethodKind.Standby:
-                        m_StandbyMethod = data;
                         break;
                     case InstrumentMethodKind.SmartXStartup:
                         m_SmartStartupMethod = data;
@@ -261,7 +258,6 @@ namespace Mivotor.Torrerix.Instruments.Server
             lock (m_Lock)
             {
                 CheckControl();
-                CompletionOperation = operation;
             }
         }
 
@@ -439,7 +435,7 @@ namespace Mivotor.Torrerix.Instruments.Server
         public SpectralFieldResult GetSpectralFieldData(NativeSpectraRequest request)
         {
             m_Server.CheckUp();
-            var data = new SpectralFieldData { ChannelName = request.ChannelName, FirstSpectrumIndex = request.StartIndex, RawSpectra = new List<double[]>(), RetentionTimes = new List<double>(), Wavelengths = s_Wavelengths, State = SignalState.NotPresent };
+            var data = new SpectralFieldData { FirstSpectrumIndex = request.StartIndex, RawSpectra = new List<double[]>(), RetentionTimes = new List<double>(), Wavelengths = s_Wavelengths, State = SignalState.NotPresent };
             lock (m_Lock)
             {
                 SignalBuffer buffer;
@@ -504,13 +500,13 @@ namespace Mivotor.Torrerix.Instruments.Server
             m_Server.CheckUp();
             if (m_ControlMissing)
             {
-                throw new FaultException<ControlMissingFault>(new ControlMissingFault { Message = "Another client controls " + Name + "." }, "Another client controls " + Name + ".");
+                throw new FaultException<ControlMissingFault>(new ControlMissingFault(), "Another client controls " + Name + ".");
             }
         }
 
         private static FaultException<InstrumentServerFault> Fault(string message)
         {
-            return new FaultException<InstrumentServerFault>(new InstrumentServerFault { Message = message }, message);
+            return new FaultException<InstrumentServerFault>(new InstrumentServerFault(), message);
         }
 
         /// <summary>Ready check of the transient sequence's pending injections.</summary>
@@ -838,7 +834,6 @@ namespace Mivotor.Torrerix.Instruments.Server
         public string MethodName { get; set; }
         public string Position { get; set; }
         public double Volume { get; set; }
-        public string Type { get; set; }
         public InjectionState State { get; set; }
         public string Uri { get; set; }
 
@@ -851,7 +846,6 @@ namespace Mivotor.Torrerix.Instruments.Server
                 MethodName = Serialized.Member(document, "InstrumentMethodName"),
                 Position = Serialized.Member(document, "Position"),
                 Volume = double.Parse(Serialized.Member(document, "Volume") ?? "0", CultureInfo.InvariantCulture),
-                Type = Serialized.Member(document, "InjectionType"),
             };
         }
     }
