@@ -214,6 +214,7 @@ namespace Talrelor.Acquity.Config
             {
                 colName = ColumnMin;
                 err = Resources.ERR_MinOutOfRange;
+                return false;
             }
 
             double max = details.Maximum * details.SignalFactor * InternalCmScalingFactor;
@@ -246,9 +247,8 @@ namespace Talrelor.Acquity.Config
             {
                 return;
             }
-            ChannelCfgDataBindingObject cfg = m_ChannelDataGrid.Rows[e.RowIndex].DataBoundItem as ChannelCfgDataBindingObject;
 
-            if (cfg != null && m_DevCfg != null && m_DevCfg.Channels != null)
+            if (m_DevCfg != null && m_DevCfg.Channels != null)
             {
                 try
                 {
@@ -535,6 +535,14 @@ namespace Talrelor.Acquity.Config
                     m_MainForm.SetFinishButtonStatus(!e.Cancel);
                 }
             }
+            else
+            {
+                m_ErrorProvider.SetError(tebo3dDisplayName, string.Empty);
+                if (m_MainForm != null)
+                {
+                    m_MainForm.SetFinishButtonStatus(true);
+                }
+            }
         }
 
         private void tebo3dMethodEnableElem_Validating(object sender, CancelEventArgs e)
@@ -546,6 +554,14 @@ namespace Talrelor.Acquity.Config
                 if (m_MainForm != null)
                 {
                     m_MainForm.SetFinishButtonStatus(!e.Cancel);
+                }
+            }
+            else
+            {
+                m_ErrorProvider.SetError(tebo3dMethodEnableElem, string.Empty);
+                if (m_MainForm != null)
+                {
+                    m_MainForm.SetFinishButtonStatus(true);
                 }
             }
         }
