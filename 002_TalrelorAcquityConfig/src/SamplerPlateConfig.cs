@@ -341,7 +341,7 @@ namespace Talrelor.Acquity.Config
         {
             // The row count equals the grid's row count only because the designer disables
             // AllowUserToAddRows, so there is no placeholder row.
-            if (m_NumberOfPlates == m_PlateBindingContainer.Count)
+            if (m_PlateBindingContainer == null || m_NumberOfPlates == m_PlateBindingContainer.Count)
             {
                 return;
             }
@@ -364,7 +364,7 @@ namespace Talrelor.Acquity.Config
                 // Each added row copies the plate and name of the current last row and takes the
                 // next position. For example, a last row at position 3 with 2 rows to add gives
                 // positions 4 and 5, both with that row's plate.
-                for (int i = 0; i < numToAdd; i++)
+                for (int i = 0; i < numToAdd && m_PlateBindingContainer.Count > 0; i++)
                 {
                     PlateBindingObject oldBinding = 
                                         m_PlateBindingContainer[m_PlateBindingContainer.Count - 1];
