@@ -392,15 +392,15 @@ namespace Brimerel.ASX280FC
             }
 
             var driverDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            // The name has the form "ASX280FCdd-MM-yyyy_HH_mm.dmp". ':' is the culture's time
+            // The name has the form "ASX280FCdd-MM-yyyy_HH_mm_<guid>.dmp". ':' is the culture's time
             // separator and is not allowed in Windows file names. '.' and '/' are replaced for the
-            // same reason. Two drivers created in the same minute get the same name, and
-            // FileMode.Create makes the later one overwrite the earlier.
+            // same reason. The GUID suffix gives each driver instance its own file, even when
+            // several are created in the same minute.
             var mDumpFileName = "ASX280FC" + DateTime.Now.ToString("dd-MM-yyyy") + "_" + DateTime.Now.ToString("HH:mm");
             mDumpFileName = mDumpFileName.Replace(":", "_");
             mDumpFileName = mDumpFileName.Replace(".", "_");
             mDumpFileName = mDumpFileName.Replace("/", "_");
-            mDumpFileName += ".dmp";
+            mDumpFileName += "_" + Guid.NewGuid().ToString("N") + ".dmp";
             // GetDirectoryName can return null. Logging then stays off, because m_debugFile
             // remains null.
             if (driverDirectory != null)
