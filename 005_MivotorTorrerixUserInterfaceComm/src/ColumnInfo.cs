@@ -357,8 +357,12 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 			set
 			{
 				// The setter copies each property into the existing GridFontInfo instead of
-				// replacing it, so CellFont must already be non-null; a column built with a null
-				// font (as the shorter constructors do) throws here, and a null value also throws.
+				// replacing it; a column built with a null font (as the shorter constructors do)
+				// first gets a new GridFontInfo, and a null value throws.
+				if ( m_CellFont == null )
+				{
+					m_CellFont = new GridFontInfo();
+				}
 				m_CellFont.Facename = value.Name;
 				m_CellFont.FontStyle = value.Style;
 				m_CellFont.Bold = value.Bold;
