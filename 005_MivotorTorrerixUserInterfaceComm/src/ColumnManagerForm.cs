@@ -842,6 +842,10 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                CustomVariableManagerHelper.StateChanged -= OnStateChanged;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
