@@ -656,7 +656,14 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
             if (m_CurrentIndex < m_Types.Count - 1)
             {
                 ++m_CurrentIndex;
-                InitializeType(m_Types[m_CurrentIndex]);
+                if (m_ColumnInfo.IsCustom)
+                {
+                    InitializeCustomVariablePage(m_ColumnInfo as ColumnInfo);
+                }
+                else
+                {
+                    InitializeType(m_Types[m_CurrentIndex]);
+                }
                 m_ButtonNext.Enabled = m_CurrentIndex < m_Types.Count - 1;
                 m_ButtonPrevious.Enabled = true;
             }
@@ -668,7 +675,14 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
             if (m_CurrentIndex > 0)
             {
                 --m_CurrentIndex;
-                InitializeType(m_Types[m_CurrentIndex]);
+                if (m_ColumnInfo.IsCustom)
+                {
+                    InitializeCustomVariablePage(m_ColumnInfo as ColumnInfo);
+                }
+                else
+                {
+                    InitializeType(m_Types[m_CurrentIndex]);
+                }
                 m_ButtonPrevious.Enabled = m_CurrentIndex > 0;
                 m_ButtonNext.Enabled = true;
             }
