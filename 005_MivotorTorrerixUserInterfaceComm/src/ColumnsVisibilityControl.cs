@@ -68,7 +68,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
                 }
 
                 // 4, select the appropriate item
-                var selectedColumn = columnsVisibility.FirstOrDefault(item => item.OriginalName == selectedColumnName);
+                var selectedColumn = columnsVisibility.FirstOrDefault(item => item.OriginalName == selectedColumnName && item.ColumnChangeState != ColumnChangeState.Removed);
                 if (selectedColumn != null)
                 {
                     var selectedItem = m_DragDropListViewColumns.Items.OfType<ListViewItem>().FirstOrDefault(item => item.Tag == selectedColumn);
@@ -288,7 +288,8 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
         {
             if (sourceListView.SelectedItems.Count > 0)
             {
-                foreach (ListViewItem item in sourceListView.SelectedItems)
+                var selectedItems = sourceListView.SelectedItems.Cast<ListViewItem>();
+                foreach (ListViewItem item in (direction == Direction.Down ? selectedItems.Reverse() : selectedItems))
                 {
                     // Items already at the top or bottom edge are left in place.
                     var canMove = (direction == Direction.Up) ? item.Index > 0 : item.Index < sourceListView.Items.Count - 1;
