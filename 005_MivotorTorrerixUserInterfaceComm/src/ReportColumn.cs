@@ -121,7 +121,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 			set {
 				lock( m_Lock )
 				{
-					if( !string.Equals( m_Format, value, StringComparison.OrdinalIgnoreCase ) )
+					if( !string.Equals( m_Format, value, StringComparison.Ordinal ) )
 						m_Format = value;
 				}
 			}
