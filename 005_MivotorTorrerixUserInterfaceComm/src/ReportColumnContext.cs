@@ -328,9 +328,9 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
                 case "chm_imported":
                     return new ReportValue(new ImportedChromatogramReportObject(GetChromatogram(), Query, customFormulaSource));
                 case "cf":
-                    // Injection is dereferenced without a null check here, so "cf" needs an
-                    // injection.
-                    return new ReportValue(new CustomFormulasReportObject(Injection.Sequence, Query, this, customFormulaSource));
+                    // The sequence is null when there is no injection, as in the description.
+                    ISequence cfSequence = Injection != null ? Injection.Sequence : null;
+                    return new ReportValue(new CustomFormulasReportObject(cfSequence, Query, this, customFormulaSource));
                 default:
                     //first, we check if we can pick up that variable from one of our predefined categories.
                     //the GlobalFunctions are not specific to a SequenceObject so we have to add them here..
