@@ -42,9 +42,9 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
 		}
 		public string ToString(string format)
 		{
-			// Only the most recent format is remembered; asking for a different format, ignoring
-			// case, replaces it and reformats.
-			if (!string.Equals(format, this.m_FormattedValue.Key, StringComparison.CurrentCultureIgnoreCase))
+			// Only the most recent format is remembered; asking for a different format
+			// replaces it and reformats.
+			if (!string.Equals(format, this.m_FormattedValue.Key, StringComparison.Ordinal))
 			{
 				this.m_FormattedValue = new KeyValuePair<string, string>(format, ReportColumn.FormatReportValue(this.ReportValue, format));
 			}
