@@ -114,6 +114,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ColumnManager
         {
             IEnumerable<string> channelNames = ParameterEditorControlUtilities.GetChannelNames(Context);
 
+            m_ChannelComboBox.Items.Clear();
             m_ChannelComboBox.Items.Add(Resources.SELECTED_CHANNEL);
 
             if (channelNames != null)
