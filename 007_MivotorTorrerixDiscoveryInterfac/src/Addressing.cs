@@ -908,8 +908,9 @@ namespace Mivotor.Torrerix.Discovery.Interfaces
             switch (bindingVersions)
             {
                 case DiscoveryBindingVersions.V2:
-                case DiscoveryBindingVersions.V3:
                     return "_Compressed";
+                case DiscoveryBindingVersions.V3:
+                    return "_CompressedV3";
                 default:
                     return string.Empty;
             }
