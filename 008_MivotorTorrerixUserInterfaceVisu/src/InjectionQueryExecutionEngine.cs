@@ -27,6 +27,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 		private readonly InjectionQueryResultCollection m_ResultCollection;
 
 		private readonly List<Task> m_RunningTasks = new List<Task>();
+		private readonly List<AggregateException> m_TaskExceptions = new List<AggregateException>();
 
 		private CancellationTokenSource m_CancellationTokenSource;
 		private bool m_Disposed = false;
@@ -69,7 +70,10 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 			// Tasks of an earlier run are dropped here, so their continuations no longer find
 			// themselves in the list and do not report completion.
 			lock (m_RunningTasks)
+			{
 				m_RunningTasks.Clear();
+				m_TaskExceptions.Clear();
+			}
 
 			// With no data vault URIs no task starts, and the owner's CompleteQueryExecution is
 			// never called.
@@ -105,7 +109,15 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 				lock (m_RunningTasks)
 				{
 					if (m_RunningTasks.Any())
-						Task.WaitAll(m_RunningTasks.ToArray(), s_CancellationTimeout);
+					{
+						try
+						{
+							Task.WaitAll(m_RunningTasks.ToArray(), s_CancellationTimeout);
+						}
+						catch (AggregateException)
+						{
+						}
+					}
 				}
 			}
 		}
@@ -245,16 +257,22 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 				{
 					m_RunningTasks.Remove(task);
 
-					// Only the task that empties the list reports completion, passing its own
-					// exception.
+					if (task.Exception != null)
+						m_TaskExceptions.Add(task.Exception);
+
+					// Only the task that empties the list reports completion, passing the
+					// exceptions of all tasks of the run.
 					isLast = m_RunningTasks.Count == 0;
+
+					if (isLast && m_TaskExceptions.Any())
+						exception = new AggregateException(m_TaskExceptions.SelectMany(e => e.InnerExceptions));
 				}
 			}
 
 			if (isLast)
 			{
 				m_Owner.SafeInvoke(ResultCollection.ResetBindings);
-				m_Owner.CompleteQueryExecution(task.Exception);
+				m_Owner.CompleteQueryExecution(exception);
 			}
 		}
 
