@@ -32,8 +32,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 		public InjectionQueryResultItem FindItem(System.Uri injectionUri)
 		{
 			int index = FindIndex(injectionUri);
-			// The map is only written by insert and set, so a stored index can lie past the end of
-			// the list; the bounds check turns that into null.
+			// A stored index that lies past the end of the list is turned into null by the bounds
+			// check.
 			if (index < 0 || index >= Count)
 				return null;
 
@@ -42,7 +42,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 
 		/// <summary>
 		/// This overload AddRange suspends the OnListChanged events and raises a single
-		/// ListChangedType.ItemAdded for the last item when complete. The result will be more
+		/// ListChangedType.Reset when complete. The result will be more
 		/// efficient than multiple Add calls.
 		/// </summary>
 		/// <param name="resultItems"></param>
@@ -59,8 +59,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 			finally
 			{
 				RaiseListChangedEvents = true;
-				// A single ItemAdded carries the last index; with an empty input Count - 1 is -1.
-				OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count - 1));
+				// A single Reset tells bound views to reread the whole list.
+				OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 			}
 		}
 
@@ -73,9 +73,24 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 		protected override void InsertItem(int index, InjectionQueryResultItem item)
 		{
 			base.InsertItem(index, item);
-			// The map keeps the index at insert time only; inserting before existing items does
-			// not shift their stored indexes.
-			m_ItemMap[item.Url] = index;
+			// Inserting before existing items shifts their indexes, so the map is rebuilt then.
+			if (index < Count - 1)
+				RebuildItemMap();
+			else
+				m_ItemMap[item.Url] = index;
+		}
+
+		protected override void RemoveItem(int index)
+		{
+			base.RemoveItem(index);
+			RebuildItemMap();
+		}
+
+		private void RebuildItemMap()
+		{
+			m_ItemMap.Clear();
+			for (int i = 0; i < Count; i++)
+				m_ItemMap[this.Items[i].Url] = i;
 		}
 
 		protected override void SetItem(int index, InjectionQueryResultItem item)

@@ -1132,7 +1132,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 						}
 					}
 				}
-				else if (e.ListChangedType == ListChangedType.ItemAdded)
+				else if (e.ListChangedType == ListChangedType.ItemAdded || e.ListChangedType == ListChangedType.Reset)
 				{
 					m_GridQueryResults.Table.TableDirty = true;
 					m_GridQueryResults.Update();
