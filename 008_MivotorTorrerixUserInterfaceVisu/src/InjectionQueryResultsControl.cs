@@ -585,6 +585,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 
 		private void OnSaveAs(object sender, EventArgs e)
 		{
+			if (m_SaveAsSequenceBackgroundWorker.IsBusy)
+				return;
+
 			if (!ContainedObjectsHelper.HasUserPrivilege("CreateSequenceFromInjectionQueryResults"))
 				return;
 
