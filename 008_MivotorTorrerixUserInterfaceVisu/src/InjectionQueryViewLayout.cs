@@ -361,7 +361,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 				// Update the Row height of the Table to the layout.
 				gridCtrl.Table.DefaultRecordRowHeight = TableRowHeight;
 			}
-			else if (gridCtrl.Table.DefaultRecordRowHeight < s_DefaultRecordRowHeight)
+			else if (TableRowHeight <= 0 && gridCtrl.Table.DefaultRecordRowHeight < s_DefaultRecordRowHeight)
 			{
 				//set default value
 				gridCtrl.Table.DefaultRecordRowHeight = s_DefaultRecordRowHeight;
