@@ -55,7 +55,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.Views
             }
 
             // Any MayExecute result other than Execute drops the click without feedback.
-            if( command != null && m_Previewer.MayExecute( command ) == MayExecuteResult.Execute ) {
+            if( command != null && m_Previewer != null && m_Previewer.MayExecute( command ) == MayExecuteResult.Execute ) {
                 m_Previewer.Execute( command );
             }
         }
@@ -63,7 +63,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.Views
         private void OnPrintButtonClick( object sender, EventArgs e )
         {
             // Without an installed printer the dialog is never opened.
-            if( !CheckPrinter() )
+            if( m_Previewer == null || !CheckPrinter() )
                 return;
 
             // Clone printer settings.
@@ -225,6 +225,8 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.Views
 
         private void ChangeZoom( double newFactor )
         {
+            if( m_Previewer == null )
+                return;
             // The current factor is read before the command runs so that the command carries both
             // its new value and its old value.
             double oldFactor = m_Previewer.QueryStatusDouble( "ZoomFactor" );
