@@ -123,9 +123,9 @@ namespace Mivotor.Common.ReportFormula.Categories
 
 		private String GetEnumDescription(Enum value)
 		{
-			// An entry may exist with a null attribute, which makes DisplayName throw here rather
-			// than fall back.
-			if (this.m_EnumAttributes.ContainsKey(value))
+			// An entry may exist with a null attribute, in which case this falls back to the
+			// helper description.
+			if (this.m_EnumAttributes.ContainsKey(value) && this.m_EnumAttributes[value] != null)
 			{
 				return this.m_EnumAttributes[value].DisplayName;
 			}
@@ -142,7 +142,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			{
 				// Display names match with case-sensitive current-culture rules, unlike formula
 				// strings below.
-				if (entry.Value.DisplayName.Equals(description, StringComparison.CurrentCulture))
+				if (entry.Value != null && entry.Value.DisplayName.Equals(description, StringComparison.CurrentCulture))
 				{
 					return entry.Key;
 				}
@@ -160,7 +160,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			foreach (KeyValuePair<Enum, ChoiceAttribute> entry in this.m_EnumAttributes)
 			{
 				// Matching ignores case, so "abc" and "ABC" select the same value.
-				if (entry.Value.FormulaString.Equals(formula, StringComparison.CurrentCultureIgnoreCase))
+				if (entry.Value != null && entry.Value.FormulaString.Equals(formula, StringComparison.CurrentCultureIgnoreCase))
 				{
 					return entry.Key;
 				}
