@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Mivotor.Common.ReportFormula.Properties;
@@ -57,7 +58,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 		 * ParameterContainer.
 		 * */
 
-		private static string ToFormulaString(PropertyInfo info, object value)
+		private static string ToFormulaString(PropertyInfo info, object value, IParserLocalization localization)
 		{
 			var type = info.PropertyType;
 			var formulaString = string.Empty;
@@ -69,7 +70,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 				}
 				else
 				{
-					formulaString = value.ToString();
+					formulaString = System.Convert.ToString(value, localization.NumberFormat);
 				}
 			}
 
@@ -135,7 +136,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 
 				if (pSelected != null)
 				{
-					var final = ToFormulaString(pSelected, value);
+					var final = ToFormulaString(pSelected, value, localization);
 					arguments.Add(final);
 					// Trailing arguments equal to a hidden default are cut. For example,
 					// "a","0","0" with both zeros hidden defaults emits only "a".
@@ -159,7 +160,8 @@ namespace Mivotor.Common.ReportFormula.Categories
 
 		private static object Convert(
 			PropertyInfo info,
-			string argument)
+			string argument,
+			IParserLocalization localization)
 		{
 			double d;
 
@@ -167,7 +169,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			// the group.
 			if ((info.PropertyType == typeof(double) ||
 				info.PropertyType == typeof(double?)) &&
-				double.TryParse(argument, out d))
+				double.TryParse(argument, NumberStyles.Float | NumberStyles.AllowThousands, localization.NumberFormat, out d))
 			{
 				return d;
 			}
@@ -175,7 +177,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			if (info.PropertyType == typeof(int))
 			{
 				int i;
-				if (int.TryParse(argument, out i))
+				if (int.TryParse(argument, NumberStyles.Integer, localization.NumberFormat, out i))
 				{
 					return i;
 				}
@@ -218,7 +220,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			IEnumerable<PropertyInfo> lastSeen = null;
 			foreach (var candidates in this.GetCandidateSets())
 			{
-				var candidate = this.SelectCandidate(args, current, candidates);
+				var candidate = this.SelectCandidate(args, current, candidates, localization);
 
 				if (candidate != null)
 				{
@@ -283,7 +285,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 			}
 		}
 
-		private Candidate SelectCandidate(string[] args, int currentArg, IEnumerable<PropertyInfo> candidates)
+		private Candidate SelectCandidate(string[] args, int currentArg, IEnumerable<PropertyInfo> candidates, IParserLocalization localization)
 		{
 			PropertyInfo selected = null;
 			object selectedValue = null;
@@ -305,7 +307,7 @@ namespace Mivotor.Common.ReportFormula.Categories
 					}
 					else if (currentArg < args.Length)
 					{
-						selectedValue = Convert(p, args[currentArg]);
+						selectedValue = Convert(p, args[currentArg], localization);
 						if (selectedValue != null)
 						{
 							// The first alternative that converts wins. If none converts, the last
