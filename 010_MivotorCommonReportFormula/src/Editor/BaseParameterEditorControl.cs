@@ -49,6 +49,9 @@ namespace Mivotor.Common.ReportFormula.Editor
 
           m_EditedParameters = value;
 
+          if ( value == null )
+            return;
+
           // Taken from the new container before FillControls and GetValues run, so the parameters
           // count as representable only if writing them to the controls and reading them back
           // leaves the argument string unchanged.
