@@ -358,7 +358,7 @@ namespace Mivotor.Torrerix.DDK.IC.Common
                 {
                     // The value is an OLE automation day count; values out of its range throw, and
                     // the not-applicable text is kept.
-                    DateTime dateTime = DateTime.FromOADate(date);
+                    DateTime dateTime = DateTime.SpecifyKind(DateTime.FromOADate(date), DateTimeKind.Local);
                     dateToDisplay = dateTime.ToLocalTime().ToString(format, DateTimeFormatInfo.CurrentInfo);
                 }
                 catch (ArgumentException)
