@@ -146,36 +146,42 @@ namespace Mivotor.Torrerix.DDK.IC.Common
       {
         // Lock so several processes cannot write at the same time
         mutex.WaitOne();
-
-        var masterList = Load();
-        // Entries are keyed by USB address: any older entry at the same address is replaced,
-        // whichever driver wrote it.
-        masterList.RemoveAll(item => item.UsbAddress == deviceInfo.UsbAddress);
-        masterList.Add(deviceInfo);
-
-        // Add driver process information
-        // Cache driver process info for the device
-        // This maps device with driver
         try
         {
-          // deviceInfo is already in the list by reference, so setting process fields here still
-          // reaches the saved file.
-          using (var process = Process.GetCurrentProcess())
+          var masterList = Load();
+          // Entries are keyed by USB address: any older entry at the same address is replaced,
+          // whichever driver wrote it.
+          masterList.RemoveAll(item => item.UsbAddress == deviceInfo.UsbAddress);
+          masterList.Add(deviceInfo);
+
+          // Add driver process information
+          // Cache driver process info for the device
+          // This maps device with driver
+          try
           {
-            deviceInfo.DriverProcessId = process.Id;
-            // Id and start time are stored together because process ids get reused;
-            // DriverIsRunning needs both to match.
-            deviceInfo.DriverStartTime = process.StartTime.ToUniversalTime();
+            // deviceInfo is already in the list by reference, so setting process fields here still
+            // reaches the saved file.
+            using (var process = Process.GetCurrentProcess())
+            {
+              deviceInfo.DriverProcessId = process.Id;
+              // Id and start time are stored together because process ids get reused;
+              // DriverIsRunning needs both to match.
+              deviceInfo.DriverStartTime = process.StartTime.ToUniversalTime();
+            }
           }
+          catch
+          {
+            // This should never happen
+            // Nothing can be done
+          }
+          // Save failures are only traced, so the list is best effort and callers are not told when
+          // it was not written.
+          Save(masterList);
         }
-        catch
+        finally
         {
-          // This should never happen
-          // Nothing can be done
+          mutex.ReleaseMutex();
         }
-        // Save failures are only traced, so the list is best effort and callers are not told when
-        // it was not written.
-        Save(masterList);
       }
     }
 
@@ -195,12 +201,18 @@ namespace Mivotor.Torrerix.DDK.IC.Common
       {
         // Lock so several processes cannot write at the same time
         mutex.WaitOne();
-
-        var masterList = Load();
-        // Removal matches on USB address only, so it also removes an entry written by another
-        // process for that address.
-        masterList.RemoveAll(item => item.UsbAddress == deviceInfo.UsbAddress);
-        Save(masterList);
+        try
+        {
+          var masterList = Load();
+          // Removal matches on USB address only, so it also removes an entry written by another
+          // process for that address.
+          masterList.RemoveAll(item => item.UsbAddress == deviceInfo.UsbAddress);
+          Save(masterList);
+        }
+        finally
+        {
+          mutex.ReleaseMutex();
+        }
       }
     }
 
@@ -352,17 +364,23 @@ namespace Mivotor.Torrerix.DDK.IC.Common
       using (var mutex = new Mutex(false, s_MutexName))
       {
         mutex.WaitOne();
+        try
+        {
+          var masterList = Load();
+          // Entries are filtered by exact, case-sensitive VidPid comparison.
+          masterList.RemoveAll(item => item.VidPid != vidPid);
 
-        var masterList = Load();
-        // Entries are filtered by exact, case-sensitive VidPid comparison.
-        masterList.RemoveAll(item => item.VidPid != vidPid);
-
-        // Entries whose process ended or whose id now belongs to a newer process are dropped from
-        // the result but stay in the file.
-        return (from item in masterList
-                where DriverIsRunning(item)
-                select item)
-                .ToList();
+          // Entries whose process ended or whose id now belongs to a newer process are dropped from
+          // the result but stay in the file.
+          return (from item in masterList
+                  where DriverIsRunning(item)
+                  select item)
+                  .ToList();
+        }
+        finally
+        {
+          mutex.ReleaseMutex();
+        }
       }
     }
 
