@@ -171,9 +171,9 @@ namespace Mivotor.Torrerix.DDK.IC.Common
             IntPtr buffer = Marshal.AllocHGlobal(size);
             try
             {
-                // Passing true frees any unmanaged data the buffer holds before copying. That data
-                // is uninitialized here, because AllocHGlobal does not zero the memory.
-                Marshal.StructureToPtr(structure, buffer, true);
+                // Passing false skips freeing old data in the buffer. That data is uninitialized
+                // here, because AllocHGlobal does not zero the memory.
+                Marshal.StructureToPtr(structure, buffer, false);
                 Marshal.Copy(buffer, bytes, 0, size);
             }
             finally
