@@ -357,6 +357,12 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             if (commands == null)
                 throw new ArgumentNullException("commands");
 
+            // As in OnCommand, a write while no communication is open is dropped.
+            if (Communication == null)
+            {
+                return;
+            }
+
             // A bulk write is also refused during a lock. Unlike a single write, it sets no lock
             // of its own.
             if (Communication != null && Communication.CommunicationLock != null)
@@ -373,8 +379,11 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
         protected virtual void OnCommand(CommandEventArgs arguments)
         {
-            // Unlike OnSetProperty, this reads Communication without a null check, so a command
-            // arriving before communication exists throws.
+            // As in OnSetProperty, a command arriving while no communication is open is dropped.
+            if (Communication == null)
+            {
+                return;
+            }
             if (Communication.CommunicationLock != null)
             {
                 Device.AuditMessage(AuditLevel.Error, Common.Properties.Resources.CalibrationInProgressCommandIngored);
