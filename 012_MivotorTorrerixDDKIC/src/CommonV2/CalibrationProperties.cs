@@ -111,7 +111,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                     var data = new FirmwareCalibrationData
                     {
                         Values = this.ValueProperty.Select(item => (float)(item.Value.GetValueOrDefault())).ToList(),
-                        Date = DateTimeHelper.GetFirmwareDateTimeOffsetMinutesAcceptDefaultDate(this.DateProperty.Value)
+                        Date = DateTimeHelper.GetFirmwareDateTimeOffsetMinutesAcceptDefaultDate(argument.NewValue)
                     };
                     return data;
                 }
