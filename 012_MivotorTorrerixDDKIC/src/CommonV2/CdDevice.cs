@@ -103,8 +103,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
         private void CreateCdSymbols()
         {
-            // Cell control is created only when the command table supports it. ProcessData reads
-            // this property without a null check.
+            // Cell control is created only when the command table supports it. ProcessData treats
+            // the cell as on when this property is missing.
             if (CommandsData.ContainsKey(CdCommandType.CellControl))
             {
                 CellControlProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl,
@@ -248,7 +248,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             // The cell counts as off only when the property has a value equal to the off option.
             // An unset value also gives zeros, because HasValue is false.
-            var cellOn = CellControlProperty.Value.HasValue && CellControlProperty.Value != s_CellOff;
+            var cellOn = CellControlProperty == null || (CellControlProperty.Value.HasValue && CellControlProperty.Value != s_CellOff);
             for (var i = 0; i < m_DataBuffer.Length; i++)
             {
                 long currentValue;
@@ -309,7 +309,8 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         /// </summary>
         protected override void DoTasksBeforeAcquisition(CommandEventArgs args)
         {
-            DriverHelper.AddCommand(Communication, CommandsData[CdCommandType.FlushBuffer].Setter(), FlushBufferCallback, CallbackTime.AfterSent);
+            if (CommandsData.ContainsKey(CdCommandType.FlushBuffer))
+                DriverHelper.AddCommand(Communication, CommandsData[CdCommandType.FlushBuffer].Setter(), FlushBufferCallback, CallbackTime.AfterSent);
             base.DoTasksBeforeAcquisition(args);
         }
 
@@ -320,7 +321,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         protected override IEnumerable<IFirmwareCommand> CreateStatusCommands()
         {
             var commands = new List<IFirmwareCommand>();
-            commands.Add(new FirmwareCommand(CommunicationHelper.UploadDataCommands[ConfigNode.CD], UploadDataCallback));
+            commands.Add(new FirmwareCommand(UploadDataCommand, UploadDataCallback));
             AddStatusCommand(commands, CellControlProperty);
             AddStatusCommand(commands, TempCompensationProperty);
             commands.AddRange(base.CreateStatusCommands());
