@@ -251,7 +251,7 @@ public class Communication : ICommunication, IDisposable
 						{
 							if (callback != null) callback(buffer);
 							callbackEvent.Set();
-						}, CallbackTime.AfterReceived));
+						}, CallbackTime.AfterReceived), !disconnectCommand);
 				}
 				else
 				{
@@ -408,6 +408,7 @@ public class Communication : ICommunication, IDisposable
 			// m_Thread is nulled when stopped, so each Open creates a new thread; a Thread object
 			// cannot be started twice.
 			if (m_Thread == null) CreateThread();
+			m_ThreadStopEvent.Reset();
 			m_Thread.Start();
             IsCommunicationClosed = false;
 		}
@@ -896,10 +897,9 @@ public class Communication : ICommunication, IDisposable
                                                                    Error.InvalidPacketDelimiter,
                                                                    totalBytes/16, totalBytes%16,
                                                                    BitConverter.ToString(allPackets).Substring(0, Math.Min(s_MaxBytesLogged, allPackets.Length))));
-                                // This returns true with readPacket still null, so callers see
-                                // success but get nothing to process. The read-error counter is
-                                // not reset in this case.
-                                return true;
+                                // This returns false with readPacket still null, so callers see
+                                // a failed read. The read-error counter is not reset in this case.
+                                return false;
                             }
                         }
                         /* readBytes == 0 can happen if read data from USB only partly complete
