@@ -507,12 +507,20 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
 
         public override int GetHashCode()
         {
-            // The hash mixes in the name, the callback and the array reference, while Equals
-            // ignores the callback and compares the arrays by content. Equal commands with
-            // distinct data arrays or callbacks can therefore hash differently, which matters when
-            // a command is used as a dictionary or set key.
-            return FirmwareCommandInfo.CommandId.GetHashCode() ^ FirmwareCommandInfo.CommandName.GetHashCode()
-                ^ (DeviceCallback == null ? 0 : DeviceCallback.GetHashCode()) ^ (CommandData == null ? 0 : CommandData.GetHashCode());
+            // The hash uses only the command id and the data bytes by content, matching Equals,
+            // which ignores the name and the callback and compares the arrays by content.
+            unchecked
+            {
+                int hash = FirmwareCommandInfo.CommandId.GetHashCode();
+                if (CommandData != null)
+                {
+                    foreach (var b in CommandData)
+                    {
+                        hash = (hash * 31) + b;
+                    }
+                }
+                return hash;
+            }
         }
     }
 
