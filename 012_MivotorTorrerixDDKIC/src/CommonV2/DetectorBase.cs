@@ -722,6 +722,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 				// Setting polarity to 1 also queues an autozero when that command exists. Value 1
 				// is the same value CheckToInvertValue treats as inverted.
 				if (dataPolarity == 1 &&
+					AutozeroCommand != null &&
 					SymbolsData.ContainsKey(AutozeroCommand))
 				{
 					DriverHelper.AddCommand(Communication, SymbolsData[AutozeroCommand].Setter());
