@@ -807,9 +807,11 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                     disconnectAction();
                 }
 
-                // The result is not checked; if creation fails, communication is null and the
-                // calls below throw.
-                TryCreateRealCommunication(communicationContext, usbAddress, modelNo, ref communication);
+                // If creation fails, communication is null and the download is aborted.
+                if (!TryCreateRealCommunication(communicationContext, usbAddress, modelNo, ref communication))
+                {
+                    return result;
+                }
 
                 // The stream is handed back to the caller through the ref parameter so
                 // DownloadFirmware can keep reading from it and EndDownloadFirmware can close it.
