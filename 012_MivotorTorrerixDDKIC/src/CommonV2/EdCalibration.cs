@@ -71,12 +71,12 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
     {
       // True only while the last polled result equals 2. Before the first poll the property holds
       // 0 (Pass), so both failure flags read false.
-      get { return pHCalibrationResultProperty.Value == (int)pHCalibrationResult.SlopeFailed; }
+      get { return pHCalibrationResultProperty != null && pHCalibrationResultProperty.Value == (int)pHCalibrationResult.SlopeFailed; }
     }
 
     public bool pHOffsetFailed
     {
-      get { return pHCalibrationResultProperty.Value == (int)pHCalibrationResult.OffsetFailed; }
+      get { return pHCalibrationResultProperty != null && pHCalibrationResultProperty.Value == (int)pHCalibrationResult.OffsetFailed; }
     }
 
     private IIntProperty pHCalibrationResultProperty { get; set; }
