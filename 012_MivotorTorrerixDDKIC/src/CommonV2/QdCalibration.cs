@@ -551,7 +551,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 				CommunicationHelper.DefaultSetResponse(data, ref m_TempData);
 
 				List<byte[]> result = new List<byte[]>();
-				GetOffsetSimulationData(result, CommandsData, CalibrationId.DAC, m_TempData.Value,
+				GetOffsetSimulationData(result, CommandsData, CalibrationId.VoltageDAC, m_TempData.Value,
 					m_CurrentDacVoltageOffset, m_PreviousDacVoltageOffset, m_FactoryDacVoltageOffset);
 
 				return CommunicationHelper.PacketListToBytesArray(result);
