@@ -165,7 +165,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
       var rawBytesLoc = 0;
 
       // loop through all status commands and emulate sends
-      foreach (var command in m_StatusCommands)
+      foreach (var command in StatusCommands)
       {
         // skip upload data
         if (command.FirmwareCommandInfo.CommandType == CommandType.UploadData)
