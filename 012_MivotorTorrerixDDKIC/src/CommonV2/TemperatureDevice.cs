@@ -298,6 +298,9 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
                 HeatsinkTemperatureProperty = Device.CreateProperty(TemperatureSymbolData.HeatsinkTemperature, HelpId.HeatsinkTemperature, controlValueType);
                 HeatsinkTemperatureProperty.AuditLevel = AuditLevel.Device_Set | AuditLevel.Device_Set_Run | AuditLevel.SystemClear | AuditLevel.SystemWarmup;
                 HeatsinkTemperatureProperty.Update(0);
+
+                commandData = Parameters.CommandsData[TemperatureOption.HeatsinkTemperature];
+                SymbolsData[HeatsinkTemperatureProperty] = commandData;
             }
 
             if (Parameters.CommandsData.ContainsKey(TemperatureOption.BlowerLowSpeedLimit))
