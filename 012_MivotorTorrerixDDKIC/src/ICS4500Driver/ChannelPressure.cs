@@ -161,9 +161,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             m_AcquisitionTimer.Elapsed += OnAcquireData;
             m_AcquisitionTimer.AutoReset = true;
 
-            // The emulator answers the pressure upper limit getter with the instantaneous
+            // The emulator answers the instantaneous pressure getter with the instantaneous
             // pressure.
-            EmulatorHelper.Add(Commands.s_Dictionary[CommandId.PressureUpperLimit].Getter(), m_ChannelPressureEmulator.GetInstaneousPressure);
+            EmulatorHelper.Add(Commands.s_Dictionary[CommandId.PressureInstantaneous].Getter(), m_ChannelPressureEmulator.GetInstaneousPressure);
         }
         #endregion
 
