@@ -49,6 +49,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // replies.
             m_Emulator.CommandsData = commandsData;
 
+            CreateSlopeCommand();
+
             // Each Create call below adds a property only when the command table holds the id for
             // its current-history entry. A device whose table lacks an id simply gets no property
             // for it, and no error is raised.
