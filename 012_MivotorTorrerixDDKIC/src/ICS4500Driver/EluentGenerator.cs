@@ -332,7 +332,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                     break;
                 case Cartridge.pHModifier:
                 case Cartridge.pHModifier_500:
-                    percentage = ionCount / s_InitialCO3IonCount;
+                    percentage = ionCount / s_InitialCO3IonCount * 100;
                     break;
                 case Cartridge.CapillaryKOH:
                     percentage = ionCount / s_InitialCAPKOHIonCount * 100;
