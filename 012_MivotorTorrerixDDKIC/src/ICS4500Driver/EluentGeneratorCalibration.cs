@@ -33,8 +33,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         private readonly EluentGeneratorCalibrationEmulator m_Emulator = new EluentGeneratorCalibrationEmulator();
         /// <summary>
         /// Creates the DAC offset, DAC slope, ADC slope, fine DAC, coarse DAC and offset
-        /// calibration mode properties. Each is created only when the supplied command data holds
-        /// its id, so an instrument without a command leaves that property null.
+        /// calibration mode properties and the slope command. Each is created only when the
+        /// supplied command data holds its id, so an instrument without a command leaves it null.
         /// </summary>
         public EluentGeneratorCalibration(IDDK ddk,
             ICommunicationProvider communicationProvider, IDevice owner,
@@ -47,6 +47,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             CreateDacOffsetProperties();
             CreateDacSlopeProperties();
             CreateAdcSlopeProperties();
+            CreateSlopeCommand();
             CreateFineDacProperty();
             CreateCoarseDacProperty();
             CreateOffsetCalibrationModeProperty();
