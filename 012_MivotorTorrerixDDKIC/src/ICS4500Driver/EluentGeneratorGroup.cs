@@ -253,7 +253,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         {
             get
             {
-                // False when no EPM has ever been paired in combined mode.
+                // False when no EPM is paired in combined mode.
                 return (null != EpmEgc) && (EpmEgc.SetMode == CommonConstants.On);
             }
         }
@@ -299,14 +299,18 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             {
                 this.EluentGenerators[K2CO3Index].EgOperation = EgOperation.Combined_K2CO3;
                 this.EluentGenerators[epmIndex].EgOperation = EgOperation.Combined_Epm;
-                // EpmEgc and K2CO3Egc are only assigned here and never cleared, so after the pair
-                // is broken they still refer to the last combined generators.
+                // EpmEgc and K2CO3Egc are assigned here and cleared below once the pair is broken.
                 this.EpmEgc = this.EluentGenerators[epmIndex];
                 this.K2CO3Egc = this.EluentGenerators[K2CO3Index];
                 // Both generators refresh their shared EPM/K2CO3 data only after their roles and
                 // the group references are set.
                 this.EpmEgc.UpdateEpmK2CO3Data();
                 this.K2CO3Egc.UpdateEpmK2CO3Data();
+            }
+            else
+            {
+                this.EpmEgc = null;
+                this.K2CO3Egc = null;
             }
         }
 
