@@ -902,93 +902,99 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // the whole pass rather than waiting, so ticks never queue up behind a slow one.
             if (Monitor.TryEnter(ConnectableTimerSymbolGroup.TimeElapsedLock))
             {
-                if (this.IsDeviceConnected)
+                try
                 {
-                    // Edge detection: acquisition-off commands are sent once, on the transition
-                    // from running to not running, by comparing against the value stored at the
-                    // end of the previous tick.
-                    bool acqOn = AcquisitionRunning();
-                    if (this.m_PreviousAcquisitionRunning != acqOn)
+                    if (this.IsDeviceConnected)
                     {
-                        DriverV2Helper.DebugLog(this.Device, "OnTimeElapsed preAcq = {0}, curAcq = {1}", this.m_PreviousAcquisitionRunning, acqOn);
-                        // When acquisition stops, memory access is disabled again and the plot is
-                        // reset. SendResetPlot is then re-armed so that the next acquisition start
-                        // sends the On commands once more.
-                        if (!acqOn)
+                        // Edge detection: acquisition-off commands are sent once, on the transition
+                        // from running to not running, by comparing against the value stored at the
+                        // end of the previous tick.
+                        bool acqOn = AcquisitionRunning();
+                        if (this.m_PreviousAcquisitionRunning != acqOn)
                         {
-                            // Disable memory access after any run or Audit Trail query.
+                            DriverV2Helper.DebugLog(this.Device, "OnTimeElapsed preAcq = {0}, curAcq = {1}", this.m_PreviousAcquisitionRunning, acqOn);
+                            // When acquisition stops, memory access is disabled again and the plot is
+                            // reset. SendResetPlot is then re-armed so that the next acquisition start
+                            // sends the On commands once more.
+                            if (!acqOn)
+                            {
+                                // Disable memory access after any run or Audit Trail query.
 
-                            SendAcquisitionCommands(CommonConstants.OffOnState.Off);
-                            SendResetPlot = true;
+                                SendAcquisitionCommands(CommonConstants.OffOnState.Off);
+                                SendResetPlot = true;
+                            }
                         }
+
+                        // This is stored after the comparison so the next tick sees this tick's state
+                        // as the previous one.
+                        this.m_PreviousAcquisitionRunning = acqOn;
+
+                        // Figure out if any consumables have been removed or installed
+                        bool consumablesChanged = false;
+                        // The loop index is cast to InstalledHardware, so the hardware option
+                        // collection must hold one entry per enum value, in enum order, starting at
+                        // zero.
+                        for (int option = 0; option < this.m_Driver.m_HardwareOptions.Count; option++)
+                        {
+                            var hardwareOption = this.m_Driver.m_HardwareOptions[(InstalledHardware)option];
+                            // The change is reported only when a handler is attached, and UpdateOption
+                            // runs only in that case. With no subscriber, OptionChanged stays set and
+                            // the same change is seen again on every tick.
+                            if (hardwareOption.OptionChanged && this.m_OptionChangedEventHandler != null)
+                            {
+                                DriverV2Helper.DebugLog(Device, "GGG1 OnTimeElapsed option = {0}, newOption = {1}", hardwareOption.ToString(), hardwareOption.Installed);
+                                this.m_OptionChangedEventHandler(this, new OptionChangedEventArgs(ICS4500Configuration.s_SavedConfigNodes[(InstalledHardware)option], hardwareOption.Installed));
+                                hardwareOption.UpdateOption();
+                            }
+                            // This test runs after UpdateOption. If UpdateOption clears OptionChanged,
+                            // a consumable change that was just reported to a subscriber no longer
+                            // withdraws approval here.
+                            if (hardwareOption.OptionChanged && ICS4500Driver.IsConsumable((InstalledHardware)option))
+                            {
+                                consumablesChanged = true;
+                            }
+                        }
+                        // Any consumable added or removed withdraws approval, so the next batch
+                        // preflight aborts until approval is given again.
+                        if (consumablesChanged)
+                        {
+                            this.ConsumablesApproved = false;
+                        }
+                        this.UpdateUserDataStatusProperty();
+                        // With an RFID group present, this overwrites the approval flag from RFID
+                        // every tick, including the false set just above. Without RFID, the flag is
+                        // kept until a command or a consumable change alters it.
+                        this.UpdateConsumablesApprovedProperty();
+                        UpdateQueueRunning("OnTimeElapsed");
+                    }
+                    else
+                    {
+                        // While disconnected, acquisition is treated as stopped, so a run in progress
+                        // at reconnect is seen as a fresh off-to-on transition.
+                        this.m_PreviousAcquisitionRunning = false;
                     }
 
-                    // This is stored after the comparison so the next tick sees this tick's state
-                    // as the previous one.
-                    this.m_PreviousAcquisitionRunning = acqOn;
-
-                    // Figure out if any consumables have been removed or installed
-                    bool consumablesChanged = false;
-                    // The loop index is cast to InstalledHardware, so the hardware option
-                    // collection must hold one entry per enum value, in enum order, starting at
-                    // zero.
-                    for (int option = 0; option < this.m_Driver.m_HardwareOptions.Count; option++)
+                    // The stopwatch is stopped, read and restarted on every tick, so it keeps
+                    // measuring time since AcquisitionOn. It is reset only when StartMeasurements is
+                    // sent.
+                    this.m_Stopwatch.Stop();
+                    // StartMeasurements goes out once per acquisition start, on the first tick more
+                    // than 30000 ms after AcquisitionOn. It fires only after the timer has passed that
+                    // delay, and it is sent even when the device is disconnected.
+                    if (m_Stopwatch.ElapsedMilliseconds > s_StartMeasurementTime && m_StartMeasurements)
                     {
-                        var hardwareOption = this.m_Driver.m_HardwareOptions[(InstalledHardware)option];
-                        // The change is reported only when a handler is attached, and UpdateOption
-                        // runs only in that case. With no subscriber, OptionChanged stays set and
-                        // the same change is seen again on every tick.
-                        if (hardwareOption.OptionChanged && this.m_OptionChangedEventHandler != null)
-                        {
-                            DriverV2Helper.DebugLog(Device, "GGG1 OnTimeElapsed option = {0}, newOption = {1}", hardwareOption.ToString(), hardwareOption.Installed);
-                            this.m_OptionChangedEventHandler(this, new OptionChangedEventArgs(ICS4500Configuration.s_SavedConfigNodes[(InstalledHardware)option], hardwareOption.Installed));
-                            hardwareOption.UpdateOption();
-                        }
-                        // This test runs after UpdateOption. If UpdateOption clears OptionChanged,
-                        // a consumable change that was just reported to a subscriber no longer
-                        // withdraws approval here.
-                        if (hardwareOption.OptionChanged && ICS4500Driver.IsConsumable((InstalledHardware)option))
-                        {
-                            consumablesChanged = true;
-                        }
+                        m_StartMeasurements = false;
+                        SendStartMeasurements();
+                        m_Stopwatch.Reset();
                     }
-                    // Any consumable added or removed withdraws approval, so the next batch
-                    // preflight aborts until approval is given again.
-                    if (consumablesChanged)
-                    {
-                        this.ConsumablesApproved = false;
-                    }
-                    this.UpdateUserDataStatusProperty();
-                    // With an RFID group present, this overwrites the approval flag from RFID
-                    // every tick, including the false set just above. Without RFID, the flag is
-                    // kept until a command or a consumable change alters it.
-                    this.UpdateConsumablesApprovedProperty();
-                    UpdateQueueRunning("OnTimeElapsed");
+                    m_Stopwatch.Start();
                 }
-                else
+                finally
                 {
-                    // While disconnected, acquisition is treated as stopped, so a run in progress
-                    // at reconnect is seen as a fresh off-to-on transition.
-                    this.m_PreviousAcquisitionRunning = false;
+                    // Exit is reached only after TryEnter succeeded. It runs even when the body
+                    // above throws, so later ticks are not skipped.
+                    Monitor.Exit(ConnectableTimerSymbolGroup.TimeElapsedLock);
                 }
-
-                // The stopwatch is stopped, read and restarted on every tick, so it keeps
-                // measuring time since AcquisitionOn. It is reset only when StartMeasurements is
-                // sent.
-                this.m_Stopwatch.Stop();
-                // StartMeasurements goes out once per acquisition start, on the first tick more
-                // than 30000 ms after AcquisitionOn. It fires only after the timer has passed that
-                // delay, and it is sent even when the device is disconnected.
-                if (m_Stopwatch.ElapsedMilliseconds > s_StartMeasurementTime && m_StartMeasurements)
-                {
-                    m_StartMeasurements = false;
-                    SendStartMeasurements();
-                    m_Stopwatch.Reset();
-                }
-                m_Stopwatch.Start();
-                // Exit is reached only after TryEnter succeeded. An exception thrown above would
-                // leave the lock held, so every later tick would skip this body.
-                Monitor.Exit(ConnectableTimerSymbolGroup.TimeElapsedLock);
             }
         }
 
