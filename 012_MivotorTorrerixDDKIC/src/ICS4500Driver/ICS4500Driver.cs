@@ -1085,12 +1085,12 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
     private void EndGetModuleInfo()
     {
-      // If this driver had a live session and the query left the communication on another address,
-      // it is reopened on the driver's own module. Otherwise the query's communication is closed.
+      // If this driver had a live session and the query left the communication on another address
+      // or none, it is reopened on the driver's own module. Otherwise the query's communication is closed.
       if (m_PreviousCommunicationExisted)
       {
         DriverHelper.DebugTrace("***** EndGetModuleInfo m_PreviousRealCommunicationExisted true");
-        if (m_Communication != null && m_Communication.UsbAddress != m_UsbAddress)
+        if (m_Communication == null || m_Communication.UsbAddress != m_UsbAddress)
         {
           DriverHelper.CloseCommunication(ref m_Communication);
           RecreateCommunication();
