@@ -53,12 +53,12 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         private void CreateOffset()
         {
-            CalibrationId slopeId = CalibrationId.Degas.GetSlopeHistoryId(CalibrationHistory.Current);
-            if (CommandsData.ContainsKey(slopeId))
+            CalibrationId offsetId = CalibrationId.Degas.GetOffsetHistoryId(CalibrationHistory.Current);
+            if (CommandsData.ContainsKey(offsetId))
             {
                 // Offset accepts whole numbers from 3000 to 4000.
                 ITypeDouble range = Ddk.CreateDouble(s_DegasOffsetMin, s_DegasOffsetMax, s_DegasOffsetPrecision);
-                PropertiesDictionary[slopeId] = CreateProperties(CalibrationId.Degas + OffsetSuffix, range, slopeId, AuditLevel.UserConfig | AuditLevel.UserPriviliged | AuditLevel.ServiceMode, false, OffsetDefault
+                PropertiesDictionary[offsetId] = CreateProperties(CalibrationId.Degas + OffsetSuffix, range, offsetId, AuditLevel.UserConfig | AuditLevel.UserPriviliged | AuditLevel.ServiceMode, false, OffsetDefault
                     , new CalibrationPropertiesParams(m_Emulator.GetOffsetCurrent, m_Emulator.SetOffsetCurrent, HelpId.ResultOfLastOffsetCalibration, HelpId.DateOfLastOffsetCalibration)
                     , new CalibrationPropertiesParams(m_Emulator.GetOffsetPrevious, m_Emulator.SetOffsetPrevious, HelpId.ResultOfPreviousOffsetCalibration, HelpId.DateOfPreviousOffsetCalibration)
                     , new CalibrationPropertiesParams(m_Emulator.GetOffsetFactory, m_Emulator.SetOffsetFactory, HelpId.ResultOfFactoryOffsetCalibration, HelpId.DateOfFactoryOffsetCalibration)
