@@ -369,7 +369,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
                 {
                     // Seeds the check with the flow the pump is running now, so the check does not
                     // start from an empty flow.
-                    PreflightSetFlow(preflightSharedParameters, m_PumpFlow.FlowRate);
+                    PreflightSetFlow(preflightSharedParameters, GetFlowRate(m_PumpFlow.FlowRate));
                 }
             }
             // Copies the pump's current mode into the shared data. A later flow or mode step in
@@ -605,11 +605,11 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             base.DoTasksAfterConnect();
             if (m_PumpFlow.FlowRate > ConfiguredFlowMaximum)
             {
-                SetFlowNorminal(ConfiguredFlowMaximum);
+                SetFlowNorminal((float)GetFlowRate(ConfiguredFlowMaximum));
             }
             else if (m_PumpFlow.FlowRate < ConfiguredFlowMinimum)
             {
-                SetFlowNorminal(ConfiguredFlowMinimum);
+                SetFlowNorminal((float)GetFlowRate(ConfiguredFlowMinimum));
             }
         }
 
