@@ -1096,7 +1096,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         {
             // Check if initial state (Ready) or user data not scanned
             if (RfidReadyProperty.Value == (int)RfidReadyState.Ready ||
-                RfidReadyProperty.Value >= (int)RfidReadyState.UserDataNotScanned)
+                RfidReadyProperty.Value == (int)RfidReadyState.UserDataNotScanned)
             {
                 return UserDataState.Ready;
             }
@@ -1912,7 +1912,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         {
             /// <summary>
             /// From UserDataNotScanned (8) upward, each value repeats the first eight with the "not
-            /// scanned" part added. GetUserDataStatus depends on this order.
+            /// scanned" part added. GetUserDataStatus depends on these values.
             /// </summary>
             Ready = 0,
             ScanActive,
