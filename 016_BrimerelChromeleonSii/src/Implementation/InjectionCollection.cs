@@ -280,7 +280,6 @@ namespace Brimerel.Chromeleon.Sii.Implementation
             GuardedFunc(
                 () =>
                     {
-                        Util.PushLog4NetContext(m_Config);
                         s_Logger.DebugFormat("AddRange:");
                         if (IsReadOnly)
                         {
@@ -675,12 +674,18 @@ namespace Brimerel.Chromeleon.Sii.Implementation
             sdkInjection.InstrumentMethodName.Value = m_MethodCache.GetMethodCacheItem(injection.MethodName).SdkMethodName;
             // Convert unit
             var newVolume = 0.0;
-            m_CmSdk.GetUnitConverter()
+            if (!m_CmSdk.GetUnitConverter()
                    .TryConvert(
                        injection.Volume.Unit,
                        sdkInjection.InjectionVolume.CmType.Unit,
                        injection.Volume.Value,
-                       out newVolume);
+                       out newVolume) && injection.Volume.Unit != Unit.NONE)
+            {
+                ((IDataItem) sdkInjection).Delete();
+                sdkInjection.Dispose();
+                throw new SiiControlException(
+                    string.Format("The injection volume unit {0} cannot be converted.", injection.Volume.Unit));
+            }
             // The volume is sent in the SDK field's own unit, converted from the caller's unit.
             sdkInjection.InjectionVolume.Value = newVolume;
 
