@@ -543,7 +543,6 @@ namespace Brimerel.Chromeleon.Sii.Implementation
                         {
                             s_Logger.Debug("m_LastSpectraIndex.Clear()");
                             m_LastSpectraIndex.Clear();
-                            m_Last3DSpectrum.Clear();
                         }
 
                         var startOnDxStatusResult = new SiiValidationResult(
@@ -704,7 +703,6 @@ namespace Brimerel.Chromeleon.Sii.Implementation
                 if (queue.State == QueueState.Idle && !queue.Items.Any(item => item.State == SequenceQueueItemState.PausedBeforeStart))
                 {
                     //ok nothing needs to be aborted here
-                    return 0;
                 }
                 else
                 {
@@ -1839,8 +1837,11 @@ namespace Brimerel.Chromeleon.Sii.Implementation
                                         // The next request starts right after the last spectrum
                                         // received. Example: first index 100 plus 50 spectra gives
                                         // 150 as the next start index.
-                                        m_Last3DSpectrum[singleSpectraReq.ChannelName] =
-                                                singleSpectralFieldData.FirstSpectrumIndex + singleSpectralFieldData.RawSpectra.Count;
+                                        lock (m_SignalLockObject)
+                                        {
+                                            m_Last3DSpectrum[singleSpectraReq.ChannelName] =
+                                                    singleSpectralFieldData.FirstSpectrumIndex + singleSpectralFieldData.RawSpectra.Count;
+                                        }
 
                                     }
                                 }
