@@ -48,6 +48,7 @@ namespace Brimerel.Chromeleon.Sii.Implementation
     private ISiiInstrumentCallback m_InstrumentCallback;
     private string m_LastAuditMessageId;
     private Thread m_AuditMessageRequestThread;
+    private Thread m_KeepAliveThread;
 
     /// <summary>
     /// Volatile so the audit worker sees the false written by Dispose without a lock; the worker
@@ -220,7 +221,7 @@ namespace Brimerel.Chromeleon.Sii.Implementation
                                                         m_SdkInstrument.Error));
           }
 
-          // Subscribing also starts a new keep-alive thread on every successful Connect.
+          // Subscribing also starts the keep-alive thread when one is not already running.
           SubscribeToInstrumentCallback(false);
 
           try
@@ -263,10 +264,17 @@ namespace Brimerel.Chromeleon.Sii.Implementation
           bool isConnected = InstrumentControllerConnection.IsConnected(m_SdkInstrument);
 
           // Unsubscribe only while registered as connected; a faulted channel during unsubscribe
-          // is caught below and the disconnect is skipped.
+          // is logged and the disconnect still runs.
           if (isConnected)
           {
-            UnSubscribeFromInstrumentCallback();
+            try
+            {
+              UnSubscribeFromInstrumentCallback();
+            }
+            catch (CommunicationObjectFaultedException)
+            {
+              s_Logger.Warn("UnSubscribeFromInstrumentCallback failed. But disconnecting anyhow.");
+            }
           }
 
           if (m_SdkInstrument != null)
@@ -492,13 +500,16 @@ namespace Brimerel.Chromeleon.Sii.Implementation
             {
               var list = new List<IAuditTrailMessage>();
               list.AddRange(from message in data.Messages where message != null && message.Id != lastMessageId select new Sdk.Data.AuditTrailMessage(message));
-              // Advances the cursor to the last entry even when every message was filtered out, so
-              // an all-null or repeated batch is not requested again with the same id.
-              var lastMessage = data.Messages.Last();
+              // Advances the cursor to the last non-null entry even when every message was filtered
+              // out, so a repeated batch is not requested again with the same id.
+              var lastMessage = data.Messages.LastOrDefault(m => m != null);
 
-              lock(m_AuditMessageLockObject)
+              if (lastMessage != null)
               {
-                m_LastAuditMessageId = lastMessage.Id;
+                lock(m_AuditMessageLockObject)
+                {
+                  m_LastAuditMessageId = lastMessage.Id;
+                }
               }
 
               if (list.Count > 0)
@@ -513,7 +524,14 @@ namespace Brimerel.Chromeleon.Sii.Implementation
             s_Logger.Error("Lost connection to instrument");
             // Re-registers the instrument after a failed poll so the next cycle can find a WCF
             // instrument again.
-            InstrumentControllerConnection.Add(m_SdkInstrument);
+            try
+            {
+              InstrumentControllerConnection.Add(m_SdkInstrument);
+            }
+            catch(Exception ie)
+            {
+              s_Logger.Error(ie);
+            }
           }
         }
 
@@ -551,10 +569,10 @@ namespace Brimerel.Chromeleon.Sii.Implementation
       var subscriptionParameters = new SubscriptionParameters(m_Config.InstrumentName);
       m_WcfInstrumentDxControl.Subscribe(subscriptionParameters);
 
-      if(!lostConnection)
+      if(!lostConnection && (m_KeepAliveThread == null || !m_KeepAliveThread.IsAlive))
       {
-        var keepAliveThread = new Thread(KeepAliveWorker) { IsBackground = true, Name = "SIIControlKeepAliveThread - " + m_Config.InstrumentName };
-        keepAliveThread.Start();
+        m_KeepAliveThread = new Thread(KeepAliveWorker) { IsBackground = true, Name = "SIIControlKeepAliveThread - " + m_Config.InstrumentName };
+        m_KeepAliveThread.Start();
       }
     }
 
