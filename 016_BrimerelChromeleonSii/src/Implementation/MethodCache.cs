@@ -157,6 +157,7 @@ namespace Brimerel.Chromeleon.Sii.Implementation
 					// Keeps the SDK name stable across replacements, also overriding a GUID
 					// generated earlier.
 					instMethod.Name = methodCacheItem.SdkMethodName; // Replace name with cached name
+					methodBytes = CmDataWriter.SerializeObjectToCompressedData(instMethod.GetAdaptee());
 					methodCacheItem.UpdateMethod(hash,
 												 methodBytes,
 												 GetMethodProperties(instMethod),
