@@ -1303,7 +1303,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 		{
 			var statusCommandsList = new List<IFirmwareCommand>
 			                         	{
-			                         		new FirmwareCommand(CommunicationHelper.UploadDataCommands[ConfigNode.ED],
+			                         		new FirmwareCommand(UploadDataCommand,
 			                         		                    (x) => UploadDataCallback(x)),
 			                         		new FirmwareCommand(CommandsData[EDCommandType.Waveform].Getter(),
 			                         		                    (x) => UploadWaveformCallback(x)),

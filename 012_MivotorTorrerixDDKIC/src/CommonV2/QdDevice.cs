@@ -125,7 +125,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
             if (CommandsData.ContainsKey(QDCommandType.CellControl) && CellControlOptions != null)
             {
                 // Cell control is created only when both the command and the option list are
-                // present. Later code that uses CellControlProperty assumes it exists.
+                // present. ProcessData treats the cell as on when this property is missing.
                 CellControlProperty = Common.DriverHelper.CreateNamedValueIntProperty(Ddk, Device, DetectorConstants.CellControl, Properties.HelpId.CellControl, CellControlOptions);
                 CellControlProperty.Writeable = true;
                 CellControlProperty.AuditLevel = AuditLevel.History | AuditLevel.AfterRunStart | AuditLevel.AfterRunAllTasks | AuditLevel.DuringRun;
@@ -483,6 +483,11 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         /// </returns>
         private bool IsCellOn()
         {
+            if (CellControlProperty == null)
+            {
+                return true;
+            }
+
             if (CellControlProperty.Value != null)
             {
                 // Integrion cell control values are an enumeration with several states. Any value
@@ -509,14 +514,15 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
         {
             // The flush is queued before the base acquisition tasks so that samples buffered
             // before acquisition are discarded.
-            Communication.AddCommand(CommandsData[QDCommandType.FlushBuffer].Setter(), FlushBufferCallback, CallbackTime.AfterSent);
+            if (CommandsData.ContainsKey(QDCommandType.FlushBuffer))
+                Communication.AddCommand(CommandsData[QDCommandType.FlushBuffer].Setter(), FlushBufferCallback, CallbackTime.AfterSent);
             base.DoTasksBeforeAcquisition(args);
         }
 
         protected override IEnumerable<IFirmwareCommand> CreateStatusCommands()
         {
             var commands = new List<IFirmwareCommand>();
-            commands.Add(new FirmwareCommand(CommunicationHelper.UploadDataCommands[ConfigNode.QD], UploadDataCallback));
+            commands.Add(new FirmwareCommand(UploadDataCommand, UploadDataCallback));
             AddStatusCommand(commands, AppliedVoltageProperty);
             AddStatusCommand(commands, SetVoltageProperty);
             AddStatusCommand(commands, CellInstalledProperty);
