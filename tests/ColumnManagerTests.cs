@@ -272,6 +272,14 @@ namespace Embedded.Tests
         }
 
         [Fact]
+        public void AFontSetOnTheColumnGroupReachesItsColumns()
+        {
+            var amounts = new InjectionColumnLayout().ColumnVisibilityManagement.OfType<GroupedColumnInfo>().Single();
+            amounts.CellGdipFont = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 12);
+            Assert.Equal(12, amounts.ColumnVisibilityManagement.First().CellFont.Size);
+        }
+
+        [Fact]
         public void RestoringALayoutPutsTheSavedOrderFirstMatchingNamesInAnyCase()
         {
             var saved = new InjectionColumnLayout();

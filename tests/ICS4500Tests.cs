@@ -108,6 +108,25 @@ namespace Embedded.Tests
         }
 
         [Fact]
+        public void AFlowOutsideTheConfiguredRangeIsSetToItsLimitInMicroliters()
+        {
+            var driver = new ICS4500Driver { Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Flow><Unit>1</Unit><Maximum>300</Maximum></Flow></Pump></Driver></Configuration>" };
+            var controller = new InstrumentController(driver);
+            controller.Init();
+            controller.Connect();
+            WaitForValue(controller, "ICS4500.Flow", "300.0 µl/min");
+            Close(controller, driver);
+        }
+
+        [Fact]
+        public void MasterListQueriesOnAnotherThreadDoNotWaitForTheFirst()
+        {
+            MasterList.GetConfiguredDevices("0000:0000");
+            var other = System.Threading.Tasks.Task.Run(() => MasterList.GetConfiguredDevices("0000:0000"));
+            Assert.True(other.Wait(TimeSpan.FromSeconds(5)), "the master list's lock was kept");
+        }
+
+        [Fact]
         public void DetectorDataReachesTheChannelFromAcquisitionOnUntilOffAndABadWaveformIsRejected()
         {
             var controller = Connected(out var driver);

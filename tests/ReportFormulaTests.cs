@@ -117,6 +117,25 @@ namespace Embedded.Tests
             Assert.Equal("x IS BETWEEN 0,5 AND 2 OR y", formula.Formula);
         }
 
+        [Fact]
+        public void CallArgumentsAreReadAndWrittenInTheNumberFormatOfTheLocalizationGiven()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+                var parameters = new ChannelValueParameters();
+                parameters.Parse(new[] { "\"UV_VIS_1\"", "2.5" }, ReportFormula.InvariantParserLocalization);
+                Assert.Equal("(\"UV_VIS_1\",2.5)", parameters.GetArguments(ReportFormula.InvariantParserLocalization));
+                parameters.Parse(new[] { "\"UV_VIS_1\"", "1,5" }, new CommaDecimalLocalization());
+                Assert.Equal("(\"UV_VIS_1\";1,5)", parameters.GetArguments(new CommaDecimalLocalization()));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData("", 0, "The formula is empty.")]
         [InlineData("1 +", 4, "Syntax error at column 4.")]

@@ -299,6 +299,19 @@ namespace Embedded.Tests
         }
 
         [Fact]
+        public void AbortBeforeAnyStartInterruptsTheCollectionAndEmptiesTheQueue()
+        {
+            using (var rig = new Rig())
+            {
+                rig.Initialize();
+                rig.Control.Injections.Add(rig.Injection("RA1", "a"));
+                rig.Control.Abort();
+                Assert.Equal(InjectionCollectionState.Interrupted, rig.Control.InjectionsState);
+                Assert.Empty(rig.ServerInstrument.TransientInjections);
+            }
+        }
+
+        [Fact]
         public void Signal2DPointsArriveOnceAndInTimeOrder()
         {
             using (var rig = new Rig())
