@@ -422,8 +422,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         #region FlowRate
         /// <summary>Gets or sets the flow rate value.</summary>
-        [GetStatus(430, "SW pump flow rate", typeof(int))]
-        [GetStatus(437, "PP2 flow rate", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump1FlowRateId, "SW pump flow rate", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump2FlowRateId, "PP2 flow rate", typeof(int))]
         public int FlowRate
         {
             // A null value is read as 0. Each status property carries two GetStatus ids, and one
@@ -435,8 +435,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         #region PumpMode
         /// <summary>Gets or sets the mode value.</summary>
-        [GetStatus(431, "SW pump mode", typeof(short))]
-        [GetStatus(438, "PP2 mode", typeof(short))]
+        [GetStatus(Commands.s_AuxiliaryPump1ModeId, "SW pump mode", typeof(short))]
+        [GetStatus(Commands.s_AuxiliaryPump2ModeId, "PP2 mode", typeof(short))]
         public int PumpMode
         {
             get { return m_ModeProperty.Value ?? 0; }
@@ -446,8 +446,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         #region PumpOnDuration
         /// <summary>Gets or sets the value of the on duration.</summary>
-        [GetStatus(439, "PP2 on duration", typeof(int))]
-        [GetStatus(432, "SW pump on duration", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump2OnDurationId, "PP2 on duration", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump1OnDurationId, "SW pump on duration", typeof(int))]
         public int PumpOnDuration
         {
             // The double value is truncated to int when it is read.
@@ -458,8 +458,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         #region PumpOffDuration
         /// <summary>Gets or sets the value of the off duration.</summary>
-        [GetStatus(433, "SW pump off duration", typeof(int))]
-        [GetStatus(440, "PP2 off duration", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump1OffDurationId, "SW pump off duration", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump2OffDurationId, "PP2 off duration", typeof(int))]
         public int PumpOffDuration
         {
             get { return (int)(m_OffDurationProperty.Value ?? 0); }
@@ -469,13 +469,13 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         #region SignalFrequencyProperty
         /// <summary>Signal Frequency</summary>
-        [GetStatus(434, "SW pump signal frequency", typeof(int))]
+        [GetStatus(Commands.s_AuxiliaryPump1SignalFrequencyId, "SW pump signal frequency", typeof(int))]
         private IIntProperty SignalFrequencyProperty { get; set; }
         #endregion
 
         #region SignalDutyCycleProperty
         /// <summary>Signal Duty Cycle.</summary>
-        [GetStatus(435, "SW pump signal duty cycle", typeof(short))]
+        [GetStatus(Commands.s_AuxiliaryPump1SignalDutyCycleId, "SW pump signal duty cycle", typeof(short))]
         private IIntProperty SignalDutyCycleProperty { get; set; }
         #endregion
 

@@ -130,14 +130,14 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       new Dictionary<SubOperatingMode, IDoubleProperty>();
 
     private CrtcBlockProperties m_CrtcBlockData;
-    [GetStatus(764, "3C CRTC injection counts", typeof(int))]
-    [GetStatus(765, "2C CRTC2 injection counts", typeof(int))]
+    [GetStatus(Commands.s_CrTcInjectionCountsId, "3C CRTC injection counts", typeof(int))]
+    [GetStatus(Commands.s_CrTc2InjectionCountsId, "2C CRTC2 injection counts", typeof(int))]
     private IIntProperty RealTimeTotalInjectionsProperty
     {
       get; set;
     }
-    [GetStatus(766, "3C CRTC max current seen", typeof(float))]
-    [GetStatus(767, "2C CRTC2 max current seen", typeof(float))]
+    [GetStatus(Commands.s_CrTcMaxCurrentSeenId, "3C CRTC max current seen", typeof(float))]
+    [GetStatus(Commands.s_CrTc2MaxCurrentSeenId, "2C CRTC2 max current seen", typeof(float))]
     private IDoubleProperty RealTimeMaxCurrentSeenProperty
     {
       get; set;
@@ -422,30 +422,30 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     // Current and Voltage properties
 
     // CR_TC status commands
-    [GetStatus(278, "3C CRTC mode", typeof(short))]
-    [GetStatus(375, "2C CRTC2 mode", typeof(short))]
+    [GetStatus(Commands.s_CrTcModeId, "3C CRTC mode", typeof(short))]
+    [GetStatus(Commands.s_CrTc2ModeId, "2C CRTC2 mode", typeof(short))]
     public IIntProperty EluentPurifierModeProperty
     {
       get; set;
     }
 
-    [GetStatus(279, "3C CRTC current", typeof(float))]
-    [GetStatus(376, "2C CRTC2 current", typeof(float))]
+    [GetStatus(Commands.s_CrTcInstCurrentId, "3C CRTC current", typeof(float))]
+    [GetStatus(Commands.s_CrTc2InstCurrentId, "2C CRTC2 current", typeof(float))]
     public IDoubleProperty InstCurrentProperty
     {
       get; set;
     }
 
-    [GetStatus(280, "3C CRTC voltage actual", typeof(float))]
-    [GetStatus(377, "2C CRTC2 voltage actual", typeof(float))]
+    [GetStatus(Commands.s_CrTcInstVoltageId, "3C CRTC voltage actual", typeof(float))]
+    [GetStatus(Commands.s_CrTc2InstVoltageId, "2C CRTC2 voltage actual", typeof(float))]
     public IDoubleProperty InstVoltageProperty
     {
       get; set;
     }
 
     // Option Installed feedback control
-    [GetStatus(277, "2C CRTC option", typeof(short))]
-    [GetStatus(374, "2C CRTC2 option", typeof(short))]
+    [GetStatus(Commands.s_CrTcOptionId, "2C CRTC option", typeof(short))]
+    [GetStatus(Commands.s_CrTc2OptionId, "2C CRTC2 option", typeof(short))]
     internal short OptionInstalled
     {
       get { return m_OptionInstalled; }

@@ -256,7 +256,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// <summary>
         /// Reads as 0 when the property has no value yet.
         /// </summary>
-        [GetStatus(682, "1-wire data ready", typeof(short))]
+        [GetStatus(Commands.s_OneWireReadyId, "1-wire data ready", typeof(short))]
         private short UserDataReady
         {
             get
@@ -285,10 +285,10 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         private IStringProperty Board1Or2SerialNumberProperty { get; set; }
         private IStringProperty Board3SerialNumberProperty { get; set; }
 
-        [SetStatus(331, "2C/1C board serial number", 32)]
+        [SetStatus(Commands.s_2CBoardSerialNumberId, "2C/1C board serial number", 32)]
         private IStringProperty SetBoard1Or2SerialNumberProperty { get; set; }
 
-        [SetStatus(236, "3C board serial number", 32)]
+        [SetStatus(Commands.s_3CSerialNumberId, "3C board serial number", 32)]
         private IStringProperty SetBoard3SerialNumberProperty { get; set; }
 
         /// <summary>

@@ -699,9 +699,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         public bool AnalyticalEg { get; set; }
         private IDoubleProperty ActivationDateProperty { get; set; }
 
-        [GetStatus(343, "2C EG cartridge activation date", typeof(uint))]
-        [GetStatus(314, "EG3 cartridge activation date", typeof(uint))]
-        [GetStatus(246, "3C EG cartridge activation date", typeof(uint))]
+        [GetStatus(Commands.s_Egc2ActivationDateId, "2C EG cartridge activation date", typeof(uint))]
+        [GetStatus(Commands.s_Egc3ActivationDateId, "EG3 cartridge activation date", typeof(uint))]
+        [GetStatus(Commands.s_Egc1ActivationDateId, "3C EG cartridge activation date", typeof(uint))]
         public uint ActivationDate
         {
             get
@@ -718,14 +718,14 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(607, "EG3 cartridge expiration date", 32)]
-        [GetStatus(606, "EG2 cartridge expiration date", 32)]
-        [GetStatus(605, "3C EG cartridge expiration date", 32)]
+        [GetStatus(Commands.s_Egc3ExpirationDateId, "EG3 cartridge expiration date", 32)]
+        [GetStatus(Commands.s_Egc2ExpirationDateId, "EG2 cartridge expiration date", 32)]
+        [GetStatus(Commands.s_Egc1ExpirationDateId, "3C EG cartridge expiration date", 32)]
         public IStringProperty ExpirationDateProperty { get; set; }
 
-        [GetStatus(237, "EG1 option", typeof(short))]
-        [GetStatus(334, "2C EG option", typeof(short))]
-        [GetStatus(305, "EG3 option", typeof(short))]
+        [GetStatus(Commands.s_Egc1OptionId, "EG1 option", typeof(short))]
+        [GetStatus(Commands.s_Egc2OptionId, "2C EG option", typeof(short))]
+        [GetStatus(Commands.s_Egc3OptionId, "EG3 option", typeof(short))]
         internal short OptionInstalled
         {
             get
@@ -744,9 +744,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(238, "3C EG cartridge type", typeof(short))]
-        [GetStatus(306, "EG3 cartridge type", typeof(short))]
-        [GetStatus(335, "2C EG cartridge type", typeof(short))]
+        [GetStatus(Commands.s_Egc1TypeId, "3C EG cartridge type", typeof(short))]
+        [GetStatus(Commands.s_Egc3TypeId, "EG3 cartridge type", typeof(short))]
+        [GetStatus(Commands.s_Egc2TypeId, "2C EG cartridge type", typeof(short))]
         internal short CartridgeType
         {
             get
@@ -790,9 +790,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(239, "3C EG ion count", typeof(uint))]
-        [GetStatus(336, "2C EG ion count", typeof(uint))]
-        [GetStatus(307, "EG3 ion count", typeof(uint))]
+        [GetStatus(Commands.s_Egc1IonCountId, "3C EG ion count", typeof(uint))]
+        [GetStatus(Commands.s_Egc2IonCountId, "2C EG ion count", typeof(uint))]
+        [GetStatus(Commands.s_Egc3IonCountId, "EG3 ion count", typeof(uint))]
         internal uint IonCount
         {
             get
@@ -810,9 +810,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(313, "EG3 voltage", typeof(float))]
-        [GetStatus(245, "3C EG voltage", typeof(float))]
-        [GetStatus(342, "2C EG voltage", typeof(float))]
+        [GetStatus(Commands.s_Egc3VoltageId, "EG3 voltage", typeof(float))]
+        [GetStatus(Commands.s_Egc1VoltageId, "3C EG voltage", typeof(float))]
+        [GetStatus(Commands.s_Egc2VoltageId, "2C EG voltage", typeof(float))]
         internal float Voltage
         {
             get
@@ -825,9 +825,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(312, "EG3 current", typeof(float))]
-        [GetStatus(341, "2C EG current", typeof(float))]
-        [GetStatus(244, "3C EG current", typeof(float))]
+        [GetStatus(Commands.s_Egc3CurrentId, "EG3 current", typeof(float))]
+        [GetStatus(Commands.s_Egc2CurrentId, "2C EG current", typeof(float))]
+        [GetStatus(Commands.s_Egc1CurrentId, "3C EG current", typeof(float))]
         internal float Current
         {
             get
@@ -840,9 +840,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(309, "EG3 mode", typeof(short))]
-        [GetStatus(241, "3C EG mode", typeof(short))]
-        [GetStatus(338, "2C EG mode", typeof(short))]
+        [GetStatus(Commands.s_Egc3ModeId, "EG3 mode", typeof(short))]
+        [GetStatus(Commands.s_Egc1ModeId, "3C EG mode", typeof(short))]
+        [GetStatus(Commands.s_Egc2ModeId, "2C EG mode", typeof(short))]
         internal short Mode
         {
             get
@@ -1305,9 +1305,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             return commands;
         }
 
-        [GetStatus(243, "3C EG concentration", typeof(float))]
-        [GetStatus(340, "2C EG concentration", typeof(float))]
-        [GetStatus(311, "EG3 concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc1InstantaneousConcId, "3C EG concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc2InstantaneousConcId, "2C EG concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc3InstantaneousConcId, "EG3 concentration", typeof(float))]
         internal float InstantaneousConcentration
         {
             get
@@ -1320,9 +1320,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(315, "EG3 unadjusted concentration", typeof(float))]
-        [GetStatus(344, "2C EG unadjusted concentration", typeof(float))]
-        [GetStatus(247, "3C EG unadjusted concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc3UnadjustedConcId, "EG3 unadjusted concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc2UnadjustedConcId, "2C EG unadjusted concentration", typeof(float))]
+        [GetStatus(Commands.s_Egc1UnadjustedConcId, "3C EG unadjusted concentration", typeof(float))]
         internal float UnadjustedConcentration
         {
             get
@@ -1342,9 +1342,9 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(308, "EG3 cartridge serial number", 32)]
-        [GetStatus(240, "3C EG cartridge serial number", 32)]
-        [GetStatus(337, "2C EG cartridge serial number", 32)]
+        [GetStatus(Commands.s_Egc3NumberId, "EG3 cartridge serial number", 32)]
+        [GetStatus(Commands.s_Egc1NumberId, "3C EG cartridge serial number", 32)]
+        [GetStatus(Commands.s_Egc2NumberId, "2C EG cartridge serial number", 32)]
         internal string CartridgeNumber
         {
             get

@@ -20,14 +20,14 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// conditional status commands keep only the one whose command info matches the command
         /// data.
         /// </summary>
-        [GetStatus(249, "3C EG fine DAC", typeof(short))]
-        [GetStatus(346, "2C EG fine DAC", typeof(short))]
+        [GetStatus(Commands.s_Egc1FineDacId, "3C EG fine DAC", typeof(short))]
+        [GetStatus(Commands.s_Egc2FineDacId, "2C EG fine DAC", typeof(short))]
         public IIntProperty FineDacProperty { get; set; }
-        [GetStatus(250, "3C EG coarse DAC", typeof(short))]
-        [GetStatus(347, "2C EG coarse DAC", typeof(short))]
+        [GetStatus(Commands.s_Egc1CoarseDacId, "3C EG coarse DAC", typeof(short))]
+        [GetStatus(Commands.s_Egc2CoarseDacId, "2C EG coarse DAC", typeof(short))]
         public IIntProperty CoarseDacProperty { get; set; }
-        [GetStatus(251, "3C EG offset cal mode", typeof(short))]
-        [GetStatus(348, "2C EG offset cal mode", typeof(short))]
+        [GetStatus(Commands.s_Egc1OffsetCalModeId, "3C EG offset cal mode", typeof(short))]
+        [GetStatus(Commands.s_Egc2OffsetCalModeId, "2C EG offset cal mode", typeof(short))]
         public IIntProperty OffsetCalModeProperty { get; set; }
 
         private readonly EluentGeneratorCalibrationEmulator m_Emulator = new EluentGeneratorCalibrationEmulator();

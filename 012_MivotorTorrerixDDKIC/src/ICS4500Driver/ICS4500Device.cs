@@ -136,42 +136,42 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// Gets or sets the RFID module version.
         /// </summary>
         /// <value>The RFID module version.</value>
-        [GetStatus(771, "Rfid module version", 32)]
+        [GetStatus(Commands.s_RfModVerId, "Rfid module version", 32)]
         public IStringProperty RfModVerProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets the RFID module serial number.
         /// </summary>
         /// <value>The RFID module serial number.</value>
-        [GetStatus(772, "Rfid module serial number", 32)]
+        [GetStatus(Commands.s_RfModSerNoId, "Rfid module serial number", 32)]
         public IStringProperty RfModSerNoProperty { get; private set; }
 
         /// <summary>
         ///  Gets or sets boot block version string property.
         /// </summary>
         /// <value>Boot block version string property.</value>
-        [GetStatus(7, "bbidstr", 32)]
+        [GetStatus(Commands.s_BootBlockId, "bbidstr", 32)]
         public IStringProperty BootBlockIdProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets memory access property.
         /// </summary>
         /// <value>Memory access property.</value>
-        [GetStatus(463, "En/disable memory access", typeof(short))]
+        [GetStatus(Commands.s_MemoryAccessId, "En/disable memory access", typeof(short))]
         public IIntProperty MemoryAccessProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets boot block major version.
         /// </summary>
         /// <value>Boot block major version.</value>
-        [GetStatus(4, "boot block major version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockMajorVersionId, "boot block major version", typeof(byte))]
         public byte BootBlockMajorVersion { get; private set; }
 
         /// <summary>
         /// Gets or sets boot block minor version.
         /// </summary>
         /// <value>Boot block minor version.</value>
-        [GetStatus(5, "boot block minor version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockMinorVersionId, "boot block minor version", typeof(byte))]
         public byte BootBlockMinorVersion { get; private set; }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         private byte m_BootBlockBuildVersion;
         private IStringProperty m_BootBlockVersionProperty;
 
-        [GetStatus(6, "boot block build version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockBuildVersionId, "boot block build version", typeof(byte))]
         public byte BootBlockBuildVersion
         {
             get
@@ -202,7 +202,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// Gets or sets the module operating mode.
         /// </summary>
         /// <value>The module operating mode.</value>
-        [GetStatus(448, "SYS mode", typeof(short))]
+        [GetStatus(Commands.s_OperatingModeId, "SYS mode", typeof(short))]
         public short ModuleOperatingMode
         {
             get
@@ -234,7 +234,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(460, "SYS ambient temp", typeof(float))]
+        [GetStatus(Commands.s_AmbientTempId, "SYS ambient temp", typeof(float))]
         public IDoubleProperty AmbientTempProperty { get; set; }
 
         internal ElectrolyticsGroup ElectrolyticsDevice { get; set; }

@@ -139,40 +139,40 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     /// The attribute's first argument is the status command id, matching the emulator table keys.
     /// The last argument is the field length or type.
     /// </summary>
-    [GetStatus(0, "sernumb", 32)]
+    [GetStatus(Commands.s_SerialNumberId, "sernumb", 32)]
     internal string SerialNumber { get; private set; }
 
-    [GetStatus(52, "CD serial number", 32)]
+    [GetStatus(Commands.s_CdSerialNumberId, "CD serial number", 32)]
     internal string CdSerialNumber { get; private set; }
 
-    [GetStatus(98, "ED serial number", 32)]
+    [GetStatus(Commands.s_EdSerialNumberId, "ED serial number", 32)]
     internal string EdSerialNumber { get; private set; }
 
-    [GetStatus(129, "QD serial number", 32)]
+    [GetStatus(Commands.s_QdSerialNumberId, "QD serial number", 32)]
     internal string QdSerialNumber { get; private set; }
 
-    [GetStatus(614, "3C SU 1-wire product type", 6)]
+    [GetStatus(Commands.s_SuppressorProductTypeId, "3C SU 1-wire product type", 6)]
     internal string Suppressor1ProductType { get; private set; }
 
-    [GetStatus(620, "SU2 1-wire product type", 6)]
+    [GetStatus(Commands.s_Suppressor2ProductTypeId, "SU2 1-wire product type", 6)]
     internal string Suppressor2ProductType { get; private set; }
 
-    [GetStatus(48, "Relay 1 Function", typeof(short))]
+    [GetStatus(Commands.s_Rlay1FunctionId, "Relay 1 Function", typeof(short))]
     internal short Rlay1Function { get; private set; }
 
-    [GetStatus(50, "Relay 2 Function", typeof(short))]
+    [GetStatus(Commands.s_Rlay2FunctionId, "Relay 2 Function", typeof(short))]
     internal short Rlay2Function { get; private set; }
 
-    [GetStatus(637, "pump serial number", 32)]
+    [GetStatus(Commands.s_PumpSerialNumberId, "pump serial number", 32)]
     internal string PumpSerialNumber { get; private set; }
 
-    [GetStatus(1, "fwmajor", typeof(byte))]
+    [GetStatus(Commands.s_MajorVersionId, "fwmajor", typeof(byte))]
     internal byte FirmwareMajorVersion { get; private set; }
 
-    [GetStatus(2, "fwminor", typeof(byte))]
+    [GetStatus(Commands.s_MinorVersionId, "fwminor", typeof(byte))]
     internal byte FirmwareMinorVersion { get; private set; }
 
-    [GetStatus(3, "fwbuild", typeof(byte))]
+    [GetStatus(Commands.s_BuildVersionId, "fwbuild", typeof(byte))]
     internal byte FirmwareBuildVersion { get; private set; }
 
     internal IPumpFlowPort_Provider PumpFlowPortProvider { get; set; }

@@ -131,36 +131,36 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
         public IIntProperty TypeProperty { get; private set; }
 
-        [GetStatus(403, "PS21 PS mode", typeof(short))]
-        [GetStatus(412, "PS22 PS mode", typeof(short))]
+        [GetStatus(Commands.s_Ps21ModeId, "PS21 PS mode", typeof(short))]
+        [GetStatus(Commands.s_Ps22ModeId, "PS22 PS mode", typeof(short))]
         public IIntProperty ModeProperty { get; private set; }
 
-        [GetStatus(404, "PS21 current limit", typeof(float))]
-        [GetStatus(413, "PS22 current limit", typeof(float))]
+        [GetStatus(Commands.s_Ps21CurrentLimitId, "PS21 current limit", typeof(float))]
+        [GetStatus(Commands.s_Ps22CurrentLimitId, "PS22 current limit", typeof(float))]
         public IDoubleProperty CurrentLimitProperty { get; private set; }
 
-        [GetStatus(407, "PS21 current set point", typeof(float))]
-        [GetStatus(416, "PS22 current set point", typeof(float))]
+        [GetStatus(Commands.s_Ps21CurrentSetPointId, "PS21 current set point", typeof(float))]
+        [GetStatus(Commands.s_Ps22CurrentSetPointId, "PS22 current set point", typeof(float))]
         public IDoubleProperty CurrentSetPointProperty { get; private set; }
 
-        [GetStatus(409, "PS21 current", typeof(float))]
-        [GetStatus(418, "PS22 current", typeof(float))]
+        [GetStatus(Commands.s_Ps21CurrentId, "PS21 current", typeof(float))]
+        [GetStatus(Commands.s_Ps22CurrentId, "PS22 current", typeof(float))]
         public IDoubleProperty InstantaneousCurrentProperty { get; private set; }
 
-        [GetStatus(405, "PS21 voltage limit", typeof(float))]
-        [GetStatus(414, "PS22 voltage limit", typeof(float))]
+        [GetStatus(Commands.s_Ps21VoltageLimitId, "PS21 voltage limit", typeof(float))]
+        [GetStatus(Commands.s_Ps22VoltageLimitId, "PS22 voltage limit", typeof(float))]
         public IDoubleProperty VoltageLimitProperty { get; private set; }
 
-        [GetStatus(408, "PS21 voltage set point", typeof(float))]
-        [GetStatus(417, "PS22 voltage set point", typeof(float))]
+        [GetStatus(Commands.s_Ps21VoltageSetPointId, "PS21 voltage set point", typeof(float))]
+        [GetStatus(Commands.s_Ps22VoltageSetPointId, "PS22 voltage set point", typeof(float))]
         public IDoubleProperty VoltageSetPointProperty { get; private set; }
 
-        [GetStatus(410, "PS21 voltage", typeof(float))]
-        [GetStatus(419, "PS22 voltage", typeof(float))]
+        [GetStatus(Commands.s_Ps21VoltageId, "PS21 voltage", typeof(float))]
+        [GetStatus(Commands.s_Ps22VoltageId, "PS22 voltage", typeof(float))]
         public IDoubleProperty InstantaneousVoltageProperty { get; private set; }
 
-        [GetStatus(406, "PS21 power limit", typeof(float))]
-        [GetStatus(415, "PS22 power limit", typeof(float))]
+        [GetStatus(Commands.s_Ps21PowerLimitId, "PS21 power limit", typeof(float))]
+        [GetStatus(Commands.s_Ps22PowerLimitId, "PS22 power limit", typeof(float))]
         public IDoubleProperty PowerLimitProperty { get; private set; }
 
         private void CreateProperties()

@@ -21,15 +21,15 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// Mode is read and written through the same status 188, so a written value reads back
         /// unchanged.
         /// </summary>
-        [SetStatus((ushort)188, commandString: "LP degas mode", firmwareType: typeof(short))]
-        [GetStatus((ushort)188, commandString: "LP degas mode", firmwareType: typeof(short))]
+        [SetStatus(Commands.s_PumpDegasModeId, commandString: "LP degas mode", firmwareType: typeof(short))]
+        [GetStatus(Commands.s_PumpDegasModeId, commandString: "LP degas mode", firmwareType: typeof(short))]
         public IIntProperty ModeProperty { get; private set; }
 
         /// <summary>
         /// Status has only a get status and no setter, so the user can observe it but not change
         /// it.
         /// </summary>
-        [GetStatus((ushort)187, commandString: "LP degas status", firmwareType: typeof(short))]
+        [GetStatus(Commands.s_PumpDegasStatusId, commandString: "LP degas status", firmwareType: typeof(short))]
         public IIntProperty StatusProperty { get; private set; }
 
         /// <summary>

@@ -124,12 +124,12 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     private IStringProperty m_ModelNoProperty;
     private IDictionary<CommandKey, CommandData> CommandDictionary { get; set; }
 
-    [GetStatus(761, "SU2 injection counts", typeof(int))]
-    [GetStatus(760, "3C SU injection counts", typeof(int))]
+    [GetStatus(Commands.s_Suppressor2InjectionCountsId, "SU2 injection counts", typeof(int))]
+    [GetStatus(Commands.s_SuppressorInjectionCountsId, "3C SU injection counts", typeof(int))]
     private IIntProperty RealTimeTotalInjectionsProperty { get; set; }
 
-    [GetStatus(763, "SU2 max current/voltage seen", typeof(float))]
-    [GetStatus(762, "3C SU max current/voltage seen", typeof(float))]
+    [GetStatus(Commands.s_Suppressor2MaxDataSeenId, "SU2 max current/voltage seen", typeof(float))]
+    [GetStatus(Commands.s_SuppressorMaxDataSeenId, "3C SU max current/voltage seen", typeof(float))]
     private IDoubleProperty RealTimeMaxCurrentOrVoltageSeenProperty { get; set; }
 
     private readonly SuppressorEmulator m_SuppressorEmulator = new SuppressorEmulator();
@@ -653,8 +653,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       m_CarbonateProperty.Update(0);
     }
 
-    [GetStatus(261, "3C SU option", typeof(short))]
-    [GetStatus(358, "SU2 option", typeof(short))]
+    [GetStatus(Commands.s_SuppressorOptionId, "3C SU option", typeof(short))]
+    [GetStatus(Commands.s_Suppressor2OptionId, "SU2 option", typeof(short))]
     internal short OptionInstalled
     {
       get
@@ -694,8 +694,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     }
     }
 
-    [GetStatus(264, "3C SU current set point", typeof(ushort))]
-    [GetStatus(361, "SU2 current set point", typeof(ushort))]
+    [GetStatus(Commands.s_SuppressorCurrentSetPointId, "3C SU current set point", typeof(ushort))]
+    [GetStatus(Commands.s_Suppressor2CurrentSetPointId, "SU2 current set point", typeof(ushort))]
     internal int CurrentSetPoint
     {
       get
@@ -714,10 +714,10 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(546, "3C SU voltage set point", typeof(float))]
-    [GetStatus(557, "SU2 voltage set point", typeof(float))]
-    [SetStatus(557, "SU2 voltage set point", typeof(float))]
-    [SetStatus(546, "3C SU voltage set point", typeof(float))]
+    [GetStatus(Commands.s_SuppressorVoltageSetPointId, "3C SU voltage set point", typeof(float))]
+    [GetStatus(Commands.s_Suppressor2VoltageSetPointId, "SU2 voltage set point", typeof(float))]
+    [SetStatus(Commands.s_Suppressor2VoltageSetPointId, "SU2 voltage set point", typeof(float))]
+    [SetStatus(Commands.s_SuppressorVoltageSetPointId, "3C SU voltage set point", typeof(float))]
     internal float VoltageSetPoint
     {
       get
@@ -737,8 +737,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(266, "3C SU voltage", typeof(float))]
-    [GetStatus(363, "SU2 voltage", typeof(float))]
+    [GetStatus(Commands.s_SuppressorVoltageId, "3C SU voltage", typeof(float))]
+    [GetStatus(Commands.s_Suppressor2VoltageId, "SU2 voltage", typeof(float))]
     internal float Voltage
     {
       get
@@ -754,8 +754,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(360, "SU2 type", typeof(short))]
-    [GetStatus(263, "3C SU type", typeof(short))]
+    [GetStatus(Commands.s_Suppressor2TypeId, "SU2 type", typeof(short))]
+    [GetStatus(Commands.s_SuppressorTypeId, "3C SU type", typeof(short))]
     internal int Type
     {
       get
@@ -775,10 +775,10 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(624, "SU2 power mode", typeof(short))]
-    [SetStatus(624, "SU2 power mode", typeof(short))]
-    [GetStatus(623, "3C SU power mode", typeof(short))]
-    [SetStatus(623, "3C SU power mode", typeof(short))]
+    [GetStatus(Commands.s_Suppressor2PowerModeId, "SU2 power mode", typeof(short))]
+    [SetStatus(Commands.s_Suppressor2PowerModeId, "SU2 power mode", typeof(short))]
+    [GetStatus(Commands.s_SuppressorPowerModeId, "3C SU power mode", typeof(short))]
+    [SetStatus(Commands.s_SuppressorPowerModeId, "3C SU power mode", typeof(short))]
     public IIntProperty PowerModeProperty
     {
       get;
@@ -786,8 +786,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     }
 
 
-    [GetStatus(362, "SU2 mode", typeof(short))]
-    [GetStatus(265, "3C SU mode", typeof(short))]
+    [GetStatus(Commands.s_Suppressor2ModeId, "SU2 mode", typeof(short))]
+    [GetStatus(Commands.s_SuppressorModeId, "3C SU mode", typeof(short))]
     internal int Mode
     {
       get
@@ -804,8 +804,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(267, "3C SU current actual", typeof(float))]
-    [GetStatus(364, "SU2 current actual", typeof(float))]
+    [GetStatus(Commands.s_SuppressorMeasuredCurrentId, "3C SU current actual", typeof(float))]
+    [GetStatus(Commands.s_Suppressor2MeasuredCurrentId, "SU2 current actual", typeof(float))]
     internal float Current
     {
       get
@@ -821,8 +821,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       }
     }
 
-    [GetStatus(614, "3C SU 1-wire product type", 6)]
-    [GetStatus(620, "SU2 1-wire product type", 6)]
+    [GetStatus(Commands.s_SuppressorProductTypeId, "3C SU 1-wire product type", 6)]
+    [GetStatus(Commands.s_Suppressor2ProductTypeId, "SU2 1-wire product type", 6)]
     internal string ProductType
     {
       get
@@ -840,8 +840,8 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
     /// <summary>
     /// Gets or sets product ID.
     /// </summary>
-    [GetStatus(611, "3C SU 1-wire product ID", 6)]
-    [GetStatus(617, "SU2 1-wire product ID", 6)]
+    [GetStatus(Commands.s_SuppressorProductIdId, "3C SU 1-wire product ID", 6)]
+    [GetStatus(Commands.s_Suppressor2ProductIdId, "SU2 1-wire product ID", 6)]
     internal string ProductId
     {
       get { return m_ProductId; }
