@@ -539,7 +539,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                 // Name matches the previous record's Name is marked as a repeat.
                 if (string.Equals(fieldName, "Name", StringComparison.Ordinal))
                 {
-                    // #9414 hide duplicate values that are vertical adjacent for ComponentName and Charge (in same row)
+                    // hide duplicate values that are vertical adjacent for ComponentName and Charge (in same row)
                     if (m_ComponentName != cellStringValue)
                     {
                         m_ComponentName = cellStringValue;
@@ -582,7 +582,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                         // Check, if we reach the maximum number of rows, before inserting an empty string
                         if (CheckMaxRows(sheet, cellRange.Top))
                         {
-                            // #9414 hide duplicate entries in vertical table
+                            // hide duplicate entries in vertical table
                             if (componentNameAlreadyShown
                                 && (string.Equals(fieldName, "Charge", StringComparison.Ordinal)))
                             {
@@ -629,7 +629,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                 }
                 var gridStyle = new GridStyleInfo();
 
-                // #17499: change in visible or hidden borders by frame setting of table grid
+                // change in visible or hidden borders by frame setting of table grid
                 gridStyle.CopyFrom(styleInfo);
 
                 // black left and right borders
@@ -770,7 +770,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
 
                 var gridStyle = new GridStyleInfo();
 
-                // #17499: change in visible or hidden borders by frame setting of table grid
+                // change in visible or hidden borders by frame setting of table grid
                 gridStyle.CopyFrom(gridTableCellStyleInfo);
 
                 // black left and right borders
@@ -875,7 +875,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                     // sheet has Borders colored in frame style
                     var gridStyle = new GridStyleInfo();
 
-                    // #17499: change in visible or hidden borders by frame setting of table grid
+                    // change in visible or hidden borders by frame setting of table grid
                     gridStyle.CopyFrom(columnHeaderStyle);
 
                     // black left and right borders

@@ -1296,7 +1296,6 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
       // To fix this issue we delay setting the ener power mode property until here. This assures that the enter run hw commands
       // are done before we set this property and the "Set 3C Suppressor Current Mode Power Mode" is executed. 
 
-      // This bug description is from the work item 3415 on Tfs
       // Toggling 3C Power Mode (CV/CC) to on and back off Causes a "Failed to Connect - Windows I/O="=Win32IocError - Undetermined Error (100ec)" when switching Runs/Drivers
       if (!Andromeda)
       {
@@ -1511,7 +1510,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
 
       if (PreflightData.HasCommand)
       {
-        // WI #1529. If the suppressor is disconnected when we start the run, we
+        // If the suppressor is disconnected when we start the run, we
         // should audit the warning instead of error. In this case, the type may be Andromeda
         // or non-Andromeda, and the OptionsInstalled is 0.
         if (!IsCategoryMatching)
