@@ -24,7 +24,7 @@ namespace Start
             string action = args[1];
             bool panelSet = action.EndsWith("-set", StringComparison.Ordinal) || action == "list-sets";
             FileStorageManager manager = panelSet
-                ? (FileStorageManager)new PanelSetStorageManager(args[0])
+                ? new PanelSetStorageManager(args[0])
                 : new PanelStorageManager(args[0]);
             var user = new LogonUserData(new User(Environment.UserName, Environment.UserName), new LogonRole("Operator"));
 

@@ -93,7 +93,6 @@ namespace Start
         private sealed class SiiRun
         {
             private static readonly TimeSpan s_Timeout = TimeSpan.FromSeconds(60);
-            private readonly ISiiInstrument m_Instrument;
             private readonly ISiiInjectionControl m_Control;
             private readonly InstrumentServer m_Server;
             private readonly HashSet<string> m_Options;
@@ -101,7 +100,6 @@ namespace Start
 
             public SiiRun(ISiiInstrument instrument, InstrumentServer server, HashSet<string> options)
             {
-                m_Instrument = instrument;
                 m_Control = instrument.InjectionControl;
                 m_Server = server;
                 m_Options = options;

@@ -198,7 +198,7 @@ namespace Embedded.Tests
         [Fact]
         public void TrayDescriptionBroadcastGivesTheInstalledTubes()
         {
-            var controller = Simulated(out var driver);
+            var controller = Simulated(out _);
             controller.Preflight(RunKind.PreExecCheck, new[] { "Rack1=96", "Rack2=54", "Rack3=0", "Rack4=0", "Rack5=0", "Rack6=0" });
             controller.Broadcast(Broadcast.GetFractionTrayDescription);
             var device = (FractionCollection)controller.Devices.Single();
@@ -242,7 +242,7 @@ namespace Embedded.Tests
         [Fact]
         public void RackAndModeSettingsAreRefusedAfterTheInitialSectionExceptInAnEmergency()
         {
-            var controller = Simulated(out var driver, channels: 0);
+            var controller = Simulated(out _, channels: 0);
             var later = new[] { "1.0:Rack1=96", "1.0:CollectMode=1", "1.0:Rack(Rack1=96)", "1.0:MoveToRinsePosOnSeqEnd=0", "1.0:TubePosition=2" };
             Assert.Equal(new[]
             {
@@ -259,7 +259,7 @@ namespace Embedded.Tests
         [Fact]
         public void SawVerticalWithContinueIsAnErrorAndOneUnknownModeAWarning()
         {
-            var controller = Simulated(out var driver);
+            var controller = Simulated(out _);
             Assert.Equal(new[] { "Error: CollectMode SawVertical can't be used with MovementMode Continue." },
                 PreflightAudits(controller, RunKind.PreExecCheck, "CollectMode=SawVertical", "MovementMode=Continue"));
             Assert.Equal(new[] { "Warning: CollectMode and MovementMode are not both known; their combination can't be checked." },
@@ -270,7 +270,7 @@ namespace Embedded.Tests
         [Fact]
         public void RackCombinationsAndTubePositionsAreCheckedAgainstTheRacks()
         {
-            var controller = Simulated(out var driver, channels: 0);
+            var controller = Simulated(out _, channels: 0);
             // a rack after an unused one
             Assert.Equal(new[] { "Error: Illegal combination of rack types." },
                 PreflightAudits(controller, RunKind.PreExecCheck, "Rack(Rack1=96,Rack2=0,Rack3=54,Rack4=0,Rack5=0,Rack6=0)"));
@@ -299,7 +299,7 @@ namespace Embedded.Tests
                 Control Find(string name) => form.Controls.Find(name, true).Single();
                 var steps = new Queue<Action>(new Action[]
                 {
-                    () => { Find("textboxDeviceName").Text = "9Collector"; form.BeginInvoke((Action)(() => ((Button)Find("buttonOK")).PerformClick())); },
+                    () => { Find("textboxDeviceName").Text = "9Collector"; form.BeginInvoke(() => ((Button)Find("buttonOK")).PerformClick()); },
                     () =>
                     {
                         // the error message box; the dialog stays open behind it

@@ -131,7 +131,7 @@ namespace Embedded.Tests
                 var numeric = (TypeNumericControl)ColumnHost.Find(form, "m_TypeNumericControl");
                 // The injections hold volumes up to 20 µl, so a maximum of 15 is refused.
                 Assert.Equal("This value is greater than the allowed maximum.", numeric.GetError(ColumnHost.Find(numeric, "m_MaximumTextBox")));
-                IColumnVisibilityManagement volume = ((IColumnsManagementInfo)form.EditedObject).ColumnVisibilityManagement.First(c => c.OriginalName == "InjectVolume");
+                IColumnVisibilityManagement volume = form.EditedObject.ColumnVisibilityManagement.First(c => c.OriginalName == "InjectVolume");
                 Assert.Equal(GridHorizontalAlignment.Right, volume.HorizontalAlignment);
                 Assert.Equal(ColumnChangeType.AppearanceChanged, volume.ColumnChangeType);
                 Assert.Null(((TypeNumeric)volume.Types.Single().Type).Maximum);
@@ -143,7 +143,7 @@ namespace Embedded.Tests
                     "select:Inj. Vol.", "text:m_TypeNumericControl/m_MaximumTextBox=25", "select:Position",
                     "text:m_TypeStringControl/m_MaxLengthTextBox=2", "click:m_ButtonOk"
                 });
-                var columns = ((IColumnsManagementInfo)form.EditedObject).ColumnVisibilityManagement;
+                var columns = form.EditedObject.ColumnVisibilityManagement;
                 IColumnVisibilityManagement volume = columns.First(c => c.OriginalName == "InjectVolume");
                 Assert.Equal(25, ((TypeNumeric)volume.Types.Single().Type).Maximum);
                 Assert.Equal(ColumnChangeType.TypeChanged, volume.ColumnChangeType);

@@ -171,7 +171,7 @@ namespace Mivotor.Torrerix.UserInterface.CommonControls.ContainedObjects
                 foreach (XmlAttribute attribute in plot.Attributes)
                 {
                     double number;
-                    styles[attribute.Name] = double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : attribute.Value;
+                    styles[attribute.Name] = double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : attribute.Value;
                 }
             return styles;
         }

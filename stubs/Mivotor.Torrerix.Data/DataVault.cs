@@ -331,7 +331,7 @@ namespace Mivotor.Torrerix.Data
                 IValue value;
                 if (!m_Values.TryGetValue(field.MappingName, out value))
                 {
-                    value = field.TypeDefinition is ITypeNumeric ? (IValue)new NumericValue(null, (ITypeNumeric)field.TypeDefinition) : new StringValue();
+                    value = field.TypeDefinition is ITypeNumeric ? new NumericValue(null, (ITypeNumeric)field.TypeDefinition) : new StringValue();
                     m_Values[field.MappingName] = value;
                 }
                 return new CustomFieldValue(field, value);

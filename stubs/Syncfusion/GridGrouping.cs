@@ -561,7 +561,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             foreach (IGrouping<string, Record> categoryRecords in records
                          .GroupBy(record => Convert.ToString(record.GetValue(mappingName)))
                          .OrderBy(item => item.Key, descriptor.GroupedColumns[level].SortDirection == ListSortDirection.Descending
-                             ? (IComparer<string>)new ReverseComparer(StringComparer.CurrentCulture) : StringComparer.CurrentCulture))
+                             ? new ReverseComparer(StringComparer.CurrentCulture) : StringComparer.CurrentCulture))
             {
                 var child = new GridGroup
                 {
@@ -664,7 +664,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
             Controls.Add(TableControl);
             HookView(m_View);
             // The view selects its first row when it is shown; the grid's own selection is shown instead.
-            m_View.HandleCreated += (sender, e) => m_View.BeginInvoke((Action)(() => { if (m_Table != null) ShowSelection(); }));
+            m_View.HandleCreated += (sender, e) => m_View.BeginInvoke(() => { if (m_Table != null) ShowSelection(); });
             TableDescriptor.Changed += (sender, e) => RefreshView();
             m_View.SelectionChanged += OnViewSelectionChanged;
         }

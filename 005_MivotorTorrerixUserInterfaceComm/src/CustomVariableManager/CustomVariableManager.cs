@@ -73,7 +73,7 @@ namespace Mivotor.Torrerix.CustomVariableManager
                 m_Error.Text = "A custom variable named " + name + " exists already.";
                 return;
             }
-            IType type = m_Numeric.Checked ? (IType)new TypeNumeric() : new TypeString();
+            IType type = m_Numeric.Checked ? new TypeNumeric() : new TypeString();
             m_SelectedFields.Clear();
             m_SelectedFields.Add(new CustomField(name, type));
             DialogResult = DialogResult.OK;
@@ -104,7 +104,7 @@ namespace Mivotor.Torrerix.CustomVariableManager
         /// <summary>The type editor shown for the current type.</summary>
         public TypeControlBase SelectedTypeControl
         {
-            get { return m_String.Visible ? (TypeControlBase)m_String : m_Numeric; }
+            get { return m_String.Visible ? m_String : m_Numeric; }
         }
 
         public void UpdateControls(ICustomField field, IType type, bool allowContext)

@@ -130,7 +130,7 @@ namespace Mivotor.Torrerix.Common.DataTypes
             set
             {
                 double number;
-                Value = double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out number) ? number : (double?)null;
+                Value = double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out number) ? number : null;
             }
         }
 
@@ -176,7 +176,7 @@ namespace Mivotor.Torrerix.Common.DataTypes
             set
             {
                 DateTimeOffset time;
-                Value = DateTimeOffset.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out time) ? time : (DateTimeOffset?)null;
+                Value = DateTimeOffset.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out time) ? time : null;
             }
         }
         public object Clone() { return new DateTimeOffsetValue { Value = Value }; }
