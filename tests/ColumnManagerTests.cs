@@ -131,7 +131,7 @@ namespace Embedded.Tests
                 var numeric = (TypeNumericControl)ColumnHost.Find(form, "m_TypeNumericControl");
                 // The injections hold volumes up to 20 µl, so a maximum of 15 is refused.
                 Assert.Equal("This value is greater than the allowed maximum.", numeric.GetError(ColumnHost.Find(numeric, "m_MaximumTextBox")));
-                IColumnVisibilityManagement volume = ((IColumnsManagementInfo)form.EditedObject).ColumnVisibilityManagement.First(c => c.OriginalName == "InjectVolume");
+                IColumnVisibilityManagement volume = form.EditedObject.ColumnVisibilityManagement.First(c => c.OriginalName == "InjectVolume");
                 Assert.Equal(GridHorizontalAlignment.Right, volume.HorizontalAlignment);
                 Assert.Equal(ColumnChangeType.AppearanceChanged, volume.ColumnChangeType);
                 Assert.Null(((TypeNumeric)volume.Types.Single().Type).Maximum);
@@ -143,7 +143,7 @@ namespace Embedded.Tests
                     "select:Inj. Vol.", "text:m_TypeNumericControl/m_MaximumTextBox=25", "select:Position",
                     "text:m_TypeStringControl/m_MaxLengthTextBox=2", "click:m_ButtonOk"
                 });
-                var columns = ((IColumnsManagementInfo)form.EditedObject).ColumnVisibilityManagement;
+                var columns = form.EditedObject.ColumnVisibilityManagement;
                 IColumnVisibilityManagement volume = columns.First(c => c.OriginalName == "InjectVolume");
                 Assert.Equal(25, ((TypeNumeric)volume.Types.Single().Type).Maximum);
                 Assert.Equal(ColumnChangeType.TypeChanged, volume.ColumnChangeType);
@@ -269,6 +269,14 @@ namespace Embedded.Tests
             // Six visible positions: Name, Position, InjectVolume, Weight + DilutionFactor (the group), Comment.
             layout.MoveColumn("Name", 0, 6, grid);
             Assert.Equal(new[] { "Position", "InjectVolume", "Amounts", "Comment", "Name" }, Order(layout));
+        }
+
+        [Fact]
+        public void AFontSetOnTheColumnGroupReachesItsColumns()
+        {
+            var amounts = new InjectionColumnLayout().ColumnVisibilityManagement.OfType<GroupedColumnInfo>().Single();
+            amounts.CellGdipFont = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 12);
+            Assert.Equal(12, amounts.ColumnVisibilityManagement.First().CellFont.Size);
         }
 
         [Fact]

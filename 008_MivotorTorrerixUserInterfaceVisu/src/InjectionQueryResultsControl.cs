@@ -585,6 +585,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 
 		private void OnSaveAs(object sender, EventArgs e)
 		{
+			if (m_SaveAsSequenceBackgroundWorker.IsBusy)
+				return;
+
 			if (!ContainedObjectsHelper.HasUserPrivilege("CreateSequenceFromInjectionQueryResults"))
 				return;
 
@@ -1132,7 +1135,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 						}
 					}
 				}
-				else if (e.ListChangedType == ListChangedType.ItemAdded)
+				else if (e.ListChangedType == ListChangedType.ItemAdded || e.ListChangedType == ListChangedType.Reset)
 				{
 					m_GridQueryResults.Table.TableDirty = true;
 					m_GridQueryResults.Update();

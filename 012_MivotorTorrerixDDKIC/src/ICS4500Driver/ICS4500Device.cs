@@ -136,42 +136,42 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// Gets or sets the RFID module version.
         /// </summary>
         /// <value>The RFID module version.</value>
-        [GetStatus(771, "Rfid module version", 32)]
+        [GetStatus(Commands.s_RfModVerId, "Rfid module version", 32)]
         public IStringProperty RfModVerProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets the RFID module serial number.
         /// </summary>
         /// <value>The RFID module serial number.</value>
-        [GetStatus(772, "Rfid module serial number", 32)]
+        [GetStatus(Commands.s_RfModSerNoId, "Rfid module serial number", 32)]
         public IStringProperty RfModSerNoProperty { get; private set; }
 
         /// <summary>
         ///  Gets or sets boot block version string property.
         /// </summary>
         /// <value>Boot block version string property.</value>
-        [GetStatus(7, "bbidstr", 32)]
+        [GetStatus(Commands.s_BootBlockId, "bbidstr", 32)]
         public IStringProperty BootBlockIdProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets memory access property.
         /// </summary>
         /// <value>Memory access property.</value>
-        [GetStatus(463, "En/disable memory access", typeof(short))]
+        [GetStatus(Commands.s_MemoryAccessId, "En/disable memory access", typeof(short))]
         public IIntProperty MemoryAccessProperty { get; private set; }
 
         /// <summary>
         /// Gets or sets boot block major version.
         /// </summary>
         /// <value>Boot block major version.</value>
-        [GetStatus(4, "boot block major version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockMajorVersionId, "boot block major version", typeof(byte))]
         public byte BootBlockMajorVersion { get; private set; }
 
         /// <summary>
         /// Gets or sets boot block minor version.
         /// </summary>
         /// <value>Boot block minor version.</value>
-        [GetStatus(5, "boot block minor version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockMinorVersionId, "boot block minor version", typeof(byte))]
         public byte BootBlockMinorVersion { get; private set; }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         private byte m_BootBlockBuildVersion;
         private IStringProperty m_BootBlockVersionProperty;
 
-        [GetStatus(6, "boot block build version", typeof(byte))]
+        [GetStatus(Commands.s_BootBlockBuildVersionId, "boot block build version", typeof(byte))]
         public byte BootBlockBuildVersion
         {
             get
@@ -202,7 +202,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
         /// Gets or sets the module operating mode.
         /// </summary>
         /// <value>The module operating mode.</value>
-        [GetStatus(448, "SYS mode", typeof(short))]
+        [GetStatus(Commands.s_OperatingModeId, "SYS mode", typeof(short))]
         public short ModuleOperatingMode
         {
             get
@@ -234,7 +234,7 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             }
         }
 
-        [GetStatus(460, "SYS ambient temp", typeof(float))]
+        [GetStatus(Commands.s_AmbientTempId, "SYS ambient temp", typeof(float))]
         public IDoubleProperty AmbientTempProperty { get; set; }
 
         internal ElectrolyticsGroup ElectrolyticsDevice { get; set; }
@@ -902,93 +902,99 @@ namespace Mivotor.Torrerix.DDK.IC.ICS4500Driver
             // the whole pass rather than waiting, so ticks never queue up behind a slow one.
             if (Monitor.TryEnter(ConnectableTimerSymbolGroup.TimeElapsedLock))
             {
-                if (this.IsDeviceConnected)
+                try
                 {
-                    // Edge detection: acquisition-off commands are sent once, on the transition
-                    // from running to not running, by comparing against the value stored at the
-                    // end of the previous tick.
-                    bool acqOn = AcquisitionRunning();
-                    if (this.m_PreviousAcquisitionRunning != acqOn)
+                    if (this.IsDeviceConnected)
                     {
-                        DriverV2Helper.DebugLog(this.Device, "OnTimeElapsed preAcq = {0}, curAcq = {1}", this.m_PreviousAcquisitionRunning, acqOn);
-                        // When acquisition stops, memory access is disabled again and the plot is
-                        // reset. SendResetPlot is then re-armed so that the next acquisition start
-                        // sends the On commands once more.
-                        if (!acqOn)
+                        // Edge detection: acquisition-off commands are sent once, on the transition
+                        // from running to not running, by comparing against the value stored at the
+                        // end of the previous tick.
+                        bool acqOn = AcquisitionRunning();
+                        if (this.m_PreviousAcquisitionRunning != acqOn)
                         {
-                            // Disable memory access after any run or Audit Trail query.
+                            DriverV2Helper.DebugLog(this.Device, "OnTimeElapsed preAcq = {0}, curAcq = {1}", this.m_PreviousAcquisitionRunning, acqOn);
+                            // When acquisition stops, memory access is disabled again and the plot is
+                            // reset. SendResetPlot is then re-armed so that the next acquisition start
+                            // sends the On commands once more.
+                            if (!acqOn)
+                            {
+                                // Disable memory access after any run or Audit Trail query.
 
-                            SendAcquisitionCommands(CommonConstants.OffOnState.Off);
-                            SendResetPlot = true;
+                                SendAcquisitionCommands(CommonConstants.OffOnState.Off);
+                                SendResetPlot = true;
+                            }
                         }
+
+                        // This is stored after the comparison so the next tick sees this tick's state
+                        // as the previous one.
+                        this.m_PreviousAcquisitionRunning = acqOn;
+
+                        // Figure out if any consumables have been removed or installed
+                        bool consumablesChanged = false;
+                        // The loop index is cast to InstalledHardware, so the hardware option
+                        // collection must hold one entry per enum value, in enum order, starting at
+                        // zero.
+                        for (int option = 0; option < this.m_Driver.m_HardwareOptions.Count; option++)
+                        {
+                            var hardwareOption = this.m_Driver.m_HardwareOptions[(InstalledHardware)option];
+                            // The change is reported only when a handler is attached, and UpdateOption
+                            // runs only in that case. With no subscriber, OptionChanged stays set and
+                            // the same change is seen again on every tick.
+                            if (hardwareOption.OptionChanged && this.m_OptionChangedEventHandler != null)
+                            {
+                                DriverV2Helper.DebugLog(Device, "GGG1 OnTimeElapsed option = {0}, newOption = {1}", hardwareOption.ToString(), hardwareOption.Installed);
+                                this.m_OptionChangedEventHandler(this, new OptionChangedEventArgs(ICS4500Configuration.s_SavedConfigNodes[(InstalledHardware)option], hardwareOption.Installed));
+                                hardwareOption.UpdateOption();
+                            }
+                            // This test runs after UpdateOption. If UpdateOption clears OptionChanged,
+                            // a consumable change that was just reported to a subscriber no longer
+                            // withdraws approval here.
+                            if (hardwareOption.OptionChanged && ICS4500Driver.IsConsumable((InstalledHardware)option))
+                            {
+                                consumablesChanged = true;
+                            }
+                        }
+                        // Any consumable added or removed withdraws approval, so the next batch
+                        // preflight aborts until approval is given again.
+                        if (consumablesChanged)
+                        {
+                            this.ConsumablesApproved = false;
+                        }
+                        this.UpdateUserDataStatusProperty();
+                        // With an RFID group present, this overwrites the approval flag from RFID
+                        // every tick, including the false set just above. Without RFID, the flag is
+                        // kept until a command or a consumable change alters it.
+                        this.UpdateConsumablesApprovedProperty();
+                        UpdateQueueRunning("OnTimeElapsed");
+                    }
+                    else
+                    {
+                        // While disconnected, acquisition is treated as stopped, so a run in progress
+                        // at reconnect is seen as a fresh off-to-on transition.
+                        this.m_PreviousAcquisitionRunning = false;
                     }
 
-                    // This is stored after the comparison so the next tick sees this tick's state
-                    // as the previous one.
-                    this.m_PreviousAcquisitionRunning = acqOn;
-
-                    // Figure out if any consumables have been removed or installed
-                    bool consumablesChanged = false;
-                    // The loop index is cast to InstalledHardware, so the hardware option
-                    // collection must hold one entry per enum value, in enum order, starting at
-                    // zero.
-                    for (int option = 0; option < this.m_Driver.m_HardwareOptions.Count; option++)
+                    // The stopwatch is stopped, read and restarted on every tick, so it keeps
+                    // measuring time since AcquisitionOn. It is reset only when StartMeasurements is
+                    // sent.
+                    this.m_Stopwatch.Stop();
+                    // StartMeasurements goes out once per acquisition start, on the first tick more
+                    // than 30000 ms after AcquisitionOn. It fires only after the timer has passed that
+                    // delay, and it is sent even when the device is disconnected.
+                    if (m_Stopwatch.ElapsedMilliseconds > s_StartMeasurementTime && m_StartMeasurements)
                     {
-                        var hardwareOption = this.m_Driver.m_HardwareOptions[(InstalledHardware)option];
-                        // The change is reported only when a handler is attached, and UpdateOption
-                        // runs only in that case. With no subscriber, OptionChanged stays set and
-                        // the same change is seen again on every tick.
-                        if (hardwareOption.OptionChanged && this.m_OptionChangedEventHandler != null)
-                        {
-                            DriverV2Helper.DebugLog(Device, "GGG1 OnTimeElapsed option = {0}, newOption = {1}", hardwareOption.ToString(), hardwareOption.Installed);
-                            this.m_OptionChangedEventHandler(this, new OptionChangedEventArgs(ICS4500Configuration.s_SavedConfigNodes[(InstalledHardware)option], hardwareOption.Installed));
-                            hardwareOption.UpdateOption();
-                        }
-                        // This test runs after UpdateOption. If UpdateOption clears OptionChanged,
-                        // a consumable change that was just reported to a subscriber no longer
-                        // withdraws approval here.
-                        if (hardwareOption.OptionChanged && ICS4500Driver.IsConsumable((InstalledHardware)option))
-                        {
-                            consumablesChanged = true;
-                        }
+                        m_StartMeasurements = false;
+                        SendStartMeasurements();
+                        m_Stopwatch.Reset();
                     }
-                    // Any consumable added or removed withdraws approval, so the next batch
-                    // preflight aborts until approval is given again.
-                    if (consumablesChanged)
-                    {
-                        this.ConsumablesApproved = false;
-                    }
-                    this.UpdateUserDataStatusProperty();
-                    // With an RFID group present, this overwrites the approval flag from RFID
-                    // every tick, including the false set just above. Without RFID, the flag is
-                    // kept until a command or a consumable change alters it.
-                    this.UpdateConsumablesApprovedProperty();
-                    UpdateQueueRunning("OnTimeElapsed");
+                    m_Stopwatch.Start();
                 }
-                else
+                finally
                 {
-                    // While disconnected, acquisition is treated as stopped, so a run in progress
-                    // at reconnect is seen as a fresh off-to-on transition.
-                    this.m_PreviousAcquisitionRunning = false;
+                    // Exit is reached only after TryEnter succeeded. It runs even when the body
+                    // above throws, so later ticks are not skipped.
+                    Monitor.Exit(ConnectableTimerSymbolGroup.TimeElapsedLock);
                 }
-
-                // The stopwatch is stopped, read and restarted on every tick, so it keeps
-                // measuring time since AcquisitionOn. It is reset only when StartMeasurements is
-                // sent.
-                this.m_Stopwatch.Stop();
-                // StartMeasurements goes out once per acquisition start, on the first tick more
-                // than 30000 ms after AcquisitionOn. It fires only after the timer has passed that
-                // delay, and it is sent even when the device is disconnected.
-                if (m_Stopwatch.ElapsedMilliseconds > s_StartMeasurementTime && m_StartMeasurements)
-                {
-                    m_StartMeasurements = false;
-                    SendStartMeasurements();
-                    m_Stopwatch.Reset();
-                }
-                m_Stopwatch.Start();
-                // Exit is reached only after TryEnter succeeded. An exception thrown above would
-                // leave the lock held, so every later tick would skip this body.
-                Monitor.Exit(ConnectableTimerSymbolGroup.TimeElapsedLock);
             }
         }
 
