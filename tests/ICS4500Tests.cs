@@ -16,9 +16,11 @@ namespace Embedded.Tests
 {
     public class ICS4500Tests
     {
-        private static InstrumentController Connected(out ICS4500Driver driver)
+        private static InstrumentController Connected(out ICS4500Driver driver, string configuration = null)
         {
             driver = new ICS4500Driver();
+            if (configuration != null)
+                driver.Configuration = configuration;
             var controller = new InstrumentController(driver);
             controller.Init();
             controller.Connect();
@@ -110,10 +112,7 @@ namespace Embedded.Tests
         [Fact]
         public void AFlowOutsideTheConfiguredRangeIsSetToItsLimitInMicroliters()
         {
-            var driver = new ICS4500Driver { Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Flow><Unit>1</Unit><Maximum>300</Maximum></Flow></Pump></Driver></Configuration>" };
-            var controller = new InstrumentController(driver);
-            controller.Init();
-            controller.Connect();
+            var controller = Connected(out var driver, "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Flow><Unit>1</Unit><Maximum>300</Maximum></Flow></Pump></Driver></Configuration>");
             WaitForValue(controller, "ICS4500.Flow", "300.0 µl/min");
             Close(controller, driver);
         }
@@ -209,15 +208,10 @@ namespace Embedded.Tests
         [Fact]
         public void ElectrolyticsOnTheirConnectorsTakeConcentrationCurrentAndMode()
         {
-            var driver = new ICS4500Driver
-            {
-                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
-                    "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
-                    "<CR_TC><Checked>True</Checked></CR_TC><PS21><Checked>True</Checked></PS21></Pump></Driver></Configuration>",
-            };
-            var controller = new InstrumentController(driver);
-            controller.Init();
-            controller.Connect();
+            var controller = Connected(out var driver,
+                "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump>" +
+                "<Suppressor><Checked>True</Checked></Suppressor><EluentGenerator><Checked>True</Checked></EluentGenerator>" +
+                "<CR_TC><Checked>True</Checked></CR_TC><PS21><Checked>True</Checked></PS21></Pump></Driver></Configuration>");
             Assert.Equal("1 (Suppressor)", Value(controller, "Electrolytics.ConnectorAType"));
             Assert.Equal("1 (CR_TC)", Value(controller, "Electrolytics.ConnectorBType"));
             Assert.Equal("1 (EluentGenerator)", Value(controller, "Electrolytics.ConnectorCType"));
@@ -257,13 +251,7 @@ namespace Embedded.Tests
         [Fact]
         public void RfidSlotsAssignDeleteAndRescanAndTheSeparatorGetsItsQarPeakNamesFromQarXml()
         {
-            var driver = new ICS4500Driver
-            {
-                Configuration = "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Rfid>true</Rfid></Pump></Driver></Configuration>",
-            };
-            var controller = new InstrumentController(driver);
-            controller.Init();
-            controller.Connect();
+            var controller = Connected(out var driver, "<Configuration><Driver><General><SimulationMode>True</SimulationMode></General><Pump><Rfid>true</Rfid></Pump></Driver></Configuration>");
             Assert.Equal("035391", Value(controller, "ICS4500.Separator1.ProductId"));
             WaitForValue(controller, "ICS4500.Separator1.QARPeakName01", "Fluoride");
             Assert.Equal("Sulfate", Value(controller, "ICS4500.Separator1.QARPeakName07"));
