@@ -365,7 +365,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2
 
             // A bulk write is also refused during a lock. Unlike a single write, it sets no lock
             // of its own.
-            if (Communication != null && Communication.CommunicationLock != null)
+            if (Communication.CommunicationLock != null)
             {
                 Device.AuditMessage(AuditLevel.Error, Common.Properties.Resources.CalibrationInProgressCommandIngored);
                 return;
