@@ -112,6 +112,38 @@ namespace Embedded.Tests
                          driver.DeviceConfigs.Select(d => d.StringProperties.Single(p => p.CmPropertyName == "SerialNo").Value));
             Assert.IsType<SamplerConfig>(driver.DeviceConfigs.Single(d => d.DeviceType == AcquityDeviceType.AutoSampler));
             Assert.Contains("InitFramework;ACQ-CM#C3003;ACQ-TUV#T4004;ACQ-BSM#B1001;ACQ-SM#S2002;", host.Instrument.Commands);
+
+            // Devices reported without a serial share the empty one; choosing both is no error.
+            host = new AcquityConfigHost(new AcquityInstrument(new[] { "ACQ-BSM#", "ACQ-SM#" }), false);
+            Show(AcquityConfigHost.NewConfiguration(), host, u =>
+            {
+                ChooseAllDevicesAndNext(u);
+                Assert.True(Field<Button>(u, "buNext").Enabled);
+                u.DialogResult = DialogResult.Cancel;
+            });
+        }
+
+        [Fact]
+        public void WhenLiveModeCannotBeDetectedThePageFallsBackToDemoPlaybackAndStoresIt()
+        {
+            var instrument = new AcquityInstrument(AcquityConfigHost.DefaultDevices.Split(';'));
+            var config = XmlSerializerDeserializer.Deserialize<Configuration>(ExistingConfiguration(instrument));
+            config.Driver.OperationMode = OperationMode.DemoRead;
+            instrument.Devices.Clear();
+            Show(XmlSerializerDeserializer.Serialize(config), new AcquityConfigHost(instrument, false), u =>
+            {
+                var page = Field<CommonSettingsPage>(u, "m_FirstPage");
+                // the message that live mode cannot be activated
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList().ForEach(f => f.Close());
+                timer.Start();
+                Field<RadioButton>(page, "m_RbDemoOff").Checked = true;
+                timer.Dispose();
+                Assert.True(Field<RadioButton>(page, "m_RbDemoRead").Checked);
+                // the mode that leaving the page stores
+                Assert.Equal(OperationMode.DemoRead, Field<OperationMode>(page, "m_ActiveMode"));
+                u.DialogResult = DialogResult.Cancel;
+            });
         }
 
         [Fact]
@@ -193,6 +225,20 @@ namespace Embedded.Tests
             Assert.Contains("1. ANSI-48Vial2mLHolder", report);
             Assert.Contains("2. 96WellPlateDef", report);
             Assert.Equal("Real", connectInfo);
+
+            // A configuration as the sample format shows it: its devices are Device elements.
+            using (var ui = new AcquityConfigUi())
+            {
+                IConfigurationPlugin plugin = ui;
+                plugin.Configuration = "<Configuration xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><Driver><OperationMode>Real</OperationMode>" +
+                    "<MainDevice><InstrumentName>Hutch</InstrumentName></MainDevice><DeviceConfigs>" +
+                    "<Device><DeviceType>Oven</DeviceType><InstrumentName>Oven_1</InstrumentName></Device>" +
+                    "<Device xsi:type='DetectorConfig'><DeviceType>Detector</DeviceType><InstrumentName>TUV_1</InstrumentName></Device>" +
+                    "</DeviceConfigs></Driver></Configuration>";
+                report = plugin.ConfigurationReport;
+            }
+            Assert.Contains("Device Name: Oven_1", report);
+            Assert.Contains("Device Name: TUV_1", report);
         }
 
         [Fact]
@@ -288,7 +334,8 @@ namespace Embedded.Tests
             const string old =
                 "<Configuration><Driver><Parameter name='Demo Mode'>0</Parameter>" +
                 "<Device name='MainDevice'><Parameter name='Device Name' description='old system'>Acquity5</Parameter></Device>" +
-                "<SubDevices><Device><Parameter name='Device Name'>Sampler_5</Parameter><Parameter name='Device Type'>SmConfig</Parameter></Device></SubDevices>" +
+                "<SubDevices><Device><Parameter name='Device Name'>Unknown_5</Parameter><Parameter name='Device Type'>NoSuchConfig</Parameter></Device>" +
+                "<Device><Parameter name='Device Name'>Sampler_5</Parameter><Parameter name='Device Type'>SmConfig</Parameter></Device></SubDevices>" +
                 "<Sampler><Injection><Parameter name='Loop Size'>20</Parameter></Injection>" +
                 "<Plate name='Plate1'><Parameter name='Plate Name'>384WellPlateDef</Parameter></Plate>" +
                 "<Plate name='Plate2'><Parameter name='Plate Name'></Parameter></Plate></Sampler>" +
@@ -320,6 +367,12 @@ namespace Embedded.Tests
             var copy = (DeviceConfig)devices[0].Clone();
             copy.Channels[0].DisplayName = "Changed";
             Assert.Equal("UV_A", devices[0].Channels[0].DisplayName);
+
+            // XML this version does not know is kept in the copy.
+            var signal = XmlSerializerDeserializer.Deserialize<NumericProperty>("<NumericProperty Origin='old'><Unit>bar</Unit><Extra>1</Extra></NumericProperty>");
+            var signalCopy = (NumericProperty)signal.Clone();
+            Assert.Equal("<Extra>1</Extra>", signalCopy.XElements.Single().OuterXml);
+            Assert.Equal("old", signalCopy.XAttributes.Single().Value);
         }
 
         [Fact]

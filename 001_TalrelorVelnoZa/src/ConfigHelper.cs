@@ -281,7 +281,7 @@ namespace Talrelor.VelnoZa
                         cfgToSync = SyncDevicePropertiesWithInstrument(configNode, statusNode, cfgToSync);
 
                         //override names with those in old configuration
-                        OverrideNames(cfgToSync, oldCfg, resultList.Count);
+                        OverrideNames(cfgToSync, oldCfg, deviceNodes.IndexOf(devNode));
 
                         if (cfgToSync != null && cfgToSync.DeviceType == AcquityDeviceType.AutoSampler)
                         {

@@ -288,13 +288,11 @@ namespace Talrelor.VelnoZa
     public MainDevice MainDevice { get; set; }
 
     /// <summary>
-    /// Listing the derived types lets the serializer read and write Device elements carrying
-    /// xsi:type="DetectorConfig" or "SamplerConfig"; a new subclass must be added here or it cannot
-    /// be serialized in this list.
+    /// The items are Device elements; the derived types included on DeviceConfig are read and
+    /// written as Device elements carrying xsi:type="DetectorConfig" or "SamplerConfig", so a new
+    /// subclass must be included there or it cannot be serialized in this list.
     /// </summary>
-    [XmlArrayItem(Type = typeof(SamplerConfig))]
-    [XmlArrayItem(Type = typeof(DetectorConfig))]
-    [XmlArrayItem(Type = typeof(DeviceConfig))]
+    [XmlArrayItem("Device")]
     public List<DeviceConfig> DeviceConfigs { get; set; }
   }
 
@@ -303,6 +301,8 @@ namespace Talrelor.VelnoZa
   /// from here must also be serializable.
   /// </summary>
   [Serializable]
+  [XmlInclude(typeof(SamplerConfig))]
+  [XmlInclude(typeof(DetectorConfig))]
   public class DeviceConfig : ICloneable
   {
     public List<StringProperty> StringProperties { get; set; }
@@ -655,12 +655,18 @@ namespace Talrelor.VelnoZa
   {
     /// <summary>
     /// Round-trips through BinaryFormatter to get a full deep copy; throws if any object reachable
-    /// from toCopy is not serializable.
+    /// from toCopy is not serializable. The XML attributes and elements kept from unknown XML are
+    /// not serializable, so they are copied as their XML.
     /// </summary>
     internal static object DoCopy(object toCopy)
     {
       System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter =
         new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+      var surrogates = new System.Runtime.Serialization.SurrogateSelector();
+      var context = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All);
+      surrogates.AddSurrogate(typeof(System.Xml.XmlAttribute), context, new XmlNodeSurrogate());
+      surrogates.AddSurrogate(typeof(System.Xml.XmlElement), context, new XmlNodeSurrogate());
+      binaryFormatter.SurrogateSelector = surrogates;
       using (var memoryStream = new System.IO.MemoryStream())
       {
           binaryFormatter.Serialize(memoryStream, toCopy);
@@ -668,6 +674,34 @@ namespace Talrelor.VelnoZa
           // Rewind so deserialization reads from the start of what was just written.
           memoryStream.Position = 0;
           return binaryFormatter.Deserialize(memoryStream);
+      }
+    }
+
+    private sealed class XmlNodeSurrogate : System.Runtime.Serialization.ISerializationSurrogate
+    {
+      public void GetObjectData(object obj, System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+      {
+        var node = (System.Xml.XmlNode)obj;
+        info.AddValue("Xml", node is System.Xml.XmlElement ? node.OuterXml : null);
+        info.AddValue("Prefix", node.Prefix);
+        info.AddValue("LocalName", node.LocalName);
+        info.AddValue("NamespaceURI", node.NamespaceURI);
+        info.AddValue("Value", node.Value);
+      }
+
+      public object SetObjectData(object obj, System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context,
+        System.Runtime.Serialization.ISurrogateSelector selector)
+      {
+        var document = new System.Xml.XmlDocument();
+        string xml = info.GetString("Xml");
+        if (xml != null)
+        {
+          document.LoadXml(xml);
+          return document.DocumentElement;
+        }
+        System.Xml.XmlAttribute attribute = document.CreateAttribute(info.GetString("Prefix"), info.GetString("LocalName"), info.GetString("NamespaceURI"));
+        attribute.Value = info.GetString("Value");
+        return attribute;
       }
     }
   }

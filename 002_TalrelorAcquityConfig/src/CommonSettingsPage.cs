@@ -196,7 +196,12 @@ namespace Talrelor.Acquity.Config
           ChangeToRealMode();
         }
 
-        m_ActiveMode = OperationMode.Real;
+        // When live mode cannot be detected the page has fallen back to demo playback, whose
+        // handler has set the mode already.
+        if (m_RbDemoOff.Checked)
+        {
+          m_ActiveMode = OperationMode.Real;
+        }
       }
     }
 
@@ -226,7 +231,10 @@ namespace Talrelor.Acquity.Config
           ChangeToRealMode();
         }
 
-        m_ActiveMode = OperationMode.DemoWrite;
+        if (m_RbDemoWrite.Checked)
+        {
+          m_ActiveMode = OperationMode.DemoWrite;
+        }
         CheckEnteredDemoFileName();
       }
     }
@@ -1218,9 +1226,8 @@ namespace Talrelor.Acquity.Config
           var item = cb.SelectedValue as TalrelorIdentDataBindingItem;
           if ((item != null) && (item.Ident != null))
           {
-            // Keyed by serial, so two selected items with the same serial make Add throw
-            // ArgumentException.
-            devices.Add(item.Serial, item.Ident.TalrelorInstrumentType);
+            // Keyed by serial, so of two selected items with the same serial the later one is kept.
+            devices[item.Serial] = item.Ident.TalrelorInstrumentType;
           }
         }
 
@@ -1232,7 +1239,7 @@ namespace Talrelor.Acquity.Config
             var item = clbVal as TalrelorIdentDataBindingItem;
             if ((item != null) && (item.Ident != null))
             {
-              devices.Add(item.Serial, item.Ident.TalrelorInstrumentType);
+              devices[item.Serial] = item.Ident.TalrelorInstrumentType;
             }
           }
         }
