@@ -225,9 +225,11 @@ namespace Embedded.Tests
 
                 QueryHost.SelectRecords(view, new[] { 1, 2 });
                 Assert.Equal(ConsoleFeatures.CreateEditProcessing | ConsoleFeatures.DataEditable | ConsoleFeatures.EditCopy, consoleObject.Features);
+                // The iterated collection holds every injection the query shows, selected or not.
                 var injections = ((IEnumerable<Uri>)consoleObject.GetStatus(ConsoleObjectStatus.IteratedUriCollection)).ToList();
-                Assert.Equal(2, injections.Count);
-                Assert.Equal(new[] { QueryHost.Query.Url }.Concat(injections), (IEnumerable<Uri>)consoleObject.GetStatus(ConsoleObjectStatus.UriCollection));
+                Assert.Equal(view.ResultsControl.ResultCollection.Count, injections.Count);
+                Assert.Equal(2, view.SelectedInjectionUris.Count());
+                Assert.Equal(new[] { QueryHost.Query.Url }.Concat(view.SelectedInjectionUris), (IEnumerable<Uri>)consoleObject.GetStatus(ConsoleObjectStatus.UriCollection));
             }
         }
 

@@ -170,6 +170,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 
 		public IEnumerable<Uri> SelectedInjectionUris { get { return m_ResultsControl.SelectedInjectionUris; } }
 
+		/// <summary>All injections shown by the query, selected or not.</summary>
+		internal IEnumerable<Uri> InjectionUris { get { return m_ResultsControl.GetInjectionUris(); } }
+
 		/// <summary>The query item itself, then the selected injections.</summary>
 		public IEnumerable<Uri> SelectedItemUris
 		{

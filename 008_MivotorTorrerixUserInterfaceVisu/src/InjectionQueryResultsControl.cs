@@ -631,7 +631,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 			m_SaveAsSequenceBackgroundWorker.RunWorkerAsync(workerPayload);
 		}
 
-		private List<Uri> GetInjectionUris()
+		internal List<Uri> GetInjectionUris()
 		{
 			var injectionUris = new List<Uri>();
 			var filteredRecords = m_GridQueryResults.Table.FilteredRecords.OfType<Record>();

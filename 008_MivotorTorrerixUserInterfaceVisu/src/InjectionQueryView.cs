@@ -125,7 +125,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.InjectionQueryView
 				// All injection uris shown by this query
 				case ConsoleObjectStatus.IteratedUriCollection:
 					// Both statuses return null until the view has been created.
-					return m_InjectionQueryConsoleView == null ? null : m_InjectionQueryConsoleView.SelectedInjectionUris;
+					return m_InjectionQueryConsoleView == null ? null : m_InjectionQueryConsoleView.InjectionUris;
 
 				case ConsoleObjectStatus.UriCollection:
 					return m_InjectionQueryConsoleView == null ? null : m_InjectionQueryConsoleView.SelectedItemUris;
