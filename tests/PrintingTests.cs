@@ -68,6 +68,14 @@ namespace Embedded.Tests
             Assert.Equal("0: 1 injections | 3: 10.0", rows[3]);
             Assert.Equal("0: Type: Unknown - 3 Items", rows[8]);
             Assert.Equal("0: 6 injections | 3: 90.0", rows[13]);
+
+            // A check box column draws its values as images, also for a record without a value.
+            rows = Convert(ConverterOptions.Default, grid =>
+            {
+                grid.TableDescriptor.Columns["Position"].Appearance.AnyRecordFieldCell.CellType = GridCellTypeName.CheckBox;
+                ((IInjection)grid.Table.Records[0].GetData()).Position = null;
+            });
+            Assert.Equal("0: Blank | 2: Blank | 3: 10.0 | 4: 1", rows[2]);
         }
 
         [Fact]

@@ -516,7 +516,7 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
 
                     if (style.CellModel is GridCheckBoxCellModel)
                     {
-                        AddCheckBoxIconToCell(sheet, gridTableOptionsStyleInfo, style, record.GetValue(fieldDescriptor).ToString(), colWidth, cellRange);
+                        AddCheckBoxIconToCell(sheet, gridTableOptionsStyleInfo, style, Convert.ToString(record.GetValue(fieldDescriptor), System.Globalization.CultureInfo.CurrentCulture), colWidth, cellRange);
                     }
                     else
                     {
@@ -864,9 +864,9 @@ namespace Mivotor.Torrerix.UserInterface.VisualComponents.Printing.GroupingGridC
                 descriptor.Appearance.ColumnHeaderCell.TextColor =
                     descriptor.Appearance.ColumnHeaderCell.TextColor;
 
-                // The column offset adds both currentGroupLevel and iGroupLevel. Example: at level
-                // 1 with col 0, the first header cell lands in column 2.
-                var cellRange = new CellRange(col + currentGroupLevel + iGroupLevel, row);
+                // currentGroupLevel starts at the group level and grows by one per column, so header
+                // i lands at col + iGroupLevel + i, above the record cells of its column.
+                var cellRange = new CellRange(col + currentGroupLevel, row);
                 
                 if (CheckMaxRows(sheet, cellRange.Top))
                 {
