@@ -108,7 +108,7 @@ namespace Mivotor.Torrerix.Discovery.Interfaces
             /// <summary>
             ///     The binding to connect to <see cref="Uri" /> with.
             /// </summary>
-            public Binding Binding { get; private set; }
+            public Binding Binding { get; internal set; }
 
             /// <summary>
             ///     The <see cref="CertificateVersions" /> supported by the server listening
@@ -647,7 +647,8 @@ namespace Mivotor.Torrerix.Discovery.Interfaces
                     EndpointIdentity.CreateX509CertificateIdentity(certificate));
             if (openTimeoutOverride.HasValue)
             {
-                settings.Binding.OpenTimeout = openTimeoutOverride.Value;
+                // The bindings are cached and shared, so these settings get a copy with the override.
+                settings.Binding = new CustomBinding(settings.Binding) { OpenTimeout = openTimeoutOverride.Value };
             }
 
             return endpointAddress;

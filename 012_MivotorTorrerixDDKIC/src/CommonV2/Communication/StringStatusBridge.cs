@@ -52,13 +52,14 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
                 throw new System.InvalidOperationException("StatusBridge not initialized");
             }
 
-            // The conversion overwrites m_Value, so DataSize afterwards reflects whatever array
-            // the converter produced. When conversion fails the property is left unchanged.
-            if (ByteConverterHelper.TryConvertToValue(data, out m_Value))
+            // The conversion goes to its own array, so DataSize keeps the configured length. When
+            // conversion fails the property is left unchanged.
+            char[] value;
+            if (ByteConverterHelper.TryConvertToValue(data, out value))
             {
                 // Fixed-length replies are padded with NUL characters; trimming them means
                 // "AB\0\0" becomes "AB".
-                string result = new string(m_Value).TrimEnd('\0');
+                string result = new string(value).TrimEnd('\0');
                 
                 // An IStringProperty is updated in place; any other property type is assigned the
                 // plain string by reflection.
