@@ -664,8 +664,9 @@ namespace Talrelor.VelnoZa
         new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
       var surrogates = new System.Runtime.Serialization.SurrogateSelector();
       var context = new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All);
-      surrogates.AddSurrogate(typeof(System.Xml.XmlAttribute), context, new XmlNodeSurrogate());
-      surrogates.AddSurrogate(typeof(System.Xml.XmlElement), context, new XmlNodeSurrogate());
+      var xmlNodeSurrogate = new XmlNodeSurrogate();
+      surrogates.AddSurrogate(typeof(System.Xml.XmlAttribute), context, xmlNodeSurrogate);
+      surrogates.AddSurrogate(typeof(System.Xml.XmlElement), context, xmlNodeSurrogate);
       binaryFormatter.SurrogateSelector = surrogates;
       using (var memoryStream = new System.IO.MemoryStream())
       {

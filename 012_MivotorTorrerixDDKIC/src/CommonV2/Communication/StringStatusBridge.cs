@@ -13,7 +13,7 @@ namespace Mivotor.Torrerix.DDK.IC.CommonV2.Communication
         /// The length given at construction sets DataSize, so this array must not be swapped for
         /// one of another size before DataSize is read.
         /// </summary>
-        private char[] m_Value;
+        private readonly char[] m_Value;
         
         public StringStatusBridge(int length)
         {
